@@ -85,10 +85,10 @@ namespace EDM.Recording
             try
             {
                 XmlSerializer xData = new XmlSerializer(typeof (SigExportTemplate));
-                // The path is always relative to the process's current directory, while
+                // A relative name is taken from the process's current directory, while
                 // ReadTemplate uses the name as given, so a relative name may save and load from
                 // different places if the current directory changes.
-                TextWriter Writer = new StreamWriter(Directory.GetCurrentDirectory() + "\\" + filename);
+                TextWriter Writer = new StreamWriter(Path.Combine(Directory.GetCurrentDirectory(), filename));
                 xData.Serialize(Writer, this);
                 // If Serialize throws, the writer is never closed and the exception is swallowed
                 // into a false result.
