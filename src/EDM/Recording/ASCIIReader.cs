@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using EDM.RecordingInterface;
-using PlatformWrapEx;
 
 namespace EDM.Recording
 {
@@ -100,6 +99,16 @@ namespace EDM.Recording
         }
 
         public override T[][] GetFrame<T>(int signalIndex, int startFrameIndex, int endFrameIndex, DisplayFormat format, ZAxisQuantity zQtt)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public override T[][] GetFrame<T>(int signalIndex, int frameIndex)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public override T[][] GetFrame<T>(int signalIndex, int startFrameIndex, int endFrameIndex)
         {
             throw new Exception("The method or operation is not implemented.");
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using EDM.RecordingInterface;
 
 namespace EDM.Recording
@@ -51,6 +52,11 @@ namespace EDM.Recording
                 label = GetDisplayLabel(Properties.UnitY);
             }
             return FormatLabel(label, dimension);
+        }
+
+        public override List<string> GetYLabel()
+        {
+            return new List<string> { GetExportLabel(1) };
         }
 
         /// <summary>

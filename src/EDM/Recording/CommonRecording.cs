@@ -571,7 +571,7 @@ namespace EDM.Recording
                 
                 foreach (var item in this.Signals)
                 {
-                    if (item.SignalIndex == index)
+                    if (item.SignalIndex == (ulong)index)
                         return item;
                 }
 
@@ -777,7 +777,7 @@ namespace EDM.Recording
         {
             foreach (var item in this.Signals)
             {
-                if (item.SignalIndex == signalIndex)
+                if (item.SignalIndex == (ulong)signalIndex)
                     return item;
             }
 

@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
-using EDM.Tacho;
 using EDM.RecordingInterface;
 using Common;
 using ASAM.ODS.NVH;
-using EDM.MaterialPropertyDB;
 using ASAM.ODS.BaseModel;
-using EDM.ConfigDB;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 

@@ -3,9 +3,6 @@ namespace EDM.Recording
     using ASAM.ODS.NVH;
     using Common;
     using EDM.RecordingInterface;
-    using Internal.ExceptionEx;
-    using Preference;
-    using Spectrum;
     using System;
     using System.Collections.Generic;
     using System.Linq;

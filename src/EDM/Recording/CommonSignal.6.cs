@@ -468,7 +468,7 @@ namespace EDM.Recording
 
 
             // Time units return before the SLM, RPM and scaling rules below are applied.
-            if (this.IsTimeUnit(unit))
+            if (IsTimeUnit(unit))
             {
                 return GetDisplayUnitName(unit);
             }

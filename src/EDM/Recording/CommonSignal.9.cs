@@ -9,7 +9,6 @@ using ASAM.ODS;
 using ASAM.ODS.ATFXML;
 using ASAM.ODS.BaseModel;
 using ASAM.ODS.NVH;
-using EDM.MiscUtils;
 using EDM.RecordingInterface;
 
 

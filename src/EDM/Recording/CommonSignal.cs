@@ -7,12 +7,8 @@ using System.Threading.Tasks;
 using ASAM.ODS.BaseModel;
 using ASAM.ODS.NVH;
 using Common;
-using Common.Resources;
 using Common.Spider;
-using Common_ITMExtension;
-using CommonDialog;
 using EDM.RecordingInterface;
-using PlatformWrapEx;
 
 namespace EDM.Recording
 {
@@ -756,6 +752,11 @@ namespace EDM.Recording
             return GetFrame(frameIndex) as T[][];
         }
 
+        virtual public T[][] GetFrame<T>(int startFrameIndex, int endFrameIndex)
+        {
+            return GetFrame(startFrameIndex, endFrameIndex) as T[][];
+        }
+
         virtual public double[][] GetFrame(int frameIndex)
         {
             var dspSetting = new SignalDataSetting()
@@ -906,8 +907,6 @@ namespace EDM.Recording
             return values;
         }
         #endregion public data APIS V2
-
-        abstract public bool Export(RecordingType type, string savePath);
 
         [Browsable(false)]
         public virtual ChannelSensitivity ChnSensitivity { get { return chnSensitivity; } }

@@ -1,22 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using ASAM.ODS.Templates;
 using ASAM.ODS.BaseModel;
-using ASAM.ODS.DataAdministration;
-using ASAM.ODS.ElementStructure;
-using ASAM.ODS.FbxImport;
-using ASAM.ODS.BaseElements;
-using ASAM.ODS.ExtCompare;
-using ASAM.ODS.Messages;
 using ASAM.ODS;
-using ASAM.ODS.AoMeasurementQuantity;
-using ASAM.ODS.MeaResults;
-using ASAM.ODS.AoSubmatrix;
-using ASAM.ODS.AoTest;
-using ASAM.ODS.AoProtect;
-using ASAM.ODS.FbxExport;
-using ASAM.ODS.AoLocalColumn;
 
 using System.Xml.Schema;
 using System.IO;
@@ -25,7 +11,7 @@ using EDM.Utils;
 
 using EDM.RecordingInterface;
 
-using ASAM.PO;
+using Common;
 
 using System.Buffers.Binary;
 namespace EDM.Recording

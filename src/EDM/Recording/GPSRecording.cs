@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using EDM.RecordingInterface;
 
@@ -66,6 +67,31 @@ namespace EDM.Recording
             {
                 return false;
             }
+        }
+
+        public override bool Write(string recordingPath)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Write(Stream recodingStream)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Write(IRecording srcRecording)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Import(IRecording recording)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool CanExport(RecordingType type)
+        {
+            throw new NotImplementedException();
         }
 
         protected override void InternalInitialize()

@@ -52,6 +52,16 @@ namespace EDM.Recording
             return GetDataFromHeader(signalIndex) as T[][];
         }
 
+        public override T[][] GetFrame<T>(int signalIndex, int frameIndex)
+        {
+            return GetDataFromHeader(signalIndex) as T[][];
+        }
+
+        public override T[][] GetFrame<T>(int signalIndex, int startFrameIndex, int endFrameIndex)
+        {
+            return GetDataFromHeader(signalIndex) as T[][];
+        }
+
         /// <summary>
         /// Signal 0 gives time, latitude and longitude rows; the others give time and one value
         /// row, chosen by index 1 to 6.

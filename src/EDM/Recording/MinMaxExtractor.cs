@@ -501,7 +501,7 @@ namespace EDM.Recording
 												// minMaxCount doubles long. Skipping a level
 												// therefore needs minMaxCount * Dimension * 8 bytes.
 												this.minMaxData = new double[(int) this.ExtractingSource.Dimension][];
-												for (int j = 0; j < this.ExtractingSource.Dimension; j++)
+												for (int j = 0; j < (int)this.ExtractingSource.Dimension; j++)
 												{
 													this.minMaxData[j] = new double[minMaxCount];
 													Buffer.BlockCopy(reader.ReadBytes(minMaxCount * 8), 0,
@@ -557,7 +557,7 @@ namespace EDM.Recording
 										if (reduceFactorCount == t)
 										{
 											this.minMaxData = new double[(int) this.ExtractingSource.Dimension][];
-											for (int j = 0; j < this.ExtractingSource.Dimension; j++)
+											for (int j = 0; j < (int)this.ExtractingSource.Dimension; j++)
 											{
 												this.minMaxData[j] = new double[minMaxCount];
 												Buffer.BlockCopy(reader.ReadBytes(minMaxCount * 8), 0, this.minMaxData[j],
@@ -668,7 +668,7 @@ namespace EDM.Recording
 						if (reduceFactorCount == t)
 						{
 							var result = new double[(int) this.ExtractingSource.Dimension][];
-							for (int j = 0; j < this.ExtractingSource.Dimension; j++)
+							for (int j = 0; j < (int)this.ExtractingSource.Dimension; j++)
 							{
 								result[j] = new double[minMaxCount];
 								Buffer.BlockCopy(reader.ReadBytes(minMaxCount * 8), 0, result[j], 0,
@@ -2046,7 +2046,7 @@ namespace EDM.Recording
 				double[][] segData = new double[2][];
 				segData[0] = new double[reduceBaseSize];
 				segData[1] = new double[reduceBaseSize];
-				for (int i = 0; i < ExtractingSource.FrameCount; i++)
+				for (int i = 0; i < (int)ExtractingSource.FrameCount; i++)
 				{
 					var dataBuffer = ExtractingSource.GetRawFrame(i);
 
@@ -2086,7 +2086,7 @@ namespace EDM.Recording
 			}
 			else
 			{
-				for (int i = 0; i < ExtractingSource.FrameCount; i++)
+				for (int i = 0; i < (int)ExtractingSource.FrameCount; i++)
 				{
 					var dataBuffer = ExtractingSource.GetRawFrame(i);
 
@@ -2147,7 +2147,7 @@ namespace EDM.Recording
 				double[][] segData = new double[2][];
 				segData[0] = new double[reduceBaseSize];
 				segData[1] = new double[reduceBaseSize];
-				for (int i = 0; i < ExtractingSource.FrameCount; i++)
+				for (int i = 0; i < (int)ExtractingSource.FrameCount; i++)
 				{
 					var dataBuffer = ExtractingSource.GetRawFrame(i);
 					for (int j = 0; j < frameValueToBeProc; j++)
@@ -2168,7 +2168,7 @@ namespace EDM.Recording
 			}
 			else
 			{
-				for (int i = 0; i < ExtractingSource.FrameCount; i++)
+				for (int i = 0; i < (int)ExtractingSource.FrameCount; i++)
 				{
 					// With no whole segment per frame, each frame gives one pair.
 					var dataBuffer = ExtractingSource.GetRawFrame(i);			

@@ -16,8 +16,6 @@ using ASAM.ODS.NVH;
 using Common;
 using Common.Spider;
 using EDM.RecordingInterface;
-using EDM.RecordingInterface.AnnotationEntity;
-using EDM.Resources;
 using EDM.Utils;
 
 namespace EDM.Recording

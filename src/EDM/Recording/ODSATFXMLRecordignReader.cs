@@ -5,9 +5,7 @@ using System.Xml;
 using ASAM.ODS.ATFXML;
 using EDM.RecordingInterface;
 using ASAM.ODS.BaseModel;
-using EDM.ConvertHelper;
 using Common;
-using Genesys.Analysis.Utility;
 using System.Linq;
 
 namespace EDM.Recording
@@ -423,6 +421,16 @@ namespace EDM.Recording
         }
 
         public override T[][] GetFrame<T>(int signalIndex, int startFrameIndex, int endFrameIndex, DisplayFormat format, ZAxisQuantity zQtt)
+        {
+            return null;
+        }
+
+        public override T[][] GetFrame<T>(int signalIndex, int frameIndex)
+        {
+            return null;
+        }
+
+        public override T[][] GetFrame<T>(int signalIndex, int startFrameIndex, int endFrameIndex)
         {
             return null;
         }

@@ -3,7 +3,6 @@ using ASAM.ODS.BaseModel;
 using ASAM.ODS.CoCo80Model;
 using Common;
 using EDM.RecordingInterface;
-using ODSPlatFormWarpEx;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1460,7 +1460,7 @@ namespace EDM.Recording
                         }
 
                         int frameCount = (int)signal.FrameCount;
-                        EU sensitivityEU = SensitivityController.GetSelectedEU(signal.GetQuantity(0));
+                        NVHUnit sensitivityEU = SensitivityController.GetSelectedEU(signal.GetQuantity(0));
                         double sensitivity = sensitivityEU.Factor;
                         double lastXOfEnd = 0;
                         //计算每一个通道数据长度（如果需要填充空白数据）

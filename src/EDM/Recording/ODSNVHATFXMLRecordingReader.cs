@@ -1455,7 +1455,7 @@ namespace EDM.Recording
                             if (nvhSignal.Properties.isVCSTTHOptimizedAbort && framecount == 2)
                             {
                                 result[theIndex] = new double[nvhSignal.Properties.blockSize];
-                                for (long i = 0; i < nvhSignal.Properties.blockSize; i++)
+                                for (long i = 0; i < (long)nvhSignal.Properties.blockSize; i++)
                                 {
                                     result[theIndex][i] = start2 + i * step2;
                                 }
@@ -3376,7 +3376,7 @@ namespace EDM.Recording
                     FrequencyDomainSignalProperties freqProp = nvhSignal.Properties as FrequencyDomainSignalProperties;
                     
                     //单个样本所，图和表格的显示范围不一致的
-                    if (nvhSignal.NeedCutoffFreqData( freqProp.octaveType) )   //linear,log,倍频程，都开启下面的代码
+                    if (nvhSignal.NeedCutoffFreqData( (_APSOctaveType)freqProp.octaveType) )   //linear,log,倍频程，都开启下面的代码
                     {
                         float middle = 0.9f;//截取频率前面的90%
                         if (nvhSignal.IsComplexData)

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using EDM.RecordingInterface;
-using EDM.ConvertHelper;
 using ASAM.ODS.BaseModel;
 using Common;
-using Genesys.Analysis.Utility;
 
 namespace EDM.Recording
 {

@@ -1,16 +1,11 @@
 using System;
 using Common;
 using System.IO;
-using Common.Document;
 using EDM.RecordingInterface;
-using Common.EquipmentDocumentation.AtfxSchema;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Diagnostics;
-using Common._Message;
 using EDM.Utils;
-using ErrorCodes;
-using Common._Exception;
 
 namespace EDM.Recording
 {

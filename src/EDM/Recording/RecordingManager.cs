@@ -20,6 +20,11 @@ namespace EDM.Recording
   /// </summary>
   public sealed class RecordingManager : Component
   {
+    /// <summary>
+    /// Values of SignalProperties.nSignalType: 101 is data kept as magnitude and phase.
+    /// </summary>
+    internal enum SignalType { MagnitudePhase = 101 }
+
     #region private member declaration
     private static System.Collections.Generic.Dictionary<EDM.RecordingInterface.RecordingType, List<EDM.RecordingInterface.RecordingType>> exportableCache = new System.Collections.Generic.Dictionary<EDM.RecordingInterface.RecordingType, List<EDM.RecordingInterface.RecordingType>>();
 

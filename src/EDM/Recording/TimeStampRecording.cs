@@ -5,7 +5,6 @@ using System.IO;
 
 using Common;
 using ASAM.ODS.BaseModel;
-using EDM.Datastructure.Internal;
 using EDM.RecordingInterface;
 using EDM.Utils;
 
@@ -60,6 +59,31 @@ namespace EDM.Recording
             AddSignal(addedSignal);
 
             return true;
+        }
+
+        public override bool Write(string recordingPath)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Write(Stream recodingStream)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Write(IRecording srcRecording)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Import(IRecording recording)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool CanExport(RecordingType type)
+        {
+            throw new NotImplementedException();
         }
 
         protected override void InternalInitialize()
@@ -135,6 +159,16 @@ namespace EDM.Recording
         public override T[][] GetFrame<T>(int signalIndex, int startFrameIndex, int endFrameIndex, DisplayFormat format, ZAxisQuantity zQtt)
         {
            return GetDataFromHeader(signalIndex) as T[][];
+        }
+
+        public override T[][] GetFrame<T>(int signalIndex, int frameIndex)
+        {
+            return GetDataFromHeader(signalIndex) as T[][];
+        }
+
+        public override T[][] GetFrame<T>(int signalIndex, int startFrameIndex, int endFrameIndex)
+        {
+            return GetDataFromHeader(signalIndex) as T[][];
         }
 
         /// <summary>
@@ -528,6 +562,11 @@ namespace EDM.Recording
         #endregion
 
         #region ISignalExport Members
+        public override bool Export(RecordingType type, string savePath)
+        {
+            throw new NotImplementedException();
+        }
+
         /// <summary>
         /// Only CSV is written here, although CanExport also accepts UFF, ASCII and MATLAB; those
         /// return false.

@@ -427,7 +427,7 @@ namespace EDM.Recording
         {
             // Clears any previously built or read lines so that the list holds exactly the twelve
             // lines made below.
-            recordLines.Clear();
+            this.recordLines.Clear();
             this.isBinary = isBinary;
 
             // This local array hides the recordLines field. The field is reached through

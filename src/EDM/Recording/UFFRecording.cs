@@ -1,13 +1,9 @@
-using EDM.Utility;
 using EDM.RecordingInterface;
 using System.Collections.Generic;
 using Common;
 using System;
 using System.IO;
-using PlatformWrap.FileIOWrapper;
 using System.Windows;
-using ATFX.Reader.BaseDataModel;
-using VX.Schema;
 
 namespace EDM.Recording
 {

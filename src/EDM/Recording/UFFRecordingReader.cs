@@ -245,7 +245,7 @@ namespace EDM.Recording
             {
                 return null;
             }
-            else if (pointsOffset + signal.FrameSize > uffRec.CurrentHeader.PointsCount)
+            else if (pointsOffset + (long)signal.FrameSize > uffRec.CurrentHeader.PointsCount)
             {
                 // With 1000 points and frames of 256, the short last frame holds 1000 - 3*256 =
                 // 232 points.
@@ -357,7 +357,7 @@ namespace EDM.Recording
             {
                 return null;
             }
-            else if (pointsOffset + signal.FrameSize * (endFrameIndex - startFrameIndex + 1) > uffRec.CurrentHeader.PointsCount)
+            else if (pointsOffset + (long)signal.FrameSize * (endFrameIndex - startFrameIndex + 1) > uffRec.CurrentHeader.PointsCount)
             {
                 // On overrun, only the tail that follows the last whole frame is requested, as in
                 // the single-frame case.

@@ -152,7 +152,11 @@ namespace EDM.RecordingInterface
 		/// into X and Y parts.
 		/// </summary>
 		RPMFrequency        = 101121,
-		RealImaginary       = 101122
+		RealImaginary       = 101122,
+		Complex             = 101123,
+		RealImagPhase       = 101124,
+		// The 1140 that CommonSignal.GetFrame<T>(int, _SpectrumScalingType) adds the scaling type to.
+		Common__SpectrumScalingType_Begin = 1140
 }
 
 	/// <summary>
@@ -245,7 +249,8 @@ namespace EDM.RecordingInterface
 		Default						= 0,
 		Acceleration				= 1,
 		Velocity					= 2,
-		Displacement				= 3
+		Displacement				= 3,
+		Origin						= 4
 	}
 
 	public enum LiveSignalType : int
@@ -262,6 +267,7 @@ namespace EDM.RecordingInterface
         SpiderH,
         DSA,
 		SpiderEarthquake,
+		SteppedSine,
     }
 
 	public enum MASSUnitType : int { kg, g, LBS, Ounce };
@@ -318,7 +324,11 @@ namespace EDM.RecordingInterface
 		HVM2								= 27,
 		IPad_BlackBox						= 28,
 		TimeStamp							= 29,
-		TimeStampData						= 30
+		TimeStampData						= 30,
+		MEASURE								= 31,
+		TTL3								= 32,
+		// The export code's name for the .atfx type, which CanExport and the .atfx extension call ODS_ATF_XML.
+		ATFX								= ODS_ATF_XML
     }
 
 	 public enum ResistanceUnitType : int { Ohm };
@@ -378,7 +388,8 @@ namespace EDM.RecordingInterface
 	{
 		Default						= 0,
 		Strain						= 1,
-		Stress						= 2
+		Stress						= 2,
+		Origin						= 3
 	}
 
 	public enum StrainUnitType : int { Strain, MicroStrain };
@@ -436,6 +447,7 @@ namespace EDM.RecordingInterface
         Time = 1,
         Rpm = 2,
         Frequency = 3,
-        Order = 4
+        Order = 4,
+        None = 5
     }
 }

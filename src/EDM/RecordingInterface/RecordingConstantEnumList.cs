@@ -327,7 +327,7 @@ namespace EDM.RecordingInterface
     {
         public static AngularAccelerationUnitType[] AngularAccelerationUnitTypes = new AngularAccelerationUnitType[]
         {
-            AngularAccelerationUnitType.Rad_s_2
+            AngularAccelerationUnitType.rad_s_2
         };
 
         public static string[] ArrayString = new string[]
@@ -484,7 +484,7 @@ TemperatureUnitType.R
     {
         public static HumidityUnitType[] HumidityUnitTypes = new HumidityUnitType[]
         {
-            HumidityUnitType.RH
+            HumidityUnitType.percentRH
         };
 
         /// <summary>
@@ -500,7 +500,7 @@ TemperatureUnitType.R
     {
         public static SweptTHDUnitType[] SweptTHDUnitTypes = new SweptTHDUnitType[]
         {
-            SweptTHDUnitType.Percent
+            SweptTHDUnitType.percentage
         };
 
         public static string[] ArrayString = new string[]

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using Common;
 using Common.Spider;
 using System.Collections.Concurrent;
-using PlatformWrapEx;
 
 namespace EDM.RecordingInterface
 {

@@ -14,7 +14,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using ALMELIX.Reader;
 using Common;
-using Common.SemanticTreeLib;
 using Common.Spider;
 using EDM.Recording;
 using EDM.RecordingInterface;
@@ -638,7 +637,7 @@ namespace EDM.Utils
             return e;
         }
 
-        public static string SubStringEx(string input, int start, int length, bool isTrimEnd)
+        public static string SubStringEx(string input, int start, int length, bool isTrimEnd = false)
         {
             string str = string.Empty;
             // Clamps to the end of the input. A start at or past the end yields an empty string

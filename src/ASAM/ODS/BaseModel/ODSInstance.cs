@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 using Common;
 using ASAM.ODS.ATFXML;
-using ASAM.ODS.Simple;
 using ASAM.ODS.CoCo80Model;
 using ASAM.ODS.NVH;
 using System.Diagnostics;

@@ -45,8 +45,8 @@ namespace ASAM.ODS.BaseModel
             // Colors are stored as ARGB integers so they can be written and read as plain numbers.
             FontColorArgb = Color.Black.ToArgb();
             BackColorArgb = Color.Green.ToArgb();
-            // The default font depends on the system the object is created on.
-            Family = SystemFonts.DefaultFont.Name;
+            // Windows' default GUI font (SystemFonts.DefaultFont there), fixed on every system.
+            Family = "Microsoft Sans Serif";
             FontSize = 10;
             Name = string.Empty;
             Value = string.Empty;

@@ -295,6 +295,44 @@ namespace ASAM.ODS.NVH
         public const string maReferenceID = "_CI_ModalAnalysis_ReferenceID";
         public const string maReferenceDirection = "_CI_ModalAnalysis_ReferenceDirection";
 
+        /// <summary>
+        /// The test keys under their PARA_CI_ names. They are readonly fields rather than consts,
+        /// so that the name list built from the literal constants does not show them twice.
+        /// </summary>
+        public static readonly string PARA_CI_TEST_NAME = testName;
+        public static readonly string PARA_CI_TEST_TYPE = testType;
+        public static readonly string PARA_CI_TEST_STATUS = testStatus;
+        public static readonly string PARA_CI_TEST_STOP_REASON = testStopReason;
+        public static readonly string PARA_CI_TEST_RUN_FOLDER = testRunfolder;
+        public static readonly string PARA_CI_TEST_SCHEDULE = testSchedule;
+        public static readonly string PARA_CI_TEST_PROFILE = testProfile;
+        public static readonly string PARA_CI_TEST_ABORT_LIMIT = testAbortLimit;
+        public static readonly string PARA_CI_TEST_ALARM_LIMIT = testAlarmLimit;
+        public static readonly string PARA_CI_TEST_NOTCH_LIMIT = testNotchLimit;
+        public static readonly string PARA_CI_TEST_SPIDER_SN = spiderSN;
+        public static readonly string PARA_CI_TEST_SAMPLE_RATE = samplingRate;
+        public static readonly string PARA_CI_TEST_FULL_LEVEL_ELAPSED = fullLevelElapsed;
+        public static readonly string PARA_CI_TEST_REMAINING = remaining;
+        public static readonly string PARA_CI_TEST_TOTAL_ELAPSED = totalElapsed;
+        public static readonly string PARA_CI_TEST_CONTROL_PEAK = controlPeak;
+        public static readonly string PARA_CI_TEST_CONTROL_RMS = controlRMS;
+        public static readonly string PARA_CI_TEST_TARGET_PEAK = targetPeak;
+        public static readonly string PARA_CI_TEST_TARGET_RMS = targetRMS;
+        public static readonly string PARA_CI_TEST_DISPLACEMENT_PK_PK = displacementPkPk;
+        public static readonly string PARA_CI_TEST_VELOCITY_PK = velocityPk;
+        public static readonly string PARA_CI_TEST_DRIVE_PK = drivePK;
+        public static readonly string PARA_CI_TEST_CURRENT_FREQ = currentFrequency;
+        public static readonly string PARA_CI_TEST_VCS_LEVEL = vcsLevel;
+        public static readonly string PARA_CI_TEST_SWEEP_COUNT = sweepCount;
+        public static readonly string PARA_CI_TEST_SIGMA_CLIPPING = sigmaClipping;
+        public static readonly string PARA_CI_TEST_AVERAGE = average;
+        public static readonly string PARA_CI_TEST_LINEAR_AVERAGE_NUMBER = linearAverageNumber;
+        public static readonly string PARA_CI_TEST_DOF = DOF;
+        public static readonly string PARA_CI_TEST_LINES = lines;
+        public static readonly string PARA_CI_TEST_SIGNAL_PLOT_POINTS = signalPlotPoints;
+        public static readonly string PARA_CI_TEST_PROFILE_RMS = profileRMS;
+        public static readonly string PARA_CI_CONTROL_STRATEGY = controlStrategy;
+
 
         protected AoMeasurementQuantity meaQuantity;
         protected bool isSLM;
