@@ -1,161 +1,201 @@
 // Stand-in for ODSWrap, the program's native converter library (EDMWrap), which is not part of
-// this project. It has the members exactly as RecordExporter calls them; every body throws
-// NotImplementedException for now.
+// this project. It is written here in C#, with the members as RecordExporter calls them. This
+// part reads the device's ODS info block, its local infos and frame headers from the bytes it is
+// given; ODSWrap.Convert.cs holds the converter that writes the data files of the ATFX.
+//
+// The ODS info block (the record layouts of ALMELIX.Reader.DRDConverter.Enum_Struct.cs), in order:
+// ODSFileHeader (336 bytes), ChannelTableHeader (32), the channels (480 bytes each below version
+// 10, 496 from version 10 on), then nPhys_dimention_TotalNum AoPhysicalDimension (32),
+// nAoUnit_TotalNum AoUnit (152), nAoQuantity_TotalNum AoQuantity (136), nAoMesQuantity_TotalNum
+// AoMesurementQuantity (256), nSubMatrix_TotalNum AoSubmatrix (164) and one independent
+// AoLocalColumn (104) per submatrix. An .ods file goes on with LocalInfo entries (228 bytes).
 using System;
+using System.Runtime.InteropServices;
 using Common;
 
 namespace EDMWrap
 {
-    public class ODSWrap
+    public partial class ODSWrap
     {
+        private static readonly int HeaderSize = Marshal.SizeOf(typeof(ODSFileHeader));
+        private static readonly int ChannelHeaderSize = Marshal.SizeOf(typeof(ChannelTableHeader));
+
+        private byte[] odsBuffer;
+        private int odsBufferSize;
+        private byte[] circularParamBuffer;
+        private int circularParamSize;
+
+        /// <summary>
+        /// Keeps the bytes that the ReadInfo calls read from: the ODS info block, or at least its
+        /// leading headers.
+        /// </summary>
         public void SetODSBuffer(byte[] buffer, int size)
         {
-            throw new NotImplementedException();
+            odsBuffer = buffer;
+            odsBufferSize = buffer == null ? 0 : Math.Min(size, buffer.Length);
         }
 
         public bool ReadInfoHeader(ref ODSFileHeader header)
         {
-            throw new NotImplementedException();
+            return ReadStruct(odsBuffer, odsBufferSize, 0, ref header);
         }
 
         public bool ReadInfoChannelTableHeader(ref ChannelTableHeader header)
         {
-            throw new NotImplementedException();
+            return ReadStruct(odsBuffer, odsBufferSize, HeaderSize, ref header);
         }
 
+        /// <summary>
+        /// The size of the ODS info block that the header counts give (DRDConverter.CalcODSInfoSize).
+        /// A header of version 0 or with an all-zero GUID marks an empty file: the size is 0.
+        /// </summary>
         public int CalcODSInfoSize(ref ODSFileHeader header, ref ChannelTableHeader chnHeader)
         {
-            throw new NotImplementedException();
+            if (header.nVersion == 0 || header.guid.Guid == Guid.Empty) return 0;
+            long size = HeaderSize + ChannelHeaderSize
+                + (long)ChannelElemSize(header) * chnHeader.nTotalChannelNum
+                + 32L * header.nPhys_dimention_TotalNum
+                + 152L * header.nAoUnit_TotalNum
+                + 136L * header.nAoQuantity_TotalNum
+                + 256L * header.nAoMesQuantity_TotalNum
+                + (164L + 104L) * header.nSubMatrix_TotalNum;
+            if (chnHeader.nTotalChannelNum < 0 || header.nPhys_dimention_TotalNum < 0 || header.nAoUnit_TotalNum < 0 || header.nAoQuantity_TotalNum < 0
+                || header.nAoMesQuantity_TotalNum < 0 || header.nSubMatrix_TotalNum < 0 || size > int.MaxValue) return 0;
+            return (int)size;
         }
 
         public void ReadInfoChannelTable(ChannelTable table)
         {
-            throw new NotImplementedException();
+            ReadStruct(odsBuffer, odsBufferSize, HeaderSize, ref table.ChannelHeader);
+            ReadStructs(odsBuffer, odsBufferSize, HeaderSize + ChannelHeaderSize, table.ChannelTableElems);
         }
 
         public void ReadInfoSpiderChannelTable(SpiderChannelTable table)
         {
-            throw new NotImplementedException();
+            ReadStruct(odsBuffer, odsBufferSize, HeaderSize, ref table.ChannelHeader);
+            ReadStructs(odsBuffer, odsBufferSize, HeaderSize + ChannelHeaderSize, table.ChannelTableElems);
         }
 
         public bool ReadInfoPhysicalDimensions(ref AoPhysicalDimensionDSP[] physDims)
         {
-            throw new NotImplementedException();
+            return ReadInfoTable(0, physDims);
         }
 
         public bool ReadInfoUnits(ref AoUnitDSP[] units)
         {
-            throw new NotImplementedException();
+            return ReadInfoTable(1, units);
         }
 
         public bool ReadInfoQuantities(ref AoQuantityDSP[] quantities)
         {
-            throw new NotImplementedException();
+            return ReadInfoTable(2, quantities);
         }
 
         public bool ReadInfoMeasurementQuantities(ref AoMesurementQuantityDSP[] meaQuantities)
         {
-            throw new NotImplementedException();
+            return ReadInfoTable(3, meaQuantities);
         }
 
         public bool ReadInfoSubMatrices(ref AoSubmatrixDSP[] submatrices)
         {
-            throw new NotImplementedException();
+            return ReadInfoTable(4, submatrices);
         }
 
         public bool ReadInfoIndependentLocalColumns(ref AoLocalColumnDSP[] localColumns)
         {
-            throw new NotImplementedException();
+            return ReadInfoTable(5, localColumns);
         }
 
-        public int GetDataFileCount()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void GetLocalInfoes(ref LocalInfo[] localInfos)
-        {
-            throw new NotImplementedException();
-        }
-
+        /// <summary>
+        /// Reads count LocalInfo entries from the start of buffer (the part of an .ods file that
+        /// follows its info block).
+        /// </summary>
         public void GetLocalInfoesEx(byte[] buffer, int count, ref LocalInfo[] localInfos)
         {
-            throw new NotImplementedException();
+            if (localInfos == null || localInfos.Length < count) localInfos = new LocalInfo[count];
+            int size = Marshal.SizeOf(typeof(LocalInfo));
+            for (int i = 0; i < count; i++)
+            {
+                ReadStruct(buffer, buffer == null ? 0 : buffer.Length, i * size, ref localInfos[i]);
+            }
         }
 
+        /// <summary>
+        /// Reads the X and Y local column headers that start a frame of the data file.
+        /// </summary>
         public void ReadFrame(byte[] buffer, int size, ref AoLocalColumnDSP localX, ref AoLocalColumnDSP localY)
         {
-            throw new NotImplementedException();
-        }
-
-        public bool BeginCombine(bool is4g)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool CombineSnip(int submatrixIndex)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void EndCombine()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void CombineAll(bool is4g)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool InitConverter(string filePath, byte[] info, int infoSize, int bufferSize, bool isVersion2)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool InitConverter(string filePath, byte[] info, int infoSize, byte[] circularParam, int circularParamSize, int bufferSize, bool isVersion2)
-        {
-            throw new NotImplementedException();
+            int columnSize = Marshal.SizeOf(typeof(AoLocalColumnDSP));
+            ReadStruct(buffer, size, 0, ref localX);
+            ReadStruct(buffer, size, columnSize, ref localY);
         }
 
         public void SetCircularParamBuffer(byte[] buffer, int size)
         {
-            throw new NotImplementedException();
+            circularParamBuffer = buffer;
+            circularParamSize = buffer == null ? 0 : Math.Min(size, buffer.Length);
         }
 
         public void ReadInfoCicularParam(ref CircularFileParamHeader header)
         {
-            throw new NotImplementedException();
+            ReadStruct(circularParamBuffer, circularParamSize, 0, ref header);
         }
 
-        public void StartConvert()
+        private static int ChannelElemSize(ODSFileHeader header)
         {
-            throw new NotImplementedException();
+            return header.nVersion < 10 ? Marshal.SizeOf(typeof(ChannelTableElem)) : Marshal.SizeOf(typeof(SpiderChannelTableElem));
         }
 
-        public int ConvertWriteEx(byte[] buffer, int size, int halfEmpty, int saveEfficiency)
+        /// <summary>
+        /// Fills items from table number table of the info block in the current buffer (0 physical
+        /// dimensions, 1 units, 2 quantities, 3 measurement quantities, 4 submatrices, 5 local
+        /// columns). False if the buffer holds no header or is shorter than the table.
+        /// </summary>
+        private bool ReadInfoTable<T>(int table, T[] items) where T : struct
         {
-            throw new NotImplementedException();
+            ODSFileHeader header = new ODSFileHeader();
+            ChannelTableHeader chnHeader = new ChannelTableHeader();
+            if (items == null || !ReadInfoHeader(ref header) || !ReadInfoChannelTableHeader(ref chnHeader)) return false;
+            int[] counts = { header.nPhys_dimention_TotalNum, header.nAoUnit_TotalNum, header.nAoQuantity_TotalNum, header.nAoMesQuantity_TotalNum, header.nSubMatrix_TotalNum, header.nSubMatrix_TotalNum };
+            int[] sizes = { 32, 152, 136, 256, 164, 104 };
+            long offset = HeaderSize + ChannelHeaderSize + (long)ChannelElemSize(header) * chnHeader.nTotalChannelNum;
+            for (int i = 0; i < table; i++)
+            {
+                offset += (long)counts[i] * sizes[i];
+            }
+            if (items.Length > counts[table] || offset < 0 || offset > int.MaxValue) return false;
+            return ReadStructs(odsBuffer, odsBufferSize, (int)offset, items);
         }
 
-        public void StopConvertThread()
+        private static bool ReadStructs<T>(byte[] buffer, int size, int offset, T[] items) where T : struct
         {
-            throw new NotImplementedException();
+            if (items == null) return false;
+            int itemSize = Marshal.SizeOf(typeof(T));
+            for (int i = 0; i < items.Length; i++)
+            {
+                if (!ReadStruct(buffer, size, offset + i * itemSize, ref items[i])) return false;
+            }
+            return true;
         }
 
-        public void FreeConvert()
+        /// <summary>
+        /// Reads one record laid out as T (little-endian, as Marshal lays it out) at offset; false,
+        /// leaving value as it is, if the bytes are not all there.
+        /// </summary>
+        private static bool ReadStruct<T>(byte[] buffer, int size, int offset, ref T value) where T : struct
         {
-            throw new NotImplementedException();
-        }
-
-        public void Uninitialize()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void Dispose()
-        {
-            throw new NotImplementedException();
+            int itemSize = Marshal.SizeOf(typeof(T));
+            if (buffer == null || offset < 0 || size > buffer.Length || (long)offset + itemSize > size) return false;
+            GCHandle handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            try
+            {
+                value = Marshal.PtrToStructure<T>(handle.AddrOfPinnedObject() + offset);
+            }
+            finally
+            {
+                handle.Free();
+            }
+            return true;
         }
     }
 }

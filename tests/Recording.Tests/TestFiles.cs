@@ -7,7 +7,7 @@ namespace Recording.Tests
     /// <summary>
     /// Builds small input files by hand, as the readers expect them (see the formats of each reader).
     /// </summary>
-    internal static class TestFiles
+    internal static partial class TestFiles
     {
         public static string NewFolder()
         {

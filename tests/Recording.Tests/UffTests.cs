@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Text;
 using EDM.Recording;
 using EDM.RecordingInterface;
 using Xunit;
@@ -18,10 +23,307 @@ namespace Recording.Tests
             ISignal sig = rec.Signals[0];
             Assert.Equal("sig1", sig.Name);
             Assert.Equal(SignalType.Time, sig.Type);
+            Assert.Equal("s", sig.GetUnit(0));
+            Assert.Equal("g", sig.GetUnit(1));
+            Assert.Equal("test note", rec.RecordingProperty.TestNote);
+            Assert.Equal("tester", rec.RecordingProperty.User);
             double[][] frame = sig.GetFrame<double>(0);
             TestFiles.Near(new double[] { 0, 0.001, 0.002, 0.003, 0.004, 0.005 }, frame[0]);
             TestFiles.Near(new double[] { 1, 2, 3, 4, 5, 6 }, frame[1]);
             Assert.True(RecordingManager.Manager.CloseRecording(path));
+        }
+
+        // Several datasets (time and frequency) per form: ASCII and binary, single, double and
+        // complex values; CloseRecording then leaves no handle on the file.
+        [Theory]
+        [InlineData("uff", false, 2)]
+        [InlineData("unv", false, 4)]
+        [InlineData("uff", false, 6)]
+        [InlineData("buff", true, 2)]
+        [InlineData("bunv", true, 4)]
+        [InlineData("buff", true, 5)]
+        public void OpenRecording_EachUffForm_ReadsEveryDatasetAndCloseReleasesTheFile(string ext, bool binary, int ordinate)
+        {
+            TestFiles.Uff58Set[] sets = TwoSets(ordinate);
+            string path = TestFiles.WriteBytes(TestFiles.NewFolder(), "rec." + ext, TestFiles.Uff58File(binary, sets));
+
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            AssertSignals(sets, rec, 1e-12);
+            Assert.True(RecordingManager.Manager.CloseRecording(path));
+
+            Assert.Equal(0, TestFiles.OpenHandles(path));
+            File.Delete(path);
+            Assert.False(File.Exists(path));
+        }
+
+        // Files the reader refuses: OpenRecording answers false and does not throw.
+        [Theory]
+        [InlineData(8, "         2                   1  0.00000E+00  5.00000E-01  0.00000E+00")] // blank point count
+        [InlineData(7, "    1              0         0 NONE               1   0 NONE               1   0")] // blank field in record 6
+        [InlineData(4, " not a date")]
+        [InlineData(1, "    59")]
+        [InlineData(1, "    58b     1     2          12          12     0     0           0           0")] // 12 ASCII lines
+        [InlineData(0, "")] // empty file
+        public void OpenRecording_RefusedUff_ReturnsFalse(int lineIndex, string line)
+        {
+            string text = Encoding.ASCII.GetString(TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
+            List<string> lines = text.Split("\r\n").ToList();
+            lines[lineIndex] = line;
+            if (line.Length == 0)
+                lines = new List<string>();
+            string path = TestFiles.Write(TestFiles.NewFolder(), "bad.uff", string.Join("\r\n", lines));
+
+            Assert.False(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+        }
+
+        [Fact]
+        public void OpenRecording_LfLineEnds_AreRewrittenWithCrlf()
+        {
+            TestFiles.Uff58Set[] sets = TwoSets(2);
+            string crlf = Encoding.ASCII.GetString(TestFiles.Uff58File(false, sets));
+            string path = TestFiles.Write(TestFiles.NewFolder(), "lf.uff", crlf.Replace("\r\n", "\n"));
+
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            AssertSignals(sets, rec, 1e-12);
+            Assert.True(RecordingManager.Manager.CloseRecording(path));
+            Assert.Equal(crlf, File.ReadAllText(path));
+        }
+
+        // The signals of a UFF recording, time and frequency, written to each UFF form and read
+        // back; the writer stores single precision.
+        [Theory]
+        [InlineData("uff")]
+        [InlineData("unv")]
+        [InlineData("buff")]
+        [InlineData("bunv")]
+        public void ExportSignals_ToUff_ReadsBackTheSameSignals(string ext)
+        {
+            string dir = TestFiles.NewFolder();
+            TestFiles.Uff58Set[] sets = TwoSets(2);
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+            string dest = Path.Combine(dir, "dest." + ext);
+            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
+            RecordingManager.Manager.CloseRecording(src);
+
+            Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+            AssertSignals(sets, back, 1e-6);
+            Assert.True(RecordingManager.Manager.CloseRecording(dest));
+        }
+
+        // TXT/CSV: one file per signal (dest_<signal name>.ext) with the ASCIIWriter header lines
+        // and x/y rows.
+        [Theory]
+        [InlineData("txt", "\t")]
+        [InlineData("csv", ",")]
+        public void ExportSignals_ToTxtCsv_WritesHeaderLinesAndValues(string ext, string sep)
+        {
+            string dir = TestFiles.NewFolder();
+            TestFiles.Uff58Set[] sets = TwoSets(2);
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "out." + ext)));
+            RecordingManager.Manager.CloseRecording(src);
+
+            foreach (TestFiles.Uff58Set s in sets)
+            {
+                string[] lines = File.ReadAllLines(Path.Combine(dir, "out_" + s.Name + "." + ext));
+                Func<string, string> value = label => lines.Single(l => l.StartsWith(label + sep)).Substring(label.Length + sep.Length).Trim();
+                Assert.Equal(s.Note, value("Test Notes:"));
+                Assert.Equal(s.User, value("User:"));
+                Assert.Equal(s.Name, value("Signal Name:"));
+                Assert.Equal(s.XMin, Num(value("X Axis Start Value:")), 9);
+                Assert.Equal(s.Dx, Num(value("X Axis Step:")), 9);
+                Assert.Equal(s.YUnit, value("Y Axis Unit:"));
+                string[][] rows = lines.SkipWhile(l => !l.StartsWith("X:")).Skip(1).Select(l => l.Split(sep)).ToArray();
+                TestFiles.Near(TestFiles.XOf(s), rows.Select(r => Num(r[0])).ToArray(), 1e-9);
+                TestFiles.Near(s.Y, rows.Select(r => Num(r[1])).ToArray(), 1e-9);
+            }
+        }
+
+        [Fact]
+        public void ExportSignals_Refusals_ReturnFailureResultsAndLeaveNoFile()
+        {
+            string dir = TestFiles.NewFolder();
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
+            // a value the reader cannot parse: the signal opens but its data cannot be read
+            string text = Encoding.ASCII.GetString(TestFiles.Uff58File(false, new TestFiles.Uff58Set())).Replace("2.00000E+00", "2.0000XE+00");
+            string bad = TestFiles.Write(dir, "bad.uff", text);
+            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+            Assert.True(RecordingManager.Manager.OpenRecording(bad, out IRecording badRec));
+            var m = RecordingManager.Manager;
+
+            Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(null, Path.Combine(dir, "a.uff")));
+            Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(new List<ISignal>(), Path.Combine(dir, "a.uff")));
+            Assert.Equal(ExportSignalResult.UnsupportedFormat, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "a.xyz")));
+            Assert.Equal(ExportSignalResult.Failed, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "missing", "a.csv")));
+            Assert.NotEqual(ExportSignalResult.Successfully, m.ExportSignals(new List<ISignal>(badRec.Signals), Path.Combine(dir, "b.buff")));
+            Assert.NotEqual(ExportSignalResult.Successfully, m.ExportSignals(new List<ISignal>(badRec.Signals), Path.Combine(dir, "b.csv")));
+
+            Assert.Equal(new[] { "bad.uff", "src.uff" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
+            m.CloseRecording(src);
+            m.CloseRecording(bad);
+        }
+
+        // A whole file converted ASCII to binary and back (single, double, complex, explicit x), through
+        // ExportRecording(path, path, handler).
+        [Theory]
+        [InlineData("uff", false, "buff", 2, false)]
+        [InlineData("unv", false, "bunv", 4, false)]
+        [InlineData("uff", false, "buff", 6, false)]
+        [InlineData("unv", false, "bunv", 4, true)]
+        [InlineData("buff", true, "uff", 2, false)]
+        [InlineData("bunv", true, "unv", 4, false)]
+        [InlineData("buff", true, "uff", 5, false)]
+        [InlineData("bunv", true, "unv", 6, true)]
+        public void ExportRecording_ConvertsBetweenAsciiAndBinary(string srcExt, bool srcBinary, string destExt, int ordinate, bool uneven)
+        {
+            string dir = TestFiles.NewFolder();
+            TestFiles.Uff58Set[] sets = TwoSets(ordinate);
+            foreach (TestFiles.Uff58Set s in sets)
+                s.Uneven = uneven;
+            string src = TestFiles.WriteBytes(dir, "src." + srcExt, TestFiles.Uff58File(srcBinary, sets));
+            string dest = Path.Combine(dir, "dest." + destExt);
+
+            Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(src, dest, null));
+
+            if (srcBinary)
+                Assert.Equal(2 * sets.Length, File.ReadAllLines(dest).Count(l => l == "    -1"));
+            Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+            AssertSignals(sets, back, 1e-12);
+            Assert.True(RecordingManager.Manager.CloseRecording(dest));
+        }
+
+        // The two ExportRecording overloads that report through an ExportStatus.
+        [Fact]
+        public void ExportRecording_StatusOverloads_ConvertAndReportSuccess()
+        {
+            string dir = TestFiles.NewFolder();
+            TestFiles.Uff58Set[] sets = TwoSets(4);
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+            string byPath = Path.Combine(dir, "bypath.buff");
+            string byRecording = Path.Combine(dir, "byrec.bunv");
+            var reports = new List<string>();
+
+            var status1 = new ExportStatus();
+            CommonRecording.ExportRecording(src, byPath, s => reports.Add(s.ExportInformation), status1);
+            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+            var status2 = new ExportStatus { IsRecordingShouldClose = true };
+            CommonRecording.ExportRecording(rec, byRecording, s => reports.Add(s.ExportInformation), status2);
+
+            Assert.True(status1.IsExportSuccessed, status1.ExportInformation);
+            Assert.True(status2.IsExportSuccessed, status2.ExportInformation);
+            Assert.Equal("Export Success", reports.Last());
+            Assert.False(RecordingManager.Manager.IsRecordingOpening(src));
+            foreach (string dest in new[] { byPath, byRecording })
+            {
+                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+                AssertSignals(sets, back, 1e-12);
+                Assert.True(RecordingManager.Manager.CloseRecording(dest));
+            }
+        }
+
+        [Fact]
+        public void ExportRecording_Refusals_ReturnUnsupportFormatAndWriteNothing()
+        {
+            string dir = TestFiles.NewFolder();
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
+
+            Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(src, Path.Combine(dir, "same.unv"), null));
+            Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(src, Path.Combine(dir, "other.csv"), null));
+            var status = new ExportStatus();
+            CommonRecording.ExportRecording(src, Path.Combine(dir, "same.uff"), s => { }, status);
+            Assert.False(status.IsExportSuccessed);
+            Assert.Equal("Recording Format Not Supported", status.ExportInformation);
+
+            Assert.Equal(new[] { "src.uff" }, Directory.GetFiles(dir).Select(Path.GetFileName));
+        }
+
+        // Renaming the second signal (as the property grid does) and changing a header field in
+        // place: the file reopens with the new values and the same data.
+        [Fact]
+        public void SetUFFField_RenamesAndChangesHeaderFieldsInPlace()
+        {
+            TestFiles.Uff58Set[] sets = { Freq("f1", 2), Freq("f2", 2) };
+            sets[1].XMin = 10;
+            string path = TestFiles.WriteBytes(TestFiles.NewFolder(), "rec.uff", TestFiles.Uff58File(false, sets));
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            var uff = (UFFRecording)rec;
+
+            rec.Signals[1].FirePropertyChangedEvent(SignalPropertyMembers.SignalName, "f2", "renamed");
+            uff.SetUFFField(uff.Headers[0], 6, 4, "NODE7", 0, 10);
+            Assert.True(RecordingManager.Manager.CloseRecording(path));
+
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording back));
+            sets[1].Name = "renamed";
+            AssertSignals(sets, back, 1e-12);
+            Assert.Equal("NODE7", back.Signals[0].Properties.maResponseEntity);
+            Assert.Equal("NONE", back.Signals[1].Properties.maResponseEntity);
+            Assert.True(RecordingManager.Manager.CloseRecording(path));
+        }
+
+        /// <summary>A time dataset and a frequency dataset of the given ordinate type.</summary>
+        private static TestFiles.Uff58Set[] TwoSets(int ordinate)
+        {
+            bool complex = ordinate == 5 || ordinate == 6;
+            var time = new TestFiles.Uff58Set
+            {
+                Name = "sig1",
+                Ordinate = ordinate,
+                XMin = 0.5,
+                Dx = 0.25,
+                Y = complex ? new double[] { 1, -1, 2.5, 0, -3, 0.125, 4, 8, 0.5, -0.5 } : new double[] { 1, -2, 3.5, 4, 5, -6.25, 7 },
+            };
+            if (ordinate == 4 || ordinate == 6)
+                time.Y[0] = 1.234567890123;
+            return new[] { time, Freq("f1", ordinate) };
+        }
+
+        private static TestFiles.Uff58Set Freq(string name, int ordinate)
+        {
+            bool complex = ordinate == 5 || ordinate == 6;
+            return new TestFiles.Uff58Set
+            {
+                Name = name,
+                DataType = 18,
+                Ordinate = ordinate,
+                XMin = 0,
+                Dx = 2.5,
+                Y = complex ? new double[] { 0.5, 1, -2, 3, 4, -0.25 } : new double[] { 0.5, 1, -2, 3 },
+                XLabel = "Frequency",
+                XUnit = "Hz",
+                YLabel = "Velocity",
+                YUnit = "m/s",
+                Date = "15-Apr-23 08:30:00",
+            };
+        }
+
+        /// <summary>Names, types, units, dates, x from start and step, y as stored.</summary>
+        private static void AssertSignals(TestFiles.Uff58Set[] sets, IRecording rec, double tolerance)
+        {
+            Assert.Equal(sets.Length, rec.SignalCount);
+            Assert.Equal(sets[0].Note, rec.RecordingProperty.TestNote);
+            Assert.Equal(sets[0].User, rec.RecordingProperty.User);
+            for (int i = 0; i < sets.Length; i++)
+            {
+                TestFiles.Uff58Set s = sets[i];
+                ISignal sig = rec.Signals[i];
+                Assert.Equal(s.Name, sig.Name);
+                Assert.Equal(s.DataType == 17 ? SignalType.Time : SignalType.Frequency, sig.Type);
+                Assert.Equal(s.XUnit, sig.GetUnit(0));
+                Assert.Equal(s.YUnit, sig.GetUnit(1));
+                Assert.Equal(DateTime.ParseExact(s.Date, "dd-MMM-yy HH:mm:ss", CultureInfo.InvariantCulture), sig.Properties.GeneratedTime._DateTime);
+                double[][] frame = sig.GetFrame<double>(0);
+                TestFiles.Near(TestFiles.XOf(s), frame[0], 1e-9);
+                TestFiles.Near(s.Y, frame[1], tolerance);
+            }
+        }
+
+        private static double Num(string text)
+        {
+            return double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
         }
     }
 }

@@ -79,12 +79,12 @@ namespace ALMELIX.Reader
             //make a list of file names that don't contain the file's extension
             for (int i = 0; i < datxFiles.Length; i++)
             {
-                // Paths are split on backslash only. The folder is taken from the first .datx
+                // Paths are split on the directory separator. The folder is taken from the first .datx
                 // file, so every file is assumed to share that folder.
-                string[] fileNameArr = datxFiles[i].Split(new string[] { "\\" }, StringSplitOptions.None);
+                string[] fileNameArr = datxFiles[i].Split(new string[] { Path.DirectorySeparatorChar.ToString() }, StringSplitOptions.None);
                 if (i == 0)
                     for (int j = 0; j < fileNameArr.Length - 1; j++)
-                        commonFilePath += fileNameArr[j] + "\\";
+                        commonFilePath += fileNameArr[j] + Path.DirectorySeparatorChar;
 
                 // The order of datx files sets the index order used by every later step.
                 // FindMissingSplits expects files of one recording to be adjacent and in split
@@ -111,7 +111,7 @@ namespace ALMELIX.Reader
 
             for (int i = 0; i < splits.Count; i++)
             {
-                string recordFolder = commonFilePath + "Recording_" + (i + 1) + "\\";
+                string recordFolder = commonFilePath + "Recording_" + (i + 1) + Path.DirectorySeparatorChar;
 
                 for (int j = 0; j < splits[i].Count; j = j + 2)
                 {
@@ -121,7 +121,7 @@ namespace ALMELIX.Reader
                     string newFolderForSplit = recordFolder + commonFileNames[startIndex] + "_" + (splits[i][j] + 1) + "-" + splits[i][j + 1];
                     splitValues.Add(splits[i][j]);
                     splitValues.Add(splits[i][j + 1]);
-                    Directory.CreateDirectory(newFolderForSplit + "\\");
+                    Directory.CreateDirectory(newFolderForSplit + Path.DirectorySeparatorChar);
                     newSplitFiles.Add(newFolderForSplit);
 
                     // startIndex walks through commonFileNames in file order. The ranges are
@@ -155,9 +155,9 @@ namespace ALMELIX.Reader
                 startIndex = 0;
                 for (int i = 0; i < newSplitFiles.Count; i++)
                 {
-                    string newFileDAT = newSplitFiles[i] + "\\" + commonFileNames[startIndex] + ".dat";
-                    string newFileODS = newSplitFiles[i] + "\\" + commonFileNames[startIndex] + ".ods";
-                    string newFileEXT = newSplitFiles[i] + "\\" + commonFileNames[startIndex] + ".ext";
+                    string newFileDAT = newSplitFiles[i] + Path.DirectorySeparatorChar + commonFileNames[startIndex] + ".dat";
+                    string newFileODS = newSplitFiles[i] + Path.DirectorySeparatorChar + commonFileNames[startIndex] + ".ods";
+                    string newFileEXT = newSplitFiles[i] + Path.DirectorySeparatorChar + commonFileNames[startIndex] + ".ext";
 
                     int start = splitValues[i * 2];
                     int end = splitValues[(i * 2) +1];
@@ -202,7 +202,7 @@ namespace ALMELIX.Reader
                 bool returnCheck = false;
                 for (int i = 0; i < newSplitFiles.Count; i++)
                 {
-                    string newFileDAT = newSplitFiles[i] + "\\" + commonFileNames[startIndex] + ".dat";
+                    string newFileDAT = newSplitFiles[i] + Path.DirectorySeparatorChar + commonFileNames[startIndex] + ".dat";
 
                     int start = splitValues[i * 2];
                     int end = splitValues[(i * 2) + 1];

@@ -1821,6 +1821,9 @@ namespace EDM.Recording
             {
                 RecordingProperty tempRecordingProperty = signal.Recording.RecordingProperty;
                 Recording.RecordingProperty.Instruments = tempRecordingProperty.Instruments;
+                // WriteProperties reads the test note and user from this recording.
+                Recording.RecordingProperty.TestNote = tempRecordingProperty.TestNote;
+                Recording.RecordingProperty.User = tempRecordingProperty.User;
             }
 
             if(expStatus !=null && expStatus.Save2OneTxtFileType > BuildAllInOneASCII.NoneAllInOne && streamWriter != null)

@@ -219,12 +219,11 @@ namespace EDM.Recording
         }
 
         /// <summary>
-        /// NeedRead is the inverse of bReadOnce. Setting NeedRead to true sets bReadOnce to true,
-        /// which makes NeedRead read back as false.
+        /// NeedRead is the inverse of bReadOnce.
         /// </summary>
         internal bool NeedRead
         {
-            set{ this.bReadOnce = value;}
+            set{ this.bReadOnce = !value;}
             get { return !this.bReadOnce; }
         }
 
@@ -528,14 +527,14 @@ namespace EDM.Recording
         }
 
         /// <summary>
-        /// Every file in the relative folder "7000\MinMaxDatas" whose path contains the old size
+        /// Every file in the cache folder AppDataPath/MinMaxDatas whose path contains the old size
         /// text is renamed so that text becomes the new size. For example, a size change from 1024
         /// to 2048 turns "a_1024.dat" into "a_2048.dat". The match is a plain substring, so the
         /// text can also hit inside longer numbers or the folder part of the path.
         /// </summary>
         protected virtual void UpdateMinMaxData(long oldSize, long newSize)
         {
-            var datFolder = "7000\\MinMaxDatas";
+            var datFolder = Path.Combine(Utility.AppDataPath, "MinMaxDatas");
             // Without the cache folder, nothing is renamed.
             if (!Directory.Exists(datFolder)) return;
             var oldKey = oldSize.ToString();
@@ -1088,11 +1087,12 @@ namespace EDM.Recording
                 {
                     lstAtfxFile.Add(replaceExtensionToAtfx);
                 }
+                bool result;
                 using (var exporter = new RecordExporter(replaceExtensionToAtfx))
                 {
-                    var result = exporter.ExportNASRecord(eachfile, null, null, null);
+                    result = exporter.ExportNASRecord(eachfile, null, null, null);
                 }
-                var odsRec = OpenRecording(replaceExtensionToAtfx) as ODSNVHATFXMLRecording;
+                var odsRec = result ? OpenRecording(replaceExtensionToAtfx) as ODSNVHATFXMLRecording : null;
                 if (odsRec == null                           
                     || odsRec.ODSInstance.MeasQuantities.Count == 0
                     || odsRec.ODSInstance.PhyDimensions.Count == 0
@@ -1550,10 +1550,11 @@ namespace EDM.Recording
         {
 
             RecordingType type = RecordingManager.Manager.GetRecordingTypeByFileName(savePath);
-            IRecording originalRec = CreateRecording(orignalPath);
+            IRecording originalRec = null;
 
             try
             {
+                originalRec = CreateRecording(orignalPath);
                 if (originalRec == null)
                 {
                     return ExportRecordingResult.OrignalRecordingError;
@@ -1632,7 +1633,10 @@ namespace EDM.Recording
             {
                 needBacktodataset = true;
             } 
-            IRecording originalRec = CreateRecording(orignalPath);
+            IRecording originalRec = null;
+            // A recording that can't be created (a missing data file) goes on as null, which
+            // reports the failure.
+            try { originalRec = CreateRecording(orignalPath); } catch (Exception) { }
             ExportRecording(originalRec, savePath, delStatus, status, RecordingManager.Manager.GetRecordingTypeByFileName(orignalPath) == RecordingType.NAS);
 
             if (originalRec != null && RecordingManager.Manager.GetRecordingTypeByFileName(orignalPath) == RecordingType.NAS && !needBacktodataset)

@@ -625,6 +625,17 @@ namespace EDM.Recording
         }
 
         /// <summary>
+        /// The paged read above as double, for GetFrame(int), GetRawFrame and the UFF writer.
+        /// </summary>
+        public override double[][] GetFrame(ISignal signal, int frameIndex)
+        {
+            UInt64[][] data = GetFrame<UInt64>((int)signal.SignalIndex, frameIndex, signal.DisplayFormat, signal.ZAxisQuantity);
+            if (data == null)
+                return null;
+            return new double[][] { Array.ConvertAll(data[0], v => (double)v), Array.ConvertAll(data[1], v => (double)v) };
+        }
+
+        /// <summary>
         /// Unlike the overload above, this index counts single points, not frames. It is bounded by
         /// FrameSize*FrameCount and each call returns exactly one stamp.
         /// </summary>
@@ -1168,9 +1179,7 @@ namespace EDM.Recording
                     uff.BarCodeProperty = (Recording as CommonRecording).BarCodeProperty;
                 }
 
-                uff.Write(this);
-
-                return true;
+                return uff.Write(this);
             }
             catch (Exception e)
             {

@@ -644,11 +644,12 @@ namespace EDM.Recording
 		internal double[][] PreGetExtractResult(int reduceFactorCount)
 		{
 			var file = new System.IO.FileInfo(this.ExtractingSource.Recording.RecordingProperty.RecordingPath);
-			// The side file name is keyed on the signal index.
-			var guidPath = file.Length.ToString();
+			// The side file name is keyed as SaveMinMaxDatas writes it: recording name, file length
+			// and signal index.
+			var guidPath = file.Name + file.Length.ToString();
 
 			var fileName = string.Format("{0}__{1}.dat", guidPath, this.ExtractingSource.SignalIndex);
-			var temp = Utility.AppDataPath + @"\MinMaxDatas\" + fileName;
+			var temp = Path.Combine(Utility.AppDataPath, "MinMaxDatas", fileName);
 
 			if (File.Exists(temp))
 			{
@@ -755,8 +756,8 @@ namespace EDM.Recording
 			else
 			{
 				fileName = string.Format("{0}__{1}.dat", guidPath, this.ExtractingSource.SignalIndex);
-				dataPath = Utility.AppDataPath + @"\MinMaxDatas";
-				savePath = dataPath + @"\" + fileName;
+				dataPath = Path.Combine(Utility.AppDataPath, "MinMaxDatas");
+				savePath = Path.Combine(dataPath, fileName);
 			}
 
 			if (!Directory.Exists(dataPath))
@@ -1024,7 +1025,7 @@ namespace EDM.Recording
 			var file = new System.IO.FileInfo(this.ExtractingSource.Recording.RecordingProperty.RecordingPath);
 			var guidPath = file.Name + file.Length.ToString();
 			var fileName = string.Format("{0}__{1}.dat", guidPath, this.ExtractingSource.SignalIndex);
-			var temp = Utility.AppDataPath + @"\MinMaxDatas\" + fileName;
+			var temp = Path.Combine(Utility.AppDataPath, "MinMaxDatas", fileName);
 
 			if (File.Exists(temp))
 			{
@@ -1449,7 +1450,7 @@ namespace EDM.Recording
 			var orgLen=file.Length;
 			
 
-			var dataPath = Utility.AppDataPath + @"\MinMaxDatas\" + callGuid;
+			var dataPath = Path.Combine(Utility.AppDataPath, "MinMaxDatas", callGuid);
 			if (!Directory.Exists(dataPath))
 			{
 				//没有抽取不用操作
@@ -1589,7 +1590,7 @@ namespace EDM.Recording
 			var orgLen = file.Length;
 
 
-			var dataPath = Utility.AppDataPath + @"\MinMaxDatas\" + callGuid;
+			var dataPath = Path.Combine(Utility.AppDataPath, "MinMaxDatas", callGuid);
 			if (!Directory.Exists(dataPath))
 			{
 				//没有抽取不用操作
@@ -1812,8 +1813,8 @@ namespace EDM.Recording
 		{
 			// The merge step parses this name as the sort key, so it must stay a bare integer.
 			var fileName = signalIndex + ".dat";
-			var dataPath = Utility.AppDataPath + @"\MinMaxDatas\"+guid;
-			var savePath = dataPath + @"\" + fileName;
+			var dataPath = Path.Combine(Utility.AppDataPath, "MinMaxDatas", guid);
+			var savePath = Path.Combine(dataPath, fileName);
 
 			if (!Directory.Exists(dataPath))
 			{

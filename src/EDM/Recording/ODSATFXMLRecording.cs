@@ -399,7 +399,7 @@ namespace EDM.Recording
                     case RecordingType.ODS_ATF_BIN:
                         break;
                     case RecordingType.ODS_ATF_XML_BLOCK:
-                        return ConvertToBlockSignal(signal);
+                        return ConvertToBlockSignal(signal, savePath);
                     case RecordingType.ASCII:
                         return ATFX2ASCII(savePath, signal, false);
                     case RecordingType.CSV:
@@ -421,7 +421,7 @@ namespace EDM.Recording
             }
         }
 
-        protected virtual bool ConvertToBlockSignal(ISignal signal)
+        protected virtual bool ConvertToBlockSignal(ISignal signal, string savePath)
         {
             return true;
         }
@@ -514,16 +514,16 @@ namespace EDM.Recording
             int ix = 0;
             int total = this.Signals.Count;
             bool isError = false;
-            // exportStatus and delExportStatus are used here without a null check. Only the Export
-            // overload that takes a status sets them.
-            if (exportStatus.Save2OneTxtFileType < 2)
+            // exportStatus and delExportStatus are set only by the Export overload that takes a
+            // status; without one, one file per signal is written and no progress is reported.
+            if (exportStatus == null || exportStatus.Save2OneTxtFileType < 2)
             {
                 foreach (var signal in this.Signals)
                 {
                     // The frequency-only filter takes priority over the time-only filter. A signal
                     // that is filtered out still moves the progress forward, so the percentage
                     // reaches 100 at the end of the signal list.
-                    if (exportStatus.IsExportFrequencySingal && signal.Type != SignalType.Frequency)
+                    if (exportStatus != null && exportStatus.IsExportFrequencySingal && signal.Type != SignalType.Frequency)
                     {
                         exportFilePaths[ix] = "";
                         ix++;
@@ -541,7 +541,7 @@ namespace EDM.Recording
                             delExportStatus(exportStatus);
                         }
                     }
-                    else if (exportStatus.IsExportTimeSingal && signal.Type != SignalType.Time)
+                    else if (exportStatus != null && exportStatus.IsExportTimeSingal && signal.Type != SignalType.Time)
                     {
                         exportFilePaths[ix] = "";
                         ix++;
@@ -561,12 +561,12 @@ namespace EDM.Recording
                     {
                         bool isForDisplay = signal.Properties.IsForDisplay;
                         signal.Properties.IsForDisplay = false;
-                        string filePath = $@"{exportPath}\{fileName}.{(toCSV ? "csv" : "txt")}";
-                        if (exportStatus.Save2OneTxtFileType <= 0)
+                        string filePath = Path.Combine(exportPath, $@"{fileName}.{(toCSV ? "csv" : "txt")}");
+                        if (exportStatus == null || exportStatus.Save2OneTxtFileType <= 0)
                         {
                             if (this.Signals.Count > 1)
                             {
-                                filePath = $@"{exportPath}\{fileName}_{signal.Name}.{(toCSV ? "csv" : "txt")}";
+                                filePath = Path.Combine(exportPath, $@"{fileName}_{signal.Name}.{(toCSV ? "csv" : "txt")}");
                             }
                             if (File.Exists(filePath))
                             {
@@ -581,7 +581,7 @@ namespace EDM.Recording
                             // is added to whatever it already holds.
                             if (exportStatus.curFileIndex > 0)
                             {
-                                filePath = $@"{exportPath}\{fileName}_{exportStatus.curFileIndex}.{(toCSV ? "csv" : "txt")}";
+                                filePath = Path.Combine(exportPath, $@"{fileName}_{exportStatus.curFileIndex}.{(toCSV ? "csv" : "txt")}");
                             }
                             if (!File.Exists(filePath))
                             {
@@ -623,10 +623,10 @@ namespace EDM.Recording
             }
             else
             {
-                string filePath = $@"{exportPath}\{fileName}.{(toCSV ? "csv" : "txt")}";
+                string filePath = Path.Combine(exportPath, $@"{fileName}.{(toCSV ? "csv" : "txt")}");
                 if (exportStatus.curFileIndex > 0)
                 {
-                    filePath = $@"{exportPath}\{fileName}_{exportStatus.curFileIndex}.{(toCSV ? "csv" : "txt")}";
+                    filePath = Path.Combine(exportPath, $@"{fileName}_{exportStatus.curFileIndex}.{(toCSV ? "csv" : "txt")}");
                 }
                 if (!File.Exists(filePath))
                 {

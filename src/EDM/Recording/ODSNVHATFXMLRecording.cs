@@ -143,7 +143,7 @@ namespace EDM.Recording
         /// </summary>
         /// <param name="signal">要被转化的信号</param>
         /// <returns>成功返回true  失败返回false</returns>
-        protected override bool ConvertToBlockSignal(ISignal signal)
+        protected override bool ConvertToBlockSignal(ISignal signal, string savePath)
         {
             ODSNVHATFXMLRecording r = new ODSNVHATFXMLRecording();
 
@@ -157,10 +157,10 @@ namespace EDM.Recording
             
             ExternalFileComponent externalComponent = new ExternalFileComponent();//外部文件组件
 
-            // Output always goes to the root of drive C, named after the signal.
-            string targetSignalPath = System.IO.Path.Combine("C:\\", signal.Name + ".atfx");
+            // Output goes to savePath, with the data file next to it.
+            string targetSignalPath = savePath;
             externalComponent.Identifier = "External__" + Path.GetFileNameWithoutExtension(targetSignalPath);
-            externalComponent.FileName = string.Format("{0}\\{1}.{2}", Path.GetDirectoryName(targetSignalPath), Path.GetFileNameWithoutExtension(targetSignalPath), "dat");
+            externalComponent.FileName = Path.Combine(Path.GetDirectoryName(targetSignalPath), string.Format("{0}.{1}", Path.GetFileNameWithoutExtension(targetSignalPath), "dat"));
 
             r.AddExternalComponent(externalComponent);
 
@@ -205,6 +205,7 @@ namespace EDM.Recording
                 NVHLocalColumn columnY = new NVHLocalColumn();
                 columnY.Name = "Y_Data_of_" + signal.Name;
                 columnY.AxisType = Common.NVHAxisType.AT_Y;
+                nvhSignal.relatedColumn.MeasurementQuantity.AddLocalColumns(columnY);
                 NVHLocalColumn columnZ = new NVHLocalColumn();
                 columnZ.AxisType = Common.NVHAxisType.AT_Z;
                 columnZ.Name = "Time_Data_of_" + signal.Name;
@@ -333,7 +334,7 @@ namespace EDM.Recording
                     {
                         externalComponent = new ExternalFileComponent();
                         externalComponent.Identifier = "External__" + Path.GetFileNameWithoutExtension(targetSignalPath) + externalFileIndex.ToString();
-                        externalComponent.FileName = string.Format("{0}\\{1}_{3}.{2}", Path.GetDirectoryName(targetSignalPath), Path.GetFileNameWithoutExtension(targetSignalPath), "dat", externalFileIndex);
+                        externalComponent.FileName = Path.Combine(Path.GetDirectoryName(targetSignalPath), string.Format("{0}_{2}.{1}", Path.GetFileNameWithoutExtension(targetSignalPath), "dat", externalFileIndex));
                         r.AddExternalComponent(externalComponent);
                         externalFileIndex++;
                         componentY.StartOffset = externalComponent.Offset;
@@ -452,7 +453,7 @@ namespace EDM.Recording
                     r.odsInstance.ParamSets.Remove(item);
                 }
 
-                return r.Write(@"c:\" + signal.Name + ".atfx");
+                return r.Write(targetSignalPath);
 
             }
             else if (signal is NVH3DSignal)
@@ -474,6 +475,7 @@ namespace EDM.Recording
                 NVHLocalColumn columnY = new NVHLocalColumn();
                 columnY.Name = "Y_Data_of_" + signal.Name;
                 columnY.AxisType = Common.NVHAxisType.AT_Y;
+                signal3d.submatrix_y.LocalColumns[0].MeasurementQuantity.AddLocalColumns(columnY);
                 NVHLocalColumn columnZ = new NVHLocalColumn();
                 columnZ.AxisType = Common.NVHAxisType.AT_Z;
                 columnZ.Name = "Time_Data_of_" + signal.Name;
@@ -591,7 +593,7 @@ namespace EDM.Recording
                     {
                         externalComponent = new ExternalFileComponent();
                         externalComponent.Identifier = "External__" + Path.GetFileNameWithoutExtension(targetSignalPath) + externalFileIndex.ToString();
-                        externalComponent.FileName = string.Format("{0}\\{1}_{3}.{2}", Path.GetDirectoryName(targetSignalPath), Path.GetFileNameWithoutExtension(targetSignalPath), "dat", externalFileIndex);
+                        externalComponent.FileName = Path.Combine(Path.GetDirectoryName(targetSignalPath), string.Format("{0}_{2}.{1}", Path.GetFileNameWithoutExtension(targetSignalPath), "dat", externalFileIndex));
                         r.AddExternalComponent(externalComponent);
                         externalFileIndex++;
                         componentY.StartOffset = externalComponent.Offset;
@@ -710,7 +712,7 @@ namespace EDM.Recording
 
 
 
-                return r.Write(@"c:\" + signal.Name + ".atfx");
+                return r.Write(targetSignalPath);
             }
        
             else
@@ -1258,7 +1260,7 @@ namespace EDM.Recording
                 string airfileName = Path.GetFileNameWithoutExtension(destRecordingPath);
                 ExternalFileComponent externalcomponent = new ExternalFileComponent();
                 externalcomponent.Identifier = @"External__" + airfileName;
-                externalcomponent.FileName = string.Format("{0}\\{1}.{2}", folderPath, airfileName, "dat");
+                externalcomponent.FileName = Path.Combine(folderPath, string.Format("{0}.{1}", airfileName, "dat"));
                 destRecording.AddExternalComponent(externalcomponent);
 
                 //一个数据包只有一个ODSInstance

@@ -95,9 +95,9 @@ namespace EDM.Recording {
         /// parsed from a stream.
         /// </summary>
         private static readonly int SizeOfODSAndChnHeader = new Common.ODSFileHeader().Size + new Common.ChannelTableHeader().Size;
-        private static readonly int CircularParamSize;
+        private static readonly int CircularParamSize = Marshal.SizeOf(typeof(Common.CircularFileParamHeader));
 
-        private string tempPath = "";
+        private string tempPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private ulong curfileOffset = 0;
         private ulong circularFiletotalSize = 0;
         private ulong circularDataOffset = 0;
@@ -558,13 +558,13 @@ namespace EDM.Recording {
                     // Split layout: each submatrix with frames has its own "<name>.<index>.dat"
                     // component, matched through this identifier.
                     ec.Identifier = "External__" + Path.GetFileNameWithoutExtension(xmlFileName) + "_" + localInfo.SubmatrixIndex;
-                    ec.FileName = string.Format(@"{0}\{1}.{2}.{3}", Path.GetDirectoryName(xmlFileName), Path.GetFileNameWithoutExtension(xmlFileName), localInfo.SubmatrixIndex, "dat");
+                    ec.FileName = Path.Combine(Path.GetDirectoryName(xmlFileName), string.Format("{0}.{1}.{2}", Path.GetFileNameWithoutExtension(xmlFileName), localInfo.SubmatrixIndex, "dat"));
                     atfx.AddExternalComponent(ec);
                 }
             } else {
                 var ec = new ExternalFileComponent();
                 ec.Identifier = "External__" + Path.GetFileNameWithoutExtension(xmlFileName);
-                ec.FileName = string.Format(@"{0}\{1}.{2}", Path.GetDirectoryName(xmlFileName), Path.GetFileNameWithoutExtension(xmlFileName), "dat");
+                ec.FileName = Path.Combine(Path.GetDirectoryName(xmlFileName), string.Format("{0}.{1}", Path.GetFileNameWithoutExtension(xmlFileName), "dat"));
                 atfx.AddExternalComponent(ec);
             }
             int submatrixCount = ods.Submatrices.Count;
@@ -932,13 +932,13 @@ namespace EDM.Recording {
                     var sm = ods.Submatrices[localInfo.SubmatrixIndex];
                     var ec = new ExternalFileComponent();
                     ec.Identifier = "External__" + Path.GetFileNameWithoutExtension(xmlFileName) + "_" + localInfo.SubmatrixIndex;
-                    ec.FileName = string.Format(@"{0}\{1}.{2}.{3}", Path.GetDirectoryName(xmlFileName), Path.GetFileNameWithoutExtension(xmlFileName), localInfo.SubmatrixIndex, "dat");
+                    ec.FileName = Path.Combine(Path.GetDirectoryName(xmlFileName), string.Format("{0}.{1}.{2}", Path.GetFileNameWithoutExtension(xmlFileName), localInfo.SubmatrixIndex, "dat"));
                     atfx.AddExternalComponent(ec);
                 }
             } else {
                 var ec = new ExternalFileComponent();
                 ec.Identifier = "External__" + Path.GetFileNameWithoutExtension(xmlFileName);
-                ec.FileName = string.Format(@"{0}\{1}.{2}", Path.GetDirectoryName(xmlFileName), Path.GetFileNameWithoutExtension(xmlFileName), "dat");
+                ec.FileName = Path.Combine(Path.GetDirectoryName(xmlFileName), string.Format("{0}.{1}", Path.GetFileNameWithoutExtension(xmlFileName), "dat"));
                 atfx.AddExternalComponent(ec);
             }
 

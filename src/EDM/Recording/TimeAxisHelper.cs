@@ -124,9 +124,9 @@ namespace EDM.Recording
             double millis, micros;
             XLDateToCalendarDate(xlDate, out year, out month, out day, out hour, out minute, out second, out millis, out micros);
             DateTime dtEx = new DateTime(year, month, day, hour, minute, second);
-            // Microseconds are folded into the millisecond part, but AddMilliseconds on .NET
-            // Framework rounds to whole milliseconds, so sub-millisecond parts are lost.
-            dtEx = dtEx.AddMilliseconds(millis + micros / 1000);
+            // millis already holds the sub-millisecond part and the half millisecond added for
+            // rounding, so only its whole milliseconds are added.
+            dtEx = dtEx.AddMilliseconds((int)millis);
             return dtEx;
         }
 

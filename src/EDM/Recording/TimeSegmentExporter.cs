@@ -175,12 +175,15 @@ namespace EDM.Recording
                     }
                 }
                 sw.Flush();
-                // Whole frames between the two indices are written without filtering.
+                // Frames between the two indices are written up to stopTime: the last of them
+                // starts at or before stopTime but may run past it.
                 blk = timeSig.GetFrame(startFrameIdx, stopFrameIdx);
                 if (blk != null)
                 {
                     for (var ln = 0; ln < blk[0].Length; ++ln)
                     {
+                        if (blk[0][ln] > stopTime) break;
+
                         txtLine = string.Format("{0:F5}\t{1:E12}", blk[0][ln], blk[1][ln]);
 
                         sw.WriteLine(txtLine);
@@ -324,9 +327,9 @@ namespace EDM.Recording
                 txtLine = null;
                 for (var sgi = 0; sgi < timeSigs.Count; ++sgi)
                 {
-                    // Clamped to frame 0 so the leading partial frame read never uses a negative
-                    // index.
-                    frame[sgi] = timeSigs[sgi].GetFrame(startFrameIdx - 1 >= 0 ? startFrameIdx - 1 : 0);
+                    // With startFrameIdx 0 there is no frame before it, so no leading partial
+                    // frame is read (frame 0 follows as a whole frame).
+                    frame[sgi] = startFrameIdx - 1 >= 0 ? timeSigs[sgi].GetFrame(startFrameIdx - 1) : new double[0][];
                 }
                 int lnIdx = 0;
                 double[][][] data = null;

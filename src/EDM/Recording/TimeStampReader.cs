@@ -1587,7 +1587,7 @@ namespace EDM.Recording
                 IRecording ts_rec1;
                 if (TimeStampDic.TryGetValue(sig, out ts_rec1))
                 {
-                    double unitFactor = SensitivityController.GetUnitFactor(CommonConstant.WellKnownTime, sig.GetUnit(0));
+                    double unitFactor = SensitivityController.GetUnitFactor(CommonConstant.WellKnownTime, CommonSignal.GetValueUnitName(sig.GetUnit(0)));
                     TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
 
                     int framesize = (int)sig.FrameSize;

@@ -460,7 +460,7 @@ namespace EDM.Recording
             UInt64 dataLength = 0;
             // In this method `signal` is the parameter and `Signal` is the bound property. Frame
             // sizes taken through `Signal` come from the bound signal, not from the parameter.
-            if (Signal.Type == RecordingInterface.SignalType.Frequency || (signal as ODSSignal).IsMoreFrame)
+            if (Signal.Type == RecordingInterface.SignalType.Frequency || (signal as ODSSignal)?.IsMoreFrame == true)
             {
                 dataLength = Signal.FrameSize;
             }
@@ -1394,6 +1394,7 @@ namespace EDM.Recording
             System.IO.FileStream fs =
                 new System.IO.FileStream(toFilePath, System.IO.FileMode.Append, System.IO.FileAccess.Write, System.IO.FileShare.Read);
             headerWriter = new System.IO.StreamWriter(fs);
+            headerWriter.NewLine = "\r\n";
             try
             {
                 //第一行

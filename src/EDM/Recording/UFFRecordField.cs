@@ -62,9 +62,9 @@ namespace EDM.Recording
 
             if (DataType == typeof(string))
             {
-                // Strings get one leading space and are then right-padded to FieldWidth; text
-                // already that long is not truncated.
-                ret = DataString.PadLeft(DataString.Length + 1).PadRight(((int)FieldWidth));
+                // Strings get one leading space and are then right-padded or cut to FieldWidth,
+                // so the fields after them stay in their columns.
+                ret = DataString.PadLeft(DataString.Length + 1).PadRight(((int)FieldWidth)).Substring(0, (int)FieldWidth);
             }
             else if (DataType == typeof(DateTime))
             {

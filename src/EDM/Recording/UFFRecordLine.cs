@@ -126,10 +126,10 @@ namespace EDM.Recording
                 if (field.DataType == typeof (DateTime))
                 {
                     var eValue = (DateTime) values[i];
-                    // Two-digit year first, then the month abbreviation in invariant culture, for
-                    // example "24-Mar-05 13:07:09". The field width still applies when the field
-                    // is written.
-                    var eDateDataString = eValue.ToString("yy-MMM-dd HH:mm:ss",
+                    // Day first, then the month abbreviation in invariant culture, for example
+                    // "05-Mar-24 13:07:09". The field width still applies when the field is
+                    // written.
+                    var eDateDataString = eValue.ToString("dd-MMM-yy HH:mm:ss",
                         DateTimeFormatInfo.InvariantInfo);
                     field.DataString = eDateDataString;
                     continue;
@@ -291,7 +291,7 @@ namespace EDM.Recording
                 return base.FromString(strLine); //解析值为DateTime值或其他值
 
             // Parsed dates are normalised to day first, with an en-US month abbreviation, for
-            // example "05-Mar-24 13:07:09". This order differs from the one SetFieldValue writes.
+            // example "05-Mar-24 13:07:09", the order SetFieldValue writes.
             var strFormat = dt.ToString("dd'-'MMM'-'yy HH':'mm':'ss",new CultureInfo("en-US", false).DateTimeFormat);
             return base.FromString(strFormat);
         }

@@ -183,9 +183,9 @@ namespace EDM.Recording
         {
             // Length is captured before and after base.Close so that min/max data is updated only
             // when closing changed the file size.
-            var fileLength = new FileInfo(RecordingProperty.RecordingPath).Length;
+            var fileLength = File.Exists(RecordingProperty.RecordingPath) ? new FileInfo(RecordingProperty.RecordingPath).Length : 0;
             IsClosed = base.Close();
-            var newFileLength = new FileInfo(RecordingProperty.RecordingPath).Length;
+            var newFileLength = File.Exists(RecordingProperty.RecordingPath) ? new FileInfo(RecordingProperty.RecordingPath).Length : 0;
 
             if (fileLength != newFileLength)
             {

@@ -80,18 +80,20 @@ namespace EDM.Recording
                 {
                     // The rewrite goes to a "__"-prefixed copy under the roaming application-data
                     // folder, which then replaces the original.
-                    var tempDir = string.Format(@"{0}\EDM\{1}",
+                    var tempDir = Path.Combine(
                         Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
-                        "SE");
+                        "EDM", "SE");
+                    Directory.CreateDirectory(tempDir);
                     var tempFile = Path.Combine(tempDir, "__" + Path.GetFileName(recordingPath));
                     Utility.DeleteFileEx(tempFile);
                     using (var stream = new FileStream(tempFile, FileMode.CreateNew))
                     {
                         using (var writer = new StreamWriter(stream))
                         {
-                            // ReadAllLines splits on CR, LF or CR LF, and WriteLine writes
-                            // Environment.NewLine after each line. Every line break is rewritten,
-                            // not only the last one.
+                            writer.NewLine = "\r\n";
+                            // ReadAllLines splits on CR, LF or CR LF, and WriteLine writes CR LF
+                            // after each line. Every line break is rewritten, not only the last
+                            // one.
                             foreach (var line in File.ReadAllLines(recordingPath))
                             {
                                 writer.WriteLine(line);
@@ -953,8 +955,9 @@ namespace EDM.Recording
         }
 
         /// <summary>
-        /// Positions a binary reader at the first requested point. A non-null stream is always
-        /// replaced by a new read-write stream on the same file.
+        /// Positions a binary reader at the first requested point. A stream that is no longer
+        /// readable is replaced by a new read-write stream on the same file; an open one is reused,
+        /// so no stream is left open after Close.
         /// </summary>
         private BinaryReader InitializeStartPositionBinary(long pointsOffset, UFFRecording uffRecB)
         {
@@ -966,7 +969,7 @@ namespace EDM.Recording
                     FileAccess.Read,
                     FileShare.ReadWrite);
             }
-            else
+            else if (!fileStream.CanRead)
             {
                 fileStream = new FileStream(
                     fileStream.Name,
@@ -1226,6 +1229,8 @@ namespace EDM.Recording
             }
 
             var sw = new StreamWriter(fileStream);
+            // The line break written after the field replaces the line's own CR LF.
+            sw.NewLine = "\r\n";
             // Padding or truncating to the given width keeps the field's length, so the following
             // columns stay in place. The digit width is applied first and the text width after it.
             if (padLeft2Digit > 0)

@@ -18,6 +18,8 @@ namespace EDM.Recording
     {
         BinaryWriter binaryWriter;
         StreamWriter streamWriter;
+        // Set once a signal has been written, so that later signals are added to the same file.
+        bool signalWritten;
 
         /// <summary>
         /// write signal to file
@@ -70,7 +72,7 @@ namespace EDM.Recording
                 // A single-frame time signal goes to one file. Its header is written once and
                 // every frame is appended to one stream. Frequency and multi-frame signals instead
                 // get a fresh header and stream for each frame further down.
-                if (signal.Type == SignalType.Time && !(signal as ODSSignal).IsMoreFrame)
+                if (signal.Type == SignalType.Time && (signal as ODSSignal)?.IsMoreFrame != true)
                 {
                     uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName) == bUNVExtName);
                     // The file is opened in Append mode so the data lands after the header that
@@ -97,7 +99,7 @@ namespace EDM.Recording
                     // In a portion export, frames outside the inclusive range from
                     // PortionExportStartFrame to PortionExportEndFrame are skipped without being
                     // written.
-                    if ((signal as ODSSignal).IsPortionExport && ((int)i < (signal as ODSSignal).PortionExportStartFrame || (int)i > (signal as ODSSignal).PortionExportEndFrame))
+                    if ((signal as ODSSignal)?.IsPortionExport == true && ((int)i < (signal as ODSSignal).PortionExportStartFrame || (int)i > (signal as ODSSignal).PortionExportEndFrame))
                         continue;
 
                     double[][] xYValues = null;
@@ -194,7 +196,7 @@ namespace EDM.Recording
                             xYValues[1][j] *= coef;
                     }
 
-                    if (signal.Type == SignalType.Frequency || (signal as ODSSignal).IsMoreFrame)
+                    if (signal.Type == SignalType.Frequency || (signal as ODSSignal)?.IsMoreFrame == true)
                     {
                         string tempSignalName = uffRec.RecordingProperty.RecordingPath;
                         if (signal.Name != Path.GetFileNameWithoutExtension(tempSignalName))
@@ -204,9 +206,9 @@ namespace EDM.Recording
                             if (tempSignalName.IndexOf('!') != -1)
                                 signalFileName = tempSignalName.Replace("!", "");
                         }
-                        // An existing file is deleted before the first frame because every later
-                        // frame is appended.
-                        if (i == 0)
+                        // An existing file is deleted before the first frame of the first signal
+                        // because every later frame and signal is appended.
+                        if (i == 0 && !signalWritten)
                         {
                             if (File.Exists(signalFileName)) File.Delete(signalFileName);
                         }
@@ -214,7 +216,7 @@ namespace EDM.Recording
                         // example, signal "S" at i = 2 becomes "S-3". Field 3 of header record 7
                         // gets the frame's first x value as a float right-aligned in 13
                         // characters.
-                        if ((signal as ODSSignal).IsMoreFrame && !(signal as ODSSignal).IsPortionExport)
+                        if ((signal as ODSSignal)?.IsMoreFrame == true && !(signal as ODSSignal).IsPortionExport)
                         {
                             uffRec.CurrentHeader[1].SetFieldValue(new object[] { (string.Format("{0}-{1}", signal.Name, i + 1)) });
                             uffRec.CurrentHeader[7].Fields[3].DataString = string.Format("{0,13}",(float) oldFrequency);
@@ -228,7 +230,7 @@ namespace EDM.Recording
                         this.fileStream = new FileStream(signalFileName, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.Read);
                         streamWriter = new System.IO.StreamWriter(this.fileStream);
                     }
-                    if ((signal as ODSSignal).IsPortionExport) xYValues = (signal as ODSSignal).GetPortionFrameExportData(xYValues,(int) i, false);
+                    if ((signal as ODSSignal)?.IsPortionExport == true) xYValues = (signal as ODSSignal).GetPortionFrameExportData(xYValues,(int) i, false);
                     // For octave results that are not traces, the last two points are dropped and
                     // only the real bands are written. For example, 33 values give 31 written. At
                     // least two points are needed here.
@@ -254,7 +256,7 @@ namespace EDM.Recording
 
                     // Each per-frame block is ended with the "    -1" line and its writer is
                     // closed, so the next frame starts with a new header and stream.
-                    if (signal.Type == SignalType.Frequency || (signal as ODSSignal).IsMoreFrame)
+                    if (signal.Type == SignalType.Frequency || (signal as ODSSignal)?.IsMoreFrame == true)
                     {
                         if (uffRec.CurrentHeader.IsBinary)
                         {
@@ -297,7 +299,7 @@ namespace EDM.Recording
                 }
                 // A single-file time export writes its closing "    -1" line once, after all
                 // frames.
-                if (signal.Type == SignalType.Time && !(signal as ODSSignal).IsMoreFrame)
+                if (signal.Type == SignalType.Time && (signal as ODSSignal)?.IsMoreFrame != true)
                 {
                     if (uffRec.CurrentHeader.IsBinary)
                     {
@@ -317,6 +319,7 @@ namespace EDM.Recording
                     action(exportStatus);
                 }
                 signal.Properties.IsForDisplay = IsForDisplay;
+                signalWritten = true;
                 return true;
             }
             catch (Exception error)
@@ -847,8 +850,9 @@ namespace EDM.Recording
                 // spaces of these fields.
                 tempChars = br.ReadChars(copyBytes);
                 string sValue = new string(tempChars);
-                float f = float.Parse(sValue, CultureInfo.InvariantCulture);
-                bw.Write(f);
+                // Double data stays double, as the header's data type and byte count say.
+                if (isSingle) bw.Write(float.Parse(sValue, CultureInfo.InvariantCulture));
+                else bw.Write(double.Parse(sValue, CultureInfo.InvariantCulture));
                 // After each full row the two line-break bytes are skipped so the next read starts
                 // on a field.
                 if ((i + 1) % pointsPerRow == 0)
@@ -871,10 +875,18 @@ namespace EDM.Recording
                 // of the field.
                 string sFirst = new string(tempChars, 0, copyBytes / 2);
                 string sSecond = new string(tempChars, copyBytes / 2, copyBytes / 2);
-                float fFirst = float.Parse(sFirst, CultureInfo.InvariantCulture);
-                float fSecond = float.Parse(sSecond, CultureInfo.InvariantCulture);
-                bw.Write(fFirst);
-                bw.Write(fSecond);
+                double fFirst = double.Parse(sFirst, CultureInfo.InvariantCulture);
+                double fSecond = double.Parse(sSecond, CultureInfo.InvariantCulture);
+                if (isSingle)
+                {
+                    bw.Write((float)fFirst);
+                    bw.Write((float)fSecond);
+                }
+                else
+                {
+                    bw.Write(fFirst);
+                    bw.Write(fSecond);
+                }
                 if ((i + 1) % pointsPerRow == 0)
                     br.BaseStream.Seek(2, SeekOrigin.Current);
             }
@@ -897,10 +909,10 @@ namespace EDM.Recording
                 string sFirst = new string(tempChars, 0, byte1);
                 string sSecond = new string(tempChars, byte1, byte2);
                 float fFirst = float.Parse(sFirst, CultureInfo.InvariantCulture);
-                float fSecond = float.Parse(sSecond, CultureInfo.InvariantCulture);
+                double fSecond = double.Parse(sSecond, CultureInfo.InvariantCulture);
 
                 bw.Write(fFirst);
-                bw.Write(fSecond);
+                if (isSingle) bw.Write((float)fSecond); else bw.Write(fSecond);
                 if ((i + 1) % pointsPerRow == 0)
                     br.BaseStream.Seek(2, SeekOrigin.Current);
             }
@@ -925,11 +937,19 @@ namespace EDM.Recording
                 string sSecond = new string(tempChars, byte1, byte2 / 2);
                 string sThird = new string(tempChars, (byte1 + byte2 / 2), byte2 / 2);
                 float fFirst = float.Parse(sFirst, CultureInfo.InvariantCulture);
-                float fSecond = float.Parse(sSecond, CultureInfo.InvariantCulture);
-                float fThird = float.Parse(sThird, CultureInfo.InvariantCulture);
+                double fSecond = double.Parse(sSecond, CultureInfo.InvariantCulture);
+                double fThird = double.Parse(sThird, CultureInfo.InvariantCulture);
                 bw.Write(fFirst);
-                bw.Write(fSecond);
-                bw.Write(fThird);
+                if (isSingle)
+                {
+                    bw.Write((float)fSecond);
+                    bw.Write((float)fThird);
+                }
+                else
+                {
+                    bw.Write(fSecond);
+                    bw.Write(fThird);
+                }
                 if ((i + 1) % pointsPerRow == 0)
                     br.BaseStream.Seek(2, SeekOrigin.Current);
             }
@@ -1041,7 +1061,7 @@ namespace EDM.Recording
                 if ((i + 1) % pointsPerRow == 0)
                     sw.Write("\r\n");
             }
-            sw.Write("\r\n    -1");//write end of file flag
+            sw.Write("\r\n    -1\r\n");//write end of file flag
             sw.Close();
             br.Close();
         }
@@ -1070,7 +1090,7 @@ namespace EDM.Recording
                 if ((i + 1) % pointsPerRow == 0)
                     sw.Write("\r\n");
             }
-            sw.Write("\r\n    -1");//write end of file flag
+            sw.Write("\r\n    -1\r\n");//write end of file flag
             sw.Close();
             br.Close();
         }
@@ -1109,7 +1129,7 @@ namespace EDM.Recording
                 if ((i + 1) % pointsPerRow == 0)
                     sw.Write("\r\n");
             }
-            sw.Write("\r\n    -1");//write end of file flag
+            sw.Write("\r\n    -1\r\n");//write end of file flag
             sw.Close();
             br.Close();
         }

@@ -503,6 +503,12 @@ namespace EDM.Recording
             // Combines the axis label and unit name, e.g. "Frequency (Hz)".
             Properties.xUnit = Header[8][4].DataString.Trim() + " (" + Header[8][5].DataString.Trim() + ")";
             Properties.yUnit = Header[9][5].DataString.Trim();
+            // The file's units are the stored units (factor 1): the UFF writer takes the units
+            // from these and GetRawFrame leaves the values as stored.
+            Properties.defaultUnitX = Header[8][5].DataString.Trim();
+            Properties.defaultUnitY = Header[9][5].DataString.Trim();
+            Properties.defaultFactorX = 1;
+            Properties.defaultFactorY = 1;
 
             // Use unit parser instead
             if (Properties.xQuantity == null && !string.IsNullOrEmpty(Properties.xUnit))
@@ -974,11 +980,11 @@ namespace EDM.Recording
             }
             else if (signalType == SignalType.Frequency)
             {
-                // Frequency signals rewrite one header per frame; other types that are neither
-                // time nor frequency are not written.
+                // Frequency signals rewrite one header per frame, starting at their own header;
+                // other types that are neither time nor frequency are not written.
                 for (int i = 0; i < (int)FrameCount; i++)
                 {
-                    UFFFileHeader item = rec.Headers[i];
+                    UFFFileHeader item = rec.Headers[(int)SignalIndex + i];
                     rec.SetUFFField(item, recordNr, fieldNr, curNewValue, dataBeginIndex, dataEndIndex);
                 }
             }
@@ -1002,7 +1008,7 @@ namespace EDM.Recording
             {
                 for (int i = 0; i < (int)FrameCount; i++)
                 {
-                    UFFFileHeader item = rec.Headers[i];
+                    UFFFileHeader item = rec.Headers[(int)SignalIndex + i];
                     rec.ReaderSetUFFField(item, 1, 0, newName, 0, 80);
                 }
             }

@@ -53,7 +53,7 @@ namespace EDM.Utils
         /// </summary>
         public static string AppDataPath
         {
-            get { return (System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\" + "ATFXReader"); }
+            get { return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "ATFXReader"); }
         }
 
         /// <summary>
@@ -2155,14 +2155,15 @@ namespace EDM.Utils
             try
             {
                 // Opens the file with its associated program. If that fails, Explorer opens the
-                // containing folder with the file selected.
-                Process.Start(path);
+                // containing folder with the file selected on Windows; elsewhere it is only logged.
+                Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
             }
             //if failed to open file, open the directory and select it
             catch (Exception e)
             {
                 Log(e);
-                Process.Start("Explorer.exe", "/select," + path);
+                if (OperatingSystem.IsWindows())
+                    Process.Start("Explorer.exe", "/select," + path);
             }
         }
     }

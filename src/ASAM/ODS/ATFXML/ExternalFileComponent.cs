@@ -225,10 +225,10 @@ namespace ASAM.ODS.ATFXML
 				}				
 			}
 
-			fileURL = fileURL.Replace('/', '\\');
+			fileURL = fileURL.Replace('/', Path.DirectorySeparatorChar);
 			
 			string baseDirectory = Path.GetDirectoryName(fileURL);
-			string combinedName = baseDirectory + "\\" + this.fileName;
+			string combinedName = baseDirectory + Path.DirectorySeparatorChar + this.fileName;
 			string fullBase = Path.GetFullPath(baseDirectory);
 			if (!fullBase.EndsWith(Path.DirectorySeparatorChar.ToString()))
 			{

@@ -137,14 +137,14 @@ namespace ASAM.ODS.NVH
 		}
 
 		/// <summary>
-		/// Returns null when there is no test, the first test has no children, or the first test is
-		/// not an NVHTest.
+		/// Returns null when there is no test, the first test has an empty child list, or the first
+		/// test is not an NVHTest. A new test without a child list gets its measurement made here.
 		/// </summary>
 		public override AoMeasurement DefaultMeasurement
 		{
 			get
 			{
-				if (Tests == null || Tests.Count == 0 || Tests[0].Children.Count == 0)
+				if (Tests == null || Tests.Count == 0 || Tests[0].Children?.Count == 0)
 				{
 					return null;
 				}

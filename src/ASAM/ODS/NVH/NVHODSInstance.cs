@@ -633,7 +633,7 @@ namespace ASAM.ODS.NVH
                     // set and is not written on the next refresh.
                     if (param.ParentSetID == paramSet.Id)
                     {
-                        paramSet.Parameters.Add(param);
+                        paramSet.AddParameter(param);
                     }
                 }
             }

@@ -22,9 +22,10 @@ namespace ASAM.ODS.NVH
         {
             set
             {
-                // Adds the measurement to the children only if it is not already there. The getter
-                // always returns the first child, so a measurement added after another one is not
-                // returned by Measurement.
+                // Adds the measurement to the children only if it is not already there, and links
+                // it back to this test. The getter always returns the first child, so a measurement
+                // added after another one is not returned by Measurement.
+                value.Test = this;
                 if (m_children == null)
                 {
                     m_children = new List<AsamBaseEntity>();

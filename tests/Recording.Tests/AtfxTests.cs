@@ -1,0 +1,332 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using EDM.Recording;
+using EDM.RecordingInterface;
+using Xunit;
+
+namespace Recording.Tests
+{
+    public class AtfxTests
+    {
+        private static readonly RecordingManager Manager = RecordingManager.Manager;
+
+        /// <summary>Two time signals sharing x (start 0.5, step 0.25), four points in one frame.</summary>
+        private static string TwoTimeSignals(string dir, int frameCount = 1, double xStart = 0.5)
+        {
+            return TestFiles.Atfx(dir, "hand", xStart, 0.25, "s", true, new[]
+            {
+                new TestFiles.AtfxSignal { Name = "accel", Quantity = "Acceleration", Unit = "m/s^2", UnitExponents = new[] { 1, 0, -2 }, Values = new float[] { 1, 2, 3, 4 }, NvhType = "Time" },
+                new TestFiles.AtfxSignal { Name = "volt", Quantity = "Voltage", Unit = "V", UnitExponents = new[] { 2, 1, -3 }, Values = new float[] { -1.5f, -2.5f, 3.5f, 4.5f }, NvhType = "Time" },
+            }, frameCount: frameCount);
+        }
+
+        [Fact]
+        public void OpenRecording_HandMadeAtfx_ReadsNamesUnitsAndValues_AndCloseReleasesFiles()
+        {
+            string dir = TestFiles.NewFolder();
+            string path = TwoTimeSignals(dir);
+            string data = Path.Combine(dir, "hand.bin");
+
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            Assert.Equal(new[] { "accel", "volt" }, rec.Signals.Select(s => s.Name).ToArray());
+            Assert.Equal("hand made note", rec.RecordingProperty.TestNote);
+            Assert.Equal("hand", rec.RecordingProperty.User);
+            ISignal volt = rec.Signals[1];
+            Assert.Equal(SignalType.Time, volt.Type);
+            Assert.Equal("s", volt.GetUnit(0));
+            Assert.Equal("V", volt.GetUnit(1));
+            Assert.Equal("m/s²", rec.Signals[0].GetUnit(1));
+            Assert.Equal(1UL, volt.FrameCount);
+            Assert.Equal(4UL, volt.FrameSize);
+            double[][] frame = volt.GetFrame<double>(0);
+            TestFiles.Near(new double[] { 0.5, 0.75, 1, 1.25 }, frame[0]);
+            TestFiles.Near(new double[] { -1.5, -2.5, 3.5, 4.5 }, frame[1]);
+            TestFiles.Near(new double[] { 1, 2, 3, 4 }, rec.Signals[0].GetFrame<double>(0)[1]);
+            Assert.True(IsOpenByThisProcess(data));
+
+            Assert.True(Manager.CloseRecording(path));
+            Assert.False(IsOpenByThisProcess(data));
+            Assert.False(IsOpenByThisProcess(path));
+            File.Delete(data);
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void OpenRecording_HandMadeSpectrum_TakesXFromStartAndStep()
+        {
+            string dir = TestFiles.NewFolder();
+            string path = TestFiles.Atfx(dir, "spec", 10, 2.5, "Hz", false, new[]
+            {
+                new TestFiles.AtfxSignal { Name = "spectrum", Quantity = "Voltage", Unit = "V", UnitExponents = new[] { 2, 1, -3 }, Values = new float[] { 0.5f, 1, 2, 4, 8 } },
+            });
+
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            ISignal sig = Assert.Single(rec.Signals);
+            Assert.Equal("spectrum", sig.Name);
+            Assert.Equal(SignalType.Frequency, sig.Type);
+            Assert.Equal("Hz", sig.GetUnit(0));
+            double[][] frame = sig.GetFrame<double>(0);
+            TestFiles.Near(new double[] { 10, 12.5, 15, 17.5, 20 }, frame[0]);
+            TestFiles.Near(new double[] { 0.5, 1, 2, 4, 8 }, frame[1]);
+            Assert.True(Manager.CloseRecording(path));
+        }
+
+        [Fact]
+        public void OpenRecording_RefusedAtfx_GivesFalse()
+        {
+            string dir = TestFiles.NewFolder();
+            string missingData = TwoTimeSignals(dir);
+            File.Delete(Path.Combine(dir, "hand.bin"));
+            Assert.False(Manager.OpenRecording(missingData, out _));
+
+            // the component file must lie in the folder of the .atfx
+            string outside = TestFiles.NewFolder();
+            string escaping = TwoTimeSignals(outside);
+            File.WriteAllText(escaping, File.ReadAllText(escaping).Replace("<filename>hand.bin</filename>", "<filename>../hand.bin</filename>"));
+            string inner = Path.Combine(outside, "inner");
+            Directory.CreateDirectory(inner);
+            File.Move(escaping, Path.Combine(inner, "hand.atfx"));
+            Assert.False(Manager.OpenRecording(Path.Combine(inner, "hand.atfx"), out _));
+
+            string broken = TestFiles.Write(dir, "broken.atfx", "<atfx_file><files><component><filename>");
+            Assert.False(Manager.OpenRecording(broken, out _));
+            string noFile = TestFiles.Write(dir, "nofile.atfx", "<atfx_file><documentation/><application_model/></atfx_file>");
+            Assert.False(Manager.OpenRecording(noFile, out _));
+        }
+
+        [Fact]
+        public void Write_OpenedAtfx_OpensAgainWithTheSameSignals()
+        {
+            string dir = TestFiles.NewFolder();
+            string path = TwoTimeSignals(dir);
+            string first = Path.Combine(dir, "first.atfx");
+            string second = Path.Combine(dir, "second.atfx");
+
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            var ods = (ODSNVHATFXMLRecording)rec;
+            Assert.True(ods.Write(first));
+            // writing must not make the recording read its file a second time
+            Assert.Equal(3, ods.MeasQuantities.Count);
+            Assert.True(ods.Write(second));
+            Assert.True(Manager.CloseRecording(path));
+
+            Assert.True(Manager.OpenRecording(second, out IRecording again));
+            Assert.Equal(new[] { "accel", "volt" }, again.Signals.Select(s => s.Name).ToArray());
+            Assert.Equal("V", again.Signals[1].GetUnit(1));
+            Assert.Equal("hand", again.RecordingProperty.User);
+            double[][] frame = again.Signals[1].GetFrame<double>(0);
+            TestFiles.Near(new double[] { 0.5, 0.75, 1, 1.25 }, frame[0]);
+            TestFiles.Near(new double[] { -1.5, -2.5, 3.5, 4.5 }, frame[1]);
+            Assert.True(Manager.CloseRecording(second));
+        }
+
+        [Fact]
+        public void BlockExport_WritesThreeDimensionalAtfxAtTheGivenPath()
+        {
+            string dir = TestFiles.NewFolder();
+            string path = TwoTimeSignals(dir, frameCount: 2, xStart: 0);
+            string block = Path.Combine(dir, "block.atfx");
+
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            Assert.True(((ODSATFXMLRecording)rec).Export(RecordingType.ODS_ATF_XML_BLOCK, block, rec.Signals[1]));
+            Assert.True(Manager.CloseRecording(path));
+            Assert.True(File.Exists(Path.Combine(dir, "block.dat")));
+
+            Assert.True(Manager.OpenRecording(block, out IRecording blockRec));
+            ISignal sig = Assert.Single(blockRec.Signals);
+            Assert.IsType<NVH3DSignal>(sig);
+            Assert.Equal("volt", sig.Name);
+            Assert.Equal("V", sig.GetUnit(1));
+            Assert.Equal(2UL, sig.FrameCount);
+            Assert.Equal(2UL, sig.FrameSize);
+            double[][] frame = sig.GetFrame<double>(1);
+            TestFiles.Near(new double[] { 0, 0.25 }, frame[0]);
+            TestFiles.Near(new double[] { 3.5, 4.5 }, frame[1]);
+            TestFiles.Near(new double[] { 1 }, frame[2]);
+
+            // a 3D signal is exported the same way
+            string again = Path.Combine(dir, "again.atfx");
+            Assert.True(((ODSATFXMLRecording)blockRec).Export(RecordingType.ODS_ATF_XML_BLOCK, again, sig));
+            Assert.True(Manager.CloseRecording(block));
+            Assert.True(Manager.OpenRecording(again, out IRecording againRec));
+            Assert.Equal("volt", Assert.Single(againRec.Signals).Name);
+            TestFiles.Near(new double[] { 3.5, 4.5 }, againRec.Signals[0].GetFrame<double>(1)[1]);
+            Assert.True(Manager.CloseRecording(again));
+        }
+
+        [Fact]
+        public void Convert3DBlockRecordingToTimeStream_WritesStreamThatOpens()
+        {
+            string dir = TestFiles.NewFolder();
+            string path = TwoTimeSignals(dir, frameCount: 2, xStart: 0);
+            string block = Path.Combine(dir, "block.atfx");
+            string stream = Path.Combine(dir, "out", "stream.atfx");
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            Assert.True(((ODSATFXMLRecording)rec).Export(RecordingType.ODS_ATF_XML_BLOCK, block, rec.Signals[0]));
+            Assert.True(Manager.CloseRecording(path));
+
+            Assert.True(Manager.OpenRecording(block, out IRecording blockRec));
+            ((ODSNVHATFXMLRecording)blockRec).Convert3DBlockRecordingToTimeStream(stream);
+            Assert.True(Manager.CloseRecording(block));
+
+            Assert.True(Manager.OpenRecording(stream, out IRecording streamRec));
+            ISignal sig = Assert.Single(streamRec.Signals);
+            Assert.Equal("TimeStream_accel", sig.Name);
+            Assert.Equal(SignalType.Time, sig.Type);
+            Assert.Equal("m/s²", sig.GetUnit(1));
+            Assert.Equal(2UL, sig.FrameCount);
+            TestFiles.Near(new double[] { 0, 0.25 }, sig.GetFrame<double>(0)[0]);
+            TestFiles.Near(new double[] { 1, 2 }, sig.GetFrame<double>(0)[1]);
+            TestFiles.Near(new double[] { 3, 4 }, sig.GetFrame<double>(1)[1]);
+            Assert.True(Manager.CloseRecording(stream));
+        }
+
+        [Theory]
+        [InlineData(".uff")]
+        [InlineData(".buff")]
+        [InlineData(".txt")]
+        [InlineData(".csv")]
+        public void ExportSignals_AtfxSignals_ReadBack(string ext)
+        {
+            string dir = TestFiles.NewFolder();
+            string path = TwoTimeSignals(dir);
+            string dest = Path.Combine(dir, "export" + ext);
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+
+            Assert.Equal(ExportSignalResult.Successfully, Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
+            Assert.True(Manager.CloseRecording(path));
+
+            if (ext == ".txt" || ext == ".csv")
+            {
+                // one file per signal, named after it
+                AssertTextExport(Path.Combine(dir, "export_volt" + ext), ext, "V", new double[] { 0.5, 0.75, 1, 1.25 }, new double[] { -1.5, -2.5, 3.5, 4.5 });
+                AssertTextExport(Path.Combine(dir, "export_accel" + ext), ext, "m/s^2", new double[] { 0.5, 0.75, 1, 1.25 }, new double[] { 1, 2, 3, 4 });
+                return;
+            }
+            Assert.True(Manager.OpenRecording(dest, out IRecording back));
+            Assert.Equal(new[] { "accel", "volt" }, back.Signals.Select(s => s.Name).ToArray());
+            Assert.Equal("V", back.Signals[1].GetUnit(1));
+            double[][] frame = back.Signals[1].GetFrame<double>(0);
+            TestFiles.Near(new double[] { 0.5, 0.75, 1, 1.25 }, frame[0], 1e-6);
+            TestFiles.Near(new double[] { -1.5, -2.5, 3.5, 4.5 }, frame[1], 1e-6);
+            Assert.True(Manager.CloseRecording(dest));
+        }
+
+        [Theory]
+        [InlineData(RecordingType.UFF_ASCII, ".uff")]
+        [InlineData(RecordingType.UFF_BINARAY, ".buff")]
+        [InlineData(RecordingType.ASCII, ".txt")]
+        [InlineData(RecordingType.CSV, ".csv")]
+        public void SignalExport_AtfxSignal_ReadBack(RecordingType type, string ext)
+        {
+            string dir = TestFiles.NewFolder();
+            string path = TwoTimeSignals(dir);
+            string dest = Path.Combine(dir, "signal" + ext);
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+
+            var status = new ExportStatus();
+            Assert.True(((CommonSignal)rec.Signals[1]).Export(type, dest, s => { }, status));
+            Assert.True(Manager.CloseRecording(path));
+
+            if (ext == ".txt" || ext == ".csv")
+            {
+                AssertTextExport(dest, ext, "V", new double[] { 0.5, 0.75, 1, 1.25 }, new double[] { -1.5, -2.5, 3.5, 4.5 });
+                Assert.Contains("Test Notes:" + (ext == ".csv" ? "," : "\t") + "hand made note", File.ReadAllText(dest));
+                return;
+            }
+            Assert.True(Manager.OpenRecording(dest, out IRecording back));
+            ISignal sig = Assert.Single(back.Signals);
+            Assert.Equal("volt", sig.Name);
+            TestFiles.Near(new double[] { -1.5, -2.5, 3.5, 4.5 }, sig.GetFrame<double>(0)[1], 1e-6);
+            Assert.True(Manager.CloseRecording(dest));
+        }
+
+        [Fact]
+        public void ExportRecording_WholeAtfxToTxtAndCsv_ThroughEachOverload()
+        {
+            string dir = TestFiles.NewFolder();
+            string path = TwoTimeSignals(dir);
+            double[] x = { 0.5, 0.75, 1, 1.25 };
+
+            Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(path, Path.Combine(dir, "a.txt"), null));
+            AssertTextExport(Path.Combine(dir, "a_volt.txt"), ".txt", "V", x, new double[] { -1.5, -2.5, 3.5, 4.5 });
+            AssertTextExport(Path.Combine(dir, "a_accel.txt"), ".txt", "m/s^2", x, new double[] { 1, 2, 3, 4 });
+
+            var status = new ExportStatus();
+            CommonRecording.ExportRecording(path, Path.Combine(dir, "b.csv"), s => { }, status);
+            Assert.True(status.IsExportSuccessed, status.ExportInformation);
+            AssertTextExport(Path.Combine(dir, "b_volt.csv"), ".csv", "V", x, new double[] { -1.5, -2.5, 3.5, 4.5 });
+
+            // all signals into one file
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            status = new ExportStatus { Save2OneTxtFileType = 1 };
+            CommonRecording.ExportRecording(rec, Path.Combine(dir, "c.csv"), s => { }, status);
+            Assert.True(status.IsExportSuccessed, status.ExportInformation);
+            Assert.True(Manager.CloseRecording(path));
+            string[] lines = File.ReadAllLines(Path.Combine(dir, "c.csv"));
+            Assert.Contains("Signal Name:,accel", lines);
+            Assert.Contains("Signal Name:,volt", lines);
+            TestFiles.Near(new double[] { 1, 2, 3, 4, -1.5, -2.5, 3.5, 4.5 }, DataRows(lines, ',').Select(r => r[1]).ToArray(), 1e-6);
+        }
+
+        [Fact]
+        public void Exports_ThatCantBeDone_ReturnTheirFailure()
+        {
+            string dir = TestFiles.NewFolder();
+            string path = TwoTimeSignals(dir);
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            Assert.Equal(ExportSignalResult.SourceSignalError, Manager.ExportSignals(new List<ISignal>(), Path.Combine(dir, "none.uff")));
+            Assert.Equal(ExportSignalResult.UnsupportedFormat, Manager.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "copy.atfx")));
+            Assert.True(Manager.CloseRecording(path));
+            Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(path, Path.Combine(dir, "copy2.atfx"), null));
+
+            File.Delete(Path.Combine(dir, "hand.bin"));
+            Assert.Equal(ExportRecordingResult.Failed, CommonRecording.ExportRecording(path, Path.Combine(dir, "missing.txt"), null));
+            var status = new ExportStatus();
+            CommonRecording.ExportRecording(path, Path.Combine(dir, "missing.csv"), s => { }, status);
+            Assert.False(status.IsExportSuccessed);
+
+            Assert.Equal(new[] { "hand.atfx" }, Directory.GetFiles(dir).Select(Path.GetFileName).ToArray());
+        }
+
+        /// <summary>A text export: its y unit line and its x/y rows.</summary>
+        private static void AssertTextExport(string file, string ext, string yUnit, double[] x, double[] y)
+        {
+            char sep = ext == ".csv" ? ',' : '\t';
+            string[] lines = File.ReadAllLines(file);
+            Assert.Contains("Y Axis Unit:" + sep + yUnit, lines);
+            double[][] rows = DataRows(lines, sep);
+            TestFiles.Near(x, rows.Select(r => r[0]).ToArray(), 1e-6);
+            TestFiles.Near(y, rows.Select(r => r[1]).ToArray(), 1e-6);
+        }
+
+        private static double[][] DataRows(string[] lines, char sep)
+        {
+            return lines.Where(l => l.Length > 0 && "+-.0123456789".IndexOf(l[0]) >= 0)
+                .Select(l => l.Split(sep).Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray()).ToArray();
+        }
+
+        /// <summary>Whether a file descriptor of this process points at path (Linux /proc).</summary>
+        private static bool IsOpenByThisProcess(string path)
+        {
+            string full = Path.GetFullPath(path);
+            foreach (string fd in Directory.GetFiles("/proc/self/fd"))
+            {
+                try
+                {
+                    if (new FileInfo(fd).LinkTarget == full)
+                    {
+                        return true;
+                    }
+                }
+                catch (IOException)
+                {
+                }
+            }
+            return false;
+        }
+    }
+}
