@@ -10,16 +10,6 @@ using Xunit;
 
 namespace Recording.Tests
 {
-    /// <summary>
-    /// These tests change process-wide settings (selected units, the resource handler), so they
-    /// run alone.
-    /// </summary>
-    [CollectionDefinition("SignalHelpers", DisableParallelization = true)]
-    public class SignalHelpersCollection
-    {
-    }
-
-    [Collection("SignalHelpers")]
     public class SignalHelperTests
     {
         private const int LongCount = 2050 * 1024;

@@ -2,6 +2,10 @@ using System;
 using System.IO;
 using System.Text;
 
+// The library keeps process-wide state (the recording cache, the selected units, the resource
+// handler), as the one program that hosts it does: the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Recording.Tests
 {
     /// <summary>

@@ -33,6 +33,26 @@ namespace Recording.Tests
             Assert.True(RecordingManager.Manager.CloseRecording(path));
         }
 
+        // A time signal longer than 2048 points keeps all of them, through an export and back.
+        [Fact]
+        public void LongTimeSignal_KeepsEveryPointThroughExport()
+        {
+            string dir = TestFiles.NewFolder();
+            double[] y = Enumerable.Range(0, 5000).Select(i => (double)(i % 97)).ToArray();
+            string path = TestFiles.Write(dir, "long.uff", TestFiles.Uff58("long", 17, 0, 0.001, y));
+            string dest = Path.Combine(dir, "copy.buff");
+
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(rec.Signals, dest));
+            Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording copy));
+            double[][] frame = copy.Signals[0].GetFrame<double>(0);
+            Assert.Equal(1ul, copy.Signals[0].FrameCount);
+            TestFiles.Near(y, frame[1]);
+            Assert.Equal(4.999, frame[0][4999], 6);
+            RecordingManager.Manager.CloseRecording(path);
+            RecordingManager.Manager.CloseRecording(dest);
+        }
+
         // Several datasets (time and frequency) per form: ASCII and binary, single, double and
         // complex values; CloseRecording then leaves no handle on the file.
         [Theory]

@@ -795,14 +795,8 @@ namespace EDM.Recording
         /// <returns></returns>
         protected override ulong InternalGetFrameSize()
         {
-            if ( Type == SignalType.Frequency)
-            {
-                return Properties.BlockSize;
-            }
-            else
-            {
-                return (ulong)CalculateFrameSize();
-            }
+            // The single frame holds all of the signal's points, time and frequency alike.
+            return Properties.BlockSize;
         }
 
         protected override string InternalGetSignalName()
