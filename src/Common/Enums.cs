@@ -522,7 +522,8 @@ namespace Common
     }
 
     /// <summary>
-    /// Input range of a Spider channel (Utility.ToChannelRangeString names a range by its member).
+    /// Input range of a Spider channel. Utility.ToChannelRangeString names a range by its member;
+    /// none is defined here, so it gives an empty text.
     /// </summary>
     public enum SpiderInputRange
     {

@@ -9,10 +9,6 @@ namespace Common
     /// </summary>
     public class TimeString
     {
-        public TimeString()
-        {
-        }
-
         public DateTime Time { get; set; }
 
         /// <summary>

@@ -130,12 +130,9 @@ namespace EDMWrap
             if (!isConverting || buffer == null || size < 0 || size > buffer.Length) return -1;
             try
             {
-                if (isVersion2)
-                {
-                    dataStream.Write(buffer, 0, size);
-                    CountVersion2Frames(buffer, size);
-                    return 0;
-                }
+                // The version 2 layout is written as it came; its frames are only counted, and a
+                // wrong one stops the counting without failing the block.
+                if (isVersion2) dataStream.Write(buffer, 0, size);
                 if (pending.Length < pendingSize + size) Array.Resize(ref pending, pendingSize + size);
                 Array.Copy(buffer, 0, pending, pendingSize, size);
                 pendingSize += size;
@@ -149,7 +146,7 @@ namespace EDMWrap
                 }
                 Array.Copy(pending, used, pending, 0, pendingSize - used);
                 pendingSize -= used;
-                return result;
+                return isVersion2 ? 0 : result;
             }
             catch (IOException)
             {
@@ -283,8 +280,9 @@ namespace EDMWrap
         }
 
         /// <summary>
-        /// Converts the frame at offset if it is all there: its values go to the submatrix file.
-        /// Returns its size in bytes, or 0 if it is not complete (or is wrong: result -1).
+        /// Converts the frame at offset if it is all there: its values go to the submatrix file
+        /// (version 2 layout: it is only counted). Returns its size in bytes, or 0 if it is not
+        /// complete (or is wrong: result -1).
         /// </summary>
         private int ConvertFrame(byte[] data, int offset, int count, out int result)
         {
@@ -330,55 +328,13 @@ namespace EDMWrap
                 headerlessNext = (headerlessNext + 1) % headerlessOrder.Count;
             }
 
-            if (snipStreams[sub] == null) snipStreams[sub] = new FileStream(SnipPath(sub), FileMode.Create, FileAccess.Write);
-            snipStreams[sub].Write(data, offset + headerSize, frameSize * 4);
+            if (!isVersion2)
+            {
+                if (snipStreams[sub] == null) snipStreams[sub] = new FileStream(SnipPath(sub), FileMode.Create, FileAccess.Write);
+                snipStreams[sub].Write(data, offset + headerSize, frameSize * 4);
+            }
             AddFrame(sub, frameSize, localX, localY);
             return headerSize + frameSize * 4;
-        }
-
-        /// <summary>
-        /// Counts the frames of the version 2 layout, which is written as it came; a frame that is
-        /// cut between two blocks is counted in the block that completes it.
-        /// </summary>
-        private void CountVersion2Frames(byte[] buffer, int size)
-        {
-            if (pending.Length < pendingSize + size) Array.Resize(ref pending, pendingSize + size);
-            Array.Copy(buffer, 0, pending, pendingSize, size);
-            pendingSize += size;
-            int used = 0;
-            while (true)
-            {
-                AoLocalColumnDSP localX = new AoLocalColumnDSP();
-                AoLocalColumnDSP localY = new AoLocalColumnDSP();
-                int headerSize = hasFrameHeaders ? 2 * ColumnSize : 0;
-                int sub;
-                if (hasFrameHeaders)
-                {
-                    if (pendingSize - used < headerSize) break;
-                    byte[] header = new byte[headerSize];
-                    Array.Copy(pending, used, header, 0, headerSize);
-                    ReadFrame(header, headerSize, ref localX, ref localY);
-                    sub = localY.submatrix;
-                }
-                else
-                {
-                    if (headerlessOrder.Count == 0) break;
-                    sub = headerlessOrder[headerlessNext];
-                }
-                if (sub < 0 || sub >= convertSubmatrices.Length) break;
-                int frameSize = hasFrameHeaders || headerlessFrameSize <= 0 ? convertSubmatrices[sub].number_of_rows : headerlessFrameSize;
-                if (frameSize <= 0 || pendingSize - used < headerSize + frameSize * 4) break;
-                if (!hasFrameHeaders)
-                {
-                    localX = convertLocalColumns[sub];
-                    localY = HeaderlessLocalY(sub);
-                    headerlessNext = (headerlessNext + 1) % headerlessOrder.Count;
-                }
-                AddFrame(sub, frameSize, localX, localY);
-                used += headerSize + frameSize * 4;
-            }
-            Array.Copy(pending, used, pending, 0, pendingSize - used);
-            pendingSize -= used;
         }
 
         private void AddFrame(int sub, int frameSize, AoLocalColumnDSP localX, AoLocalColumnDSP localY)

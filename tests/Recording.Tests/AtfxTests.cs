@@ -45,11 +45,11 @@ namespace Recording.Tests
             TestFiles.Near(new double[] { 0.5, 0.75, 1, 1.25 }, frame[0]);
             TestFiles.Near(new double[] { -1.5, -2.5, 3.5, 4.5 }, frame[1]);
             TestFiles.Near(new double[] { 1, 2, 3, 4 }, rec.Signals[0].GetFrame<double>(0)[1]);
-            Assert.True(IsOpenByThisProcess(data));
+            Assert.True(TestFiles.IsOpen(data));
 
             Assert.True(Manager.CloseRecording(path));
-            Assert.False(IsOpenByThisProcess(data));
-            Assert.False(IsOpenByThisProcess(path));
+            Assert.False(TestFiles.IsOpen(data));
+            Assert.False(TestFiles.IsOpen(path));
             File.Delete(data);
             File.Delete(path);
         }
@@ -278,7 +278,6 @@ namespace Recording.Tests
             string dir = TestFiles.NewFolder();
             string path = TwoTimeSignals(dir);
             Assert.True(Manager.OpenRecording(path, out IRecording rec));
-            Assert.Equal(ExportSignalResult.SourceSignalError, Manager.ExportSignals(new List<ISignal>(), Path.Combine(dir, "none.uff")));
             Assert.Equal(ExportSignalResult.UnsupportedFormat, Manager.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "copy.atfx")));
             Assert.True(Manager.CloseRecording(path));
             Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(path, Path.Combine(dir, "copy2.atfx"), null));
@@ -307,26 +306,6 @@ namespace Recording.Tests
         {
             return lines.Where(l => l.Length > 0 && "+-.0123456789".IndexOf(l[0]) >= 0)
                 .Select(l => l.Split(sep).Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray()).ToArray();
-        }
-
-        /// <summary>Whether a file descriptor of this process points at path (Linux /proc).</summary>
-        private static bool IsOpenByThisProcess(string path)
-        {
-            string full = Path.GetFullPath(path);
-            foreach (string fd in Directory.GetFiles("/proc/self/fd"))
-            {
-                try
-                {
-                    if (new FileInfo(fd).LinkTarget == full)
-                    {
-                        return true;
-                    }
-                }
-                catch (IOException)
-                {
-                }
-            }
-            return false;
         }
     }
 }

@@ -170,9 +170,10 @@ namespace Recording.Tests
             TestFiles.Near(power.Select(v => v / 10.0).ToArray(), y(DisplayFormat.Linear_Mag_EU2HZ), 1e-6);
             RecordingManager.Manager.CloseRecording(fftPath);
 
-            // A complex spectrum 3+4i, 1, 2i, -1-i, stored as real/imaginary pairs.
+            // A complex spectrum 3+4i, 1, 2i, -1-i, stored as real/imaginary pairs: 4 DT_COMPLEX rows.
             string thaPath = TestFiles.Atfx(dir, "tha", 0, 10, "Hz", false, new[] { Signal("h", "Acceleration", "g", new float[] { 3, 4, 1, 0, 0, 2, -1, -1 }, "THA") });
-            TestFiles.AtfxComplex(thaPath, "h", 4);
+            TestFiles.AtfxSet(thaPath, "NVHMeasurementQuantity", "h", "DataType", "DT_COMPLEX");
+            TestFiles.AtfxSet(thaPath, "NVHSubmatrix", null, "NumberOfRows", "4");
             ISignal tha = Open(thaPath).Signals[0];
             Assert.True(tha.IsComplexData);
             Func<DisplayFormat, double[]> z = df => tha.GetFrame(0, new SignalDataSetting { DisplayFormat = df })[1].Take(4).ToArray();
@@ -217,7 +218,7 @@ namespace Recording.Tests
             Assert.False(SensitivityController.ParseQuantityAndUnit("furlong/s²", "Acceleration", out dim, out factor, out offset));
 
             string path = TestFiles.Atfx(TestFiles.NewFolder(), "eu", 0, 0.5, "s", true, new[] { Signal("acc", "Acceleration", "g", new float[] { 1, 2, 3 }) });
-            TestFiles.AtfxUnitFactor(path, "g", 9.80665);
+            TestFiles.AtfxSet(path, "NVHUnit", "g", "Factor", "9.80665");
             ISignal sig = Open(path).Signals[0];
             try
             {
@@ -398,7 +399,7 @@ namespace Recording.Tests
             Assert.Empty(Utility.GetSignalProfileOrLimit(ch1, "_CI_testAlarmLimit"));
             RecordingManager.Manager.CloseRecording(path);
 
-            string uffPath = TestFiles.Write(TestFiles.NewFolder(), "plain.uff", TestFiles.Uff58("sig1", 17, 0, 0.001, new double[] { 1, 2, 3 }));
+            string uffPath = TestFiles.WriteBytes(TestFiles.NewFolder(), "plain.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
             IRecording uff = Open(uffPath);
             Assert.Empty(Utility.GetChannelTable(uff));
             Assert.Empty(Utility.GetMergeInfo(uff, out sources));

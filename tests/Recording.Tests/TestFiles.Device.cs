@@ -50,7 +50,7 @@ namespace Recording.Tests
             w.Write(0); w.Write(0); w.Write(0);
             // CHANNELTABLEHEADER
             w.Write(2); w.Write(1024); w.Write(DeviceFrameSize); w.Write(12); w.Write(512); w.Write(0); w.Write(1); w.Write(0);
-            // CHANNELTABLEELEMSPIDER (version 10 and later; 480-byte entries below)
+            // CHANNELTABLEELEMSPIDER: 480 bytes, 496 from version 10 on
             for (int ch = 0; ch < 2; ch++)
             {
                 w.Write(ch); w.Write(10); w.Write(1); w.Write(0f); w.Write(1f); w.Write(0f);

@@ -1,11 +1,10 @@
-using System.Globalization;
 using System.Xml;
 
 namespace Recording.Tests
 {
     /// <summary>
     /// Small edits of a hand-made ATFX (see TestFiles.Atfx) for the signal-helper tests: NVH
-    /// parameters of a signal, the factor of a unit, complex data.
+    /// parameters of a signal, children of an instance.
     /// </summary>
     internal static partial class TestFiles
     {
@@ -43,44 +42,15 @@ namespace Recording.Tests
             });
         }
 
-        /// <summary>Sets the factor of the unit called unitName.</summary>
-        public static void AtfxUnitFactor(string atfxPath, string unitName, double factor)
-        {
-            EditAtfx(atfxPath, (doc, inst, ns) =>
-            {
-                XmlNode unit = inst.SelectSingleNode("o:NVHUnit[o:Name='" + unitName + "']", ns);
-                unit.SelectSingleNode("o:Factor", ns).InnerText = factor.ToString("R", CultureInfo.InvariantCulture);
-            });
-        }
-
-        /// <summary>
-        /// Marks the signal called signalName as complex (DT_COMPLEX): its values, written as
-        /// real/imaginary pairs, then hold rows points, the row count of the submatrix.
-        /// </summary>
-        public static void AtfxComplex(string atfxPath, string signalName, int rows)
-        {
-            EditAtfx(atfxPath, (doc, inst, ns) =>
-            {
-                inst.SelectSingleNode("o:NVHMeasurementQuantity[o:Name='" + signalName + "']/o:DataType", ns).InnerText = "DT_COMPLEX";
-                inst.SelectSingleNode("o:NVHSubmatrix/o:NumberOfRows", ns).InnerText = rows.ToString();
-            });
-        }
-
         /// <summary>
         /// Sets children (name, text, name, text ...) of the instance of class element whose Name
-        /// is name (the first instance when name is null), adding the instance when there is none.
+        /// is name (the first instance when name is null).
         /// </summary>
         public static void AtfxSet(string atfxPath, string element, string name, params string[] children)
         {
             EditAtfx(atfxPath, (doc, inst, ns) =>
             {
                 XmlElement target = (XmlElement)inst.SelectSingleNode("o:" + element + (name == null ? "" : "[o:Name='" + name + "']"), ns);
-                if (target == null)
-                {
-                    target = doc.CreateElement(element, OdsNs);
-                    Child(doc, target, "Name", name);
-                    inst.AppendChild(target);
-                }
                 for (int i = 0; i < children.Length; i += 2)
                 {
                     XmlNode old = target.SelectSingleNode("o:" + children[i], ns);

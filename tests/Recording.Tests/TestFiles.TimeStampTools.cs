@@ -26,7 +26,7 @@ namespace Recording.Tests
                 new TsRecord(u.AddSeconds(4), 1003, 1, 1213456791, 312345680, 45002),
                 new TsRecord(u.AddSeconds(5), 1004, 1, 1213456792, 312345681, 45003));
             double[] y = Enumerable.Range(0, 160).Select(i => (double)i).ToArray();
-            return Write(dir, Path.GetFileNameWithoutExtension(tsPath) + ".uff", Uff58(signalName, 17, 0, 1.0 / 32, y));
+            return WriteBytes(dir, Path.GetFileNameWithoutExtension(tsPath) + ".uff", Uff58File(false, new Uff58Set { Name = signalName, Dx = 1.0 / 32, Y = y }));
         }
 
         /// <summary>Seconds after StampedStart of point i of StampedUff, interpolated between the stamps.</summary>

@@ -76,9 +76,7 @@ namespace Recording.Tests
                 // E13.5 six a row, E20.12 four a row; complex points take two fields; uneven
                 // points put an E13.5 x first (3, 2, 2 and 1 points a row).
                 int width = s.IsDouble ? 20 : 13;
-                int valuesPerRow = s.IsDouble ? 4 : 6;
-                if (s.Uneven)
-                    valuesPerRow = new[] { 3, 2, 4, 2 }[s.Ordinate == 2 ? 0 : s.Ordinate == 4 ? 1 : s.Ordinate == 5 ? 2 : 3];
+                int valuesPerRow = s.Uneven ? (s.IsDouble ? 2 : s.IsComplex ? 4 : 3) : s.IsDouble ? 4 : 6;
                 var data = new StringBuilder();
                 var row = new StringBuilder();
                 for (int i = 0; i < s.Y.Length; i++)
@@ -105,23 +103,20 @@ namespace Recording.Tests
             return path;
         }
 
-        /// <summary>Open handles of this process on the file (Linux: links in /proc/self/fd).</summary>
-        public static int OpenHandles(string path)
-        {
-            string full = Path.GetFullPath(path);
-            if (!Directory.Exists("/proc/self/fd"))
-                return 0;
-            return new DirectoryInfo("/proc/self/fd").GetFileSystemInfos().Count(f =>
-            {
-                try { return f.LinkTarget == full; }
-                catch (IOException) { return false; }
-            });
-        }
-
         /// <summary>The x values a dataset's start and step give.</summary>
         public static double[] XOf(Uff58Set s)
         {
             return Enumerable.Range(0, s.Points).Select(i => s.XMin + s.Dx * i).ToArray();
+        }
+
+        private static void Line(StringBuilder sb, string text)
+        {
+            sb.Append(text).Append("\r\n");
+        }
+
+        private static string E(double v)
+        {
+            return v.ToString("0.00000E+00", CultureInfo.InvariantCulture);
         }
     }
 }

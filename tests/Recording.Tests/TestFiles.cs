@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 // The library keeps process-wide state (the recording cache, the selected units, the resource
@@ -20,40 +21,6 @@ namespace Recording.Tests
             return dir;
         }
 
-        /// <summary>
-        /// One UFF 58 dataset, ASCII, real single, even spacing; every line ends in CRLF.
-        /// dataType 17 = time, 18 = frequency.
-        /// </summary>
-        public static string Uff58(string name, int dataType, double xmin, double dx, double[] y, string xLabel = "Time", string xUnit = "s", string yLabel = "Acceleration", string yUnit = "g")
-        {
-            var sb = new StringBuilder();
-            Line(sb, "    -1");
-            Line(sb, "    58");
-            Line(sb, name);
-            Line(sb, "UFF ASCII Format");
-            Line(sb, "05-Mar-24 13:07:09");
-            Line(sb, "test note");
-            Line(sb, "tester");
-            Line(sb, "    1         0    0         0 NONE               1   0 NONE               1   0");
-            Line(sb, string.Format("{0,10}{1,10}{2,10}{3,13}{4,13}{5,13}", 2, y.Length, 1, E(xmin), E(dx), E(0)));
-            Line(sb, string.Format("{0,10}{1,5}{2,5}{3,5} {4,-20} {5,-20}", dataType, 0, 0, 0, xLabel, xUnit));
-            Line(sb, string.Format("{0,10}{1,5}{2,5}{3,5} {4,-20} {5,-20}", 1, 0, 0, 0, yLabel, yUnit));
-            Line(sb, string.Format("{0,10}{1,5}{2,5}{3,5} {4,-20} {5,-20}", 0, 0, 0, 0, "NONE", "NONE"));
-            Line(sb, string.Format("{0,10}{1,5}{2,5}{3,5} {4,-20} {5,-20}", 0, 0, 0, 0, "NONE", "NONE"));
-            var row = new StringBuilder();
-            for (int i = 0; i < y.Length; i++)
-            {
-                row.Append(E(y[i]).PadLeft(13));
-                if (i % 6 == 5 || i == y.Length - 1)
-                {
-                    Line(sb, row.ToString());
-                    row.Clear();
-                }
-            }
-            Line(sb, "    -1");
-            return sb.ToString();
-        }
-
         public static string Write(string dir, string fileName, string text)
         {
             string path = Path.Combine(dir, fileName);
@@ -68,14 +35,15 @@ namespace Recording.Tests
                 Xunit.Assert.True(Math.Abs(expected[i] - actual[i]) <= tolerance, "at " + i + ": expected " + expected[i] + ", got " + actual[i]);
         }
 
-        private static void Line(StringBuilder sb, string text)
+        /// <summary>Whether a file descriptor of this process points at path (Linux /proc).</summary>
+        public static bool IsOpen(string path)
         {
-            sb.Append(text).Append("\r\n");
-        }
-
-        private static string E(double v)
-        {
-            return v.ToString("0.00000E+00", System.Globalization.CultureInfo.InvariantCulture);
+            string full = Path.GetFullPath(path);
+            return new DirectoryInfo("/proc/self/fd").GetFileSystemInfos().Any(f =>
+            {
+                try { return f.LinkTarget == full; }
+                catch (IOException) { return false; }
+            });
         }
     }
 }

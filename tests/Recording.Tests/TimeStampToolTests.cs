@@ -165,7 +165,7 @@ namespace Recording.Tests
             string dir = TestFiles.NewFolder();
             double[] y1 = Enumerable.Range(0, 10).Select(i => (double)i).ToArray();
             double[] y2 = Enumerable.Range(0, 10).Select(i => 100.0 + i).ToArray();
-            string uff = TestFiles.Write(dir, "two.uff", TestFiles.Uff58("s1", 17, 0, 0.5, y1) + TestFiles.Uff58("s2", 17, 0, 0.5, y2));
+            string uff = TestFiles.WriteBytes(dir, "two.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Name = "s1", Y = y1 }, new TestFiles.Uff58Set { Name = "s2", Y = y2 }));
             Assert.True(RecordingManager.Manager.OpenRecording(uff, out IRecording rec));
             var exporter = new TimeSegmentExporter(rec.Signals[0]);
             Assert.True(exporter.AddExportCandidate(rec.Signals[1]));
@@ -192,7 +192,7 @@ namespace Recording.Tests
         public void TimeSegmentExporter_RangePastTheEnd_CutsOrRefuses()
         {
             string dir = TestFiles.NewFolder();
-            string uff = TestFiles.Write(dir, "end.uff", TestFiles.Uff58("e1", 17, 0, 0.5, Enumerable.Range(0, 10).Select(i => (double)i).ToArray()));
+            string uff = TestFiles.WriteBytes(dir, "end.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Name = "e1", Y = Enumerable.Range(0, 10).Select(i => (double)i).ToArray() }));
             Assert.True(RecordingManager.Manager.OpenRecording(uff, out IRecording rec));
             var exporter = new TimeSegmentExporter(rec.Signals[0]);
             string path = Path.Combine(dir, "out.txt");
@@ -215,7 +215,7 @@ namespace Recording.Tests
         {
             string dir = TestFiles.NewFolder();
             // No .ts beside the recording.
-            string bare = TestFiles.Write(dir, "bare.uff", TestFiles.Uff58("bare", 17, 0, 1.0 / 32, new double[] { 1, 2, 3, 4 }));
+            string bare = TestFiles.WriteBytes(dir, "bare.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Name = "bare", Dx = 1.0 / 32, Y = new double[] { 1, 2, 3, 4 } }));
             Assert.True(RecordingManager.Manager.OpenRecording(bare, out IRecording rec));
             ISignal sig = rec.Signals[0];
             Assert.False(TimeStampReader.HaveValidNanoSeconds(sig));
@@ -227,7 +227,7 @@ namespace Recording.Tests
             // A .ts whose only stamp after the reference record has status 0 (no fix).
             DateTime u = TestFiles.StampedStart.ToUniversalTime();
             string ts = TestFiles.Ts(dir, TsLayout.Gps13508, 32f, new TsRecord(u, 1000), new TsRecord(u.AddSeconds(1), 1001, 0), new TsRecord(u.AddSeconds(2), 1002));
-            string uff = TestFiles.Write(dir, Path.GetFileNameWithoutExtension(ts) + ".uff", TestFiles.Uff58("one", 17, 0, 1.0 / 32, new double[] { 1, 2, 3, 4 }));
+            string uff = TestFiles.WriteBytes(dir, Path.GetFileNameWithoutExtension(ts) + ".uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Name = "one", Dx = 1.0 / 32, Y = new double[] { 1, 2, 3, 4 } }));
             Assert.True(RecordingManager.Manager.OpenRecording(uff, out IRecording one));
             Assert.False(TimeStampReader.HaveValidNanoSeconds(one.Signals[0]));
             CloseAll(bare, uff, ts);

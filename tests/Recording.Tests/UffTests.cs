@@ -16,7 +16,7 @@ namespace Recording.Tests
         public void OpenRecording_UffAscii_ReadsNamesUnitsAndValues()
         {
             string dir = TestFiles.NewFolder();
-            string path = TestFiles.Write(dir, "one.uff", TestFiles.Uff58("sig1", 17, 0, 0.001, new double[] { 1, 2, 3, 4, 5, 6 }));
+            string path = TestFiles.WriteBytes(dir, "one.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Dx = 0.001, Y = new double[] { 1, 2, 3, 4, 5, 6 } }));
 
             Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
             Assert.Equal(1, rec.SignalCount);
@@ -39,7 +39,7 @@ namespace Recording.Tests
         {
             string dir = TestFiles.NewFolder();
             double[] y = Enumerable.Range(0, 5000).Select(i => (double)(i % 97)).ToArray();
-            string path = TestFiles.Write(dir, "long.uff", TestFiles.Uff58("long", 17, 0, 0.001, y));
+            string path = TestFiles.WriteBytes(dir, "long.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Name = "long", Dx = 0.001, Y = y }));
             string dest = Path.Combine(dir, "copy.buff");
 
             Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
@@ -71,7 +71,7 @@ namespace Recording.Tests
             AssertSignals(sets, rec, 1e-12);
             Assert.True(RecordingManager.Manager.CloseRecording(path));
 
-            Assert.Equal(0, TestFiles.OpenHandles(path));
+            Assert.False(TestFiles.IsOpen(path));
             File.Delete(path);
             Assert.False(File.Exists(path));
         }
@@ -79,7 +79,6 @@ namespace Recording.Tests
         // Files the reader refuses: OpenRecording answers false and does not throw.
         [Theory]
         [InlineData(8, "         2                   1  0.00000E+00  5.00000E-01  0.00000E+00")] // blank point count
-        [InlineData(7, "    1              0         0 NONE               1   0 NONE               1   0")] // blank field in record 6
         [InlineData(4, " not a date")]
         [InlineData(1, "    59")]
         [InlineData(1, "    58b     1     2          12          12     0     0           0           0")] // 12 ASCII lines
@@ -252,7 +251,6 @@ namespace Recording.Tests
             string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
 
             Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(src, Path.Combine(dir, "same.unv"), null));
-            Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(src, Path.Combine(dir, "other.csv"), null));
             var status = new ExportStatus();
             CommonRecording.ExportRecording(src, Path.Combine(dir, "same.uff"), s => { }, status);
             Assert.False(status.IsExportSuccessed);

@@ -53,6 +53,9 @@ namespace EDM.Recording
                 bool IsForDisplay = signal.Properties.IsForDisplay;
                 signal.Properties.IsForDisplay = false;
                 FrequencyDomainSignalProperties properties = signal.Properties as FrequencyDomainSignalProperties;
+                // Only ODS signals can be multi-frame or portion exports; other signals are neither.
+                bool isMoreFrame = (signal as ODSSignal)?.IsMoreFrame == true;
+                bool isPortionExport = (signal as ODSSignal)?.IsPortionExport == true;
 
                 long lastWritten = 0;
                 // A signal with no recording is treated as a single frame.
@@ -72,7 +75,7 @@ namespace EDM.Recording
                 // A single-frame time signal goes to one file. Its header is written once and
                 // every frame is appended to one stream. Frequency and multi-frame signals instead
                 // get a fresh header and stream for each frame further down.
-                if (signal.Type == SignalType.Time && (signal as ODSSignal)?.IsMoreFrame != true)
+                if (signal.Type == SignalType.Time && !isMoreFrame)
                 {
                     uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName) == bUNVExtName);
                     // The file is opened in Append mode so the data lands after the header that
@@ -99,7 +102,7 @@ namespace EDM.Recording
                     // In a portion export, frames outside the inclusive range from
                     // PortionExportStartFrame to PortionExportEndFrame are skipped without being
                     // written.
-                    if ((signal as ODSSignal)?.IsPortionExport == true && ((int)i < (signal as ODSSignal).PortionExportStartFrame || (int)i > (signal as ODSSignal).PortionExportEndFrame))
+                    if (isPortionExport && ((int)i < (signal as ODSSignal).PortionExportStartFrame || (int)i > (signal as ODSSignal).PortionExportEndFrame))
                         continue;
 
                     double[][] xYValues = null;
@@ -196,7 +199,7 @@ namespace EDM.Recording
                             xYValues[1][j] *= coef;
                     }
 
-                    if (signal.Type == SignalType.Frequency || (signal as ODSSignal)?.IsMoreFrame == true)
+                    if (signal.Type == SignalType.Frequency || isMoreFrame)
                     {
                         string tempSignalName = uffRec.RecordingProperty.RecordingPath;
                         if (signal.Name != Path.GetFileNameWithoutExtension(tempSignalName))
@@ -216,7 +219,7 @@ namespace EDM.Recording
                         // example, signal "S" at i = 2 becomes "S-3". Field 3 of header record 7
                         // gets the frame's first x value as a float right-aligned in 13
                         // characters.
-                        if ((signal as ODSSignal)?.IsMoreFrame == true && !(signal as ODSSignal).IsPortionExport)
+                        if (isMoreFrame && !isPortionExport)
                         {
                             uffRec.CurrentHeader[1].SetFieldValue(new object[] { (string.Format("{0}-{1}", signal.Name, i + 1)) });
                             uffRec.CurrentHeader[7].Fields[3].DataString = string.Format("{0,13}",(float) oldFrequency);
@@ -230,7 +233,7 @@ namespace EDM.Recording
                         this.fileStream = new FileStream(signalFileName, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.Read);
                         streamWriter = new System.IO.StreamWriter(this.fileStream);
                     }
-                    if ((signal as ODSSignal)?.IsPortionExport == true) xYValues = (signal as ODSSignal).GetPortionFrameExportData(xYValues,(int) i, false);
+                    if (isPortionExport) xYValues = (signal as ODSSignal).GetPortionFrameExportData(xYValues,(int) i, false);
                     // For octave results that are not traces, the last two points are dropped and
                     // only the real bands are written. For example, 33 values give 31 written. At
                     // least two points are needed here.
@@ -256,7 +259,7 @@ namespace EDM.Recording
 
                     // Each per-frame block is ended with the "    -1" line and its writer is
                     // closed, so the next frame starts with a new header and stream.
-                    if (signal.Type == SignalType.Frequency || (signal as ODSSignal)?.IsMoreFrame == true)
+                    if (signal.Type == SignalType.Frequency || isMoreFrame)
                     {
                         if (uffRec.CurrentHeader.IsBinary)
                         {
@@ -299,7 +302,7 @@ namespace EDM.Recording
                 }
                 // A single-file time export writes its closing "    -1" line once, after all
                 // frames.
-                if (signal.Type == SignalType.Time && (signal as ODSSignal)?.IsMoreFrame != true)
+                if (signal.Type == SignalType.Time && !isMoreFrame)
                 {
                     if (uffRec.CurrentHeader.IsBinary)
                     {
@@ -837,6 +840,16 @@ namespace EDM.Recording
             return true;
         }
 
+        /// <summary>
+        /// Writes an ordinate field as float for single data; double data stays double, as the
+        /// header's data type and byte count say.
+        /// </summary>
+        static void WriteValue(BinaryWriter bw, string field, bool isSingle)
+        {
+            if (isSingle) bw.Write(float.Parse(field, CultureInfo.InvariantCulture));
+            else bw.Write(double.Parse(field, CultureInfo.InvariantCulture));
+        }
+
         void Write_AtoB_EvenReal(int pointsPerRow, long pointsCount, BinaryWriter bw, BinaryReader br, bool isSingle)
         {
             int copyBytes = 0;
@@ -850,9 +863,7 @@ namespace EDM.Recording
                 // spaces of these fields.
                 tempChars = br.ReadChars(copyBytes);
                 string sValue = new string(tempChars);
-                // Double data stays double, as the header's data type and byte count say.
-                if (isSingle) bw.Write(float.Parse(sValue, CultureInfo.InvariantCulture));
-                else bw.Write(double.Parse(sValue, CultureInfo.InvariantCulture));
+                WriteValue(bw, sValue, isSingle);
                 // After each full row the two line-break bytes are skipped so the next read starts
                 // on a field.
                 if ((i + 1) % pointsPerRow == 0)
@@ -875,18 +886,8 @@ namespace EDM.Recording
                 // of the field.
                 string sFirst = new string(tempChars, 0, copyBytes / 2);
                 string sSecond = new string(tempChars, copyBytes / 2, copyBytes / 2);
-                double fFirst = double.Parse(sFirst, CultureInfo.InvariantCulture);
-                double fSecond = double.Parse(sSecond, CultureInfo.InvariantCulture);
-                if (isSingle)
-                {
-                    bw.Write((float)fFirst);
-                    bw.Write((float)fSecond);
-                }
-                else
-                {
-                    bw.Write(fFirst);
-                    bw.Write(fSecond);
-                }
+                WriteValue(bw, sFirst, isSingle);
+                WriteValue(bw, sSecond, isSingle);
                 if ((i + 1) % pointsPerRow == 0)
                     br.BaseStream.Seek(2, SeekOrigin.Current);
             }
@@ -909,10 +910,9 @@ namespace EDM.Recording
                 string sFirst = new string(tempChars, 0, byte1);
                 string sSecond = new string(tempChars, byte1, byte2);
                 float fFirst = float.Parse(sFirst, CultureInfo.InvariantCulture);
-                double fSecond = double.Parse(sSecond, CultureInfo.InvariantCulture);
 
                 bw.Write(fFirst);
-                if (isSingle) bw.Write((float)fSecond); else bw.Write(fSecond);
+                WriteValue(bw, sSecond, isSingle);
                 if ((i + 1) % pointsPerRow == 0)
                     br.BaseStream.Seek(2, SeekOrigin.Current);
             }
@@ -937,19 +937,9 @@ namespace EDM.Recording
                 string sSecond = new string(tempChars, byte1, byte2 / 2);
                 string sThird = new string(tempChars, (byte1 + byte2 / 2), byte2 / 2);
                 float fFirst = float.Parse(sFirst, CultureInfo.InvariantCulture);
-                double fSecond = double.Parse(sSecond, CultureInfo.InvariantCulture);
-                double fThird = double.Parse(sThird, CultureInfo.InvariantCulture);
                 bw.Write(fFirst);
-                if (isSingle)
-                {
-                    bw.Write((float)fSecond);
-                    bw.Write((float)fThird);
-                }
-                else
-                {
-                    bw.Write(fSecond);
-                    bw.Write(fThird);
-                }
+                WriteValue(bw, sSecond, isSingle);
+                WriteValue(bw, sThird, isSingle);
                 if ((i + 1) % pointsPerRow == 0)
                     br.BaseStream.Seek(2, SeekOrigin.Current);
             }
