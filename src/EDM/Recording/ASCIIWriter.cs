@@ -1794,7 +1794,7 @@ namespace EDM.Recording
                     sAction(expStatus);
                     string nameNoExt = System.IO.Path.GetFileNameWithoutExtension(expStatus.CurrentExportDestFileName);
                     string curDir = System.IO.Path.GetDirectoryName(expStatus.CurrentExportDestFileName);
-                    string tempSaveName_copy = string.Format("{0}\\{1}_{2}.{3}",curDir, nameNoExt, expStatus.curFileIndex, IsCSV?"csv":"txt");
+                    string tempSaveName_copy = Path.Combine(curDir, string.Format("{0}_{1}.{2}", nameNoExt, expStatus.curFileIndex, IsCSV?"csv":"txt"));
                     if (File.Exists(tempSaveName_copy))
                     {
                         File.Delete(tempSaveName_copy);
