@@ -156,6 +156,8 @@ namespace Recording.Tests
                 Assert.Equal(s.XMin, Num(value("X Axis Start Value:")), 9);
                 Assert.Equal(s.Dx, Num(value("X Axis Step:")), 9);
                 Assert.Equal(s.YUnit, value("Y Axis Unit:"));
+                if (s.DataType == 18)
+                    Assert.Equal(0, Num(value("Energy Factor:")));
                 string[][] rows = lines.SkipWhile(l => !l.StartsWith("X:")).Skip(1).Select(l => l.Split(sep)).ToArray();
                 TestFiles.Near(TestFiles.XOf(s), rows.Select(r => Num(r[0])).ToArray(), 1e-9);
                 TestFiles.Near(s.Y, rows.Select(r => Num(r[1])).ToArray(), 1e-9);

@@ -343,9 +343,7 @@ namespace EDM.Recording
                 foreach (string signalName in ASCIIRec.ExportInputChannelSensitivities.Keys)
                 {
                     channelSensitivityLine = string.Format(sensitivityTag, signalName);
-                    // The format string contains no "{0}" token, so the sensitivity value is not
-                    // inserted into it.
-                    string channelSensitivitys = string.Format("ExportCultureInfo {0}", ASCIIRec.ExportInputChannelSensitivities[signalName]);
+                    string channelSensitivitys = string.Format(ExportCultureInfo, "{0}", ASCIIRec.ExportInputChannelSensitivities[signalName]);
                     streamWriter.Write(channelSensitivityLine + Separator + channelSensitivitys + "\r\n");
                 }
             }
@@ -397,10 +395,8 @@ namespace EDM.Recording
                 {
                     streamWriter.Write("Window Correction Mode:" + Separator + tempProp.windowCorrectionMode.ToString() + "\r\n");
                 }
-				// The value is formatted with this custom numeric format string, not with a
-				// culture.
-				if (tempTemplate.isEnergyFactor) streamWriter.Write("Energy Factor:" + Separator + tempProp.energyFactor.ToString("ExportCultureInfo {0} {1}") + "\r\n");
-				if (tempTemplate.isAmplitudeFactor) streamWriter.Write("Amplitude Factor:" + Separator + tempProp.amplitudeFactor.ToString("ExportCultureInfo {0} {1}") + "\r\n");
+				if (tempTemplate.isEnergyFactor) streamWriter.Write("Energy Factor:" + Separator + tempProp.energyFactor.ToString(ExportCultureInfo) + "\r\n");
+				if (tempTemplate.isAmplitudeFactor) streamWriter.Write("Amplitude Factor:" + Separator + tempProp.amplitudeFactor.ToString(ExportCultureInfo) + "\r\n");
             }
             // These header lines are optional extras. Any failure, including in GetParameter or
             // GetFrame, is swallowed so the rest of the export continues.
