@@ -197,13 +197,19 @@ namespace Recording.Tests
             Assert.True(Manager.OpenRecording(path, out IRecording rec));
 
             Assert.Equal(ExportSignalResult.Successfully, Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
+            bool text = ext == ".txt" || ext == ".csv";
+            if (text)
+                Assert.Equal(ExportSignalResult.Successfully, Manager.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "volt" + ext)));
             Assert.True(Manager.CloseRecording(path));
 
-            if (ext == ".txt" || ext == ".csv")
+            if (text)
             {
                 // one file per signal, named after it
                 AssertTextExport(Path.Combine(dir, "export_volt" + ext), ext, "V", new double[] { 0.5, 0.75, 1, 1.25 }, new double[] { -1.5, -2.5, 3.5, 4.5 });
                 AssertTextExport(Path.Combine(dir, "export_accel" + ext), ext, "m/s^2", new double[] { 0.5, 0.75, 1, 1.25 }, new double[] { 1, 2, 3, 4 });
+                // a destination named after a signal is that signal's file; the others add their names
+                AssertTextExport(Path.Combine(dir, "volt_accel" + ext), ext, "m/s^2", new double[] { 0.5, 0.75, 1, 1.25 }, new double[] { 1, 2, 3, 4 });
+                AssertTextExport(Path.Combine(dir, "volt" + ext), ext, "V", new double[] { 0.5, 0.75, 1, 1.25 }, new double[] { -1.5, -2.5, 3.5, 4.5 });
                 return;
             }
             Assert.True(Manager.OpenRecording(dest, out IRecording back));
@@ -242,6 +248,22 @@ namespace Recording.Tests
             Assert.Equal("volt", sig.Name);
             TestFiles.Near(new double[] { -1.5, -2.5, 3.5, 4.5 }, sig.GetFrame<double>(0)[1], 1e-6);
             Assert.True(Manager.CloseRecording(dest));
+        }
+
+        [Fact]
+        public void SignalExport_UffSignalToAtfx_OpensWithItsValues()
+        {
+            string dir = TestFiles.NewFolder();
+            string uff = TestFiles.WriteBytes(dir, "plain.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
+            string atfx = Path.Combine(dir, "signal.atfx");
+            Assert.True(Manager.OpenRecording(uff, out IRecording rec));
+            Assert.True(((CommonSignal)rec.Signals[0]).Export(RecordingType.ATFX, atfx, s => { }, new ExportStatus()));
+            Assert.True(Manager.CloseRecording(uff));
+
+            Assert.True(Manager.OpenRecording(atfx, out IRecording back));
+            Assert.Equal("sig1", Assert.Single(back.Signals).Name);
+            TestFiles.Near(new double[] { 1, 2, 3 }, back.Signals[0].GetFrame<double>(0)[1]);
+            Assert.True(Manager.CloseRecording(atfx));
         }
 
         [Fact]

@@ -84,6 +84,15 @@ namespace Recording.Tests
             RecordingManager.Manager.CloseRecording(path);
             File.Delete(moved);
 
+            // Frames of 256 values make buckets of four frames; the last bucket has the two left.
+            var framed = new float[8202 * 256];
+            y.CopyTo(framed, 0);
+            framed[framed.Length - 2] = 50;
+            string framedPath = TestFiles.Atfx(TestFiles.NewFolder(), name + "f", 0, 0.001, "s", true, new[] { Signal("acc", "Acceleration", "g", framed) }, 8202);
+            Assert.Contains(50.0, ((CommonSignal)Open(framedPath).Signals[0]).GlobalDataExtractor.GetExtractResult(512)[1]);
+            RecordingManager.Manager.CloseRecording(framedPath);
+            File.Delete(Path.Combine(cacheDir, name + "f.atfx" + new FileInfo(framedPath).Length + "__0.dat"));
+
             // A short signal has nothing to reduce.
             string shortPath = TestFiles.Atfx(TestFiles.NewFolder(), "short", 0, 0.001, "s", true, new[] { Signal("acc", "Acceleration", "g", new float[] { 1, 2, 3 }) });
             var shortSig = (CommonSignal)Open(shortPath).Signals[0];
@@ -109,6 +118,15 @@ namespace Recording.Tests
                 frames[f] = new MinMaxDataPair();
                 frames[f].GenerateMinMaxPair(f, 1024, 0.001f, y.Skip(f * 1024).Take(1024).ToArray());
             }
+            // A longer frame gives a pair per 1024 values, indexed from the frame start.
+            var wide = new MinMaxDataPair();
+            wide.GenerateMinMaxPair(1, 2048, 0.001f, Enumerable.Range(0, 2048).Select(i => (float)(i % 1024)).ToArray());
+            Assert.Equal(new long[] { 2048, 3072, 3071, 4095 }, wide.minDataList.Concat(wide.maxDataList).Select(d => d.Index));
+            // Frames missing at the end of a bucket repeat the last pair, not zeros.
+            var last = new MinMaxDataPair();
+            last.GenerateMinMaxPair(0, 4, 1f, new float[] { 5, 8, 6, 7 });
+            Assert.True(MinMaxExtractor.GetBufferByFrame(new Dictionary<long, MinMaxDataPair> { [0] = last }, 0, 3, out double[][] tail));
+            Assert.Equal(new double[] { 5, 8 }, tail[1]);
             string guid = Guid.NewGuid().ToString("N");
             MinMaxExtractor.SaveMinMaxDataInSeperateFile(frames, guid, 0, 1024, y[0], y[y.Length - 1], (y.Length - 1) * 0.001);
             string saved = Path.Combine(Utility.AppDataPath, "MinMaxDatas", guid, "0.dat");
@@ -186,6 +204,16 @@ namespace Recording.Tests
             TestFiles.Near(new double[] { 5, 53.130102, 1, 0, 2, 90, Math.Sqrt(2), -135 }, tha.GetFrame(0, new SignalDataSetting { DisplayFormat = magPhase })[1], 1e-6);
             TestFiles.Near(new double[] { 3, 4, 1, 0, 0, 2, -1, -1 }, tha.GetFrame(0, new SignalDataSetting { DisplayFormat = DisplayFormat.RealImaginary })[1]);
             RecordingManager.Manager.CloseRecording(thaPath);
+
+            // A 1/3 octave spectrum in loudness: sones double every 10 phons from 40 up, (P / 40) ^ 2.86 - 0.005 below.
+            string octPath = TestFiles.Atfx(dir, "oct", 1000, Math.Pow(10, 0.1), "Hz", false, new[] { Signal("cpb", "Sound Pressure", "Pa", new float[] { 1e-6f, 1e-2f, 1 }, "CPB") });
+            File.WriteAllText(octPath, File.ReadAllText(octPath).Replace("1.2.0.2", "1.2.0.1")); // older files generate the band axis
+            TestFiles.AtfxParameters(octPath, "cpb", "octave type", "3");
+            ISignal oct = Open(octPath).Signals[0];
+            Func<DisplayFormatY, double[]> loud = f => oct.GetFrame(0, new SignalDataSetting { DisplayFormat = new DisplayFormatController(DisplayFormatX.Linear, f, _SpectrumScalingType.RMS).DispFormat })[1].Take(3).ToArray();
+            double[] phons = loud(DisplayFormatY.Phons);
+            TestFiles.Near(phons.Select(p => p >= 40 ? Math.Pow(2, (p - 40) / 10) : Math.Pow(p / 40, 2.86) - 0.005).ToArray(), loud(DisplayFormatY.Sones), 1e-9);
+            RecordingManager.Manager.CloseRecording(octPath);
 
             // An empty spectrum has no frame to show in any format.
             string emptyPath = TestFiles.Atfx(dir, "empty", 0, 10, "Hz", false, new[] { Signal("aps", "Acceleration", "g", new float[0], "FFT") });

@@ -87,8 +87,23 @@ namespace Recording.Tests
             Assert.Equal(80ul, TimeStampReader.FindPointIndex(sig, At(3.01), ref timeDiff));
             Assert.Equal(0.01, timeDiff, 9);
             Assert.Equal(150ul, TimeStampReader.FindPointIndex(sig, At(TestFiles.StampedSeconds(150)), ref timeDiff));
+            // Past the end: the last point (159, at 5.96875 s) and the time after it.
+            Assert.Equal(159ul, TimeStampReader.FindPointIndex(sig, At(6), ref timeDiff));
+            Assert.Equal(0.03125, timeDiff, 9);
+            decimal indexOffset = 0, rate = 0, diff = 0;
+            Assert.Equal(159ul, TimeStampReader.FindPointIndex(sig, At(6), ref indexOffset, ref rate, ref diff));
             // The end: the last stamp (point 128, 5 s) plus the 32 points after it at the last spacing.
             Assert.Equal(At(6), TimeStampReader.FindEndTime(sig));
+            // With only the first stamp (point 32, 1 s) inside the 160 points, the 128 points after
+            // it follow the spacing of the next interval (288 points in 18 s).
+            string lateDir = TestFiles.NewFolder();
+            DateTime u = TestFiles.StampedStart.ToUniversalTime();
+            string lateTs = TestFiles.Ts(lateDir, TsLayout.Gps13508, 32f, new TsRecord(u, 1000), new TsRecord(u.AddSeconds(1), 1001), new TsRecord(u.AddSeconds(19), 1010), new TsRecord(u.AddSeconds(20), 1011));
+            string lateUff = TestFiles.WriteBytes(lateDir, Path.GetFileNameWithoutExtension(lateTs) + ".uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Name = "late", Dx = 1.0 / 32, Y = new double[160] }));
+            Assert.True(RecordingManager.Manager.OpenRecording(lateUff, out IRecording late));
+            Assert.Equal(At(9), TimeStampReader.RealTime(late.Signals[0], 160));
+            Assert.Equal(At(9), TimeStampReader.FindEndTime(late.Signals[0]));
+            CloseAll(lateUff, lateTs);
 
             Assert.Equal(ExpectedNs(94, 98), TimeStampReader.GetNanoXDataUseTimeStamp(sig, 94ul, 98ul));
             double[][] frame = TimeStampReader.GetFrameDataUseTimeStamp(sig, 0, sig.DisplayFormat, ZAxisQuantity.NotUsed);
@@ -185,7 +200,18 @@ namespace Recording.Tests
             Assert.Equal(new[] { "0.00000\t0.000000000000E+000\t0.00000\t1.000000000000E+002\t",
                 "0.50000\t1.000000000000E+000\t0.50000\t1.010000000000E+002\t",
                 "1.00000\t2.000000000000E+000\t1.00000\t1.020000000000E+002\t" }, lines.Skip(15));
-            CloseAll(uff);
+
+            // An ATFX signal gives no frame before the first or after the last to add rows.
+            string atfx = TestFiles.Atfx(dir, "seg", 0, 0.5, "s", true, new[] { new TestFiles.AtfxSignal { Name = "a1", Quantity = "Acceleration", Unit = "g", UnitExponents = new[] { 1, 0, -2 }, Values = y1.Select(v => (float)v).ToArray() } });
+            Assert.True(RecordingManager.Manager.OpenRecording(atfx, out IRecording arec));
+            var aex = new TimeSegmentExporter(arec.Signals[0]);
+            Assert.True(aex.ExportSegment(one, 0, 1.0));
+            Assert.Equal(new[] { "0.00000", "0.50000", "1.00000" }, File.ReadAllLines(one).Skip(1).Select(l => l.Split('\t')[0]));
+            Assert.True(aex.ExportSegment(one, 1.0, 2.6));
+            Assert.Equal(new[] { "1.00000", "1.50000", "2.00000", "2.50000" }, File.ReadAllLines(one).Skip(1).Select(l => l.Split('\t')[0]));
+            Assert.True(aex.ExportSegments(several, 1.0, 2.6));
+            Assert.Equal(new[] { "1.00000", "1.50000", "2.00000", "2.50000" }, File.ReadAllLines(several).Skip(15).Select(l => l.Split('\t')[0]));
+            CloseAll(uff, atfx);
         }
 
         [Fact]

@@ -69,6 +69,7 @@ namespace Recording.Tests
 
             Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
             AssertSignals(sets, rec, 1e-12);
+            TestFiles.Near(sets[1].Y, rec.Signals[1].GetFrame(0, 0)[1], 1e-12);
             Assert.True(RecordingManager.Manager.CloseRecording(path));
 
             Assert.False(TestFiles.IsOpen(path));
@@ -129,6 +130,9 @@ namespace Recording.Tests
             Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
             AssertSignals(sets, back, 1e-6);
             Assert.True(RecordingManager.Manager.CloseRecording(dest));
+            // Record 6: no response or reference direction (0), as in the source.
+            string rec6 = File.ReadLines(dest).ElementAt(7);
+            Assert.Equal("0 0", rec6.Substring(51, 4).Trim() + " " + rec6.Substring(76, 4).Trim());
         }
 
         // TXT/CSV: one file per signal (dest_<signal name>.ext) with the ASCIIWriter header lines
@@ -162,6 +166,16 @@ namespace Recording.Tests
                 TestFiles.Near(TestFiles.XOf(s), rows.Select(r => Num(r[0])).ToArray(), 1e-9);
                 TestFiles.Near(s.Y, rows.Select(r => Num(r[1])).ToArray(), 1e-9);
             }
+
+            // A spectrum of two frames written frame after frame, not as one sheet: each frame
+            // starts on its own "Z index" line.
+            string spec = TestFiles.Atfx(dir, "spec", 0, 2.5, "Hz", false, new[] { new TestFiles.AtfxSignal { Name = "spec", Quantity = "Voltage", Unit = "V", UnitExponents = new[] { 2, 1, -3 }, Values = new float[] { 1, 2, 3, 4 } } }, 2);
+            Assert.True(RecordingManager.Manager.OpenRecording(spec, out IRecording specRec));
+            RecordingManager.Manager.SignalExportTemplate.isMultiFramesLayoutAsSheet = false;
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(specRec.Signals), Path.Combine(dir, "spec." + ext)));
+            RecordingManager.Manager.SignalExportTemplate.isMultiFramesLayoutAsSheet = true;
+            RecordingManager.Manager.CloseRecording(spec);
+            Assert.Contains(sep + "Z index = 1" + sep, File.ReadAllLines(Path.Combine(dir, "spec." + ext)));
         }
 
         [Fact]
@@ -211,7 +225,10 @@ namespace Recording.Tests
             Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(src, dest, null));
 
             if (srcBinary)
+            {
                 Assert.Equal(2 * sets.Length, File.ReadAllLines(dest).Count(l => l == "    -1"));
+                Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(dest, Path.Combine(dir, "back." + srcExt), null));
+            }
             Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
             AssertSignals(sets, back, 1e-12);
             Assert.True(RecordingManager.Manager.CloseRecording(dest));

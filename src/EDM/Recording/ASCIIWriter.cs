@@ -1218,7 +1218,7 @@ namespace EDM.Recording
                 //write linehead and zData and so on
                 if (m_asciiSigProps.signalType == SignalType.Frequency && count > 1)
                 {
-                    append += string.Format(CultureInfo.InvariantCulture, "{0}Z index = {1:D}{2}", Separator, index, Separator);
+                    append = string.Format(CultureInfo.InvariantCulture, "{0}Z index = {1:D}{2}", Separator, index, Separator);
                     streamWriter.Write(append + "\r\n");
                     append = null;
                     if (m_asciiSigProps.isZDataExplicit && m_asciiSigProps.zData != null)

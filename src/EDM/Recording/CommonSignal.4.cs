@@ -1070,16 +1070,16 @@ namespace EDM.Recording
                             loudnessLevel = 40 * Math.Log10(specificLoudness) + 94;
                             if (y == DisplayFormatY.Sones)
                             {
-                                // Between 40 and 100 a linear expression is used, so 60 gives 2 *
-                                // 2 = 4. Below 40 another linear expression applies, and a
+                                // Between 40 and 100 sones double every 10 phons, so 60 gives 2 ^
+                                // 2 = 4. Otherwise (level / 40) ^ 2.86 - 0.005 applies, and a
                                 // negative level gives NaN.
                                 if (loudnessLevel >= 40 && loudnessLevel <= 100)
                                 {
-                                    result = 2 * ((loudnessLevel - 40) / 10);
+                                    result = Math.Pow(2, (loudnessLevel - 40) / 10);
                                 }
                                 else if (loudnessLevel >= 0)
                                 {
-                                    result = loudnessLevel / 40 * 2.86 - 0.005;
+                                    result = Math.Pow(loudnessLevel / 40, 2.86) - 0.005;
                                 }
                                 else
                                 {

@@ -92,7 +92,7 @@ namespace EDM.Recording
                     efc.Identifier = "External__" + fileName;
                     // This path is built from the directory of savePath, so it points at the same
                     // file as datFilePath.
-                    efc.FileName = string.Format("{0}\\{1}.{2}", directoryName, fileName, "dat");
+                    efc.FileName = Path.Combine(directoryName, string.Format("{0}.{1}", fileName, "dat"));
                     sampleModel.AddExternalComponent(efc);
                     //--add instance
                     NVHODSInstance odsInstance = new NVHODSInstance();

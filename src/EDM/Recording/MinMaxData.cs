@@ -108,9 +108,9 @@ namespace EDM.Recording
             {
                 part2 = new float[BLOCKSIZE];
                 System.Array.Copy(val, BLOCKSIZE*i, part2, 0, BLOCKSIZE);
-                // Each block is passed on its own, so the indices from GetMinMaxPointPair are
-                // relative to that block and not to the frame.
-                InternalGenerateMinMaxPair(frameIndex, frameSize, step, part2);
+                // Each block is passed on its own with its start in the frame, since the indices
+                // from GetMinMaxPointPair are relative to that block.
+                InternalGenerateMinMaxPair(frameIndex, frameSize, step, part2, BLOCKSIZE*i);
             }
 
             int remain = val.Length%BLOCKSIZE;
@@ -118,16 +118,16 @@ namespace EDM.Recording
             {
                 part2 = new float[remain];
                 System.Array.Copy(val, BLOCKSIZE*numblocks, part2, 0, remain);
-                InternalGenerateMinMaxPair(frameIndex, frameSize, step, part2);
+                InternalGenerateMinMaxPair(frameIndex, frameSize, step, part2, BLOCKSIZE*numblocks);
             }
         }
 
         /// <summary>
-        /// The absolute index is frameSize*frameIndex plus the index inside the block, and X is
-        /// that index times step. For frameSize 4096, frame 2, index 5 and step 0.001, Index is
-        /// 8197 and X is 8.197.
+        /// The absolute index is frameSize*frameIndex plus the block start in the frame plus the
+        /// index inside the block, and X is that index times step. For frameSize 4096, frame 2,
+        /// block start 0, index 5 and step 0.001, Index is 8197 and X is 8.197.
         /// </summary>
-        private void InternalGenerateMinMaxPair(int frameIndex, int frameSize, float step, float[] val)
+        private void InternalGenerateMinMaxPair(int frameIndex, int frameSize, float step, float[] val, int blockStart = 0)
         {
             int minIndex, maxIndex;
             float minValue, maxValue;
@@ -136,7 +136,7 @@ namespace EDM.Recording
             _min.FrameIndex = frameIndex;
             // This product is taken as int before it widens to long, so it can overflow for large
             // frames.
-            _min.Index = frameSize*frameIndex + minIndex;
+            _min.Index = frameSize*frameIndex + blockStart + minIndex;
             _min.X = _min.Index*step;
             _min.Y = minValue;
             _min.IsMinData = true;
@@ -144,7 +144,7 @@ namespace EDM.Recording
 
             var _max = new MinMaxData();
             _max.FrameIndex = frameIndex;
-            _max.Index = frameSize*frameIndex + maxIndex;
+            _max.Index = frameSize*frameIndex + blockStart + maxIndex;
             _max.X = _max.Index*step;
             _max.Y = maxValue;
             // IsMinData is left false here, which marks the point as a maximum.

@@ -255,11 +255,11 @@ namespace EDM.Recording
 								if (frameValuesToBeProc > 0)
 								{
 									double[][] minMaxDatas;
-									// The single-frame overload is used when the range would end
-									// exactly at frameCount.
-									if (frameIndex + frameValuesToBeProc - 1 == frameCount)
+									// The last segment may hold fewer frames; its range ends at
+									// the last frame.
+									if (frameIndex + frameValuesToBeProc - 1 >= frameCount)
 									{
-										minMaxDatas = GetMinMaxPointPair(this.ExtractingSource.GetRawFrame(frameIndex), default);
+										minMaxDatas = GetMinMaxPointPair(this.ExtractingSource.GetRawFrame(frameIndex, frameCount - 1), default);
 									}
 									else
 									{
@@ -1885,8 +1885,8 @@ namespace EDM.Recording
 				buffer[1] = new double[(endIndex - startIndex + 1)*2];
 
 				int index = 0;
-				// Frames beyond the cache are skipped. Then the last pair is duplicated once, so
-				// the buffer has no trailing zero pair that could pass for a real minimum.
+				// Frames beyond the cache are skipped. Then the last pair fills the rest, so the
+				// buffer has no trailing zero pair that could pass for a real minimum.
 				for (int i = startIndex; i <= endIndex && minMaxCache.Count > i; i++)
 				{
 					var dataBuffer = minMaxCache[i].MinMaxBuffer;
@@ -1897,7 +1897,7 @@ namespace EDM.Recording
 					index += 2;
 				}
 
-				if (minMaxCache.Count <= endIndex)
+				while (index < buffer[0].Length)
 				{
 					Array.Copy(buffer[0], index-2, buffer[0], index, 2);
 					Array.Copy(buffer[1], index-2, buffer[1], index, 2);

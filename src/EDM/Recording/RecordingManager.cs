@@ -1541,6 +1541,7 @@ namespace EDM.Recording
                   break;
                 }
 
+                fileName = destName;
                 if (!Path.GetFileNameWithoutExtension(fileName).Contains(sig.Name))
                 {
                   fileName = destName.Insert(destName.LastIndexOf('.'), string.Format("_{0}", sig.Name));
@@ -1577,6 +1578,7 @@ namespace EDM.Recording
                   break;
                 }
 
+                fileName = destName;
                 if (!Path.GetFileNameWithoutExtension(fileName).Contains(sig.Name))
                 {
                   fileName = destName.Insert(destName.LastIndexOf('.'), string.Format("_{0}", sig.Name));

@@ -159,8 +159,8 @@ namespace EDM.Recording
                 double[][] blk = null;
                 string txtLine = null;
                 // The frame before the first whole frame can hold leading samples inside the
-                // range, so only samples from startTime on are written.
-                blk = timeSig.GetFrame(startFrameIdx - 1);
+                // range, so only samples from startTime on are written. Frame 0 has none before it.
+                blk = startFrameIdx - 1 >= 0 ? timeSig.GetFrame(startFrameIdx - 1) : null;
                 if (blk != null)
                 {
                     for (var ln = 0; ln < blk[0].Length; ++ln )
@@ -190,8 +190,9 @@ namespace EDM.Recording
                     }
                 }
                 sw.Flush();
-                // The frame after the last whole frame is cut at stopTime.
-                blk = timeSig.GetFrame(stopFrameIdx + 1);
+                // The frame after the last whole frame is cut at stopTime; the last frame has none
+                // after it.
+                blk = stopFrameIdx + 1 < (int)timeSig.FrameCount ? timeSig.GetFrame(stopFrameIdx + 1) : null;
                 if (blk != null)
                 {
                     for (var ln = 0; ln < blk[0].Length; ++ln)
@@ -389,7 +390,8 @@ namespace EDM.Recording
                 for (var sgi = 0; sgi < timeSigs.Count; ++sgi)
                 {
                     // Trailing partial frame; rows are cut at the stop time like the other blocks.
-                    frame[sgi] = timeSigs[sgi].GetFrame(stopFrameIdx + 1);
+                    // The last frame has none after it.
+                    frame[sgi] = stopFrameIdx + 1 < (int)timeSigs[sgi].FrameCount ? timeSigs[sgi].GetFrame(stopFrameIdx + 1) : new double[0][];
                 }
                 lnIdx = 0;
                 while (GetLine(frame, lnIdx, out data))

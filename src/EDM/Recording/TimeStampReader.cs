@@ -1125,10 +1125,9 @@ namespace EDM.Recording
                             else if (GPSStatus == 0)
                                 continue;
 
-                            // Start time is taken from file record 1 only. If record 1 has status
-                            // 0, starttime_dt stays default while later records are still added
-                            // relative to it.
-                            if (i == 1)
+                            // The start time is that of the first kept record, so the relative
+                            // time list begins at 0 even when record 1 was skipped.
+                            if (time_ab.Count == 0)
                             {
                                 starttime_dt = t._SystemTime.LocalTime();
                             }
@@ -1542,8 +1541,9 @@ namespace EDM.Recording
         /// <summary>
         /// Drops every stamp whose relative time is not strictly between its neighbours, so that
         /// the time list is strictly increasing. It removes the entry from time, time_ab and
-        /// gpsTimeCount together, so those three lists stay index-aligned. It then recurses until a
-        /// full pass removes nothing. lons, lats and heights are not touched here.
+        /// gpsTimeCount together, and from lons, lats and heights when the layout carried GPS
+        /// positions, so the lists stay index-aligned. It then recurses until a full pass removes
+        /// nothing.
         /// </summary>
         private void RemoveWildpoints()
         {
@@ -1567,6 +1567,12 @@ namespace EDM.Recording
                 time.RemoveAt(i);
                 time_ab.RemoveAt(i);
                 gpsTimeCount.RemoveAt(i);
+                if (includeGPS)
+                {
+                    lons.RemoveAt(i);
+                    lats.RemoveAt(i);
+                    heights.RemoveAt(i);
+                }
                 i--;
                 num++;
             }
@@ -2219,7 +2225,7 @@ namespace EDM.Recording
                     timeDiff = (double)((result - returndex) * samplate);
                     return returndex;
                 }
-                result = origSig.FrameCount * origSig.FrameSize;
+                result = origSig.FrameCount * origSig.FrameSize - 1;
                 timeDiff = DateTimeNano.SubTimeNano(ttime2, time);
                 return (ulong)result;
             }
@@ -2340,7 +2346,7 @@ namespace EDM.Recording
                     timeDiff = (result - returndex) * samplate_2;
                     return returndex;
                 }
-                result = origSig.FrameCount * origSig.FrameSize;
+                result = origSig.FrameCount * origSig.FrameSize - 1;
                 indexoffset = 10000;
                 samplate = 1 / samplate_2;
                 timeDiff = (decimal)DateTimeNano.SubTimeNano(ttime2, time);
@@ -2396,7 +2402,7 @@ namespace EDM.Recording
                         result = (decimal)origSig.Properties.BlockSize - ((decimal)tr.GPSCount[offset] - (decimal)tr.GPSTimeCountStart) * gpssame;
                         offset--;
                     }
-                    if (offset == -1)
+                    if (result < 0)
                     {
                         ttime1 = origSig.Properties.GeneratedTime;
                         decimal everyTime = ((decimal)tr.GPSCount[0] - (decimal)tr.GPSTimeCountStart) * gpssame;

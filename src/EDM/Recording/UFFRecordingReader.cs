@@ -335,9 +335,9 @@ namespace EDM.Recording
 
             if (signal.Type == SignalType.Frequency)
             {
-                // For a frequency signal, startFrameIndex selects the header to read instead of
-                // the frame.
-                signalIndex = startFrameIndex;
+                // A frequency signal keeps each frame in its own header, counted from the signal's
+                // own header.
+                signalIndex += startFrameIndex;
             }
 
             uffRec.CurrentHeader = uffRec.Headers[signalIndex];

@@ -1011,12 +1011,12 @@ namespace EDM.Recording
                     resultValue = resultValue.PadLeft(20, ' ');
                 }
                 sw.Write(resultValue);
-                // A line break follows each full row only. A partial last row is closed by the
-                // terminator's leading "\r\n".
+                // A line break follows each full row; a partial last row is closed by the
+                // terminator's leading "\r\n", so no empty line comes before "    -1".
                 if ((i + 1) % pointsPerRow == 0)
                     sw.Write("\r\n");
             }
-            sw.Write("\r\n    -1\r\n");//write end of file flag
+            sw.Write(pointsCount % pointsPerRow == 0 ? "    -1\r\n" : "\r\n    -1\r\n");//write end of file flag
             sw.Close();
             br.Close();
         }
@@ -1051,7 +1051,7 @@ namespace EDM.Recording
                 if ((i + 1) % pointsPerRow == 0)
                     sw.Write("\r\n");
             }
-            sw.Write("\r\n    -1\r\n");//write end of file flag
+            sw.Write(pointsCount % pointsPerRow == 0 ? "    -1\r\n" : "\r\n    -1\r\n");//write end of file flag
             sw.Close();
             br.Close();
         }
@@ -1080,7 +1080,7 @@ namespace EDM.Recording
                 if ((i + 1) % pointsPerRow == 0)
                     sw.Write("\r\n");
             }
-            sw.Write("\r\n    -1\r\n");//write end of file flag
+            sw.Write(pointsCount % pointsPerRow == 0 ? "    -1\r\n" : "\r\n    -1\r\n");//write end of file flag
             sw.Close();
             br.Close();
         }
@@ -1119,7 +1119,7 @@ namespace EDM.Recording
                 if ((i + 1) % pointsPerRow == 0)
                     sw.Write("\r\n");
             }
-            sw.Write("\r\n    -1\r\n");//write end of file flag
+            sw.Write(pointsCount % pointsPerRow == 0 ? "    -1\r\n" : "\r\n    -1\r\n");//write end of file flag
             sw.Close();
             br.Close();
         }

@@ -93,10 +93,10 @@ namespace EDM.RecordingInterface
         public bool bContainsModalInfo;
         public string maResponseEntity;
         public int maResponseID;
-        public ResponseReferenceDirection maResponseDirection;
+        public ResponseReferenceDirection maResponseDirection = ResponseReferenceDirection.NONE;
         public string maReferenceEntity;
         public int maReferenceID;
-        public ResponseReferenceDirection maReferenceDirection;
+        public ResponseReferenceDirection maReferenceDirection = ResponseReferenceDirection.NONE;
         public string defaultUnitX;
         public double defaultFactorX;
         public double defaultOffsetX;
