@@ -5,7 +5,7 @@ using EDM.Recording;
 using EDM.RecordingInterface;
 
 // Opens a recording, prints its signals and, given an export file, exports all signals to it.
-// Usage: dotnet run --project example -- <recording> [<export file>]
+// Usage: dotnet run -c Release --project example -- <recording> [<export file>]
 internal static class Program
 {
     private static int Main(string[] args)
@@ -16,6 +16,20 @@ internal static class Program
             return 2;
         }
 
+        try
+        {
+            return Run(args);
+        }
+        catch (Exception ex)
+        {
+            // What OpenRecording and ExportSignals throw (a missing data file, an unsupported file).
+            Console.Error.WriteLine("{0}: {1}", ex.GetType().FullName, ex.Message);
+            return 1;
+        }
+    }
+
+    private static int Run(string[] args)
+    {
         RecordingManager manager = RecordingManager.Manager;
         bool opened = manager.OpenRecording(args[0], out IRecording recording);
         if (!opened)

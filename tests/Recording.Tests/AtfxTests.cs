@@ -75,12 +75,12 @@ namespace Recording.Tests
         }
 
         [Fact]
-        public void OpenRecording_RefusedAtfx_GivesFalse()
+        public void OpenRecording_RefusedAtfx_GivesFalseOrRethrows()
         {
             string dir = TestFiles.NewFolder();
             string missingData = TwoTimeSignals(dir);
             File.Delete(Path.Combine(dir, "hand.bin"));
-            Assert.False(Manager.OpenRecording(missingData, out _));
+            Assert.Throws<FileNotFoundException>(() => Manager.OpenRecording(missingData, out _));
 
             // the component file must lie in the folder of the .atfx
             string outside = TestFiles.NewFolder();
@@ -94,7 +94,7 @@ namespace Recording.Tests
             string broken = TestFiles.Write(dir, "broken.atfx", "<atfx_file><files><component><filename>");
             Assert.False(Manager.OpenRecording(broken, out _));
             string noFile = TestFiles.Write(dir, "nofile.atfx", "<atfx_file><documentation/><application_model/></atfx_file>");
-            Assert.False(Manager.OpenRecording(noFile, out _));
+            Assert.Throws<NotSupportedException>(() => Manager.OpenRecording(noFile, out _));
         }
 
         [Fact]
@@ -305,10 +305,8 @@ namespace Recording.Tests
             Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(path, Path.Combine(dir, "copy2.atfx"), null));
 
             File.Delete(Path.Combine(dir, "hand.bin"));
-            Assert.Equal(ExportRecordingResult.Failed, CommonRecording.ExportRecording(path, Path.Combine(dir, "missing.txt"), null));
-            var status = new ExportStatus();
-            CommonRecording.ExportRecording(path, Path.Combine(dir, "missing.csv"), s => { }, status);
-            Assert.False(status.IsExportSuccessed);
+            Assert.Throws<FileNotFoundException>(() => CommonRecording.ExportRecording(path, Path.Combine(dir, "missing.txt"), null));
+            Assert.Throws<FileNotFoundException>(() => CommonRecording.ExportRecording(path, Path.Combine(dir, "missing.csv"), s => { }, new ExportStatus()));
 
             Assert.Equal(new[] { "hand.atfx" }, Directory.GetFiles(dir).Select(Path.GetFileName).ToArray());
         }

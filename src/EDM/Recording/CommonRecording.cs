@@ -1550,11 +1550,10 @@ namespace EDM.Recording
         {
 
             RecordingType type = RecordingManager.Manager.GetRecordingTypeByFileName(savePath);
-            IRecording originalRec = null;
+            IRecording originalRec = CreateRecording(orignalPath);
 
             try
             {
-                originalRec = CreateRecording(orignalPath);
                 if (originalRec == null)
                 {
                     return ExportRecordingResult.OrignalRecordingError;
@@ -1633,10 +1632,7 @@ namespace EDM.Recording
             {
                 needBacktodataset = true;
             } 
-            IRecording originalRec = null;
-            // A recording that can't be created (a missing data file) goes on as null, which
-            // reports the failure.
-            try { originalRec = CreateRecording(orignalPath); } catch (Exception) { }
+            IRecording originalRec = CreateRecording(orignalPath);
             ExportRecording(originalRec, savePath, delStatus, status, RecordingManager.Manager.GetRecordingTypeByFileName(orignalPath) == RecordingType.NAS);
 
             if (originalRec != null && RecordingManager.Manager.GetRecordingTypeByFileName(orignalPath) == RecordingType.NAS && !needBacktodataset)

@@ -1139,6 +1139,14 @@ namespace EDM.Recording
 
           return true;
         }
+        catch (NotSupportedException ex)
+        {
+          throw ex;
+        }
+        catch (FileNotFoundException exception)
+        {
+          throw exception;
+        }
         catch (Exception)
         {
           return false;

@@ -183,9 +183,9 @@ namespace EDM.Recording
         {
             // Length is captured before and after base.Close so that min/max data is updated only
             // when closing changed the file size.
-            var fileLength = File.Exists(RecordingProperty.RecordingPath) ? new FileInfo(RecordingProperty.RecordingPath).Length : 0;
+            var fileLength = new FileInfo(RecordingProperty.RecordingPath).Length;
             IsClosed = base.Close();
-            var newFileLength = File.Exists(RecordingProperty.RecordingPath) ? new FileInfo(RecordingProperty.RecordingPath).Length : 0;
+            var newFileLength = new FileInfo(RecordingProperty.RecordingPath).Length;
 
             if (fileLength != newFileLength)
             {
