@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Common;
 using EDM.Recording;
 using EDM.RecordingInterface;
@@ -143,6 +144,35 @@ namespace Recording.Tests
             Assert.False(File.Exists(Path.Combine(Utility.AppDataPath, "MinMaxDatas", name + ".atfx" + new FileInfo(path).Length + "__0.dat")));
             Assert.Equal(y.Take(6).Select(v => (double)v), sig.GetFrame(0)[1].Take(6));
             RecordingManager.Manager.CloseRecording(path);
+        }
+
+        [Fact]
+        public async Task MinMaxExtractor_SecondLevel_TakesTheMinAndMaxOfItsOwnBuckets()
+        {
+            string dir = TestFiles.NewFolder();
+            string name = "mm" + Guid.NewGuid().ToString("N");
+            float[] y = LongValues().Take(20000).ToArray();
+            string path = TestFiles.Atfx(dir, name, 0, 0.001, "s", true, new[] { Signal("acc", "Acceleration", "g", y) });
+            string cache = Path.Combine(Utility.AppDataPath, "MinMaxDatas", name + ".atfx" + new FileInfo(path).Length + "__0.dat");
+            try
+            {
+                // Factor 2: the first level (key 2) keeps the min and max of each 4 values, the second (key 4) of each 8.
+                var mme = new MinMaxExtractor(Open(path).Signals[0], 2, 100, false);
+                Assert.True(await Task.Run(() => mme.Extracting()).WaitAsync(TimeSpan.FromSeconds(60)));
+                double[][] level = mme.GetExtractResult(4);
+                Assert.Equal(y.Length / 4 + 2, level[1].Length);
+                for (int b = 0; b < y.Length / 8; b++)
+                {
+                    var bucket = y.Skip(b * 8).Take(8).Select(v => (double)v).ToArray();
+                    Assert.Equal(new[] { bucket.Min(), bucket.Max() }, level[1].Skip(1 + 2 * b).Take(2).OrderBy(v => v));
+                }
+            }
+            finally
+            {
+                RecordingManager.Manager.CloseRecording(path);
+                File.Delete(cache);
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]

@@ -183,7 +183,7 @@ namespace EDM.Recording
 
 				//根据每一帧的值来抽点
 				int frameValueCount = (int)this.ExtractingSource.FrameSize;
-				// Each reduction level keeps two points (min and max) per 2 * ReduceFactorCount
+				// Each reduction level keeps two points (min and max) per 2 * ReduceFactorCount^level
 				// raw values. Example: BlockSize 1,000,000 with factor 512 gives 1953 points for
 				// the first level.
 				long totalReducePoints = (long)this.ExtractingSource.Properties.BlockSize / this.ReduceFactorCount;
@@ -235,7 +235,7 @@ namespace EDM.Recording
 						int startIndex = 1;
 
 						// 一次分配足够的空间，以免频繁分配减少GC倍数
-						int maxSegSize = this.ReduceFactorCount * 2;
+						int maxSegSize = (int)Math.Pow(this.ReduceFactorCount, reduceTimes + 1) * 2;
 						double[][] tempDatas = new double[2][];
 						// ArrayPool may hand back an array longer than requested.
 						// GetMinMaxPointPair is therefore given maxSegSize explicitly, so stale
@@ -284,7 +284,10 @@ namespace EDM.Recording
 								{
 									// 如果缓存的大小比一个信号值的大小还小，则信号值的数组间隔多个缓存处理，取得的点对
 									// 就不能放到一个缓存中
-									var originalData = this.ExtractingSource.GetRawFrame(frameIndex);
+									// The loop header adds frameValuesToBeProc, which is zero
+									// here, so this increment is what advances to the next frame;
+									// it comes first, so a failure below cannot retry the frame.
+									var originalData = this.ExtractingSource.GetRawFrame(frameIndex++);
 
 									// Only whole segments are processed. Trailing values of the
 									// frame beyond times * maxSegSize contribute no pair.
@@ -305,10 +308,6 @@ namespace EDM.Recording
 										System.Array.Copy(minMaxDatas[1], 0, datas[1], startIndex, minMaxDatas[1].Length);
 										startIndex += minMaxDatas[0].Length;
 									}
-
-									// The loop header adds frameValuesToBeProc, which is zero
-									// here, so this increment is what advances to the next frame.
-									frameIndex++;
 								}
 
 								// A sender is only present when running on the BackgroundWorker,
@@ -346,7 +345,9 @@ namespace EDM.Recording
 							break;
 						}
 
-						totalReducePoints /= this.ReduceFactorCount;
+						// The next level is counted from the raw values, not from this level's
+						// padded count, so it has no slots left over.
+						totalReducePoints = (long)this.ExtractingSource.Properties.BlockSize / tempReduceTimes / this.ReduceFactorCount;
 						if (totalReducePoints < this.MinReducePoints)
 							break;
 					}

@@ -160,7 +160,8 @@ namespace EDM.Recording
                 string txtLine = null;
                 // The frame before the first whole frame can hold leading samples inside the
                 // range, so only samples from startTime on are written. Frame 0 has none before it.
-                blk = startFrameIdx - 1 >= 0 ? timeSig.GetFrame(startFrameIdx - 1) : null;
+                // Single frames are read as one-frame ranges, which give each sample its absolute x.
+                blk = startFrameIdx - 1 >= 0 ? timeSig.GetFrame(startFrameIdx - 1, startFrameIdx - 1) : null;
                 if (blk != null)
                 {
                     for (var ln = 0; ln < blk[0].Length; ++ln )
@@ -192,7 +193,7 @@ namespace EDM.Recording
                 sw.Flush();
                 // The frame after the last whole frame is cut at stopTime; the last frame has none
                 // after it.
-                blk = stopFrameIdx + 1 < (int)timeSig.FrameCount ? timeSig.GetFrame(stopFrameIdx + 1) : null;
+                blk = stopFrameIdx + 1 < (int)timeSig.FrameCount ? timeSig.GetFrame(stopFrameIdx + 1, stopFrameIdx + 1) : null;
                 if (blk != null)
                 {
                     for (var ln = 0; ln < blk[0].Length; ++ln)
@@ -329,8 +330,9 @@ namespace EDM.Recording
                 for (var sgi = 0; sgi < timeSigs.Count; ++sgi)
                 {
                     // With startFrameIdx 0 there is no frame before it, so no leading partial
-                    // frame is read (frame 0 follows as a whole frame).
-                    frame[sgi] = startFrameIdx - 1 >= 0 ? timeSigs[sgi].GetFrame(startFrameIdx - 1) : new double[0][];
+                    // frame is read (frame 0 follows as a whole frame). A one-frame range gives
+                    // absolute x.
+                    frame[sgi] = startFrameIdx - 1 >= 0 ? timeSigs[sgi].GetFrame(startFrameIdx - 1, startFrameIdx - 1) : new double[0][];
                 }
                 int lnIdx = 0;
                 double[][][] data = null;
@@ -391,7 +393,7 @@ namespace EDM.Recording
                 {
                     // Trailing partial frame; rows are cut at the stop time like the other blocks.
                     // The last frame has none after it.
-                    frame[sgi] = stopFrameIdx + 1 < (int)timeSigs[sgi].FrameCount ? timeSigs[sgi].GetFrame(stopFrameIdx + 1) : new double[0][];
+                    frame[sgi] = stopFrameIdx + 1 < (int)timeSigs[sgi].FrameCount ? timeSigs[sgi].GetFrame(stopFrameIdx + 1, stopFrameIdx + 1) : new double[0][];
                 }
                 lnIdx = 0;
                 while (GetLine(frame, lnIdx, out data))
