@@ -90,7 +90,9 @@ namespace Recording.Tests
             y.CopyTo(framed, 0);
             framed[framed.Length - 2] = 50;
             string framedPath = TestFiles.Atfx(TestFiles.NewFolder(), name + "f", 0, 0.001, "s", true, new[] { Signal("acc", "Acceleration", "g", framed) }, 8202);
-            Assert.Contains(50.0, ((CommonSignal)Open(framedPath).Signals[0]).GlobalDataExtractor.GetExtractResult(512)[1]);
+            double[][] framedEnv = ((CommonSignal)Open(framedPath).Signals[0]).GlobalDataExtractor.GetExtractResult(512);
+            Assert.Contains(50.0, framedEnv[1]);
+            Assert.Equal((framed.Length - 1) * 0.001, framedEnv[0].Last(), 6);
             RecordingManager.Manager.CloseRecording(framedPath);
             File.Delete(Path.Combine(cacheDir, name + "f.atfx" + new FileInfo(framedPath).Length + "__0.dat"));
 

@@ -204,7 +204,7 @@ namespace EDM.Recording
 					var firstValY = firstData[1][0];
 
 					firstData = null;
-					firstData = this.ExtractingSource.GetRawFrame(frameCount - 1);
+					firstData = this.ExtractingSource.GetRawFrame(frameCount - 1, frameCount - 1);
 					if (firstData == null || firstData[0] == null || firstData[1]==null)
 						return;
 
@@ -287,7 +287,8 @@ namespace EDM.Recording
 									// The loop header adds frameValuesToBeProc, which is zero
 									// here, so this increment is what advances to the next frame;
 									// it comes first, so a failure below cannot retry the frame.
-									var originalData = this.ExtractingSource.GetRawFrame(frameIndex++);
+									// A one-frame range gives each value its absolute x.
+									var originalData = this.ExtractingSource.GetRawFrame(frameIndex, frameIndex++);
 
 									// Only whole segments are processed. Trailing values of the
 									// frame beyond times * maxSegSize contribute no pair.
