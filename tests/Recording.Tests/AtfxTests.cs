@@ -158,6 +158,37 @@ namespace Recording.Tests
         }
 
         [Fact]
+        public void BlockExport_LeavesTheSourceAsItWas()
+        {
+            string dir = TestFiles.NewFolder();
+            try
+            {
+                string path = TwoTimeSignals(dir, frameCount: 2, xStart: 0);
+                string copy = Path.Combine(dir, "copy.atfx");
+                Assert.True(Manager.OpenRecording(path, out IRecording rec));
+                var ods = (ODSNVHATFXMLRecording)rec;
+                Assert.True(ods.Export(RecordingType.ODS_ATF_XML_BLOCK, Path.Combine(dir, "b1.atfx"), rec.Signals[1]));
+                Assert.True(ods.Export(RecordingType.ODS_ATF_XML_BLOCK, Path.Combine(dir, "b0.atfx"), rec.Signals[0]));
+                TestFiles.Near(new double[] { 1, 2 }, rec.Signals[0].GetFrame<double>(0)[1]);
+                Assert.True(ods.Write(copy));
+                Assert.True(Manager.CloseRecording(path));
+
+                Assert.True(Manager.OpenRecording(Path.Combine(dir, "b0.atfx"), out IRecording b0));
+                Assert.Equal("accel", Assert.Single(b0.Signals).Name);
+                TestFiles.Near(new double[] { 3, 4 }, b0.Signals[0].GetFrame<double>(1)[1]);
+                Assert.True(Manager.CloseRecording(Path.Combine(dir, "b0.atfx")));
+                Assert.True(Manager.OpenRecording(copy, out IRecording again));
+                Assert.Equal(new[] { "accel", "volt" }, again.Signals.Select(s => s.Name).ToArray());
+                TestFiles.Near(new double[] { 3.5, 4.5 }, again.Signals[1].GetFrame<double>(1)[1]);
+                Assert.True(Manager.CloseRecording(copy));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void Convert3DBlockRecordingToTimeStream_WritesStreamThatOpens()
         {
             string dir = TestFiles.NewFolder();
@@ -254,7 +285,8 @@ namespace Recording.Tests
         public void SignalExport_UffSignalToAtfx_OpensWithItsValues()
         {
             string dir = TestFiles.NewFolder();
-            string uff = TestFiles.WriteBytes(dir, "plain.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
+            // a frequency signal: opening the UFF leaves its frame count and size unread
+            string uff = TestFiles.WriteBytes(dir, "plain.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { DataType = 18, XLabel = "Frequency", XUnit = "Hz" }));
             string atfx = Path.Combine(dir, "signal.atfx");
             Assert.True(Manager.OpenRecording(uff, out IRecording rec));
             Assert.True(((CommonSignal)rec.Signals[0]).Export(RecordingType.ATFX, atfx, s => { }, new ExportStatus()));
@@ -264,6 +296,7 @@ namespace Recording.Tests
             Assert.Equal("sig1", Assert.Single(back.Signals).Name);
             TestFiles.Near(new double[] { 1, 2, 3 }, back.Signals[0].GetFrame<double>(0)[1]);
             Assert.True(Manager.CloseRecording(atfx));
+            Directory.Delete(dir, true);
         }
 
         [Fact]
@@ -301,6 +334,7 @@ namespace Recording.Tests
             string path = TwoTimeSignals(dir);
             Assert.True(Manager.OpenRecording(path, out IRecording rec));
             Assert.Equal(ExportSignalResult.UnsupportedFormat, Manager.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "copy.atfx")));
+            Assert.False(((CommonSignal)rec.Signals[1]).Export(RecordingType.UFF_ASCII, Path.Combine(dir, "missing", "x.uff"), s => { }, new ExportStatus()));
             Assert.True(Manager.CloseRecording(path));
             Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(path, Path.Combine(dir, "copy2.atfx"), null));
 
@@ -311,6 +345,7 @@ namespace Recording.Tests
             Assert.False(status.IsExportSuccessed);
 
             Assert.Equal(new[] { "hand.atfx" }, Directory.GetFiles(dir).Select(Path.GetFileName).ToArray());
+            Directory.Delete(dir, true);
         }
 
         /// <summary>A text export: its y unit line and its x/y rows.</summary>

@@ -109,11 +109,11 @@ namespace EDM.Recording
                     env.TestNote = "From "+"Unknown User";
                     //写主数据
                     long offset = 0;
-                    int num = (int)frameCount;
+                    int num = (int)FrameCount;
                     // The writer starts at the beginning of the freshly created file.
                     bw.Seek((int)offset, SeekOrigin.Begin);
                     
-                    int memberCount = (int)frameSize;//一帧里面的测量点数
+                    int memberCount = (int)FrameSize;//一帧里面的测量点数
 
                     for (int i = 0; i < num; i++)
                     {
@@ -159,7 +159,7 @@ namespace EDM.Recording
                     // and complex flag into the ODS element builder. isComplexDataChecked is set
                     // first so the copied complex flag is taken as already determined.
                     NVHSignal dupNVHSignal=new NVHSignal();
-                    dupNVHSignal.FrameSize = this.frameSize;
+                    dupNVHSignal.FrameSize = this.FrameSize;
                     dupNVHSignal.CopyProperties(this.sigProperties);
                     dupNVHSignal.isComplexDataChecked = true;
                     dupNVHSignal.isComplexData = this.IsComplexData;

@@ -147,13 +147,15 @@ namespace EDM.Recording
         {
             ODSNVHATFXMLRecording r = new ODSNVHATFXMLRecording();
 
-            ODSRecording rec = signal.Recording as ODSRecording;
+            ODSATFXMLRecording rec = signal.Recording as ODSATFXMLRecording;
             if (rec == null)
             {
                 return false;
             }
 
-            r.CopyRecording(rec);
+            // The new recording loads its own objects from the source's document, so the changes
+            // below leave the source as it was.
+            r.ODSInstance.LoadFromATFXML(rec.XMLDoc.DocumentElement.SelectSingleNode(AsamBaseEntity.NamespacePrefix + Common.CommonConstant.instance_data, AsamBaseEntity.NsMgr));
             
             ExternalFileComponent externalComponent = new ExternalFileComponent();//外部文件组件
 
@@ -189,11 +191,14 @@ namespace EDM.Recording
                 {
                     return false;
                 }
+                // The new recording's own copies of the signal's submatrix and column
+                AoSubmatrix relatedSubmatrix = r.odsInstance.Submatrices.Find(nvhSignal.relatedSubmatrix.Equals);
+                AoLocalColumn relatedColumn = relatedSubmatrix.LocalColumns.Find(nvhSignal.relatedColumn.Equals);
                 long offset = 0;
                 frameCount = (long)signal.FrameCount;
                 frameSize = (long)signal.FrameSize;
                 // 参数转换为时间波形的nvh_type
-                AoParameter param = nvhSignal.relatedColumn.MeasurementQuantity.ParameterSet["nvh_type"];
+                AoParameter param = relatedColumn.MeasurementQuantity.ParameterSet["nvh_type"];
                 if (param != null)
                 {
                     Common.NVHTypeList typeNameList = new Common.NVHTypeList();
@@ -201,11 +206,11 @@ namespace EDM.Recording
                     param.SetValue(Common._DataType.DT_STRING, typeNameList.Find(Common._NVHType.TimeWaveform));
                 }
                 // build local columns
-                AoLocalColumn independentColumn = nvhSignal.relatedSubmatrix.GetIndependentColumn();
+                AoLocalColumn independentColumn = relatedSubmatrix.GetIndependentColumn();
                 NVHLocalColumn columnY = new NVHLocalColumn();
                 columnY.Name = "Y_Data_of_" + signal.Name;
                 columnY.AxisType = Common.NVHAxisType.AT_Y;
-                nvhSignal.relatedColumn.MeasurementQuantity.AddLocalColumns(columnY);
+                relatedColumn.MeasurementQuantity.AddLocalColumns(columnY);
                 NVHLocalColumn columnZ = new NVHLocalColumn();
                 columnZ.AxisType = Common.NVHAxisType.AT_Z;
                 columnZ.Name = "Time_Data_of_" + signal.Name;
@@ -255,7 +260,7 @@ namespace EDM.Recording
                 AoMeasurementQuantity measRpms = null;
                 float deltaRpm = 0.0f;
 
-                measRpms = nvhSignal.relatedColumn.MeasurementQuantity;
+                measRpms = relatedColumn.MeasurementQuantity;
 
                 for (int i = 0; i < frameCount; i++)
                 {
@@ -414,8 +419,8 @@ namespace EDM.Recording
                 // Only the quantities of the source's x and y columns are kept. Other quantities
                 // and their parameter sets are removed.
                 List<AoMeasurementQuantity> meaquanValid = new List<AoMeasurementQuantity>();
-                meaquanValid.Add(nvhSignal.relatedSubmatrix.GetIndependentColumn().MeasurementQuantity);
-                meaquanValid.Add(nvhSignal.relatedColumn.MeasurementQuantity);
+                meaquanValid.Add(relatedSubmatrix.GetIndependentColumn().MeasurementQuantity);
+                meaquanValid.Add(relatedColumn.MeasurementQuantity);
                 List<AoMeasurementQuantity> meaquanDisvalid = new List<AoMeasurementQuantity>();
                 foreach (AoMeasurementQuantity item in r.MeasQuantities)
                 {
@@ -459,23 +464,27 @@ namespace EDM.Recording
             else if (signal is NVH3DSignal)
             {
                 NVH3DSignal signal3d = signal as NVH3DSignal;
+                // The new recording's own copies of the signal's submatrices
+                AoSubmatrix submatrix_x = r.odsInstance.Submatrices.Find(signal3d.submatrix_x.Equals);
+                AoSubmatrix submatrix_y = r.odsInstance.Submatrices.Find(signal3d.submatrix_y.Equals);
+                AoSubmatrix submatrix_z = r.odsInstance.Submatrices.Find(signal3d.submatrix_z.Equals);
 
                 long offset = 0;
                 frameCount = (long)signal.FrameCount;
                 frameSize = (long)signal.FrameSize;
 
-                AoParameter param = signal3d.submatrix_y.LocalColumns[0].MeasurementQuantity.ParameterSet["nvh_type"];
+                AoParameter param = submatrix_y.LocalColumns[0].MeasurementQuantity.ParameterSet["nvh_type"];
                 if (param != null)
                 {
                     Common.NVHTypeList typeNameList = new Common.NVHTypeList();
                     param.SetValue(Common._DataType.DT_STRING, typeNameList.Find(Common._NVHType.TimeWaveform));
                 }
                 // build local columns
-                AoLocalColumn independentColumn = signal3d.submatrix_x.LocalColumns[0];
+                AoLocalColumn independentColumn = submatrix_x.LocalColumns[0];
                 NVHLocalColumn columnY = new NVHLocalColumn();
                 columnY.Name = "Y_Data_of_" + signal.Name;
                 columnY.AxisType = Common.NVHAxisType.AT_Y;
-                signal3d.submatrix_y.LocalColumns[0].MeasurementQuantity.AddLocalColumns(columnY);
+                submatrix_y.LocalColumns[0].MeasurementQuantity.AddLocalColumns(columnY);
                 NVHLocalColumn columnZ = new NVHLocalColumn();
                 columnZ.AxisType = Common.NVHAxisType.AT_Z;
                 columnZ.Name = "Time_Data_of_" + signal.Name;
@@ -670,9 +679,9 @@ namespace EDM.Recording
 
 
                 List<AoMeasurementQuantity> meaquanValid = new List<AoMeasurementQuantity>();
-                meaquanValid.Add(signal3d.submatrix_x.LocalColumns[0].MeasurementQuantity);
-                meaquanValid.Add(signal3d.submatrix_y.LocalColumns[0].MeasurementQuantity);
-                meaquanValid.Add(signal3d.submatrix_z.LocalColumns[0].MeasurementQuantity);
+                meaquanValid.Add(submatrix_x.LocalColumns[0].MeasurementQuantity);
+                meaquanValid.Add(submatrix_y.LocalColumns[0].MeasurementQuantity);
+                meaquanValid.Add(submatrix_z.LocalColumns[0].MeasurementQuantity);
                 List<AoMeasurementQuantity> meaquanDisvalid = new List<AoMeasurementQuantity>();
                 foreach (AoMeasurementQuantity item in r.MeasQuantities)
                 {

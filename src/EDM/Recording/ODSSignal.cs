@@ -948,8 +948,7 @@ namespace EDM.Recording
 
         /// <summary>
         /// The UFF writer is created outside the try, so a constructor failure reaches the caller
-        /// instead of the status callback. The result of Write is not checked, and success is
-        /// reported whenever it does not throw.
+        /// instead of the status callback. The result of Write is returned.
         /// </summary>
         protected bool ATFX2UFF(string savePath, Action<ExportStatus> delStatus, ExportStatus status)
         {
@@ -969,8 +968,7 @@ namespace EDM.Recording
                     rec.RecordingProperty.TestNote = this.Recording.RecordingProperty.TestNote;
                     rec.BarCodeProperty = (this.Recording as CommonRecording).BarCodeProperty;
                 }
-                rec.Write(this);
-                return true;
+                return rec.Write(this);
             }
             catch (Exception ex)
             {
