@@ -334,7 +334,12 @@ namespace Recording.Tests
             string path = TwoTimeSignals(dir);
             Assert.True(Manager.OpenRecording(path, out IRecording rec));
             Assert.Equal(ExportSignalResult.UnsupportedFormat, Manager.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "copy.atfx")));
-            Assert.False(((CommonSignal)rec.Signals[1]).Export(RecordingType.UFF_ASCII, Path.Combine(dir, "missing", "x.uff"), s => { }, new ExportStatus()));
+            // a UFF write cancelled at its first frame answers false
+            var cancelled = new ExportStatus();
+            cancelled.Initialize(false, false, 1);
+            cancelled.IsCancelRequired = true;
+            Assert.False(((CommonSignal)rec.Signals[1]).Export(RecordingType.UFF_ASCII, Path.Combine(dir, "x.uff"), s => { }, cancelled));
+            File.Delete(Path.Combine(dir, "x.uff"));
             Assert.True(Manager.CloseRecording(path));
             Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(path, Path.Combine(dir, "copy2.atfx"), null));
 
