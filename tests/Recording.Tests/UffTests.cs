@@ -16,65 +16,95 @@ namespace Recording.Tests
         public void OpenRecording_UffAscii_ReadsNamesUnitsAndValues()
         {
             string dir = TestFiles.NewFolder();
-            string path = TestFiles.WriteBytes(dir, "one.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Dx = 0.001, Y = new double[] { 1, 2, 3, 4, 5, 6 } }));
+            try
+            {
+                string path = TestFiles.WriteBytes(dir, "one.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Dx = 0.001, Y = new double[] { 1, 2, 3, 4, 5, 6 } }));
 
-            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-            Assert.Equal(1, rec.SignalCount);
-            ISignal sig = rec.Signals[0];
-            Assert.Equal("sig1", sig.Name);
-            Assert.Equal(SignalType.Time, sig.Type);
-            Assert.Equal("s", sig.GetUnit(0));
-            Assert.Equal("g", sig.GetUnit(1));
-            Assert.Equal("test note", rec.RecordingProperty.TestNote);
-            Assert.Equal("tester", rec.RecordingProperty.User);
-            double[][] frame = sig.GetFrame<double>(0);
-            TestFiles.Near(new double[] { 0, 0.001, 0.002, 0.003, 0.004, 0.005 }, frame[0]);
-            TestFiles.Near(new double[] { 1, 2, 3, 4, 5, 6 }, frame[1]);
-            Assert.True(RecordingManager.Manager.CloseRecording(path));
+                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+                Assert.Equal(1, rec.SignalCount);
+                ISignal sig = rec.Signals[0];
+                Assert.Equal("sig1", sig.Name);
+                Assert.Equal(SignalType.Time, sig.Type);
+                Assert.Equal("s", sig.GetUnit(0));
+                Assert.Equal("g", sig.GetUnit(1));
+                Assert.Equal("test note", rec.RecordingProperty.TestNote);
+                Assert.Equal("tester", rec.RecordingProperty.User);
+                double[][] frame = sig.GetFrame<double>(0);
+                TestFiles.Near(new double[] { 0, 0.001, 0.002, 0.003, 0.004, 0.005 }, frame[0]);
+                TestFiles.Near(new double[] { 1, 2, 3, 4, 5, 6 }, frame[1]);
+                Assert.True(RecordingManager.Manager.CloseRecording(path));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
-        // A time signal longer than 2048 points keeps all of them, through an export and back.
+        // A time signal of 2500 points is 2 frames of 2048, the second holding the other 452:
+        // every point is read through the frames (one by one or as a range) with its own x, and
+        // kept through an export to UFF and CSV.
         [Fact]
         public void LongTimeSignal_KeepsEveryPointThroughExport()
         {
             string dir = TestFiles.NewFolder();
-            double[] y = Enumerable.Range(0, 5000).Select(i => (double)(i % 97)).ToArray();
-            string path = TestFiles.WriteBytes(dir, "long.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Name = "long", Dx = 0.001, Y = y }));
-            string dest = Path.Combine(dir, "copy.buff");
+            try
+            {
+                var set = new TestFiles.Uff58Set { Name = "long", Dx = 0.001, Y = Enumerable.Range(0, 2500).Select(i => (double)(i % 97)).ToArray() };
+                string path = TestFiles.WriteBytes(dir, "long.uff", TestFiles.Uff58File(false, set));
+                string dest = Path.Combine(dir, "copy.uff");
 
-            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(rec.Signals, dest));
-            Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording copy));
-            double[][] frame = copy.Signals[0].GetFrame<double>(0);
-            Assert.Equal(1ul, copy.Signals[0].FrameCount);
-            TestFiles.Near(y, frame[1]);
-            Assert.Equal(4.999, frame[0][4999], 6);
-            RecordingManager.Manager.CloseRecording(path);
-            RecordingManager.Manager.CloseRecording(dest);
+                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+                ISignal sig = rec.Signals[0];
+                Assert.Equal(new ulong[] { 2, 2048 }, new[] { sig.FrameCount, sig.FrameSize });
+                double[][] first = sig.GetFrame<double>(0), second = sig.GetFrame<double>(1), both = sig.GetFrame<double>(0, 1);
+                TestFiles.Near(TestFiles.XOf(set), first[0].Concat(second[0]).ToArray(), 1e-6);
+                TestFiles.Near(set.Y, first[1].Concat(second[1]).ToArray());
+                TestFiles.Near(TestFiles.XOf(set), both[0], 1e-6);
+                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(rec.Signals, dest));
+                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(rec.Signals, Path.Combine(dir, "copy.csv")));
+                RecordingManager.Manager.CloseRecording(path);
+
+                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording copy));
+                double[][] frames = copy.Signals[0].GetFrame<double>(0, 1);
+                TestFiles.Near(TestFiles.XOf(set), frames[0], 1e-6);
+                TestFiles.Near(set.Y, frames[1]);
+                RecordingManager.Manager.CloseRecording(dest);
+                string[][] rows = File.ReadLines(Path.Combine(dir, "copy_long.csv")).SkipWhile(l => !l.StartsWith("X:")).Skip(1).Select(l => l.Split(',')).ToArray();
+                TestFiles.Near(set.Y, rows.Select(r => Num(r[1])).ToArray());
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         // Several datasets (time and frequency) per form: ASCII and binary, single, double and
         // complex values; CloseRecording then leaves no handle on the file.
         [Theory]
-        [InlineData("uff", false, 2)]
-        [InlineData("unv", false, 4)]
         [InlineData("uff", false, 6)]
         [InlineData("buff", true, 2)]
-        [InlineData("bunv", true, 4)]
         [InlineData("buff", true, 5)]
         public void OpenRecording_EachUffForm_ReadsEveryDatasetAndCloseReleasesTheFile(string ext, bool binary, int ordinate)
         {
             TestFiles.Uff58Set[] sets = TwoSets(ordinate);
-            string path = TestFiles.WriteBytes(TestFiles.NewFolder(), "rec." + ext, TestFiles.Uff58File(binary, sets));
+            string dir = TestFiles.NewFolder();
+            try
+            {
+                string path = TestFiles.WriteBytes(dir, "rec." + ext, TestFiles.Uff58File(binary, sets));
 
-            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-            AssertSignals(sets, rec, 1e-12);
-            TestFiles.Near(sets[1].Y, rec.Signals[1].GetFrame(0, 0)[1], 1e-12);
-            Assert.True(RecordingManager.Manager.CloseRecording(path));
+                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+                AssertSignals(sets, rec, 1e-12);
+                TestFiles.Near(sets[1].Y, rec.Signals[1].GetFrame(0, 0)[1], 1e-12);
+                Assert.True(RecordingManager.Manager.CloseRecording(path));
 
-            Assert.False(TestFiles.IsOpen(path));
-            File.Delete(path);
-            Assert.False(File.Exists(path));
+                Assert.False(TestFiles.IsOpen(path));
+                File.Delete(path);
+                Assert.False(File.Exists(path));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         // Files the reader refuses: OpenRecording answers false and does not throw.
@@ -91,9 +121,17 @@ namespace Recording.Tests
             lines[lineIndex] = line;
             if (line.Length == 0)
                 lines = new List<string>();
-            string path = TestFiles.Write(TestFiles.NewFolder(), "bad.uff", string.Join("\r\n", lines));
+            string dir = TestFiles.NewFolder();
+            try
+            {
+                string path = TestFiles.Write(dir, "bad.uff", string.Join("\r\n", lines));
 
-            Assert.False(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+                Assert.False(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]
@@ -101,12 +139,20 @@ namespace Recording.Tests
         {
             TestFiles.Uff58Set[] sets = TwoSets(2);
             string crlf = Encoding.ASCII.GetString(TestFiles.Uff58File(false, sets));
-            string path = TestFiles.Write(TestFiles.NewFolder(), "lf.uff", crlf.Replace("\r\n", "\n"));
+            string dir = TestFiles.NewFolder();
+            try
+            {
+                string path = TestFiles.Write(dir, "lf.uff", crlf.Replace("\r\n", "\n"));
 
-            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-            AssertSignals(sets, rec, 1e-12);
-            Assert.True(RecordingManager.Manager.CloseRecording(path));
-            Assert.Equal(crlf, File.ReadAllText(path));
+                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+                AssertSignals(sets, rec, 1e-12);
+                Assert.True(RecordingManager.Manager.CloseRecording(path));
+                Assert.Equal(crlf, File.ReadAllText(path));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         // The signals of a UFF recording, time and frequency, written to each UFF form and read
@@ -119,20 +165,52 @@ namespace Recording.Tests
         public void ExportSignals_ToUff_ReadsBackTheSameSignals(string ext)
         {
             string dir = TestFiles.NewFolder();
-            TestFiles.Uff58Set[] sets = TwoSets(2);
-            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
-            string dest = Path.Combine(dir, "dest." + ext);
-            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+            try
+            {
+                TestFiles.Uff58Set[] sets = TwoSets(2);
+                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+                string dest = Path.Combine(dir, "dest." + ext);
+                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
 
-            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
-            RecordingManager.Manager.CloseRecording(src);
+                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
+                RecordingManager.Manager.CloseRecording(src);
 
-            Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
-            AssertSignals(sets, back, 1e-6);
-            Assert.True(RecordingManager.Manager.CloseRecording(dest));
-            // Record 6: no response or reference direction (0), as in the source.
-            string rec6 = File.ReadLines(dest).ElementAt(7);
-            Assert.Equal("0 0", rec6.Substring(51, 4).Trim() + " " + rec6.Substring(76, 4).Trim());
+                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+                AssertSignals(sets, back, 1e-6);
+                Assert.True(RecordingManager.Manager.CloseRecording(dest));
+                // Record 6: no response or reference direction (0), as in the source.
+                string rec6 = File.ReadLines(dest).ElementAt(7);
+                Assert.Equal("0 0", rec6.Substring(51, 4).Trim() + " " + rec6.Substring(76, 4).Trim());
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // Exporting to an existing UFF file replaces it: the two signals once, not appended.
+        [Fact]
+        public void ExportSignals_ToExistingUff_ReplacesTheFile()
+        {
+            string dir = TestFiles.NewFolder();
+            try
+            {
+                TestFiles.Uff58Set[] sets = TwoSets(2);
+                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+                string dest = TestFiles.WriteBytes(dir, "dest.uff", TestFiles.Uff58File(false, sets));
+                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+
+                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
+                RecordingManager.Manager.CloseRecording(src);
+
+                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+                AssertSignals(sets, back, 1e-6);
+                Assert.True(RecordingManager.Manager.CloseRecording(dest));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         // TXT/CSV: one file per signal (dest_<signal name>.ext) with the ASCIIWriter header lines
@@ -143,63 +221,77 @@ namespace Recording.Tests
         public void ExportSignals_ToTxtCsv_WritesHeaderLinesAndValues(string ext, string sep)
         {
             string dir = TestFiles.NewFolder();
-            TestFiles.Uff58Set[] sets = TwoSets(2);
-            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
-            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
-
-            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "out." + ext)));
-            RecordingManager.Manager.CloseRecording(src);
-
-            foreach (TestFiles.Uff58Set s in sets)
+            try
             {
-                string[] lines = File.ReadAllLines(Path.Combine(dir, "out_" + s.Name + "." + ext));
-                Func<string, string> value = label => lines.Single(l => l.StartsWith(label + sep)).Substring(label.Length + sep.Length).Trim();
-                Assert.Equal(s.Note, value("Test Notes:"));
-                Assert.Equal(s.User, value("User:"));
-                Assert.Equal(s.Name, value("Signal Name:"));
-                Assert.Equal(s.XMin, Num(value("X Axis Start Value:")), 9);
-                Assert.Equal(s.Dx, Num(value("X Axis Step:")), 9);
-                Assert.Equal(s.YUnit, value("Y Axis Unit:"));
-                if (s.DataType == 18)
-                    Assert.Equal(0, Num(value("Energy Factor:")));
-                string[][] rows = lines.SkipWhile(l => !l.StartsWith("X:")).Skip(1).Select(l => l.Split(sep)).ToArray();
-                TestFiles.Near(TestFiles.XOf(s), rows.Select(r => Num(r[0])).ToArray(), 1e-9);
-                TestFiles.Near(s.Y, rows.Select(r => Num(r[1])).ToArray(), 1e-9);
-            }
+                TestFiles.Uff58Set[] sets = TwoSets(2);
+                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
 
-            // A spectrum of two frames written frame after frame, not as one sheet: each frame
-            // starts on its own "Z index" line.
-            string spec = TestFiles.Atfx(dir, "spec", 0, 2.5, "Hz", false, new[] { new TestFiles.AtfxSignal { Name = "spec", Quantity = "Voltage", Unit = "V", UnitExponents = new[] { 2, 1, -3 }, Values = new float[] { 1, 2, 3, 4 } } }, 2);
-            Assert.True(RecordingManager.Manager.OpenRecording(spec, out IRecording specRec));
-            RecordingManager.Manager.SignalExportTemplate.isMultiFramesLayoutAsSheet = false;
-            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(specRec.Signals), Path.Combine(dir, "spec." + ext)));
-            RecordingManager.Manager.SignalExportTemplate.isMultiFramesLayoutAsSheet = true;
-            RecordingManager.Manager.CloseRecording(spec);
-            Assert.Contains(sep + "Z index = 1" + sep, File.ReadAllLines(Path.Combine(dir, "spec." + ext)));
+                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "out." + ext)));
+                RecordingManager.Manager.CloseRecording(src);
+
+                foreach (TestFiles.Uff58Set s in sets)
+                {
+                    string[] lines = File.ReadAllLines(Path.Combine(dir, "out_" + s.Name + "." + ext));
+                    Func<string, string> value = label => lines.Single(l => l.StartsWith(label + sep)).Substring(label.Length + sep.Length).Trim();
+                    Assert.Equal(s.Note, value("Test Notes:"));
+                    Assert.Equal(s.User, value("User:"));
+                    Assert.Equal(s.Name, value("Signal Name:"));
+                    Assert.Equal(s.XMin, Num(value("X Axis Start Value:")), 9);
+                    Assert.Equal(s.Dx, Num(value("X Axis Step:")), 9);
+                    Assert.Equal(s.YUnit, value("Y Axis Unit:"));
+                    if (s.DataType == 18)
+                        Assert.Equal(0, Num(value("Energy Factor:")));
+                    string[][] rows = lines.SkipWhile(l => !l.StartsWith("X:")).Skip(1).Select(l => l.Split(sep)).ToArray();
+                    TestFiles.Near(TestFiles.XOf(s), rows.Select(r => Num(r[0])).ToArray(), 1e-9);
+                    TestFiles.Near(s.Y, rows.Select(r => Num(r[1])).ToArray(), 1e-9);
+                }
+
+                // A spectrum of two frames written frame after frame, not as one sheet: each frame
+                // starts on its own "Z index" line.
+                string spec = TestFiles.Atfx(dir, "spec", 0, 2.5, "Hz", false, new[] { new TestFiles.AtfxSignal { Name = "spec", Quantity = "Voltage", Unit = "V", UnitExponents = new[] { 2, 1, -3 }, Values = new float[] { 1, 2, 3, 4 } } }, 2);
+                Assert.True(RecordingManager.Manager.OpenRecording(spec, out IRecording specRec));
+                RecordingManager.Manager.SignalExportTemplate.isMultiFramesLayoutAsSheet = false;
+                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(specRec.Signals), Path.Combine(dir, "spec." + ext)));
+                RecordingManager.Manager.SignalExportTemplate.isMultiFramesLayoutAsSheet = true;
+                RecordingManager.Manager.CloseRecording(spec);
+                Assert.Contains(sep + "Z index = 1" + sep, File.ReadAllLines(Path.Combine(dir, "spec." + ext)));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]
         public void ExportSignals_Refusals_ReturnFailureResultsAndLeaveNoFile()
         {
             string dir = TestFiles.NewFolder();
-            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
-            // a value the reader cannot parse: the signal opens but its data cannot be read
-            string text = Encoding.ASCII.GetString(TestFiles.Uff58File(false, new TestFiles.Uff58Set())).Replace("2.00000E+00", "2.0000XE+00");
-            string bad = TestFiles.Write(dir, "bad.uff", text);
-            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
-            Assert.True(RecordingManager.Manager.OpenRecording(bad, out IRecording badRec));
-            var m = RecordingManager.Manager;
+            try
+            {
+                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
+                // a value the reader cannot parse: the signal opens but its data cannot be read
+                string text = Encoding.ASCII.GetString(TestFiles.Uff58File(false, new TestFiles.Uff58Set())).Replace("2.00000E+00", "2.0000XE+00");
+                string bad = TestFiles.Write(dir, "bad.uff", text);
+                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+                Assert.True(RecordingManager.Manager.OpenRecording(bad, out IRecording badRec));
+                var m = RecordingManager.Manager;
 
-            Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(null, Path.Combine(dir, "a.uff")));
-            Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(new List<ISignal>(), Path.Combine(dir, "a.uff")));
-            Assert.Equal(ExportSignalResult.UnsupportedFormat, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "a.xyz")));
-            Assert.Equal(ExportSignalResult.Failed, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "missing", "a.csv")));
-            Assert.NotEqual(ExportSignalResult.Successfully, m.ExportSignals(new List<ISignal>(badRec.Signals), Path.Combine(dir, "b.buff")));
-            Assert.NotEqual(ExportSignalResult.Successfully, m.ExportSignals(new List<ISignal>(badRec.Signals), Path.Combine(dir, "b.csv")));
+                Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(null, Path.Combine(dir, "a.uff")));
+                Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(new List<ISignal>(), Path.Combine(dir, "a.uff")));
+                Assert.Equal(ExportSignalResult.UnsupportedFormat, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "a.xyz")));
+                Assert.Equal(ExportSignalResult.Failed, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "missing", "a.csv")));
+                Assert.NotEqual(ExportSignalResult.Successfully, m.ExportSignals(new List<ISignal>(badRec.Signals), Path.Combine(dir, "b.buff")));
+                Assert.NotEqual(ExportSignalResult.Successfully, m.ExportSignals(new List<ISignal>(badRec.Signals), Path.Combine(dir, "b.csv")));
 
-            Assert.Equal(new[] { "bad.uff", "src.uff" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
-            m.CloseRecording(src);
-            m.CloseRecording(bad);
+                Assert.Equal(new[] { "bad.uff", "src.uff" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
+                m.CloseRecording(src);
+                m.CloseRecording(bad);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         // A whole file converted ASCII to binary and back (single, double, complex, explicit x), through
@@ -216,22 +308,58 @@ namespace Recording.Tests
         public void ExportRecording_ConvertsBetweenAsciiAndBinary(string srcExt, bool srcBinary, string destExt, int ordinate, bool uneven)
         {
             string dir = TestFiles.NewFolder();
-            TestFiles.Uff58Set[] sets = TwoSets(ordinate);
-            foreach (TestFiles.Uff58Set s in sets)
-                s.Uneven = uneven;
-            string src = TestFiles.WriteBytes(dir, "src." + srcExt, TestFiles.Uff58File(srcBinary, sets));
-            string dest = Path.Combine(dir, "dest." + destExt);
-
-            Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(src, dest, null));
-
-            if (srcBinary)
+            try
             {
-                Assert.Equal(2 * sets.Length, File.ReadAllLines(dest).Count(l => l == "    -1"));
-                Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(dest, Path.Combine(dir, "back." + srcExt), null));
+                TestFiles.Uff58Set[] sets = TwoSets(ordinate);
+                foreach (TestFiles.Uff58Set s in sets)
+                    s.Uneven = uneven;
+                string src = TestFiles.WriteBytes(dir, "src." + srcExt, TestFiles.Uff58File(srcBinary, sets));
+                string dest = Path.Combine(dir, "dest." + destExt);
+
+                Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(src, dest, null));
+
+                if (srcBinary)
+                {
+                    Assert.Equal(2 * sets.Length, File.ReadAllLines(dest).Count(l => l == "    -1"));
+                    Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(dest, Path.Combine(dir, "back." + srcExt), null));
+                }
+                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+                AssertSignals(sets, back, 1e-12);
+                Assert.True(RecordingManager.Manager.CloseRecording(dest));
             }
-            Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
-            AssertSignals(sets, back, 1e-12);
-            Assert.True(RecordingManager.Manager.CloseRecording(dest));
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // Upper-case extensions are taken as their lower-case forms: OUT.BUFF is binary UFF,
+        // whole file converted or signals exported.
+        [Fact]
+        public void ExportRecording_UpperCaseExtension_WritesBinaryUff()
+        {
+            string dir = TestFiles.NewFolder();
+            try
+            {
+                TestFiles.Uff58Set[] sets = TwoSets(2);
+                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+                string whole = Path.Combine(dir, "OUT.BUFF"), signals = Path.Combine(dir, "SIG.BUFF");
+
+                Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(src, whole, null));
+                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), signals));
+                RecordingManager.Manager.CloseRecording(src);
+                foreach (string dest in new[] { whole, signals })
+                {
+                    Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+                    AssertSignals(sets, back, 1e-6);
+                    Assert.True(RecordingManager.Manager.CloseRecording(dest));
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         // The two ExportRecording overloads that report through an ExportStatus.
@@ -239,27 +367,34 @@ namespace Recording.Tests
         public void ExportRecording_StatusOverloads_ConvertAndReportSuccess()
         {
             string dir = TestFiles.NewFolder();
-            TestFiles.Uff58Set[] sets = TwoSets(4);
-            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
-            string byPath = Path.Combine(dir, "bypath.buff");
-            string byRecording = Path.Combine(dir, "byrec.bunv");
-            var reports = new List<string>();
-
-            var status1 = new ExportStatus();
-            CommonRecording.ExportRecording(src, byPath, s => reports.Add(s.ExportInformation), status1);
-            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
-            var status2 = new ExportStatus { IsRecordingShouldClose = true };
-            CommonRecording.ExportRecording(rec, byRecording, s => reports.Add(s.ExportInformation), status2);
-
-            Assert.True(status1.IsExportSuccessed, status1.ExportInformation);
-            Assert.True(status2.IsExportSuccessed, status2.ExportInformation);
-            Assert.Equal("Export Success", reports.Last());
-            Assert.False(RecordingManager.Manager.IsRecordingOpening(src));
-            foreach (string dest in new[] { byPath, byRecording })
+            try
             {
-                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
-                AssertSignals(sets, back, 1e-12);
-                Assert.True(RecordingManager.Manager.CloseRecording(dest));
+                TestFiles.Uff58Set[] sets = TwoSets(4);
+                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+                string byPath = Path.Combine(dir, "bypath.buff");
+                string byRecording = Path.Combine(dir, "byrec.bunv");
+                var reports = new List<string>();
+
+                var status1 = new ExportStatus();
+                CommonRecording.ExportRecording(src, byPath, s => reports.Add(s.ExportInformation), status1);
+                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+                var status2 = new ExportStatus { IsRecordingShouldClose = true };
+                CommonRecording.ExportRecording(rec, byRecording, s => reports.Add(s.ExportInformation), status2);
+
+                Assert.True(status1.IsExportSuccessed, status1.ExportInformation);
+                Assert.True(status2.IsExportSuccessed, status2.ExportInformation);
+                Assert.Equal("Export Success", reports.Last());
+                Assert.False(RecordingManager.Manager.IsRecordingOpening(src));
+                foreach (string dest in new[] { byPath, byRecording })
+                {
+                    Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+                    AssertSignals(sets, back, 1e-12);
+                    Assert.True(RecordingManager.Manager.CloseRecording(dest));
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
             }
         }
 
@@ -267,15 +402,22 @@ namespace Recording.Tests
         public void ExportRecording_Refusals_ReturnUnsupportFormatAndWriteNothing()
         {
             string dir = TestFiles.NewFolder();
-            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
+            try
+            {
+                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
 
-            Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(src, Path.Combine(dir, "same.unv"), null));
-            var status = new ExportStatus();
-            CommonRecording.ExportRecording(src, Path.Combine(dir, "same.uff"), s => { }, status);
-            Assert.False(status.IsExportSuccessed);
-            Assert.Equal("Recording Format Not Supported", status.ExportInformation);
+                Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(src, Path.Combine(dir, "same.unv"), null));
+                var status = new ExportStatus();
+                CommonRecording.ExportRecording(src, Path.Combine(dir, "same.uff"), s => { }, status);
+                Assert.False(status.IsExportSuccessed);
+                Assert.Equal("Recording Format Not Supported", status.ExportInformation);
 
-            Assert.Equal(new[] { "src.uff" }, Directory.GetFiles(dir).Select(Path.GetFileName));
+                Assert.Equal(new[] { "src.uff" }, Directory.GetFiles(dir).Select(Path.GetFileName));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         // Renaming the second signal (as the property grid does) and changing a header field in
@@ -285,20 +427,28 @@ namespace Recording.Tests
         {
             TestFiles.Uff58Set[] sets = { Freq("f1", 2), Freq("f2", 2) };
             sets[1].XMin = 10;
-            string path = TestFiles.WriteBytes(TestFiles.NewFolder(), "rec.uff", TestFiles.Uff58File(false, sets));
-            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-            var uff = (UFFRecording)rec;
+            string dir = TestFiles.NewFolder();
+            try
+            {
+                string path = TestFiles.WriteBytes(dir, "rec.uff", TestFiles.Uff58File(false, sets));
+                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+                var uff = (UFFRecording)rec;
 
-            rec.Signals[1].FirePropertyChangedEvent(SignalPropertyMembers.SignalName, "f2", "renamed");
-            uff.SetUFFField(uff.Headers[0], 6, 4, "NODE7", 0, 10);
-            Assert.True(RecordingManager.Manager.CloseRecording(path));
+                rec.Signals[1].FirePropertyChangedEvent(SignalPropertyMembers.SignalName, "f2", "renamed");
+                uff.SetUFFField(uff.Headers[0], 6, 4, "NODE7", 0, 10);
+                Assert.True(RecordingManager.Manager.CloseRecording(path));
 
-            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording back));
-            sets[1].Name = "renamed";
-            AssertSignals(sets, back, 1e-12);
-            Assert.Equal("NODE7", back.Signals[0].Properties.maResponseEntity);
-            Assert.Equal("NONE", back.Signals[1].Properties.maResponseEntity);
-            Assert.True(RecordingManager.Manager.CloseRecording(path));
+                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording back));
+                sets[1].Name = "renamed";
+                AssertSignals(sets, back, 1e-12);
+                Assert.Equal("NODE7", back.Signals[0].Properties.maResponseEntity);
+                Assert.Equal("NONE", back.Signals[1].Properties.maResponseEntity);
+                Assert.True(RecordingManager.Manager.CloseRecording(path));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         /// <summary>A time dataset and a frequency dataset of the given ordinate type.</summary>

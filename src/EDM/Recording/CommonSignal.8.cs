@@ -362,6 +362,27 @@ namespace EDM.Recording
             return rDF;
         }
 
+        /// <summary>
+        /// Frequency and FFT signals use the whole block as one frame. Time blocks are capped, e.g.
+        /// 1500 gives 1024 and 4096 gives 2048.
+        /// </summary>
+        protected int CalculateFrameSize()
+        {
+            ulong blockSize = Properties.BlockSize;
+
+            if (Properties.SignalType == SignalType.Frequency || Properties.nvhType == _NVHType.FFT) return (int)blockSize;
+
+            if (blockSize <= 1024)
+            {
+                return (int)blockSize;
+            }
+            else
+            {
+                // Limit the frame size to 1024 or 2048 according to the block size.
+                return blockSize < 2048 ? 1024 : 2048;
+            }
+        }
+
         protected string TrimUnitString(string origUnit)
         {
             // Null and empty input are returned unchanged; anything else is trimmed.

@@ -468,8 +468,8 @@ namespace EDM.Recording
             {
                 if ((signal as ODSSignal) != null && (signal as ODSSignal).IsPortionExport)
                     dataLength = Signal.FrameSize * Signal.FrameCount;
-                else
-                    dataLength = signal.FrameSize * signal.FrameCount;
+                else // a UFF time signal's last frame holds only the rest of its points
+                    dataLength = signal is UFFSignal ? signal.Properties.BlockSize : signal.FrameSize * signal.FrameCount;
 
                 // A signal without a recording is written with a single frame only.
                 if (signal.Recording == null)

@@ -361,9 +361,9 @@ namespace EDM.Recording
             }
             else if (pointsOffset + (long)signal.FrameSize * (endFrameIndex - startFrameIndex + 1) > uffRec.CurrentHeader.PointsCount)
             {
-                // On overrun, only the tail that follows the last whole frame is requested, as in
-                // the single-frame case.
-                pointsCount = (int)(uffRec.CurrentHeader.PointsCount - frameCount * eachFrameSize);
+                // On overrun, the points from the first frame to the signal's last point are
+                // requested; the last frame holds only the rest.
+                pointsCount = (int)(uffRec.CurrentHeader.PointsCount - pointsOffset);
             }
 
             double[][] outputFrame = RetrieveFrameData<T>(pointsOffset, pointsCount, uffRec) as double[][];

@@ -43,7 +43,7 @@ namespace EDM.Recording
             // Paths ending in "unv" use the .unv/.bunv pair and all others use .uff/.buff. The
             // header is written in binary form only when the path carries the binary extension of
             // its pair.
-            bool isChangeExt = Path.GetExtension(signalFileName).EndsWith("unv");
+            bool isChangeExt = Path.GetExtension(signalFileName).ToLower().EndsWith("unv");
             string unvExtName = isChangeExt ? ".unv" : ".uff";
             string bUNVExtName = isChangeExt ? ".bunv" : ".buff";
             try
@@ -77,7 +77,9 @@ namespace EDM.Recording
                 // get a fresh header and stream for each frame further down.
                 if (signal.Type == SignalType.Time && !isMoreFrame)
                 {
-                    uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName) == bUNVExtName);
+                    // A new export replaces an existing file; later signals of it are appended.
+                    if (!signalWritten && File.Exists(signalFileName)) File.Delete(signalFileName);
+                    uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName).ToLower() == bUNVExtName);
                     // The file is opened in Append mode so the data lands after the header that
                     // WriteHeader just wrote.
                     this.fileStream = new FileStream(signalFileName, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.Read);
@@ -228,7 +230,7 @@ namespace EDM.Recording
                         // The header for this frame is written before the stream is reopened in
                         // Append mode. lastWritten goes back to 0 so the row wrapping starts fresh
                         // for the new data block.
-                        uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName) == bUNVExtName);
+                        uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName).ToLower() == bUNVExtName);
                         lastWritten = 0;
                         this.fileStream = new FileStream(signalFileName, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.Read);
                         streamWriter = new System.IO.StreamWriter(this.fileStream);
@@ -398,7 +400,7 @@ namespace EDM.Recording
             // The first signal of the target recording sets the signal type and frame count for
             // the whole export.
             ISignal signal = this.Recording.Signals[0];
-            bool isChangeExt = Path.GetExtension(signalFileName).EndsWith("unv");
+            bool isChangeExt = Path.GetExtension(signalFileName).ToLower().EndsWith("unv");
             string unvExtName = isChangeExt ? ".unv" : ".uff";
             string bUNVExtName = isChangeExt ? ".bunv" : ".buff";
             // For time signals the header is written once and one appended stream takes every
@@ -412,7 +414,7 @@ namespace EDM.Recording
 
                     throw new Exception("User aborted exportation.");
                 }
-                uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName) == bUNVExtName);
+                uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName).ToLower() == bUNVExtName);
 
                 this.fileStream = new FileStream(uffRec.RecordingProperty.RecordingPath, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.Read);
                 streamWriter = new System.IO.StreamWriter(this.fileStream);
@@ -434,7 +436,7 @@ namespace EDM.Recording
                     }
                     if (signal.Type == SignalType.Frequency)//switch file for output data of every signal in every position
                     {
-                        uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName) == bUNVExtName);
+                        uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName).ToLower() == bUNVExtName);
                         lastWritten = 0;
                         this.fileStream = new FileStream(signalFileName, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.Read);
                         streamWriter = new System.IO.StreamWriter(this.fileStream);
@@ -660,12 +662,12 @@ namespace EDM.Recording
                 }
                 currentUFF.CurrentHeader = currentUFF.Headers[i];
                 // The target's binary form is chosen only by the .buff or .bunv extension.
-                currentUFF.CurrentHeader.WriteHeader(recordingPath, Path.GetExtension(recordingPath) == ".buff" || Path.GetExtension(recordingPath) == ".bunv");
+                currentUFF.CurrentHeader.WriteHeader(recordingPath, Path.GetExtension(recordingPath).ToLower() == ".buff" || Path.GetExtension(recordingPath).ToLower() == ".bunv");
 
                 totalLength += currentUFF.CurrentHeader.HeaderLength;
                 if (!currentUFF.CurrentHeader.IsBinary && (
-                                                           Path.GetExtension(recordingPath) == ".buff" ||
-                                                           Path.GetExtension(recordingPath) == ".bunv"))
+                                                           Path.GetExtension(recordingPath).ToLower() == ".buff" ||
+                                                           Path.GetExtension(recordingPath).ToLower() == ".bunv"))
                 {
                     // Each block is read through a new reader seeked to the block start. The
                     // conversion helpers close the reader and writer when they finish.
@@ -690,8 +692,8 @@ namespace EDM.Recording
                 }
                 else if (currentUFF.CurrentHeader.IsBinary &&
                             (
-                                (Path.GetExtension(recordingPath) == ".uff") ||
-                                Path.GetExtension(recordingPath) == ".unv"
+                                (Path.GetExtension(recordingPath).ToLower() == ".uff") ||
+                                Path.GetExtension(recordingPath).ToLower() == ".unv"
                             )
                         )
                 {

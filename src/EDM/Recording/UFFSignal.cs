@@ -785,8 +785,9 @@ namespace EDM.Recording
         /// <returns></returns>
         protected override ulong InternalGetFrameCount()
         {
-            // A UFF signal always holds a single frame.
-            return 1;
+            // As many frames as the points need, the last one holding the rest: 2500 time points
+            // give 2 frames of 2048; a frequency signal (or one with no points) is one frame.
+            return FrameSize == 0 ? 1 : (Properties.BlockSize + FrameSize - 1) / FrameSize;
         }
 
         /// <summary>
@@ -795,8 +796,14 @@ namespace EDM.Recording
         /// <returns></returns>
         protected override ulong InternalGetFrameSize()
         {
-            // The single frame holds all of the signal's points, time and frequency alike.
-            return Properties.BlockSize;
+            if ( Type == SignalType.Frequency)
+            {
+                return Properties.BlockSize;
+            }
+            else
+            {
+                return (ulong)CalculateFrameSize();
+            }
         }
 
         protected override string InternalGetSignalName()
