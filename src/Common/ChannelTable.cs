@@ -22,7 +22,7 @@ namespace Common
     }
 
     /// <summary>
-    /// The channel table of a Spider file (nVersion 10 or above).
+    /// The channel table of a file with nVersion 10 or above.
     /// </summary>
     public class SpiderChannelTable
     {

@@ -12,16 +12,14 @@ namespace Common
         private int head;
         private int tail;
         private int size;
-        private bool allowOverflow;
 
         /// <summary>
-        /// With allowOverflow, a Put beyond the free space drops the oldest items to make room;
-        /// without it, such a Put throws InvalidOperationException.
+        /// The caller passes allowOverflow true: a Put beyond the free space drops the oldest
+        /// items to make room.
         /// </summary>
         public CircularBuffer(int capacity, bool allowOverflow)
         {
             buffer = new T[capacity];
-            this.allowOverflow = allowOverflow;
         }
 
         /// <summary>
@@ -34,17 +32,13 @@ namespace Common
 
         /// <summary>
         /// Appends count items of src from offset and returns count. When more than the capacity
-        /// is put with allowOverflow, only the last capacity items are kept.
+        /// is put, only the last capacity items are kept.
         /// </summary>
         public int Put(T[] src, int offset, int count)
         {
             int put = count;
             if (count > buffer.Length - size)
             {
-                if (!allowOverflow)
-                {
-                    throw new InvalidOperationException("Buffer overflow");
-                }
                 if (count > buffer.Length)
                 {
                     offset += count - buffer.Length;

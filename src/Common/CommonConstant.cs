@@ -178,7 +178,7 @@ namespace Common
 
         #endregion
 
-        #region Application attributes and relations of the NVH and CoCo80 models
+        #region Application attributes and relations of the application models
 
         // Common to every instance element.
         public const string Id = "Id";

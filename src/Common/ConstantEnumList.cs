@@ -5,8 +5,8 @@ namespace Common
     /// <summary>
     /// Name tables of the NVH parameters that ATFX files store as text. Each names array is
     /// indexed by the enum value (CreateParamSet and NVHParameterSet write names[(int)value]), so
-    /// entry i is the first declared name of value i; the *List classes read the same tables
-    /// back. spectrumScalingTypeNames instead runs parallel to spectrumScalingTypes.
+    /// entry i is the name of value i; the *List classes read the same tables back.
+    /// spectrumScalingTypeNames instead runs parallel to spectrumScalingTypes.
     /// </summary>
     public static class ConstantEnumList
     {

@@ -215,7 +215,7 @@ namespace Common
     }
 
     /// <summary>
-    /// A channel of a Spider file, nVersion 10 or above (496 bytes). nChannelType other than 0
+    /// A channel of a file with nVersion 10 or above (496 bytes). nChannelType other than 0
     /// marks a signal channel; nReserved0 carries the sensor range.
     /// </summary>
     public struct SpiderChannelTableElem

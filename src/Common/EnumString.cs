@@ -210,7 +210,7 @@ namespace Common
     }
 
     /// <summary>
-    /// Display names of the Spider input modes, in the order of SpiderSensorInputMode.
+    /// Display names of the channel input modes, in the order of SpiderSensorInputMode.
     /// </summary>
     public class ESM_SpiderSensorInputMode : EnumString<SpiderSensorInputMode>
     {

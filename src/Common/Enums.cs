@@ -177,7 +177,7 @@ namespace Common
     /// <summary>
     /// The members of the enums in this region that mirror a DRDConverter enum have its numbers,
     /// because the DSP records (AoParamSetDSP) hold them as int. The name tables of
-    /// ConstantEnumList are indexed by these values and hold the first declared names.
+    /// ConstantEnumList are indexed by these values and hold their names.
     /// </summary>
     public enum _AcousticWeighting
     {
@@ -200,31 +200,11 @@ namespace Common
 
     public enum _AcqCalcMethod
     {
-        Undefined = 0,
-        OverallLevel = 1,
-        VariableBlocked = 2,
-        Kalman = 3,
-        SoundIntensity = 4,
-        StationaryLoudness = 5,
-        InstationaryLoudness = 6,
-        Roughness = 7,
-        FluctuationStrength = 8,
-        Sharpness = 9,
-        ArticulationIndexOpen = 10,
-        ArticulationIndexClosed = 11,
-        SpeechInterferenceLevel = 12,
-        Impulsiveness = 13,
-        PrincipalComponentAnalysis = 14,
-        User = 15,
     }
 
     public enum _AmplitudeScaling
     {
-        Zero2Peak = 0,
-        Peak2Peak = 1,
-        Magnitude = 2,
-        RMS = 3,
-        SCALING_RMS = RMS,
+        SCALING_RMS = 3,
     }
 
     /// <summary>
@@ -253,11 +233,8 @@ namespace Common
         Uniform = 3,
         KAISER = 4,
         Blackman = 5,
-        Force = 6,
         EXPONENTIAL = 7,
         ForceExponential = 8,
-        UserWindow = 9,
-        WindUndefined = 10,
         GAUSSIAN = 11,
     }
 
@@ -273,15 +250,10 @@ namespace Common
     /// </summary>
     public enum NVHFilterType
     {
-        FilterNone = 0,
-        Unknown = 1,
-        HighPass = 2,
-        LowPass = 3,
-        BandPass = 4,
     }
 
     /// <summary>
-    /// Filter type of the CoCo parameter set; same numbers as NVHFilterType.
+    /// Filter type of a parameter set, as its application model lists it.
     /// </summary>
     public enum _FilterType
     {
@@ -300,14 +272,10 @@ namespace Common
     }
 
     /// <summary>
-    /// Averaging mode as written under "averaging mode" for streams and octaves; the same numbers
-    /// as SpectrumAverageMode, so the DSP value can be parsed back from either name table.
+    /// Averaging mode of streams and octaves; the same numbers as SpectrumAverageMode.
     /// </summary>
     public enum AverageMode
     {
-        Linear = 0,
-        Exponential = 1,
-        PeakHold = 2,
     }
 
     /// <summary>
@@ -493,10 +461,10 @@ namespace Common
 
     #endregion
 
-    #region Spider front end
+    #region Front end
 
     /// <summary>
-    /// Input mode of a Spider channel; Utility maps each to its hardware bit pattern.
+    /// Input mode of a front-end channel; Utility maps each to its hardware bit pattern.
     /// Calibration comes before SensorBias, so a reverse lookup of their shared pattern gives
     /// Calibration.
     /// </summary>
@@ -522,8 +490,8 @@ namespace Common
     }
 
     /// <summary>
-    /// Input range of a Spider channel. Utility.ToChannelRangeString names a range by its member;
-    /// none is defined here, so it gives an empty text.
+    /// Input range of a front-end channel. Utility.ToChannelRangeString names a range by its
+    /// member; none is defined here, so it gives an empty text.
     /// </summary>
     public enum SpiderInputRange
     {

@@ -5,8 +5,7 @@ namespace Common
     /// <summary>
     /// FFT window functions of a time block. Windows are periodic (n = 0 .. N-1 over N). Those
     /// whose shape depends on settings not passed here use fixed defaults: Gaussian has alpha
-    /// 2.5, and the exponential windows decay to 1 % at the block end. Force, UserWindow and
-    /// WindUndefined are uniform.
+    /// 2.5, and the exponential windows decay to 1 % at the block end. Any other value is uniform.
     /// </summary>
     public static class FFTWork
     {

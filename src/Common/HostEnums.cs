@@ -11,7 +11,7 @@ namespace Common
     }
 
     /// <summary>
-    /// Host module a live Spider signal belongs to (ISpiderLiveSignal.RelatedModuleType).
+    /// Host module a live signal belongs to (ISpiderLiveSignal.RelatedModuleType).
     /// </summary>
     public enum ModuleType
     {

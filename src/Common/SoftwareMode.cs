@@ -3,21 +3,16 @@ using System;
 namespace Common
 {
     /// <summary>
-    /// The host program mode. This library runs as CoCoReader (RecordingManager.SoftwareMode);
-    /// the other values are the families the SoftwareModeExtension checks test for.
+    /// The host program mode. This library runs as CoCoReader (RecordingManager.SoftwareMode).
     /// </summary>
     public enum SoftwareMode
     {
         CoCoReader,
-        PA,
-        Spider,
-        VDC,
-        VDS,
-        WFE,
     }
 
     /// <summary>
-    /// Family checks on a SoftwareMode; each is true only for the modes of its own family.
+    /// Mode checks on a SoftwareMode: CoCoReader counts for IsCoCo and IsCoCoDSA; the checks of
+    /// the other modes are false.
     /// </summary>
     public static class SoftwareModeExtension
     {
@@ -26,9 +21,6 @@ namespace Common
             return mode == SoftwareMode.CoCoReader;
         }
 
-        /// <summary>
-        /// The CoCo reader opens CoCo DSA recordings, so it counts as CoCo DSA.
-        /// </summary>
         public static bool IsCoCoDSA(this SoftwareMode mode)
         {
             return mode == SoftwareMode.CoCoReader;
@@ -36,27 +28,27 @@ namespace Common
 
         public static bool IsPA(this SoftwareMode mode)
         {
-            return mode == SoftwareMode.PA;
+            return false;
         }
 
         public static bool IsSpider(this SoftwareMode mode)
         {
-            return mode == SoftwareMode.Spider;
+            return false;
         }
 
         public static bool IsVDC(this SoftwareMode mode)
         {
-            return mode == SoftwareMode.VDC;
+            return false;
         }
 
         public static bool IsVDCOrVDS(this SoftwareMode mode)
         {
-            return mode == SoftwareMode.VDC || mode == SoftwareMode.VDS;
+            return false;
         }
 
         public static bool IsWFE(this SoftwareMode mode)
         {
-            return mode == SoftwareMode.WFE;
+            return false;
         }
     }
 }

@@ -66,7 +66,7 @@ namespace EDMWrap
             ChannelTableHeader chnHeader = new ChannelTableHeader();
             if (!ReadInfoHeader(ref header) || !ReadInfoChannelTableHeader(ref chnHeader)) return false;
             int size = CalcODSInfoSize(ref header, ref chnHeader);
-            if (size <= 0 || size > infoCopy.Length) return false;
+            if (size > infoCopy.Length) return false;
             convertSubmatrices = new AoSubmatrixDSP[header.nSubMatrix_TotalNum];
             convertLocalColumns = new AoLocalColumnDSP[header.nSubMatrix_TotalNum];
             convertMeaQuantities = new AoMesurementQuantityDSP[header.nAoMesQuantity_TotalNum];

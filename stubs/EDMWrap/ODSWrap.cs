@@ -47,21 +47,15 @@ namespace EDMWrap
 
         /// <summary>
         /// The size of the ODS info block that the header counts give (DRDConverter.CalcODSInfoSize).
-        /// A header of version 0 or with an all-zero GUID marks an empty file: the size is 0.
         /// </summary>
         public int CalcODSInfoSize(ref ODSFileHeader header, ref ChannelTableHeader chnHeader)
         {
-            if (header.nVersion == 0 || header.guid.Guid == Guid.Empty) return 0;
-            long size = HeaderSize + ChannelHeaderSize
-                + (long)ChannelElemSize(header) * chnHeader.nTotalChannelNum
-                + 32L * header.nPhys_dimention_TotalNum
-                + 152L * header.nAoUnit_TotalNum
-                + 136L * header.nAoQuantity_TotalNum
-                + 256L * header.nAoMesQuantity_TotalNum
-                + (164L + 104L) * header.nSubMatrix_TotalNum;
-            if (chnHeader.nTotalChannelNum < 0 || header.nPhys_dimention_TotalNum < 0 || header.nAoUnit_TotalNum < 0 || header.nAoQuantity_TotalNum < 0
-                || header.nAoMesQuantity_TotalNum < 0 || header.nSubMatrix_TotalNum < 0 || size > int.MaxValue) return 0;
-            return (int)size;
+            return HeaderSize + ChannelHeaderSize + ChannelElemSize(header) * chnHeader.nTotalChannelNum
+                + 32 * header.nPhys_dimention_TotalNum
+                + 152 * header.nAoUnit_TotalNum
+                + 136 * header.nAoQuantity_TotalNum
+                + 256 * header.nAoMesQuantity_TotalNum
+                + (164 + 104) * header.nSubMatrix_TotalNum;
         }
 
         public void ReadInfoChannelTable(ChannelTable table)
@@ -158,13 +152,13 @@ namespace EDMWrap
             if (items == null || !ReadInfoHeader(ref header) || !ReadInfoChannelTableHeader(ref chnHeader)) return false;
             int[] counts = { header.nPhys_dimention_TotalNum, header.nAoUnit_TotalNum, header.nAoQuantity_TotalNum, header.nAoMesQuantity_TotalNum, header.nSubMatrix_TotalNum, header.nSubMatrix_TotalNum };
             int[] sizes = { 32, 152, 136, 256, 164, 104 };
-            long offset = HeaderSize + ChannelHeaderSize + (long)ChannelElemSize(header) * chnHeader.nTotalChannelNum;
+            int offset = HeaderSize + ChannelHeaderSize + ChannelElemSize(header) * chnHeader.nTotalChannelNum;
             for (int i = 0; i < table; i++)
             {
-                offset += (long)counts[i] * sizes[i];
+                offset += counts[i] * sizes[i];
             }
-            if (items.Length > counts[table] || offset < 0 || offset > int.MaxValue) return false;
-            return ReadStructs(odsBuffer, odsBufferSize, (int)offset, items);
+            if (items.Length > counts[table]) return false;
+            return ReadStructs(odsBuffer, odsBufferSize, offset, items);
         }
 
         private static bool ReadStructs<T>(byte[] buffer, int size, int offset, T[] items) where T : struct

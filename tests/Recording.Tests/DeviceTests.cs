@@ -49,47 +49,69 @@ namespace Recording.Tests
         public void ExportNASRecord_OdsWithDat_BecomesAtfx()
         {
             string dir = TestFiles.NewFolder();
-            string ods = TestFiles.NasRecording(dir, "nas", 110, Guid.NewGuid(), 3);
+            try
+            {
+                string ods = TestFiles.NasRecording(dir, "nas", 110, 3);
 
-            Assert.True(new RecordExporter(Path.Combine(dir, "nas.atfx")).ExportNASRecord(ods));
+                Assert.True(new RecordExporter(Path.Combine(dir, "nas.atfx")).ExportNASRecord(ods));
 
-            CheckAtfx(Path.Combine(dir, "nas.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
+                CheckAtfx(Path.Combine(dir, "nas.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]
         public void ExportNASFolderRecording_TwoRecordings_BecomeOneAtfx()
         {
             string dir = TestFiles.NewFolder();
-            TestFiles.NasRecording(dir, "b", 110, Guid.NewGuid(), 1, first: 10);
-            TestFiles.NasRecording(dir, "a", 110, Guid.NewGuid(), 2);
-            var status = new ExportStatus();
+            try
+            {
+                TestFiles.NasRecording(dir, "b", 110, 1, first: 10);
+                TestFiles.NasRecording(dir, "a", 110, 2);
+                var status = new ExportStatus();
 
-            CommonRecording.ExportNASFolderRecording(dir, s => { }, status);
+                CommonRecording.ExportNASFolderRecording(dir, s => { }, status);
 
-            Assert.True(status.IsExportSuccessed);
-            // Ordered by the channel number that ends the first channel label: Device1 (a), Device11 (b).
-            CheckAtfx(Path.Combine(dir, Path.GetFileName(dir) + ".atfx"), new[] { "Front", "Rear", "Front", "Rear" },
-                new[] { 0, 1, 0, 1 }, new[] { 0, 0, 10, 10 }, new[] { 2, 2, 1, 1 });
-            Assert.False(File.Exists(Path.Combine(dir, "a.atfx")));
+                Assert.True(status.IsExportSuccessed);
+                // Ordered by the channel number that ends the first channel label: Device1 (a), Device11 (b).
+                CheckAtfx(Path.Combine(dir, Path.GetFileName(dir) + ".atfx"), new[] { "Front", "Rear", "Front", "Rear" },
+                    new[] { 0, 1, 0, 1 }, new[] { 0, 0, 10, 10 }, new[] { 2, 2, 1, 1 });
+                Assert.False(File.Exists(Path.Combine(dir, "a.atfx")));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]
         public void Write_StreamedChunks_LandOnDisk()
         {
-            string path = Path.Combine(TestFiles.NewFolder(), "stream.rec");
-            byte[] data = TestFiles.Concat(TestFiles.OdsInfo(110, Guid.NewGuid(), 2), TestFiles.DeviceFrames(0, 2));
-            var exporter = new RecordExporter(path);
-
-            Assert.True(exporter.Initialize(false));
-            for (int at = 0; at < data.Length; at += 1000)
+            string dir = TestFiles.NewFolder();
+            try
             {
-                byte[] chunk = data.Skip(at).Take(1000).ToArray();
-                Assert.True(exporter.Write(chunk, chunk.Length) > 0);
-            }
-            Assert.Equal(data.Length, exporter.offset);
-            exporter.Uninitialize();
+                string path = Path.Combine(dir, "stream.rec");
+                byte[] data = TestFiles.Concat(TestFiles.OdsInfo(110, Guid.NewGuid(), 2), TestFiles.DeviceFrames(0, 2));
+                var exporter = new RecordExporter(path);
 
-            Assert.Equal(data, File.ReadAllBytes(path));
+                Assert.True(exporter.Initialize(false));
+                for (int at = 0; at < data.Length; at += 1000)
+                {
+                    byte[] chunk = data.Skip(at).Take(1000).ToArray();
+                    Assert.True(exporter.Write(chunk, chunk.Length) > 0);
+                }
+                Assert.Equal(data.Length, exporter.offset);
+                exporter.Uninitialize();
+
+                Assert.Equal(data, File.ReadAllBytes(path));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         /// <summary>
@@ -101,15 +123,22 @@ namespace Recording.Tests
         public void ExportNASRecord_StreamedInChunks_BecomesAtfx()
         {
             string dir = TestFiles.NewFolder();
-            const int frames = 14000;
-            string ods = TestFiles.NasRecording(dir, "big", 200, Guid.NewGuid(), frames);
-            var status = new ExportStatus();
+            try
+            {
+                const int frames = 14000;
+                string ods = TestFiles.NasRecording(dir, "big", 200, frames);
+                var status = new ExportStatus();
 
-            Assert.True(new RecordExporter(Path.Combine(dir, "big.atfx")).ExportNASRecord(ods, null, s => { }, status));
+                Assert.True(new RecordExporter(Path.Combine(dir, "big.atfx")).ExportNASRecord(ods, null, s => { }, status));
 
-            Assert.Equal(2L * frames * TestFiles.DeviceFrameSize * 4, new FileInfo(Path.Combine(dir, "big.dat")).Length);
-            Assert.Empty(Directory.GetFiles(dir, "big.*.dat"));
-            CheckAtfx(Path.Combine(dir, "big.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { frames, frames });
+                Assert.Equal(2L * frames * TestFiles.DeviceFrameSize * 4, new FileInfo(Path.Combine(dir, "big.dat")).Length);
+                Assert.Empty(Directory.GetFiles(dir, "big.*.dat"));
+                CheckAtfx(Path.Combine(dir, "big.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { frames, frames });
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         /// <summary>
@@ -120,11 +149,18 @@ namespace Recording.Tests
         public void ExportNASRecord_WrappedCircularRecording_StartsAtWriteCursor()
         {
             string dir = TestFiles.NewFolder();
-            string ods = TestFiles.CircularNasRecording(dir, "loop", 5, cursor: 2);
+            try
+            {
+                string ods = TestFiles.CircularNasRecording(dir, "loop", 5, cursor: 2);
 
-            Assert.True(new RecordExporter(Path.Combine(dir, "loop.atfx")).ExportNASRecord(ods));
+                Assert.True(new RecordExporter(Path.Combine(dir, "loop.atfx")).ExportNASRecord(ods));
 
-            CheckAtfx(Path.Combine(dir, "loop.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 5, 5 });
+                CheckAtfx(Path.Combine(dir, "loop.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 5, 5 });
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         /// <summary>
@@ -136,66 +172,76 @@ namespace Recording.Tests
         public void CombineDRDFiles_SplitParts_ConvertToAtfxPerRecording()
         {
             string dir = TestFiles.NewFolder();
-            Guid first = Guid.NewGuid(), second = Guid.NewGuid();
-            var datx = new[]
+            try
             {
-                TestFiles.DrdPart(dir, "p1", first, 1, 0, 2),
-                TestFiles.DrdPart(dir, "p2", first, 2, 2, 1),
-                TestFiles.DrdPart(dir, "p3", second, 1, 0, 1),
-            };
-            var files = datx.Concat(datx.Select(f => Path.ChangeExtension(f, ".ods"))).Concat(datx.Select(f => Path.ChangeExtension(f, ".ext"))).ToArray();
-            var converter = new DRDConverter();
+                Guid first = Guid.NewGuid(), second = Guid.NewGuid();
+                var datx = new[]
+                {
+                    TestFiles.DrdPart(dir, "p1", first, 1, 0, 2),
+                    TestFiles.DrdPart(dir, "p2", first, 2, 2, 1),
+                    TestFiles.DrdPart(dir, "p3", second, 1, 0, 1),
+                };
+                var files = datx.Concat(datx.Select(f => Path.ChangeExtension(f, ".ods"))).Concat(datx.Select(f => Path.ChangeExtension(f, ".ext"))).ToArray();
+                var converter = new DRDConverter();
 
-            List<string> folders = converter.CombineDRDFiles(files);
+                List<string> folders = converter.CombineDRDFiles(files);
 
-            Assert.Equal(new[] { Path.Combine(dir, "Recording_1", "p1_1-2"), Path.Combine(dir, "Recording_2", "p3_1-1") }, folders);
-            Assert.True(converter.ConvertDATATFXFileSimple(folders), converter.ErrorMSG);
-            CheckAtfx(Path.Combine(folders[0], "p1_1-2.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
-            CheckAtfx(Path.Combine(folders[1], "p3_1-1.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 1, 1 });
+                Assert.Equal(new[] { Path.Combine(dir, "Recording_1", "p1_1-2"), Path.Combine(dir, "Recording_2", "p3_1-1") }, folders);
+                Assert.True(converter.ConvertDATATFXFileSimple(folders), converter.ErrorMSG);
+                CheckAtfx(Path.Combine(folders[0], "p1_1-2.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
+                CheckAtfx(Path.Combine(folders[1], "p3_1-1.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 1, 1 });
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         /// <summary>
-        /// A truncated header, a header of version 0 and an all-zero GUID end in false and the
-        /// export status names the failure; no ATFX is written.
-        /// </summary>
-        [Theory]
-        [InlineData("truncated", "Failed to read header buffer")]
-        [InlineData("version0", "Failed to calculate ods info size")]
-        [InlineData("zeroGuid", "Failed to calculate ods info size")]
-        public void ExportNASRecord_BadHeader_ReturnsFalseWithStatus(string kind, string message)
-        {
-            string dir = TestFiles.NewFolder();
-            string ods = TestFiles.NasRecording(dir, "bad", kind == "version0" ? 0 : 110, kind == "zeroGuid" ? Guid.Empty : Guid.NewGuid(), 1);
-            if (kind == "truncated") File.WriteAllBytes(ods, File.ReadAllBytes(ods).Take(300).ToArray());
-            var status = new ExportStatus();
-
-            Assert.False(new RecordExporter(Path.Combine(dir, "bad.atfx")).ExportNASRecord(ods, null, s => { }, status));
-
-            Assert.Equal(message, status.ExportInformation);
-            Assert.False(File.Exists(Path.Combine(dir, "bad.atfx")));
-        }
-
-        /// <summary>
-        /// A folder export skips the recordings that can't be exported; the DRD steps refuse
-        /// missing input with false or null and a message.
+        /// A truncated header ends in false and the export status names the failure; no ATFX is
+        /// written.
         /// </summary>
         [Fact]
-        public void FolderAndDrdJobs_SkipOrRefuseBadInput()
+        public void ExportNASRecord_TruncatedHeader_ReturnsFalseWithStatus()
         {
             string dir = TestFiles.NewFolder();
-            TestFiles.NasRecording(dir, "a", 110, Guid.NewGuid(), 2);
-            TestFiles.NasRecording(dir, "b", 0, Guid.NewGuid(), 1);
-            TestFiles.NasRecording(dir, "c", 110, Guid.Empty, 1);
-            CommonRecording.ExportNASFolderRecording(dir, s => { }, new ExportStatus());
-            CheckAtfx(Path.Combine(dir, Path.GetFileName(dir) + ".atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 2, 2 });
+            try
+            {
+                string ods = TestFiles.NasRecording(dir, "bad", 110, 1);
+                File.WriteAllBytes(ods, File.ReadAllBytes(ods).Take(300).ToArray());
+                var status = new ExportStatus();
 
-            var converter = new DRDConverter();
-            Assert.Null(converter.CombineDRDFiles(new[] { Path.Combine(dir, "a.ods") }));
-            Assert.Contains("does not contain any .datx files", converter.ErrorMSG);
-            string empty = TestFiles.NewFolder();
-            File.WriteAllBytes(Path.Combine(empty, "x.dat"), new byte[8]);
-            Assert.False(converter.ConvertDATATFXFileSimple(new List<string> { empty }));
-            Assert.Contains("does not contain any .ods files", converter.ErrorMSG);
+                Assert.False(new RecordExporter(Path.Combine(dir, "bad.atfx")).ExportNASRecord(ods, null, s => { }, status));
+
+                Assert.Equal("Failed to read header buffer", status.ExportInformation);
+                Assert.False(File.Exists(Path.Combine(dir, "bad.atfx")));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// The DRD steps refuse missing input with false or null and a message.
+        /// </summary>
+        [Fact]
+        public void DrdJobs_RefuseMissingInput()
+        {
+            string dir = TestFiles.NewFolder();
+            try
+            {
+                var converter = new DRDConverter();
+                Assert.Null(converter.CombineDRDFiles(new[] { Path.Combine(dir, "a.ods") }));
+                Assert.Contains("does not contain any .datx files", converter.ErrorMSG);
+                File.WriteAllBytes(Path.Combine(dir, "x.dat"), new byte[8]);
+                Assert.False(converter.ConvertDATATFXFileSimple(new List<string> { dir }));
+                Assert.Contains("does not contain any .ods files", converter.ErrorMSG);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
     }
 }

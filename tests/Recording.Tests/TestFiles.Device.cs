@@ -50,7 +50,7 @@ namespace Recording.Tests
             w.Write(0); w.Write(0); w.Write(0);
             // CHANNELTABLEHEADER
             w.Write(2); w.Write(1024); w.Write(DeviceFrameSize); w.Write(12); w.Write(512); w.Write(0); w.Write(1); w.Write(0);
-            // CHANNELTABLEELEMSPIDER: 480 bytes, 496 from version 10 on
+            // CHANNELTABLEELEMSPIDER: 496 bytes (version 10 on)
             for (int ch = 0; ch < 2; ch++)
             {
                 w.Write(ch); w.Write(10); w.Write(1); w.Write(0f); w.Write(1f); w.Write(0f);
@@ -58,7 +58,7 @@ namespace Recording.Tests
                 Quantity(w, ch == 0 ? "Acceleration" : "Voltage");
                 Dimension(w, ch == 0 ? new float[] { 1, 0, -2, 0 } : new float[] { 2, 1, -3, -1 });
                 w.Write(100f); w.Write(0f);
-                if (version >= 10) { w.Write(1); w.Write(0f); w.Write(0f); w.Write(0); }
+                w.Write(1); w.Write(0f); w.Write(0f); w.Write(0);
                 Chars(w, "Device" + (firstLabel + ch), 128);
             }
             Dimension(w, new float[] { 0, 0, 1, 0 });
@@ -114,9 +114,9 @@ namespace Recording.Tests
         /// frames first .. first + frames - 1). The channels are labelled Device(first + 1) and
         /// Device(first + 2). Returns the path of the .ods.
         /// </summary>
-        public static string NasRecording(string dir, string name, int version, Guid guid, int frames, int first = 0)
+        public static string NasRecording(string dir, string name, int version, int frames, int first = 0)
         {
-            byte[] info = OdsInfo(version, guid, frames, first + 1);
+            byte[] info = OdsInfo(version, Guid.NewGuid(), frames, first + 1);
             File.WriteAllBytes(Path.Combine(dir, name + ".dat"), Concat(info, DeviceFrames(first, frames)));
             string ods = Path.Combine(dir, name + ".ods");
             File.WriteAllBytes(ods, Concat(info, OdsLocalInfos(frames)));

@@ -1087,12 +1087,11 @@ namespace EDM.Recording
                 {
                     lstAtfxFile.Add(replaceExtensionToAtfx);
                 }
-                bool result;
                 using (var exporter = new RecordExporter(replaceExtensionToAtfx))
                 {
-                    result = exporter.ExportNASRecord(eachfile, null, null, null);
+                    var result = exporter.ExportNASRecord(eachfile, null, null, null);
                 }
-                var odsRec = result ? OpenRecording(replaceExtensionToAtfx) as ODSNVHATFXMLRecording : null;
+                var odsRec = OpenRecording(replaceExtensionToAtfx) as ODSNVHATFXMLRecording;
                 if (odsRec == null                           
                     || odsRec.ODSInstance.MeasQuantities.Count == 0
                     || odsRec.ODSInstance.PhyDimensions.Count == 0

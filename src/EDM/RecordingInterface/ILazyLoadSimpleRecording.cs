@@ -1,15 +1,10 @@
-using System;
-
 namespace EDM.RecordingInterface
 {
     /// <summary>
-    /// A recording that is opened only when Load is called.
+    /// A recording that is opened only when Load is called; no member is called through the
+    /// interface.
     /// </summary>
     public interface ILazyLoadSimpleRecording
     {
-        IRecording Recording { get; set; }
-        DateTime CreateTime { get; }
-        string RecordingPath { get; }
-        void Load();
     }
 }
