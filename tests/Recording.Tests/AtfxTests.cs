@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Recording.Tests
 {
-    public class AtfxTests
+    public class AtfxTests : TempFolderTests
     {
         private static readonly RecordingManager Manager = RecordingManager.Manager;
 
@@ -161,31 +161,24 @@ namespace Recording.Tests
         public void BlockExport_LeavesTheSourceAsItWas()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string path = TwoTimeSignals(dir, frameCount: 2, xStart: 0);
-                string copy = Path.Combine(dir, "copy.atfx");
-                Assert.True(Manager.OpenRecording(path, out IRecording rec));
-                var ods = (ODSNVHATFXMLRecording)rec;
-                Assert.True(ods.Export(RecordingType.ODS_ATF_XML_BLOCK, Path.Combine(dir, "b1.atfx"), rec.Signals[1]));
-                Assert.True(ods.Export(RecordingType.ODS_ATF_XML_BLOCK, Path.Combine(dir, "b0.atfx"), rec.Signals[0]));
-                TestFiles.Near(new double[] { 1, 2 }, rec.Signals[0].GetFrame<double>(0)[1]);
-                Assert.True(ods.Write(copy));
-                Assert.True(Manager.CloseRecording(path));
+            string path = TwoTimeSignals(dir, frameCount: 2, xStart: 0);
+            string copy = Path.Combine(dir, "copy.atfx");
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            var ods = (ODSNVHATFXMLRecording)rec;
+            Assert.True(ods.Export(RecordingType.ODS_ATF_XML_BLOCK, Path.Combine(dir, "b1.atfx"), rec.Signals[1]));
+            Assert.True(ods.Export(RecordingType.ODS_ATF_XML_BLOCK, Path.Combine(dir, "b0.atfx"), rec.Signals[0]));
+            TestFiles.Near(new double[] { 1, 2 }, rec.Signals[0].GetFrame<double>(0)[1]);
+            Assert.True(ods.Write(copy));
+            Assert.True(Manager.CloseRecording(path));
 
-                Assert.True(Manager.OpenRecording(Path.Combine(dir, "b0.atfx"), out IRecording b0));
-                Assert.Equal("accel", Assert.Single(b0.Signals).Name);
-                TestFiles.Near(new double[] { 3, 4 }, b0.Signals[0].GetFrame<double>(1)[1]);
-                Assert.True(Manager.CloseRecording(Path.Combine(dir, "b0.atfx")));
-                Assert.True(Manager.OpenRecording(copy, out IRecording again));
-                Assert.Equal(new[] { "accel", "volt" }, again.Signals.Select(s => s.Name).ToArray());
-                TestFiles.Near(new double[] { 3.5, 4.5 }, again.Signals[1].GetFrame<double>(1)[1]);
-                Assert.True(Manager.CloseRecording(copy));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.True(Manager.OpenRecording(Path.Combine(dir, "b0.atfx"), out IRecording b0));
+            Assert.Equal("accel", Assert.Single(b0.Signals).Name);
+            TestFiles.Near(new double[] { 3, 4 }, b0.Signals[0].GetFrame<double>(1)[1]);
+            Assert.True(Manager.CloseRecording(Path.Combine(dir, "b0.atfx")));
+            Assert.True(Manager.OpenRecording(copy, out IRecording again));
+            Assert.Equal(new[] { "accel", "volt" }, again.Signals.Select(s => s.Name).ToArray());
+            TestFiles.Near(new double[] { 3.5, 4.5 }, again.Signals[1].GetFrame<double>(1)[1]);
+            Assert.True(Manager.CloseRecording(copy));
         }
 
         [Fact]
@@ -296,7 +289,6 @@ namespace Recording.Tests
             Assert.Equal("sig1", Assert.Single(back.Signals).Name);
             TestFiles.Near(new double[] { 1, 2, 3 }, back.Signals[0].GetFrame<double>(0)[1]);
             Assert.True(Manager.CloseRecording(atfx));
-            Directory.Delete(dir, true);
         }
 
         [Fact]
@@ -348,7 +340,6 @@ namespace Recording.Tests
             Assert.Throws<FileNotFoundException>(() => CommonRecording.ExportRecording(path, Path.Combine(dir, "missing.csv"), s => { }, new ExportStatus()));
 
             Assert.Equal(new[] { "hand.atfx" }, Directory.GetFiles(dir).Select(Path.GetFileName).ToArray());
-            Directory.Delete(dir, true);
         }
 
         /// <summary>A text export: its y unit line and its x/y rows.</summary>

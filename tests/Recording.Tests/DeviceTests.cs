@@ -13,7 +13,7 @@ namespace Recording.Tests
     /// Device recordings (NAS .ods/.dat, streamed recordings, DRD parts) to ATFX, through
     /// RecordExporter and the ODSWrap stand-in, read back with RecordingManager.
     /// </summary>
-    public class DeviceTests
+    public class DeviceTests : TempFolderTests
     {
         /// <summary>
         /// Opens atfx and checks its signals: names, x unit s, y units, step DeviceStep, and the
@@ -49,69 +49,48 @@ namespace Recording.Tests
         public void ExportNASRecord_OdsWithDat_BecomesAtfx()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string ods = TestFiles.NasRecording(dir, "nas", 110, 3);
+            string ods = TestFiles.NasRecording(dir, "nas", 110, 3);
 
-                Assert.True(new RecordExporter(Path.Combine(dir, "nas.atfx")).ExportNASRecord(ods));
+            Assert.True(new RecordExporter(Path.Combine(dir, "nas.atfx")).ExportNASRecord(ods));
 
-                CheckAtfx(Path.Combine(dir, "nas.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            CheckAtfx(Path.Combine(dir, "nas.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
         }
 
         [Fact]
         public void ExportNASFolderRecording_TwoRecordings_BecomeOneAtfx()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                TestFiles.NasRecording(dir, "b", 110, 1, first: 10);
-                TestFiles.NasRecording(dir, "a", 110, 2);
-                var status = new ExportStatus();
+            TestFiles.NasRecording(dir, "b", 110, 1, first: 10);
+            TestFiles.NasRecording(dir, "a", 110, 2);
+            var status = new ExportStatus();
 
-                CommonRecording.ExportNASFolderRecording(dir, s => { }, status);
+            CommonRecording.ExportNASFolderRecording(dir, s => { }, status);
 
-                Assert.True(status.IsExportSuccessed);
-                // Ordered by the channel number that ends the first channel label: Device1 (a), Device11 (b).
-                CheckAtfx(Path.Combine(dir, Path.GetFileName(dir) + ".atfx"), new[] { "Front", "Rear", "Front", "Rear" },
-                    new[] { 0, 1, 0, 1 }, new[] { 0, 0, 10, 10 }, new[] { 2, 2, 1, 1 });
-                Assert.False(File.Exists(Path.Combine(dir, "a.atfx")));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.True(status.IsExportSuccessed);
+            // Ordered by the channel number that ends the first channel label: Device1 (a), Device11 (b).
+            CheckAtfx(Path.Combine(dir, Path.GetFileName(dir) + ".atfx"), new[] { "Front", "Rear", "Front", "Rear" },
+                new[] { 0, 1, 0, 1 }, new[] { 0, 0, 10, 10 }, new[] { 2, 2, 1, 1 });
+            Assert.False(File.Exists(Path.Combine(dir, "a.atfx")));
         }
 
         [Fact]
         public void Write_StreamedChunks_LandOnDisk()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string path = Path.Combine(dir, "stream.rec");
-                byte[] data = TestFiles.Concat(TestFiles.OdsInfo(110, Guid.NewGuid(), 2), TestFiles.DeviceFrames(0, 2));
-                var exporter = new RecordExporter(path);
+            string path = Path.Combine(dir, "stream.rec");
+            byte[] data = TestFiles.Concat(TestFiles.OdsInfo(110, Guid.NewGuid(), 2), TestFiles.DeviceFrames(0, 2));
+            var exporter = new RecordExporter(path);
 
-                Assert.True(exporter.Initialize(false));
-                for (int at = 0; at < data.Length; at += 1000)
-                {
-                    byte[] chunk = data.Skip(at).Take(1000).ToArray();
-                    Assert.True(exporter.Write(chunk, chunk.Length) > 0);
-                }
-                Assert.Equal(data.Length, exporter.offset);
-                exporter.Uninitialize();
-
-                Assert.Equal(data, File.ReadAllBytes(path));
-            }
-            finally
+            Assert.True(exporter.Initialize(false));
+            for (int at = 0; at < data.Length; at += 1000)
             {
-                Directory.Delete(dir, true);
+                byte[] chunk = data.Skip(at).Take(1000).ToArray();
+                Assert.True(exporter.Write(chunk, chunk.Length) > 0);
             }
+            Assert.Equal(data.Length, exporter.offset);
+            exporter.Uninitialize();
+
+            Assert.Equal(data, File.ReadAllBytes(path));
         }
 
         /// <summary>
@@ -123,22 +102,15 @@ namespace Recording.Tests
         public void ExportNASRecord_StreamedInChunks_BecomesAtfx()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                const int frames = 14000;
-                string ods = TestFiles.NasRecording(dir, "big", 200, frames);
-                var status = new ExportStatus();
+            const int frames = 14000;
+            string ods = TestFiles.NasRecording(dir, "big", 200, frames);
+            var status = new ExportStatus();
 
-                Assert.True(new RecordExporter(Path.Combine(dir, "big.atfx")).ExportNASRecord(ods, null, s => { }, status));
+            Assert.True(new RecordExporter(Path.Combine(dir, "big.atfx")).ExportNASRecord(ods, null, s => { }, status));
 
-                Assert.Equal(2L * frames * TestFiles.DeviceFrameSize * 4, new FileInfo(Path.Combine(dir, "big.dat")).Length);
-                Assert.Empty(Directory.GetFiles(dir, "big.*.dat"));
-                CheckAtfx(Path.Combine(dir, "big.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { frames, frames });
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.Equal(2L * frames * TestFiles.DeviceFrameSize * 4, new FileInfo(Path.Combine(dir, "big.dat")).Length);
+            Assert.Empty(Directory.GetFiles(dir, "big.*.dat"));
+            CheckAtfx(Path.Combine(dir, "big.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { frames, frames });
         }
 
         /// <summary>
@@ -149,18 +121,11 @@ namespace Recording.Tests
         public void ExportNASRecord_WrappedCircularRecording_StartsAtWriteCursor()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string ods = TestFiles.CircularNasRecording(dir, "loop", 5, cursor: 2);
+            string ods = TestFiles.CircularNasRecording(dir, "loop", 5, cursor: 2);
 
-                Assert.True(new RecordExporter(Path.Combine(dir, "loop.atfx")).ExportNASRecord(ods));
+            Assert.True(new RecordExporter(Path.Combine(dir, "loop.atfx")).ExportNASRecord(ods));
 
-                CheckAtfx(Path.Combine(dir, "loop.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 5, 5 });
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            CheckAtfx(Path.Combine(dir, "loop.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 5, 5 });
         }
 
         /// <summary>
@@ -172,29 +137,22 @@ namespace Recording.Tests
         public void CombineDRDFiles_SplitParts_ConvertToAtfxPerRecording()
         {
             string dir = TestFiles.NewFolder();
-            try
+            Guid first = Guid.NewGuid(), second = Guid.NewGuid();
+            var datx = new[]
             {
-                Guid first = Guid.NewGuid(), second = Guid.NewGuid();
-                var datx = new[]
-                {
-                    TestFiles.DrdPart(dir, "p1", first, 1, 0, 2),
-                    TestFiles.DrdPart(dir, "p2", first, 2, 2, 1),
-                    TestFiles.DrdPart(dir, "p3", second, 1, 0, 1),
-                };
-                var files = datx.Concat(datx.Select(f => Path.ChangeExtension(f, ".ods"))).Concat(datx.Select(f => Path.ChangeExtension(f, ".ext"))).ToArray();
-                var converter = new DRDConverter();
+                TestFiles.DrdPart(dir, "p1", first, 1, 0, 2),
+                TestFiles.DrdPart(dir, "p2", first, 2, 2, 1),
+                TestFiles.DrdPart(dir, "p3", second, 1, 0, 1),
+            };
+            var files = datx.Concat(datx.Select(f => Path.ChangeExtension(f, ".ods"))).Concat(datx.Select(f => Path.ChangeExtension(f, ".ext"))).ToArray();
+            var converter = new DRDConverter();
 
-                List<string> folders = converter.CombineDRDFiles(files);
+            List<string> folders = converter.CombineDRDFiles(files);
 
-                Assert.Equal(new[] { Path.Combine(dir, "Recording_1", "p1_1-2"), Path.Combine(dir, "Recording_2", "p3_1-1") }, folders);
-                Assert.True(converter.ConvertDATATFXFileSimple(folders), converter.ErrorMSG);
-                CheckAtfx(Path.Combine(folders[0], "p1_1-2.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
-                CheckAtfx(Path.Combine(folders[1], "p3_1-1.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 1, 1 });
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.Equal(new[] { Path.Combine(dir, "Recording_1", "p1_1-2"), Path.Combine(dir, "Recording_2", "p3_1-1") }, folders);
+            Assert.True(converter.ConvertDATATFXFileSimple(folders), converter.ErrorMSG);
+            CheckAtfx(Path.Combine(folders[0], "p1_1-2.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
+            CheckAtfx(Path.Combine(folders[1], "p3_1-1.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 1, 1 });
         }
 
         /// <summary>
@@ -205,21 +163,14 @@ namespace Recording.Tests
         public void ExportNASRecord_TruncatedHeader_ReturnsFalseWithStatus()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string ods = TestFiles.NasRecording(dir, "bad", 110, 1);
-                File.WriteAllBytes(ods, File.ReadAllBytes(ods).Take(300).ToArray());
-                var status = new ExportStatus();
+            string ods = TestFiles.NasRecording(dir, "bad", 110, 1);
+            File.WriteAllBytes(ods, File.ReadAllBytes(ods).Take(300).ToArray());
+            var status = new ExportStatus();
 
-                Assert.False(new RecordExporter(Path.Combine(dir, "bad.atfx")).ExportNASRecord(ods, null, s => { }, status));
+            Assert.False(new RecordExporter(Path.Combine(dir, "bad.atfx")).ExportNASRecord(ods, null, s => { }, status));
 
-                Assert.Equal("Failed to read header buffer", status.ExportInformation);
-                Assert.False(File.Exists(Path.Combine(dir, "bad.atfx")));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.Equal("Failed to read header buffer", status.ExportInformation);
+            Assert.False(File.Exists(Path.Combine(dir, "bad.atfx")));
         }
 
         /// <summary>
@@ -229,19 +180,12 @@ namespace Recording.Tests
         public void DrdJobs_RefuseMissingInput()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                var converter = new DRDConverter();
-                Assert.Null(converter.CombineDRDFiles(new[] { Path.Combine(dir, "a.ods") }));
-                Assert.Contains("does not contain any .datx files", converter.ErrorMSG);
-                File.WriteAllBytes(Path.Combine(dir, "x.dat"), new byte[8]);
-                Assert.False(converter.ConvertDATATFXFileSimple(new List<string> { dir }));
-                Assert.Contains("does not contain any .ods files", converter.ErrorMSG);
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            var converter = new DRDConverter();
+            Assert.Null(converter.CombineDRDFiles(new[] { Path.Combine(dir, "a.ods") }));
+            Assert.Contains("does not contain any .datx files", converter.ErrorMSG);
+            File.WriteAllBytes(Path.Combine(dir, "x.dat"), new byte[8]);
+            Assert.False(converter.ConvertDATATFXFileSimple(new List<string> { dir }));
+            Assert.Contains("does not contain any .ods files", converter.ErrorMSG);
         }
     }
 }

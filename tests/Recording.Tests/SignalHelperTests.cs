@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Recording.Tests
 {
-    public class SignalHelperTests
+    public class SignalHelperTests : TempFolderTests
     {
         private const int LongCount = 2050 * 1024;
 
@@ -156,25 +156,18 @@ namespace Recording.Tests
             float[] y = LongValues().Take(20000).ToArray();
             string path = TestFiles.Atfx(dir, name, 0, 0.001, "s", true, new[] { Signal("acc", "Acceleration", "g", y) });
             string cache = Path.Combine(Utility.AppDataPath, "MinMaxDatas", name + ".atfx" + new FileInfo(path).Length + "__0.dat");
-            try
+            // Factor 2: the first level (key 2) keeps the min and max of each 4 values, the second (key 4) of each 8.
+            var mme = new MinMaxExtractor(Open(path).Signals[0], 2, 100, false);
+            Assert.True(await Task.Run(() => mme.Extracting()).WaitAsync(TimeSpan.FromSeconds(60)));
+            double[][] level = mme.GetExtractResult(4);
+            Assert.Equal(y.Length / 4 + 2, level[1].Length);
+            for (int b = 0; b < y.Length / 8; b++)
             {
-                // Factor 2: the first level (key 2) keeps the min and max of each 4 values, the second (key 4) of each 8.
-                var mme = new MinMaxExtractor(Open(path).Signals[0], 2, 100, false);
-                Assert.True(await Task.Run(() => mme.Extracting()).WaitAsync(TimeSpan.FromSeconds(60)));
-                double[][] level = mme.GetExtractResult(4);
-                Assert.Equal(y.Length / 4 + 2, level[1].Length);
-                for (int b = 0; b < y.Length / 8; b++)
-                {
-                    var bucket = y.Skip(b * 8).Take(8).Select(v => (double)v).ToArray();
-                    Assert.Equal(new[] { bucket.Min(), bucket.Max() }, level[1].Skip(1 + 2 * b).Take(2).OrderBy(v => v));
-                }
+                var bucket = y.Skip(b * 8).Take(8).Select(v => (double)v).ToArray();
+                Assert.Equal(new[] { bucket.Min(), bucket.Max() }, level[1].Skip(1 + 2 * b).Take(2).OrderBy(v => v));
             }
-            finally
-            {
-                RecordingManager.Manager.CloseRecording(path);
-                File.Delete(cache);
-                Directory.Delete(dir, true);
-            }
+            RecordingManager.Manager.CloseRecording(path);
+            File.Delete(cache);
         }
 
         [Fact]
@@ -341,7 +334,7 @@ namespace Recording.Tests
         [Fact]
         public void SigExportTemplate_SavedAndReadBack_KeepsSettings()
         {
-            string path = Path.Combine(Path.GetTempPath(), "tmpl_" + Path.GetRandomFileName() + ".xml");
+            string path = Path.Combine(TestFiles.NewFolder(), "tmpl.xml");
             var tmpl = new SigExportTemplate { isUser = false, nValuePrecision = 7, isUseCommaAsDot = true };
             Assert.True(tmpl.SaveTemplate(path));
 
@@ -351,7 +344,6 @@ namespace Recording.Tests
             Assert.Equal(7, read.nValuePrecision);
             Assert.True(read.isUseCommaAsDot);
             Assert.False(read.ReadTemplate(path + ".missing"));
-            File.Delete(path);
         }
 
         [Fact]

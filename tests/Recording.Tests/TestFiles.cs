@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -14,10 +15,14 @@ namespace Recording.Tests
     /// </summary>
     internal static partial class TestFiles
     {
+        /// <summary>The folders NewFolder made for the running test, deleted after it (TempFolderTests).</summary>
+        public static readonly List<string> Folders = new List<string>();
+
         public static string NewFolder()
         {
             string dir = Path.Combine(Path.GetTempPath(), "rec_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
+            Folders.Add(dir);
             return dir;
         }
 
@@ -44,6 +49,18 @@ namespace Recording.Tests
                 try { return f.LinkTarget == full; }
                 catch (IOException) { return false; }
             });
+        }
+    }
+
+    /// <summary>xunit disposes each test's class instance after the test: its folders go.</summary>
+    public abstract class TempFolderTests : IDisposable
+    {
+        public void Dispose()
+        {
+            foreach (string dir in TestFiles.Folders)
+                if (Directory.Exists(dir))
+                    Directory.Delete(dir, true);
+            TestFiles.Folders.Clear();
         }
     }
 }

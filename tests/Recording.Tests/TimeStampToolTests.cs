@@ -13,7 +13,7 @@ namespace Recording.Tests
     /// Time-stamp tools on a UFF time recording with a hand-made .ts beside it (TestFiles.StampedUff):
     /// 160 points at 32 Hz whose stamps put points 32, 64, 96, 128 at start + 1, 2, 4, 5 s.
     /// </summary>
-    public class TimeStampToolTests
+    public class TimeStampToolTests : TempFolderTests
     {
         private static DateTimeNano At(double seconds)
         {
@@ -240,31 +240,24 @@ namespace Recording.Tests
         public void TimeSegmentExporter_MultiFrameAtfx_WritesTheRangeOnce()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                // 4 frames of 64 points at 1/32 s: frame k runs from 2k s.
-                float[] y = Enumerable.Range(0, 256).Select(i => (float)i).ToArray();
-                string atfx = TestFiles.Atfx(dir, "frames", 0, 1 / 32.0, "s", true, new[] { "a", "b" }.Select(n => new TestFiles.AtfxSignal { Name = n, Quantity = "Acceleration", Unit = "g", UnitExponents = new[] { 1, 0, -2 }, Values = y }).ToArray(), 4);
-                Assert.True(RecordingManager.Manager.OpenRecording(atfx, out IRecording rec));
-                var exporter = new TimeSegmentExporter(rec.Signals[0]);
-                Assert.True(exporter.AddExportCandidate(rec.Signals[1]));
-                string path = Path.Combine(dir, "out.txt");
-                Func<int, int, string[]> xs = (from, to) => Enumerable.Range(from, to - from + 1).Select(i => string.Format("{0:F5}", i / 32.0)).ToArray();
+            // 4 frames of 64 points at 1/32 s: frame k runs from 2k s.
+            float[] y = Enumerable.Range(0, 256).Select(i => (float)i).ToArray();
+            string atfx = TestFiles.Atfx(dir, "frames", 0, 1 / 32.0, "s", true, new[] { "a", "b" }.Select(n => new TestFiles.AtfxSignal { Name = n, Quantity = "Acceleration", Unit = "g", UnitExponents = new[] { 1, 0, -2 }, Values = y }).ToArray(), 4);
+            Assert.True(RecordingManager.Manager.OpenRecording(atfx, out IRecording rec));
+            var exporter = new TimeSegmentExporter(rec.Signals[0]);
+            Assert.True(exporter.AddExportCandidate(rec.Signals[1]));
+            string path = Path.Combine(dir, "out.txt");
+            Func<int, int, string[]> xs = (from, to) => Enumerable.Range(from, to - from + 1).Select(i => string.Format("{0:F5}", i / 32.0)).ToArray();
 
-                Assert.True(exporter.ExportSegment(path, 0.5, 5.0));
-                Assert.Equal(xs(16, 160), File.ReadAllLines(path).Skip(1).Select(l => l.Split('\t')[0]));
-                Assert.True(exporter.ExportSegment(path, 2.5, 3.5));
-                Assert.Equal(xs(80, 112), File.ReadAllLines(path).Skip(1).Select(l => l.Split('\t')[0]));
-                Assert.True(exporter.ExportSegment(path, 7, 20));
-                Assert.Equal(xs(224, 255), File.ReadAllLines(path).Skip(1).Select(l => l.Split('\t')[0]));
-                Assert.True(exporter.ExportSegments(path, 0.5, 5.0));
-                Assert.Equal(xs(16, 160), File.ReadAllLines(path).Skip(15).Select(l => l.Split('\t')[2]));
-                CloseAll(atfx);
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.True(exporter.ExportSegment(path, 0.5, 5.0));
+            Assert.Equal(xs(16, 160), File.ReadAllLines(path).Skip(1).Select(l => l.Split('\t')[0]));
+            Assert.True(exporter.ExportSegment(path, 2.5, 3.5));
+            Assert.Equal(xs(80, 112), File.ReadAllLines(path).Skip(1).Select(l => l.Split('\t')[0]));
+            Assert.True(exporter.ExportSegment(path, 7, 20));
+            Assert.Equal(xs(224, 255), File.ReadAllLines(path).Skip(1).Select(l => l.Split('\t')[0]));
+            Assert.True(exporter.ExportSegments(path, 0.5, 5.0));
+            Assert.Equal(xs(16, 160), File.ReadAllLines(path).Skip(15).Select(l => l.Split('\t')[2]));
+            CloseAll(atfx);
         }
 
         [Fact]

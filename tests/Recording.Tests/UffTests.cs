@@ -10,34 +10,27 @@ using Xunit;
 
 namespace Recording.Tests
 {
-    public class UffTests
+    public class UffTests : TempFolderTests
     {
         [Fact]
         public void OpenRecording_UffAscii_ReadsNamesUnitsAndValues()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string path = TestFiles.WriteBytes(dir, "one.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Dx = 0.001, Y = new double[] { 1, 2, 3, 4, 5, 6 } }));
+            string path = TestFiles.WriteBytes(dir, "one.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Dx = 0.001, Y = new double[] { 1, 2, 3, 4, 5, 6 } }));
 
-                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-                Assert.Equal(1, rec.SignalCount);
-                ISignal sig = rec.Signals[0];
-                Assert.Equal("sig1", sig.Name);
-                Assert.Equal(SignalType.Time, sig.Type);
-                Assert.Equal("s", sig.GetUnit(0));
-                Assert.Equal("g", sig.GetUnit(1));
-                Assert.Equal("test note", rec.RecordingProperty.TestNote);
-                Assert.Equal("tester", rec.RecordingProperty.User);
-                double[][] frame = sig.GetFrame<double>(0);
-                TestFiles.Near(new double[] { 0, 0.001, 0.002, 0.003, 0.004, 0.005 }, frame[0]);
-                TestFiles.Near(new double[] { 1, 2, 3, 4, 5, 6 }, frame[1]);
-                Assert.True(RecordingManager.Manager.CloseRecording(path));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            Assert.Equal(1, rec.SignalCount);
+            ISignal sig = rec.Signals[0];
+            Assert.Equal("sig1", sig.Name);
+            Assert.Equal(SignalType.Time, sig.Type);
+            Assert.Equal("s", sig.GetUnit(0));
+            Assert.Equal("g", sig.GetUnit(1));
+            Assert.Equal("test note", rec.RecordingProperty.TestNote);
+            Assert.Equal("tester", rec.RecordingProperty.User);
+            double[][] frame = sig.GetFrame<double>(0);
+            TestFiles.Near(new double[] { 0, 0.001, 0.002, 0.003, 0.004, 0.005 }, frame[0]);
+            TestFiles.Near(new double[] { 1, 2, 3, 4, 5, 6 }, frame[1]);
+            Assert.True(RecordingManager.Manager.CloseRecording(path));
         }
 
         // A time signal of 2500 points is 2 frames of 2048, the second holding the other 452:
@@ -47,35 +40,28 @@ namespace Recording.Tests
         public void LongTimeSignal_KeepsEveryPointThroughExport()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                var set = new TestFiles.Uff58Set { Name = "long", Dx = 0.001, Y = Enumerable.Range(0, 2500).Select(i => (double)(i % 97)).ToArray() };
-                string path = TestFiles.WriteBytes(dir, "long.uff", TestFiles.Uff58File(false, set));
-                string dest = Path.Combine(dir, "copy.uff");
+            var set = new TestFiles.Uff58Set { Name = "long", Dx = 0.001, Y = Enumerable.Range(0, 2500).Select(i => (double)(i % 97)).ToArray() };
+            string path = TestFiles.WriteBytes(dir, "long.uff", TestFiles.Uff58File(false, set));
+            string dest = Path.Combine(dir, "copy.uff");
 
-                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-                ISignal sig = rec.Signals[0];
-                Assert.Equal(new ulong[] { 2, 2048 }, new[] { sig.FrameCount, sig.FrameSize });
-                double[][] first = sig.GetFrame<double>(0), second = sig.GetFrame<double>(1), both = sig.GetFrame<double>(0, 1);
-                TestFiles.Near(TestFiles.XOf(set), first[0].Concat(second[0]).ToArray(), 1e-6);
-                TestFiles.Near(set.Y, first[1].Concat(second[1]).ToArray());
-                TestFiles.Near(TestFiles.XOf(set), both[0], 1e-6);
-                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(rec.Signals, dest));
-                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(rec.Signals, Path.Combine(dir, "copy.csv")));
-                RecordingManager.Manager.CloseRecording(path);
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            ISignal sig = rec.Signals[0];
+            Assert.Equal(new ulong[] { 2, 2048 }, new[] { sig.FrameCount, sig.FrameSize });
+            double[][] first = sig.GetFrame<double>(0), second = sig.GetFrame<double>(1), both = sig.GetFrame<double>(0, 1);
+            TestFiles.Near(TestFiles.XOf(set), first[0].Concat(second[0]).ToArray(), 1e-6);
+            TestFiles.Near(set.Y, first[1].Concat(second[1]).ToArray());
+            TestFiles.Near(TestFiles.XOf(set), both[0], 1e-6);
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(rec.Signals, dest));
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(rec.Signals, Path.Combine(dir, "copy.csv")));
+            RecordingManager.Manager.CloseRecording(path);
 
-                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording copy));
-                double[][] frames = copy.Signals[0].GetFrame<double>(0, 1);
-                TestFiles.Near(TestFiles.XOf(set), frames[0], 1e-6);
-                TestFiles.Near(set.Y, frames[1]);
-                RecordingManager.Manager.CloseRecording(dest);
-                string[][] rows = File.ReadLines(Path.Combine(dir, "copy_long.csv")).SkipWhile(l => !l.StartsWith("X:")).Skip(1).Select(l => l.Split(',')).ToArray();
-                TestFiles.Near(set.Y, rows.Select(r => Num(r[1])).ToArray());
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording copy));
+            double[][] frames = copy.Signals[0].GetFrame<double>(0, 1);
+            TestFiles.Near(TestFiles.XOf(set), frames[0], 1e-6);
+            TestFiles.Near(set.Y, frames[1]);
+            RecordingManager.Manager.CloseRecording(dest);
+            string[][] rows = File.ReadLines(Path.Combine(dir, "copy_long.csv")).SkipWhile(l => !l.StartsWith("X:")).Skip(1).Select(l => l.Split(',')).ToArray();
+            TestFiles.Near(set.Y, rows.Select(r => Num(r[1])).ToArray());
         }
 
         // Several datasets (time and frequency) per form: ASCII and binary, single, double and
@@ -88,23 +74,16 @@ namespace Recording.Tests
         {
             TestFiles.Uff58Set[] sets = TwoSets(ordinate);
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string path = TestFiles.WriteBytes(dir, "rec." + ext, TestFiles.Uff58File(binary, sets));
+            string path = TestFiles.WriteBytes(dir, "rec." + ext, TestFiles.Uff58File(binary, sets));
 
-                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-                AssertSignals(sets, rec, 1e-12);
-                TestFiles.Near(sets[1].Y, rec.Signals[1].GetFrame(0, 0)[1], 1e-12);
-                Assert.True(RecordingManager.Manager.CloseRecording(path));
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            AssertSignals(sets, rec, 1e-12);
+            TestFiles.Near(sets[1].Y, rec.Signals[1].GetFrame(0, 0)[1], 1e-12);
+            Assert.True(RecordingManager.Manager.CloseRecording(path));
 
-                Assert.False(TestFiles.IsOpen(path));
-                File.Delete(path);
-                Assert.False(File.Exists(path));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.False(TestFiles.IsOpen(path));
+            File.Delete(path);
+            Assert.False(File.Exists(path));
         }
 
         // Files the reader refuses: OpenRecording answers false and does not throw.
@@ -122,16 +101,9 @@ namespace Recording.Tests
             if (line.Length == 0)
                 lines = new List<string>();
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string path = TestFiles.Write(dir, "bad.uff", string.Join("\r\n", lines));
+            string path = TestFiles.Write(dir, "bad.uff", string.Join("\r\n", lines));
 
-                Assert.False(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.False(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
         }
 
         [Fact]
@@ -140,19 +112,12 @@ namespace Recording.Tests
             TestFiles.Uff58Set[] sets = TwoSets(2);
             string crlf = Encoding.ASCII.GetString(TestFiles.Uff58File(false, sets));
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string path = TestFiles.Write(dir, "lf.uff", crlf.Replace("\r\n", "\n"));
+            string path = TestFiles.Write(dir, "lf.uff", crlf.Replace("\r\n", "\n"));
 
-                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-                AssertSignals(sets, rec, 1e-12);
-                Assert.True(RecordingManager.Manager.CloseRecording(path));
-                Assert.Equal(crlf, File.ReadAllText(path));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            AssertSignals(sets, rec, 1e-12);
+            Assert.True(RecordingManager.Manager.CloseRecording(path));
+            Assert.Equal(crlf, File.ReadAllText(path));
         }
 
         // The signals of a UFF recording, time and frequency, written to each UFF form and read
@@ -165,27 +130,20 @@ namespace Recording.Tests
         public void ExportSignals_ToUff_ReadsBackTheSameSignals(string ext)
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                TestFiles.Uff58Set[] sets = TwoSets(2);
-                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
-                string dest = Path.Combine(dir, "dest." + ext);
-                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+            TestFiles.Uff58Set[] sets = TwoSets(2);
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+            string dest = Path.Combine(dir, "dest." + ext);
+            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
 
-                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
-                RecordingManager.Manager.CloseRecording(src);
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
+            RecordingManager.Manager.CloseRecording(src);
 
-                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
-                AssertSignals(sets, back, 1e-6);
-                Assert.True(RecordingManager.Manager.CloseRecording(dest));
-                // Record 6: no response or reference direction (0), as in the source.
-                string rec6 = File.ReadLines(dest).ElementAt(7);
-                Assert.Equal("0 0", rec6.Substring(51, 4).Trim() + " " + rec6.Substring(76, 4).Trim());
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+            AssertSignals(sets, back, 1e-6);
+            Assert.True(RecordingManager.Manager.CloseRecording(dest));
+            // Record 6: no response or reference direction (0), as in the source.
+            string rec6 = File.ReadLines(dest).ElementAt(7);
+            Assert.Equal("0 0", rec6.Substring(51, 4).Trim() + " " + rec6.Substring(76, 4).Trim());
         }
 
         // Exporting to an existing UFF file replaces it: the two signals once, not appended.
@@ -193,24 +151,17 @@ namespace Recording.Tests
         public void ExportSignals_ToExistingUff_ReplacesTheFile()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                TestFiles.Uff58Set[] sets = TwoSets(2);
-                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
-                string dest = TestFiles.WriteBytes(dir, "dest.uff", TestFiles.Uff58File(false, sets));
-                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+            TestFiles.Uff58Set[] sets = TwoSets(2);
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+            string dest = TestFiles.WriteBytes(dir, "dest.uff", TestFiles.Uff58File(false, sets));
+            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
 
-                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
-                RecordingManager.Manager.CloseRecording(src);
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
+            RecordingManager.Manager.CloseRecording(src);
 
-                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
-                AssertSignals(sets, back, 1e-6);
-                Assert.True(RecordingManager.Manager.CloseRecording(dest));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+            AssertSignals(sets, back, 1e-6);
+            Assert.True(RecordingManager.Manager.CloseRecording(dest));
         }
 
         // TXT/CSV: one file per signal (dest_<signal name>.ext) with the ASCIIWriter header lines
@@ -221,77 +172,63 @@ namespace Recording.Tests
         public void ExportSignals_ToTxtCsv_WritesHeaderLinesAndValues(string ext, string sep)
         {
             string dir = TestFiles.NewFolder();
-            try
+            TestFiles.Uff58Set[] sets = TwoSets(2);
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "out." + ext)));
+            RecordingManager.Manager.CloseRecording(src);
+
+            foreach (TestFiles.Uff58Set s in sets)
             {
-                TestFiles.Uff58Set[] sets = TwoSets(2);
-                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
-                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
-
-                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "out." + ext)));
-                RecordingManager.Manager.CloseRecording(src);
-
-                foreach (TestFiles.Uff58Set s in sets)
-                {
-                    string[] lines = File.ReadAllLines(Path.Combine(dir, "out_" + s.Name + "." + ext));
-                    Func<string, string> value = label => lines.Single(l => l.StartsWith(label + sep)).Substring(label.Length + sep.Length).Trim();
-                    Assert.Equal(s.Note, value("Test Notes:"));
-                    Assert.Equal(s.User, value("User:"));
-                    Assert.Equal(s.Name, value("Signal Name:"));
-                    Assert.Equal(s.XMin, Num(value("X Axis Start Value:")), 9);
-                    Assert.Equal(s.Dx, Num(value("X Axis Step:")), 9);
-                    Assert.Equal(s.YUnit, value("Y Axis Unit:"));
-                    if (s.DataType == 18)
-                        Assert.Equal(0, Num(value("Energy Factor:")));
-                    string[][] rows = lines.SkipWhile(l => !l.StartsWith("X:")).Skip(1).Select(l => l.Split(sep)).ToArray();
-                    TestFiles.Near(TestFiles.XOf(s), rows.Select(r => Num(r[0])).ToArray(), 1e-9);
-                    TestFiles.Near(s.Y, rows.Select(r => Num(r[1])).ToArray(), 1e-9);
-                }
-
-                // A spectrum of two frames written frame after frame, not as one sheet: each frame
-                // starts on its own "Z index" line.
-                string spec = TestFiles.Atfx(dir, "spec", 0, 2.5, "Hz", false, new[] { new TestFiles.AtfxSignal { Name = "spec", Quantity = "Voltage", Unit = "V", UnitExponents = new[] { 2, 1, -3 }, Values = new float[] { 1, 2, 3, 4 } } }, 2);
-                Assert.True(RecordingManager.Manager.OpenRecording(spec, out IRecording specRec));
-                RecordingManager.Manager.SignalExportTemplate.isMultiFramesLayoutAsSheet = false;
-                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(specRec.Signals), Path.Combine(dir, "spec." + ext)));
-                RecordingManager.Manager.SignalExportTemplate.isMultiFramesLayoutAsSheet = true;
-                RecordingManager.Manager.CloseRecording(spec);
-                Assert.Contains(sep + "Z index = 1" + sep, File.ReadAllLines(Path.Combine(dir, "spec." + ext)));
+                string[] lines = File.ReadAllLines(Path.Combine(dir, "out_" + s.Name + "." + ext));
+                Func<string, string> value = label => lines.Single(l => l.StartsWith(label + sep)).Substring(label.Length + sep.Length).Trim();
+                Assert.Equal(s.Note, value("Test Notes:"));
+                Assert.Equal(s.User, value("User:"));
+                Assert.Equal(s.Name, value("Signal Name:"));
+                Assert.Equal(s.XMin, Num(value("X Axis Start Value:")), 9);
+                Assert.Equal(s.Dx, Num(value("X Axis Step:")), 9);
+                Assert.Equal(s.YUnit, value("Y Axis Unit:"));
+                if (s.DataType == 18)
+                    Assert.Equal(0, Num(value("Energy Factor:")));
+                string[][] rows = lines.SkipWhile(l => !l.StartsWith("X:")).Skip(1).Select(l => l.Split(sep)).ToArray();
+                TestFiles.Near(TestFiles.XOf(s), rows.Select(r => Num(r[0])).ToArray(), 1e-9);
+                TestFiles.Near(s.Y, rows.Select(r => Num(r[1])).ToArray(), 1e-9);
             }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+
+            // A spectrum of two frames written frame after frame, not as one sheet: each frame
+            // starts on its own "Z index" line.
+            string spec = TestFiles.Atfx(dir, "spec", 0, 2.5, "Hz", false, new[] { new TestFiles.AtfxSignal { Name = "spec", Quantity = "Voltage", Unit = "V", UnitExponents = new[] { 2, 1, -3 }, Values = new float[] { 1, 2, 3, 4 } } }, 2);
+            Assert.True(RecordingManager.Manager.OpenRecording(spec, out IRecording specRec));
+            RecordingManager.Manager.SignalExportTemplate.isMultiFramesLayoutAsSheet = false;
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(specRec.Signals), Path.Combine(dir, "spec." + ext)));
+            RecordingManager.Manager.SignalExportTemplate.isMultiFramesLayoutAsSheet = true;
+            RecordingManager.Manager.CloseRecording(spec);
+            Assert.Contains(sep + "Z index = 1" + sep, File.ReadAllLines(Path.Combine(dir, "spec." + ext)));
         }
 
         [Fact]
         public void ExportSignals_Refusals_ReturnFailureResultsAndLeaveNoFile()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
-                // a value the reader cannot parse: the signal opens but its data cannot be read
-                string text = Encoding.ASCII.GetString(TestFiles.Uff58File(false, new TestFiles.Uff58Set())).Replace("2.00000E+00", "2.0000XE+00");
-                string bad = TestFiles.Write(dir, "bad.uff", text);
-                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
-                Assert.True(RecordingManager.Manager.OpenRecording(bad, out IRecording badRec));
-                var m = RecordingManager.Manager;
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
+            // a value the reader cannot parse: the signal opens but its data cannot be read
+            string text = Encoding.ASCII.GetString(TestFiles.Uff58File(false, new TestFiles.Uff58Set())).Replace("2.00000E+00", "2.0000XE+00");
+            string bad = TestFiles.Write(dir, "bad.uff", text);
+            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+            Assert.True(RecordingManager.Manager.OpenRecording(bad, out IRecording badRec));
+            var m = RecordingManager.Manager;
 
-                Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(null, Path.Combine(dir, "a.uff")));
-                Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(new List<ISignal>(), Path.Combine(dir, "a.uff")));
-                Assert.Equal(ExportSignalResult.UnsupportedFormat, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "a.xyz")));
-                Assert.Equal(ExportSignalResult.Failed, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "missing", "a.csv")));
-                Assert.NotEqual(ExportSignalResult.Successfully, m.ExportSignals(new List<ISignal>(badRec.Signals), Path.Combine(dir, "b.buff")));
-                Assert.NotEqual(ExportSignalResult.Successfully, m.ExportSignals(new List<ISignal>(badRec.Signals), Path.Combine(dir, "b.csv")));
+            Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(null, Path.Combine(dir, "a.uff")));
+            Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(new List<ISignal>(), Path.Combine(dir, "a.uff")));
+            Assert.Equal(ExportSignalResult.UnsupportedFormat, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "a.xyz")));
+            Assert.Equal(ExportSignalResult.Failed, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "missing", "a.csv")));
+            Assert.NotEqual(ExportSignalResult.Successfully, m.ExportSignals(new List<ISignal>(badRec.Signals), Path.Combine(dir, "b.buff")));
+            Assert.NotEqual(ExportSignalResult.Successfully, m.ExportSignals(new List<ISignal>(badRec.Signals), Path.Combine(dir, "b.csv")));
 
-                Assert.Equal(new[] { "bad.uff", "src.uff" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
-                m.CloseRecording(src);
-                m.CloseRecording(bad);
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.Equal(new[] { "bad.uff", "src.uff" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
+            m.CloseRecording(src);
+            m.CloseRecording(bad);
         }
 
         // A whole file converted ASCII to binary and back (single, double, complex, explicit x), through
@@ -308,29 +245,22 @@ namespace Recording.Tests
         public void ExportRecording_ConvertsBetweenAsciiAndBinary(string srcExt, bool srcBinary, string destExt, int ordinate, bool uneven)
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                TestFiles.Uff58Set[] sets = TwoSets(ordinate);
-                foreach (TestFiles.Uff58Set s in sets)
-                    s.Uneven = uneven;
-                string src = TestFiles.WriteBytes(dir, "src." + srcExt, TestFiles.Uff58File(srcBinary, sets));
-                string dest = Path.Combine(dir, "dest." + destExt);
+            TestFiles.Uff58Set[] sets = TwoSets(ordinate);
+            foreach (TestFiles.Uff58Set s in sets)
+                s.Uneven = uneven;
+            string src = TestFiles.WriteBytes(dir, "src." + srcExt, TestFiles.Uff58File(srcBinary, sets));
+            string dest = Path.Combine(dir, "dest." + destExt);
 
-                Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(src, dest, null));
+            Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(src, dest, null));
 
-                if (srcBinary)
-                {
-                    Assert.Equal(2 * sets.Length, File.ReadAllLines(dest).Count(l => l == "    -1"));
-                    Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(dest, Path.Combine(dir, "back." + srcExt), null));
-                }
-                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
-                AssertSignals(sets, back, 1e-12);
-                Assert.True(RecordingManager.Manager.CloseRecording(dest));
-            }
-            finally
+            if (srcBinary)
             {
-                Directory.Delete(dir, true);
+                Assert.Equal(2 * sets.Length, File.ReadAllLines(dest).Count(l => l == "    -1"));
+                Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(dest, Path.Combine(dir, "back." + srcExt), null));
             }
+            Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+            AssertSignals(sets, back, 1e-12);
+            Assert.True(RecordingManager.Manager.CloseRecording(dest));
         }
 
         // Upper-case extensions are taken as their lower-case forms: OUT.BUFF is binary UFF,
@@ -339,26 +269,19 @@ namespace Recording.Tests
         public void ExportRecording_UpperCaseExtension_WritesBinaryUff()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                TestFiles.Uff58Set[] sets = TwoSets(2);
-                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
-                string whole = Path.Combine(dir, "OUT.BUFF"), signals = Path.Combine(dir, "SIG.BUFF");
+            TestFiles.Uff58Set[] sets = TwoSets(2);
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+            string whole = Path.Combine(dir, "OUT.BUFF"), signals = Path.Combine(dir, "SIG.BUFF");
 
-                Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(src, whole, null));
-                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
-                Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), signals));
-                RecordingManager.Manager.CloseRecording(src);
-                foreach (string dest in new[] { whole, signals })
-                {
-                    Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
-                    AssertSignals(sets, back, 1e-6);
-                    Assert.True(RecordingManager.Manager.CloseRecording(dest));
-                }
-            }
-            finally
+            Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(src, whole, null));
+            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), signals));
+            RecordingManager.Manager.CloseRecording(src);
+            foreach (string dest in new[] { whole, signals })
             {
-                Directory.Delete(dir, true);
+                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+                AssertSignals(sets, back, 1e-6);
+                Assert.True(RecordingManager.Manager.CloseRecording(dest));
             }
         }
 
@@ -367,34 +290,27 @@ namespace Recording.Tests
         public void ExportRecording_StatusOverloads_ConvertAndReportSuccess()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                TestFiles.Uff58Set[] sets = TwoSets(4);
-                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
-                string byPath = Path.Combine(dir, "bypath.buff");
-                string byRecording = Path.Combine(dir, "byrec.bunv");
-                var reports = new List<string>();
+            TestFiles.Uff58Set[] sets = TwoSets(4);
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
+            string byPath = Path.Combine(dir, "bypath.buff");
+            string byRecording = Path.Combine(dir, "byrec.bunv");
+            var reports = new List<string>();
 
-                var status1 = new ExportStatus();
-                CommonRecording.ExportRecording(src, byPath, s => reports.Add(s.ExportInformation), status1);
-                Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
-                var status2 = new ExportStatus { IsRecordingShouldClose = true };
-                CommonRecording.ExportRecording(rec, byRecording, s => reports.Add(s.ExportInformation), status2);
+            var status1 = new ExportStatus();
+            CommonRecording.ExportRecording(src, byPath, s => reports.Add(s.ExportInformation), status1);
+            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+            var status2 = new ExportStatus { IsRecordingShouldClose = true };
+            CommonRecording.ExportRecording(rec, byRecording, s => reports.Add(s.ExportInformation), status2);
 
-                Assert.True(status1.IsExportSuccessed, status1.ExportInformation);
-                Assert.True(status2.IsExportSuccessed, status2.ExportInformation);
-                Assert.Equal("Export Success", reports.Last());
-                Assert.False(RecordingManager.Manager.IsRecordingOpening(src));
-                foreach (string dest in new[] { byPath, byRecording })
-                {
-                    Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
-                    AssertSignals(sets, back, 1e-12);
-                    Assert.True(RecordingManager.Manager.CloseRecording(dest));
-                }
-            }
-            finally
+            Assert.True(status1.IsExportSuccessed, status1.ExportInformation);
+            Assert.True(status2.IsExportSuccessed, status2.ExportInformation);
+            Assert.Equal("Export Success", reports.Last());
+            Assert.False(RecordingManager.Manager.IsRecordingOpening(src));
+            foreach (string dest in new[] { byPath, byRecording })
             {
-                Directory.Delete(dir, true);
+                Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
+                AssertSignals(sets, back, 1e-12);
+                Assert.True(RecordingManager.Manager.CloseRecording(dest));
             }
         }
 
@@ -402,22 +318,15 @@ namespace Recording.Tests
         public void ExportRecording_Refusals_ReturnUnsupportFormatAndWriteNothing()
         {
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
+            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));
 
-                Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(src, Path.Combine(dir, "same.unv"), null));
-                var status = new ExportStatus();
-                CommonRecording.ExportRecording(src, Path.Combine(dir, "same.uff"), s => { }, status);
-                Assert.False(status.IsExportSuccessed);
-                Assert.Equal("Recording Format Not Supported", status.ExportInformation);
+            Assert.Equal(ExportRecordingResult.UnsupportFormat, CommonRecording.ExportRecording(src, Path.Combine(dir, "same.unv"), null));
+            var status = new ExportStatus();
+            CommonRecording.ExportRecording(src, Path.Combine(dir, "same.uff"), s => { }, status);
+            Assert.False(status.IsExportSuccessed);
+            Assert.Equal("Recording Format Not Supported", status.ExportInformation);
 
-                Assert.Equal(new[] { "src.uff" }, Directory.GetFiles(dir).Select(Path.GetFileName));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.Equal(new[] { "src.uff" }, Directory.GetFiles(dir).Select(Path.GetFileName));
         }
 
         // Renaming the second signal (as the property grid does) and changing a header field in
@@ -428,27 +337,20 @@ namespace Recording.Tests
             TestFiles.Uff58Set[] sets = { Freq("f1", 2), Freq("f2", 2) };
             sets[1].XMin = 10;
             string dir = TestFiles.NewFolder();
-            try
-            {
-                string path = TestFiles.WriteBytes(dir, "rec.uff", TestFiles.Uff58File(false, sets));
-                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-                var uff = (UFFRecording)rec;
+            string path = TestFiles.WriteBytes(dir, "rec.uff", TestFiles.Uff58File(false, sets));
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            var uff = (UFFRecording)rec;
 
-                rec.Signals[1].FirePropertyChangedEvent(SignalPropertyMembers.SignalName, "f2", "renamed");
-                uff.SetUFFField(uff.Headers[0], 6, 4, "NODE7", 0, 10);
-                Assert.True(RecordingManager.Manager.CloseRecording(path));
+            rec.Signals[1].FirePropertyChangedEvent(SignalPropertyMembers.SignalName, "f2", "renamed");
+            uff.SetUFFField(uff.Headers[0], 6, 4, "NODE7", 0, 10);
+            Assert.True(RecordingManager.Manager.CloseRecording(path));
 
-                Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording back));
-                sets[1].Name = "renamed";
-                AssertSignals(sets, back, 1e-12);
-                Assert.Equal("NODE7", back.Signals[0].Properties.maResponseEntity);
-                Assert.Equal("NONE", back.Signals[1].Properties.maResponseEntity);
-                Assert.True(RecordingManager.Manager.CloseRecording(path));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording back));
+            sets[1].Name = "renamed";
+            AssertSignals(sets, back, 1e-12);
+            Assert.Equal("NODE7", back.Signals[0].Properties.maResponseEntity);
+            Assert.Equal("NONE", back.Signals[1].Properties.maResponseEntity);
+            Assert.True(RecordingManager.Manager.CloseRecording(path));
         }
 
         /// <summary>A time dataset and a frequency dataset of the given ordinate type.</summary>
