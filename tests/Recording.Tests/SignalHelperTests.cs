@@ -473,7 +473,7 @@ namespace Recording.Tests
                 Assert.Equal("Combining {0} of {1}", RecordingManager.Manager.GetResourceString("StreamRecording_Combining01"));
                 Assert.Equal("Combining 1 of 2", RecordingManager.Manager.FormatWithResourceString("StreamRecording_Combining01", 1, 2));
                 Assert.Equal("Combining {0} of {1}", RecordingManager.Manager.FormatWithResourceString("StreamRecording_Combining01"));
-                Assert.Equal("Spider", RecordingManager.Manager.GetResourceString("Spider"));
+                Assert.Equal("Other_Key", RecordingManager.Manager.GetResourceString("Other_Key"));
             }
             finally
             {
