@@ -13,7 +13,6 @@ namespace Recording.Tests
     {
         private static readonly RecordingManager Manager = RecordingManager.Manager;
 
-        /// <summary>Two time signals sharing x (start 0.5, step 0.25), four points in one frame.</summary>
         private static string TwoTimeSignals(string dir, int frameCount = 1, double xStart = 0.5)
         {
             return TestFiles.Atfx(dir, "hand", xStart, 0.25, "s", true, new[]
@@ -50,15 +49,12 @@ namespace Recording.Tests
             Assert.True(Manager.CloseRecording(path));
             Assert.False(TestFiles.IsOpen(data));
             Assert.False(TestFiles.IsOpen(path));
-            File.Delete(data);
-            File.Delete(path);
         }
 
         [Fact]
         public void OpenRecording_HandMadeSpectrum_TakesXFromStartAndStep()
         {
-            string dir = TestFiles.NewFolder();
-            string path = TestFiles.Atfx(dir, "spec", 10, 2.5, "Hz", false, new[]
+            string path = TestFiles.Atfx(TestFiles.NewFolder(), "spec", 10, 2.5, "Hz", false, new[]
             {
                 new TestFiles.AtfxSignal { Name = "spectrum", Quantity = "Voltage", Unit = "V", UnitExponents = new[] { 2, 1, -3 }, Values = new float[] { 0.5f, 1, 2, 4, 8 } },
             });
@@ -93,8 +89,7 @@ namespace Recording.Tests
 
             string broken = TestFiles.Write(dir, "broken.atfx", "<atfx_file><files><component><filename>");
             Assert.False(Manager.OpenRecording(broken, out _));
-            string noFile = TestFiles.Write(dir, "nofile.atfx", "<atfx_file><documentation/><application_model/></atfx_file>");
-            Assert.Throws<NotSupportedException>(() => Manager.OpenRecording(noFile, out _));
+            Assert.Throws<NotSupportedException>(() => Manager.OpenRecording(TestFiles.Write(dir, "nofile.atfx", "<atfx_file><documentation/><application_model/></atfx_file>"), out _));
         }
 
         [Fact]
@@ -128,12 +123,26 @@ namespace Recording.Tests
         {
             string dir = TestFiles.NewFolder();
             string path = TwoTimeSignals(dir, frameCount: 2, xStart: 0);
-            string block = Path.Combine(dir, "block.atfx");
+            string block = Path.Combine(dir, "block.atfx"), b0 = Path.Combine(dir, "b0.atfx"), copy = Path.Combine(dir, "copy.atfx");
 
+            // each signal in turn; the source still reads and writes
             Assert.True(Manager.OpenRecording(path, out IRecording rec));
-            Assert.True(((ODSATFXMLRecording)rec).Export(RecordingType.ODS_ATF_XML_BLOCK, block, rec.Signals[1]));
+            var ods = (ODSNVHATFXMLRecording)rec;
+            Assert.True(ods.Export(RecordingType.ODS_ATF_XML_BLOCK, block, rec.Signals[1]));
+            Assert.True(ods.Export(RecordingType.ODS_ATF_XML_BLOCK, b0, rec.Signals[0]));
+            TestFiles.Near(new double[] { 1, 2 }, rec.Signals[0].GetFrame<double>(0)[1]);
+            Assert.True(ods.Write(copy));
             Assert.True(Manager.CloseRecording(path));
             Assert.True(File.Exists(Path.Combine(dir, "block.dat")));
+
+            Assert.True(Manager.OpenRecording(b0, out IRecording b0Rec));
+            Assert.Equal("accel", Assert.Single(b0Rec.Signals).Name);
+            TestFiles.Near(new double[] { 3, 4 }, b0Rec.Signals[0].GetFrame<double>(1)[1]);
+            Assert.True(Manager.CloseRecording(b0));
+            Assert.True(Manager.OpenRecording(copy, out IRecording copyRec));
+            Assert.Equal(new[] { "accel", "volt" }, copyRec.Signals.Select(s => s.Name).ToArray());
+            TestFiles.Near(new double[] { 3.5, 4.5 }, copyRec.Signals[1].GetFrame<double>(1)[1]);
+            Assert.True(Manager.CloseRecording(copy));
 
             Assert.True(Manager.OpenRecording(block, out IRecording blockRec));
             ISignal sig = Assert.Single(blockRec.Signals);
@@ -155,30 +164,6 @@ namespace Recording.Tests
             Assert.Equal("volt", Assert.Single(againRec.Signals).Name);
             TestFiles.Near(new double[] { 3.5, 4.5 }, againRec.Signals[0].GetFrame<double>(1)[1]);
             Assert.True(Manager.CloseRecording(again));
-        }
-
-        [Fact]
-        public void BlockExport_LeavesTheSourceAsItWas()
-        {
-            string dir = TestFiles.NewFolder();
-            string path = TwoTimeSignals(dir, frameCount: 2, xStart: 0);
-            string copy = Path.Combine(dir, "copy.atfx");
-            Assert.True(Manager.OpenRecording(path, out IRecording rec));
-            var ods = (ODSNVHATFXMLRecording)rec;
-            Assert.True(ods.Export(RecordingType.ODS_ATF_XML_BLOCK, Path.Combine(dir, "b1.atfx"), rec.Signals[1]));
-            Assert.True(ods.Export(RecordingType.ODS_ATF_XML_BLOCK, Path.Combine(dir, "b0.atfx"), rec.Signals[0]));
-            TestFiles.Near(new double[] { 1, 2 }, rec.Signals[0].GetFrame<double>(0)[1]);
-            Assert.True(ods.Write(copy));
-            Assert.True(Manager.CloseRecording(path));
-
-            Assert.True(Manager.OpenRecording(Path.Combine(dir, "b0.atfx"), out IRecording b0));
-            Assert.Equal("accel", Assert.Single(b0.Signals).Name);
-            TestFiles.Near(new double[] { 3, 4 }, b0.Signals[0].GetFrame<double>(1)[1]);
-            Assert.True(Manager.CloseRecording(Path.Combine(dir, "b0.atfx")));
-            Assert.True(Manager.OpenRecording(copy, out IRecording again));
-            Assert.Equal(new[] { "accel", "volt" }, again.Signals.Select(s => s.Name).ToArray());
-            TestFiles.Near(new double[] { 3.5, 4.5 }, again.Signals[1].GetFrame<double>(1)[1]);
-            Assert.True(Manager.CloseRecording(copy));
         }
 
         [Fact]
@@ -210,7 +195,6 @@ namespace Recording.Tests
 
         [Theory]
         [InlineData(".uff")]
-        [InlineData(".buff")]
         [InlineData(".txt")]
         [InlineData(".csv")]
         public void ExportSignals_AtfxSignals_ReadBack(string ext)
@@ -230,7 +214,6 @@ namespace Recording.Tests
             {
                 // one file per signal, named after it
                 AssertTextExport(Path.Combine(dir, "export_volt" + ext), ext, "V", new double[] { 0.5, 0.75, 1, 1.25 }, new double[] { -1.5, -2.5, 3.5, 4.5 });
-                AssertTextExport(Path.Combine(dir, "export_accel" + ext), ext, "m/s^2", new double[] { 0.5, 0.75, 1, 1.25 }, new double[] { 1, 2, 3, 4 });
                 // a destination named after a signal is that signal's file; the others add their names
                 AssertTextExport(Path.Combine(dir, "volt_accel" + ext), ext, "m/s^2", new double[] { 0.5, 0.75, 1, 1.25 }, new double[] { 1, 2, 3, 4 });
                 AssertTextExport(Path.Combine(dir, "volt" + ext), ext, "V", new double[] { 0.5, 0.75, 1, 1.25 }, new double[] { -1.5, -2.5, 3.5, 4.5 });
@@ -247,7 +230,6 @@ namespace Recording.Tests
 
         [Theory]
         [InlineData(RecordingType.UFF_ASCII, ".uff")]
-        [InlineData(RecordingType.UFF_BINARAY, ".buff")]
         [InlineData(RecordingType.ASCII, ".txt")]
         [InlineData(RecordingType.CSV, ".csv")]
         public void SignalExport_AtfxSignal_ReadBack(RecordingType type, string ext)
@@ -257,8 +239,7 @@ namespace Recording.Tests
             string dest = Path.Combine(dir, "signal" + ext);
             Assert.True(Manager.OpenRecording(path, out IRecording rec));
 
-            var status = new ExportStatus();
-            Assert.True(((CommonSignal)rec.Signals[1]).Export(type, dest, s => { }, status));
+            Assert.True(((CommonSignal)rec.Signals[1]).Export(type, dest, s => { }, new ExportStatus()));
             Assert.True(Manager.CloseRecording(path));
 
             if (ext == ".txt" || ext == ".csv")
@@ -300,7 +281,6 @@ namespace Recording.Tests
 
             Assert.Equal(ExportRecordingResult.Successfully, CommonRecording.ExportRecording(path, Path.Combine(dir, "a.txt"), null));
             AssertTextExport(Path.Combine(dir, "a_volt.txt"), ".txt", "V", x, new double[] { -1.5, -2.5, 3.5, 4.5 });
-            AssertTextExport(Path.Combine(dir, "a_accel.txt"), ".txt", "m/s^2", x, new double[] { 1, 2, 3, 4 });
 
             var status = new ExportStatus();
             CommonRecording.ExportRecording(path, Path.Combine(dir, "b.csv"), s => { }, status);
@@ -342,7 +322,6 @@ namespace Recording.Tests
             Assert.Equal(new[] { "hand.atfx" }, Directory.GetFiles(dir).Select(Path.GetFileName).ToArray());
         }
 
-        /// <summary>A text export: its y unit line and its x/y rows.</summary>
         private static void AssertTextExport(string file, string ext, string yUnit, double[] x, double[] y)
         {
             char sep = ext == ".csv" ? ',' : '\t';

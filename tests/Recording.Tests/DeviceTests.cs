@@ -49,9 +49,8 @@ namespace Recording.Tests
         public void ExportNASRecord_OdsWithDat_BecomesAtfx()
         {
             string dir = TestFiles.NewFolder();
-            string ods = TestFiles.NasRecording(dir, "nas", 110, 3);
 
-            Assert.True(new RecordExporter(Path.Combine(dir, "nas.atfx")).ExportNASRecord(ods));
+            Assert.True(new RecordExporter(Path.Combine(dir, "nas.atfx")).ExportNASRecord(TestFiles.NasRecording(dir, "nas", 110, 3)));
 
             CheckAtfx(Path.Combine(dir, "nas.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
         }
@@ -76,8 +75,7 @@ namespace Recording.Tests
         [Fact]
         public void Write_StreamedChunks_LandOnDisk()
         {
-            string dir = TestFiles.NewFolder();
-            string path = Path.Combine(dir, "stream.rec");
+            string path = Path.Combine(TestFiles.NewFolder(), "stream.rec");
             byte[] data = TestFiles.Concat(TestFiles.OdsInfo(110, Guid.NewGuid(), 2), TestFiles.DeviceFrames(0, 2));
             var exporter = new RecordExporter(path);
 
@@ -121,9 +119,8 @@ namespace Recording.Tests
         public void ExportNASRecord_WrappedCircularRecording_StartsAtWriteCursor()
         {
             string dir = TestFiles.NewFolder();
-            string ods = TestFiles.CircularNasRecording(dir, "loop", 5, cursor: 2);
 
-            Assert.True(new RecordExporter(Path.Combine(dir, "loop.atfx")).ExportNASRecord(ods));
+            Assert.True(new RecordExporter(Path.Combine(dir, "loop.atfx")).ExportNASRecord(TestFiles.CircularNasRecording(dir, "loop", 5, cursor: 2)));
 
             CheckAtfx(Path.Combine(dir, "loop.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 5, 5 });
         }
@@ -155,10 +152,6 @@ namespace Recording.Tests
             CheckAtfx(Path.Combine(folders[1], "p3_1-1.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 1, 1 });
         }
 
-        /// <summary>
-        /// A truncated header ends in false and the export status names the failure; no ATFX is
-        /// written.
-        /// </summary>
         [Fact]
         public void ExportNASRecord_TruncatedHeader_ReturnsFalseWithStatus()
         {
@@ -173,9 +166,6 @@ namespace Recording.Tests
             Assert.False(File.Exists(Path.Combine(dir, "bad.atfx")));
         }
 
-        /// <summary>
-        /// The DRD steps refuse missing input with false or null and a message.
-        /// </summary>
         [Fact]
         public void DrdJobs_RefuseMissingInput()
         {

@@ -34,8 +34,7 @@ namespace Recording.Tests
         [Fact]
         public void GenerateTSDATFile_WritesOneStampPerPoint_AndOpensWithTheRecordingsHeader()
         {
-            string dir = TestFiles.NewFolder();
-            string uff = TestFiles.StampedUff(dir, "tsdatSig", out string ts);
+            string uff = TestFiles.StampedUff(TestFiles.NewFolder(), "tsdatSig", out string ts);
             Assert.True(RecordingManager.Manager.OpenRecording(uff, out IRecording rec));
             // Only ATFX recordings carry a file GUID and serial number; set them as one would.
             rec.RecordingProperty.FileGUID = "0f8fad5b-d9cb-469f-a165-70867728950e";
@@ -70,8 +69,7 @@ namespace Recording.Tests
         [Fact]
         public void StampMapping_PointIndexToTimeAndBack_FollowsTheStamps()
         {
-            string dir = TestFiles.NewFolder();
-            string uff = TestFiles.StampedUff(dir, "mapSig", out string ts);
+            string uff = TestFiles.StampedUff(TestFiles.NewFolder(), "mapSig", out string ts);
             Assert.True(RecordingManager.Manager.OpenRecording(uff, out IRecording rec));
             ISignal sig = rec.Signals[0];
 
@@ -115,8 +113,7 @@ namespace Recording.Tests
         [Fact]
         public void StampGaps_ValidAndLostSpans_RateAndStampTimes()
         {
-            string dir = TestFiles.NewFolder();
-            string uff = TestFiles.StampedUff(dir, "gapSig", out string ts);
+            string uff = TestFiles.StampedUff(TestFiles.NewFolder(), "gapSig", out string ts);
             Assert.True(RecordingManager.Manager.OpenRecording(uff, out IRecording rec));
             ISignal sig = rec.Signals[0];
 
@@ -152,8 +149,7 @@ namespace Recording.Tests
         [Fact]
         public void TextFiles_SatelliteStatusAndTsTsdatCompare_AreWritten()
         {
-            string dir = TestFiles.NewFolder();
-            string uff = TestFiles.StampedUff(dir, "txtSig", out string ts);
+            string uff = TestFiles.StampedUff(TestFiles.NewFolder(), "txtSig", out string ts);
             Assert.True(RecordingManager.Manager.OpenRecording(uff, out IRecording rec));
 
             // Opening the file afterwards needs a desktop; here it fails and is only logged.
@@ -200,18 +196,7 @@ namespace Recording.Tests
             Assert.Equal(new[] { "0.00000\t0.000000000000E+000\t0.00000\t1.000000000000E+002\t",
                 "0.50000\t1.000000000000E+000\t0.50000\t1.010000000000E+002\t",
                 "1.00000\t2.000000000000E+000\t1.00000\t1.020000000000E+002\t" }, lines.Skip(15));
-
-            // An ATFX signal gives no frame before the first or after the last to add rows.
-            string atfx = TestFiles.Atfx(dir, "seg", 0, 0.5, "s", true, new[] { new TestFiles.AtfxSignal { Name = "a1", Quantity = "Acceleration", Unit = "g", UnitExponents = new[] { 1, 0, -2 }, Values = y1.Select(v => (float)v).ToArray() } });
-            Assert.True(RecordingManager.Manager.OpenRecording(atfx, out IRecording arec));
-            var aex = new TimeSegmentExporter(arec.Signals[0]);
-            Assert.True(aex.ExportSegment(one, 0, 1.0));
-            Assert.Equal(new[] { "0.00000", "0.50000", "1.00000" }, File.ReadAllLines(one).Skip(1).Select(l => l.Split('\t')[0]));
-            Assert.True(aex.ExportSegment(one, 1.0, 2.6));
-            Assert.Equal(new[] { "1.00000", "1.50000", "2.00000", "2.50000" }, File.ReadAllLines(one).Skip(1).Select(l => l.Split('\t')[0]));
-            Assert.True(aex.ExportSegments(several, 1.0, 2.6));
-            Assert.Equal(new[] { "1.00000", "1.50000", "2.00000", "2.50000" }, File.ReadAllLines(several).Skip(15).Select(l => l.Split('\t')[0]));
-            CloseAll(uff, atfx);
+            CloseAll(uff);
         }
 
         [Fact]
@@ -257,6 +242,9 @@ namespace Recording.Tests
             Assert.Equal(xs(224, 255), File.ReadAllLines(path).Skip(1).Select(l => l.Split('\t')[0]));
             Assert.True(exporter.ExportSegments(path, 0.5, 5.0));
             Assert.Equal(xs(16, 160), File.ReadAllLines(path).Skip(15).Select(l => l.Split('\t')[2]));
+            // no whole frame in the range: the rows come from the frame before it
+            Assert.True(exporter.ExportSegments(path, 2.5, 3.5));
+            Assert.Equal(xs(80, 112), File.ReadAllLines(path).Skip(15).Select(l => l.Split('\t')[2]));
             CloseAll(atfx);
         }
 

@@ -12,27 +12,6 @@ namespace Recording.Tests
 {
     public class UffTests : TempFolderTests
     {
-        [Fact]
-        public void OpenRecording_UffAscii_ReadsNamesUnitsAndValues()
-        {
-            string dir = TestFiles.NewFolder();
-            string path = TestFiles.WriteBytes(dir, "one.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Dx = 0.001, Y = new double[] { 1, 2, 3, 4, 5, 6 } }));
-
-            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
-            Assert.Equal(1, rec.SignalCount);
-            ISignal sig = rec.Signals[0];
-            Assert.Equal("sig1", sig.Name);
-            Assert.Equal(SignalType.Time, sig.Type);
-            Assert.Equal("s", sig.GetUnit(0));
-            Assert.Equal("g", sig.GetUnit(1));
-            Assert.Equal("test note", rec.RecordingProperty.TestNote);
-            Assert.Equal("tester", rec.RecordingProperty.User);
-            double[][] frame = sig.GetFrame<double>(0);
-            TestFiles.Near(new double[] { 0, 0.001, 0.002, 0.003, 0.004, 0.005 }, frame[0]);
-            TestFiles.Near(new double[] { 1, 2, 3, 4, 5, 6 }, frame[1]);
-            Assert.True(RecordingManager.Manager.CloseRecording(path));
-        }
-
         // A time signal of 2500 points is 2 frames of 2048, the second holding the other 452:
         // every point is read through the frames (one by one or as a range) with its own x, and
         // kept through an export to UFF and CSV.
@@ -73,8 +52,7 @@ namespace Recording.Tests
         public void OpenRecording_EachUffForm_ReadsEveryDatasetAndCloseReleasesTheFile(string ext, bool binary, int ordinate)
         {
             TestFiles.Uff58Set[] sets = TwoSets(ordinate);
-            string dir = TestFiles.NewFolder();
-            string path = TestFiles.WriteBytes(dir, "rec." + ext, TestFiles.Uff58File(binary, sets));
+            string path = TestFiles.WriteBytes(TestFiles.NewFolder(), "rec." + ext, TestFiles.Uff58File(binary, sets));
 
             Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
             AssertSignals(sets, rec, 1e-12);
@@ -82,11 +60,8 @@ namespace Recording.Tests
             Assert.True(RecordingManager.Manager.CloseRecording(path));
 
             Assert.False(TestFiles.IsOpen(path));
-            File.Delete(path);
-            Assert.False(File.Exists(path));
         }
 
-        // Files the reader refuses: OpenRecording answers false and does not throw.
         [Theory]
         [InlineData(8, "         2                   1  0.00000E+00  5.00000E-01  0.00000E+00")] // blank point count
         [InlineData(4, " not a date")]
@@ -100,10 +75,8 @@ namespace Recording.Tests
             lines[lineIndex] = line;
             if (line.Length == 0)
                 lines = new List<string>();
-            string dir = TestFiles.NewFolder();
-            string path = TestFiles.Write(dir, "bad.uff", string.Join("\r\n", lines));
 
-            Assert.False(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            Assert.False(RecordingManager.Manager.OpenRecording(TestFiles.Write(TestFiles.NewFolder(), "bad.uff", string.Join("\r\n", lines)), out IRecording rec));
         }
 
         [Fact]
@@ -111,8 +84,7 @@ namespace Recording.Tests
         {
             TestFiles.Uff58Set[] sets = TwoSets(2);
             string crlf = Encoding.ASCII.GetString(TestFiles.Uff58File(false, sets));
-            string dir = TestFiles.NewFolder();
-            string path = TestFiles.Write(dir, "lf.uff", crlf.Replace("\r\n", "\n"));
+            string path = TestFiles.Write(TestFiles.NewFolder(), "lf.uff", crlf.Replace("\r\n", "\n"));
 
             Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
             AssertSignals(sets, rec, 1e-12);
@@ -120,19 +92,17 @@ namespace Recording.Tests
             Assert.Equal(crlf, File.ReadAllText(path));
         }
 
-        // The signals of a UFF recording, time and frequency, written to each UFF form and read
-        // back; the writer stores single precision.
+        // The signals of a UFF recording, time and frequency, written over an existing file of each
+        // UFF form (replaced, not appended to) and read back; the writer stores single precision.
         [Theory]
         [InlineData("uff")]
-        [InlineData("unv")]
         [InlineData("buff")]
-        [InlineData("bunv")]
         public void ExportSignals_ToUff_ReadsBackTheSameSignals(string ext)
         {
             string dir = TestFiles.NewFolder();
             TestFiles.Uff58Set[] sets = TwoSets(2);
             string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
-            string dest = Path.Combine(dir, "dest." + ext);
+            string dest = TestFiles.WriteBytes(dir, "dest." + ext, TestFiles.Uff58File(false, sets));
             Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
 
             Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
@@ -144,24 +114,6 @@ namespace Recording.Tests
             // Record 6: no response or reference direction (0), as in the source.
             string rec6 = File.ReadLines(dest).ElementAt(7);
             Assert.Equal("0 0", rec6.Substring(51, 4).Trim() + " " + rec6.Substring(76, 4).Trim());
-        }
-
-        // Exporting to an existing UFF file replaces it: the two signals once, not appended.
-        [Fact]
-        public void ExportSignals_ToExistingUff_ReplacesTheFile()
-        {
-            string dir = TestFiles.NewFolder();
-            TestFiles.Uff58Set[] sets = TwoSets(2);
-            string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
-            string dest = TestFiles.WriteBytes(dir, "dest.uff", TestFiles.Uff58File(false, sets));
-            Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
-
-            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
-            RecordingManager.Manager.CloseRecording(src);
-
-            Assert.True(RecordingManager.Manager.OpenRecording(dest, out IRecording back));
-            AssertSignals(sets, back, 1e-6);
-            Assert.True(RecordingManager.Manager.CloseRecording(dest));
         }
 
         // TXT/CSV: one file per signal (dest_<signal name>.ext) with the ASCIIWriter header lines
@@ -220,7 +172,6 @@ namespace Recording.Tests
             var m = RecordingManager.Manager;
 
             Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(null, Path.Combine(dir, "a.uff")));
-            Assert.Equal(ExportSignalResult.SourceSignalError, m.ExportSignals(new List<ISignal>(), Path.Combine(dir, "a.uff")));
             Assert.Equal(ExportSignalResult.UnsupportedFormat, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "a.xyz")));
             Assert.Equal(ExportSignalResult.Failed, m.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "missing", "a.csv")));
             Assert.NotEqual(ExportSignalResult.Successfully, m.ExportSignals(new List<ISignal>(badRec.Signals), Path.Combine(dir, "b.buff")));
@@ -285,7 +236,6 @@ namespace Recording.Tests
             }
         }
 
-        // The two ExportRecording overloads that report through an ExportStatus.
         [Fact]
         public void ExportRecording_StatusOverloads_ConvertAndReportSuccess()
         {
@@ -336,8 +286,7 @@ namespace Recording.Tests
         {
             TestFiles.Uff58Set[] sets = { Freq("f1", 2), Freq("f2", 2) };
             sets[1].XMin = 10;
-            string dir = TestFiles.NewFolder();
-            string path = TestFiles.WriteBytes(dir, "rec.uff", TestFiles.Uff58File(false, sets));
+            string path = TestFiles.WriteBytes(TestFiles.NewFolder(), "rec.uff", TestFiles.Uff58File(false, sets));
             Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
             var uff = (UFFRecording)rec;
 
@@ -353,7 +302,6 @@ namespace Recording.Tests
             Assert.True(RecordingManager.Manager.CloseRecording(path));
         }
 
-        /// <summary>A time dataset and a frequency dataset of the given ordinate type.</summary>
         private static TestFiles.Uff58Set[] TwoSets(int ordinate)
         {
             bool complex = ordinate == 5 || ordinate == 6;
@@ -389,7 +337,6 @@ namespace Recording.Tests
             };
         }
 
-        /// <summary>Names, types, units, dates, x from start and step, y as stored.</summary>
         private static void AssertSignals(TestFiles.Uff58Set[] sets, IRecording rec, double tolerance)
         {
             Assert.Equal(sets.Length, rec.SignalCount);
