@@ -27,7 +27,7 @@ namespace Common
     }
 
     /// <summary>
-    /// One point of a VCS test profile with its alarm and abort lines (JSON of the
+    /// One point of a vibration control test profile with its alarm and abort lines (JSON of the
     /// _CI_ test profile parameter).
     /// </summary>
     public struct ProfileElemDsp

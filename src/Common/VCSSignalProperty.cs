@@ -3,8 +3,8 @@ using System;
 namespace Common
 {
     /// <summary>
-    /// VCS test state stored with a signal (the _CI_ parameters NVHSignal reads). Times and
-    /// durations are in seconds; level is a fraction of full level.
+    /// Vibration control test state stored with a signal (the _CI_ parameters NVHSignal reads).
+    /// Times and durations are in seconds; level is a fraction of full level.
     /// </summary>
     [Serializable]
     public class VCSSignalProperty : ICloneable

@@ -11,7 +11,7 @@ namespace Common.Spider
         MeasurementConfig_None = 0,
         None = MeasurementConfig_None,
 
-        // VCS control tests; IsVCSSystem takes Random..WindowBasedSine as one range
+        // Vibration control tests; IsVCSSystem takes Random..WindowBasedSine as one range
         Random,
         RandomOnRandom,
         SineOnRandom,
@@ -74,7 +74,7 @@ namespace Common.Spider
         }
 
         /// <summary>
-        /// Any VCS control test: random, shock and sine kinds, their "on random" mixes and
+        /// Any vibration control test: random, shock and sine kinds, their "on random" mixes and
         /// acoustic control.
         /// </summary>
         public static bool IsVCSSystem(this MeasurementConfigType type)

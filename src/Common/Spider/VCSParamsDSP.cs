@@ -3,8 +3,8 @@ using System;
 namespace Common.Spider
 {
     /// <summary>
-    /// A VCS review status record of the review file. Its device layout is not defined in this
-    /// library and no member is read here.
+    /// A vibration control review status record of the review file. Its device layout is not
+    /// defined in this library and no member is read here.
     /// </summary>
     public struct VCSParamsDSP
     {
