@@ -288,7 +288,8 @@ namespace EDM.Recording
 									// here, so this increment is what advances to the next frame;
 									// it comes first, so a failure below cannot retry the frame.
 									// A one-frame range gives each value its absolute x.
-									var originalData = this.ExtractingSource.GetRawFrame(frameIndex, frameIndex++);
+									int readIndex = frameIndex++;
+									var originalData = this.ExtractingSource.GetRawFrame(readIndex, readIndex);
 
 									// Only whole segments are processed. Trailing values of the
 									// frame beyond times * maxSegSize contribute no pair.

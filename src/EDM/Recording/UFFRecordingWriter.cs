@@ -43,7 +43,9 @@ namespace EDM.Recording
             // Paths ending in "unv" use the .unv/.bunv pair and all others use .uff/.buff. The
             // header is written in binary form only when the path carries the binary extension of
             // its pair.
-            bool isChangeExt = Path.GetExtension(signalFileName).ToLower().EndsWith("unv");
+            // Extensions are compared in lower case, as GetRecordingTypeByFileName does.
+            string ext = Path.GetExtension(signalFileName).ToLower();
+            bool isChangeExt = ext.EndsWith("unv");
             string unvExtName = isChangeExt ? ".unv" : ".uff";
             string bUNVExtName = isChangeExt ? ".bunv" : ".buff";
             try
@@ -79,7 +81,7 @@ namespace EDM.Recording
                 {
                     // A new export replaces an existing file; later signals of it are appended.
                     if (!signalWritten && File.Exists(signalFileName)) File.Delete(signalFileName);
-                    uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName).ToLower() == bUNVExtName);
+                    uffRec.CurrentHeader.WriteHeader(signalFileName, ext == bUNVExtName);
                     // The file is opened in Append mode so the data lands after the header that
                     // WriteHeader just wrote.
                     this.fileStream = new FileStream(signalFileName, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.Read);
@@ -230,7 +232,7 @@ namespace EDM.Recording
                         // The header for this frame is written before the stream is reopened in
                         // Append mode. lastWritten goes back to 0 so the row wrapping starts fresh
                         // for the new data block.
-                        uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName).ToLower() == bUNVExtName);
+                        uffRec.CurrentHeader.WriteHeader(signalFileName, ext == bUNVExtName);
                         lastWritten = 0;
                         this.fileStream = new FileStream(signalFileName, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.Read);
                         streamWriter = new System.IO.StreamWriter(this.fileStream);
@@ -400,7 +402,9 @@ namespace EDM.Recording
             // The first signal of the target recording sets the signal type and frame count for
             // the whole export.
             ISignal signal = this.Recording.Signals[0];
-            bool isChangeExt = Path.GetExtension(signalFileName).ToLower().EndsWith("unv");
+            // Extensions are compared in lower case, as GetRecordingTypeByFileName does.
+            string ext = Path.GetExtension(signalFileName).ToLower();
+            bool isChangeExt = ext.EndsWith("unv");
             string unvExtName = isChangeExt ? ".unv" : ".uff";
             string bUNVExtName = isChangeExt ? ".bunv" : ".buff";
             // For time signals the header is written once and one appended stream takes every
@@ -414,7 +418,7 @@ namespace EDM.Recording
 
                     throw new Exception("User aborted exportation.");
                 }
-                uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName).ToLower() == bUNVExtName);
+                uffRec.CurrentHeader.WriteHeader(signalFileName, ext == bUNVExtName);
 
                 this.fileStream = new FileStream(uffRec.RecordingProperty.RecordingPath, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.Read);
                 streamWriter = new System.IO.StreamWriter(this.fileStream);
@@ -436,7 +440,7 @@ namespace EDM.Recording
                     }
                     if (signal.Type == SignalType.Frequency)//switch file for output data of every signal in every position
                     {
-                        uffRec.CurrentHeader.WriteHeader(signalFileName, Path.GetExtension(signalFileName).ToLower() == bUNVExtName);
+                        uffRec.CurrentHeader.WriteHeader(signalFileName, ext == bUNVExtName);
                         lastWritten = 0;
                         this.fileStream = new FileStream(signalFileName, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.Read);
                         streamWriter = new System.IO.StreamWriter(this.fileStream);
@@ -645,6 +649,10 @@ namespace EDM.Recording
             // header's data block.
             long totalLength = 0; //total length of headers and recordingData
             string inputRec = this.Recording.RecordingProperty.RecordingPath;
+            // The target's form comes from its extension, compared in lower case: binary only for
+            // .buff or .bunv.
+            string destExt = Path.GetExtension(recordingPath).ToLower();
+            bool toBinary = destExt == ".buff" || destExt == ".bunv";
 
             int i = 0;
             for (; i < headCount; i++)
@@ -661,13 +669,10 @@ namespace EDM.Recording
                     action(exportStatus);
                 }
                 currentUFF.CurrentHeader = currentUFF.Headers[i];
-                // The target's binary form is chosen only by the .buff or .bunv extension.
-                currentUFF.CurrentHeader.WriteHeader(recordingPath, Path.GetExtension(recordingPath).ToLower() == ".buff" || Path.GetExtension(recordingPath).ToLower() == ".bunv");
+                currentUFF.CurrentHeader.WriteHeader(recordingPath, toBinary);
 
                 totalLength += currentUFF.CurrentHeader.HeaderLength;
-                if (!currentUFF.CurrentHeader.IsBinary && (
-                                                           Path.GetExtension(recordingPath).ToLower() == ".buff" ||
-                                                           Path.GetExtension(recordingPath).ToLower() == ".bunv"))
+                if (!currentUFF.CurrentHeader.IsBinary && toBinary)
                 {
                     // Each block is read through a new reader seeked to the block start. The
                     // conversion helpers close the reader and writer when they finish.
@@ -692,8 +697,8 @@ namespace EDM.Recording
                 }
                 else if (currentUFF.CurrentHeader.IsBinary &&
                             (
-                                (Path.GetExtension(recordingPath).ToLower() == ".uff") ||
-                                Path.GetExtension(recordingPath).ToLower() == ".unv"
+                                (destExt == ".uff") ||
+                                destExt == ".unv"
                             )
                         )
                 {
