@@ -152,6 +152,26 @@ namespace Recording.Tests
             CheckAtfx(Path.Combine(folders[1], "p3_1-1.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 1, 1 });
         }
 
+        /// <summary>
+        /// A last part whose .ods is empty is left out of the combined .ods, which keeps the first
+        /// part's channel table.
+        /// </summary>
+        [Fact]
+        public void CombineDRDFiles_EmptyLastOds_KeepsChannelTable()
+        {
+            string dir = TestFiles.NewFolder();
+            Guid guid = Guid.NewGuid();
+            var datx = new[] { TestFiles.DrdPart(dir, "p1", guid, 1, 0, 2), TestFiles.DrdPart(dir, "p2", guid, 2, 2, 1) };
+            File.WriteAllBytes(Path.ChangeExtension(datx[1], ".ods"), new byte[0]);
+            var files = datx.Concat(datx.Select(f => Path.ChangeExtension(f, ".ods"))).Concat(datx.Select(f => Path.ChangeExtension(f, ".ext"))).ToArray();
+
+            List<string> folders = new DRDConverter().CombineDRDFiles(files);
+
+            // The channel table: 2 channels of 496 bytes after the 336-byte header and the 32-byte table header.
+            byte[] before = File.ReadAllBytes(Path.ChangeExtension(datx[0], ".ods")).Skip(368).Take(2 * 496).ToArray();
+            Assert.Equal(before, File.ReadAllBytes(Path.Combine(folders[0], "p1.ods")).Skip(368).Take(2 * 496).ToArray());
+        }
+
         [Fact]
         public void ExportNASRecord_TruncatedHeader_ReturnsFalseWithStatus()
         {

@@ -167,7 +167,11 @@ namespace ALMELIX.Reader
 
                     if (onlyDATX)
                     {
-                        GenerateDRDFilesOnlyDATX(newFileDAT, combinedIndex, currentEndDATX, commonFileNames, commonFilePath);
+                        if (!GenerateDRDFilesOnlyDATX(newFileDAT, combinedIndex, currentEndDATX, commonFileNames, commonFilePath))
+                        {
+                            errorMSG = "Exception has occurred during combining only DATX files and generating the necessary files.";
+                            return null;
+                        }
                     }
                     else
                     {
@@ -199,7 +203,7 @@ namespace ALMELIX.Reader
                 int combinedIndex = 0;
                 int currentEndDATX = 0;
                 startIndex = 0;
-                bool returnCheck = false;
+                bool returnCheck = true;
                 for (int i = 0; i < newSplitFiles.Count; i++)
                 {
                     string newFileDAT = newSplitFiles[i] + Path.DirectorySeparatorChar + commonFileNames[startIndex] + ".dat";
@@ -210,13 +214,12 @@ namespace ALMELIX.Reader
                     currentEndDATX += difference;
                     startIndex += difference;
 
-                    returnCheck = GenerateDRDFilesOnlyDATX(newFileDAT, combinedIndex, currentEndDATX, commonFileNames, commonFilePath);
+                    returnCheck &= GenerateDRDFilesOnlyDATX(newFileDAT, combinedIndex, currentEndDATX, commonFileNames, commonFilePath);
 
                     combinedIndex += difference;
                 }
 
-                // Only the result of the last folder decides success; a failed earlier folder does
-                // not change the return value.
+                // A folder that fails makes the whole fallback fail.
                 if (returnCheck) return newSplitFiles;
                 else
                 {
@@ -599,6 +602,7 @@ namespace ALMELIX.Reader
             int currentMesQuanSize = 0;
             Guid comparisonGuid = new Guid();
             int nSubMatrixTotalNum = 0;
+            int subMatrixStart = 0;
 
             using (FileStream fileStreamOutputODS = new FileStream(outputFileODS, FileMode.Create, FileAccess.Write))
             {
@@ -655,6 +659,7 @@ namespace ALMELIX.Reader
                         AoMesurementQuantity[] aoMesQuant = ReadByteToStruct<AoMesurementQuantity>(fileStream, checkOffset, nAoMesurementQuantityLen, sHeader.nAoMesQuantity_TotalNum);
                         checkOffset += currentMesQuanSize; //go to submatrix
 
+                        if (continueLoop || firstODS) subMatrixStart = checkOffset;
                         currentSubMatrixSize = nSubMatrixTotalNum * nAoSubmatrixLen;
                         // A skipped last file gets blank submatrices, so its column counts add
                         // nothing.
@@ -702,7 +707,7 @@ namespace ALMELIX.Reader
                         if (continueLoop)
                         {
                             #region Combing ODS & submatrix
-                            if (i != minIndex)
+                            if (saveAoSub != aoSubmatrix)
                             {
                                 for (int j = 0; j < calcChData; j++)
                                 {
@@ -767,7 +772,7 @@ namespace ALMELIX.Reader
                             fileStreamOutputODS.Seek(mesQuantStart, SeekOrigin.Begin);
                             fileStreamOutputODS.Write(mesQArrayBytes, 0, currentMesQuanSize);
 
-                            fileStreamOutputODS.Seek(checkOffset, SeekOrigin.Begin);
+                            fileStreamOutputODS.Seek(subMatrixStart, SeekOrigin.Begin);
                             fileStreamOutputODS.Write(subMatrixArrayBytes, 0, currentSubMatrixSize);
 
                             //write the local info starting from the ODS info size
