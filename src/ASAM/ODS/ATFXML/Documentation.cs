@@ -339,6 +339,10 @@ namespace ASAM.ODS.ATFXML
 			{
 				Utils.AddChild(node, CommonConstant.file_extra_attachFiles, this.AttachFiles, false);
 			}
+			if (!string.IsNullOrEmpty(this.CustomReportItemFiles))
+			{
+				Utils.AddChild(node, CommonConstant.file_extra_customReportItemFiles, this.CustomReportItemFiles, false);
+			}
 			if (!string.IsNullOrEmpty(this.EDMVersion))
 			{
 				Utils.AddChild(node, CommonConstant.file_extra_EDMVersion, this.EDMVersion, false);
@@ -442,7 +446,7 @@ namespace ASAM.ODS.ATFXML
 				this.AttachFiles = temp;
 			}
 			temp = string.Empty;
-			// This element is read, but SaveToXML and UpdateXML never write it back.
+			// This element is read here and written back by SaveToXML and UpdateXML.
 			Utils.ReadChild<string>(node, CommonConstant.file_extra_customReportItemFiles, 
 				AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref temp);
 			if (!string.IsNullOrEmpty(temp))
@@ -519,6 +523,10 @@ namespace ASAM.ODS.ATFXML
 			if (!string.IsNullOrEmpty(AttachFiles))
 			{
 				Utils.AddChildWithNS(node, CommonConstant.file_extra_attachFiles, this.AttachFiles);
+			}
+			if (!string.IsNullOrEmpty(this.CustomReportItemFiles))
+			{
+				Utils.AddChildWithNS(node, CommonConstant.file_extra_customReportItemFiles, this.CustomReportItemFiles);
 			}
 			if (!string.IsNullOrEmpty(this.EDMVersion))
 			{
