@@ -56,6 +56,25 @@ namespace Recording.Tests
         }
 
         [Fact]
+        public void OpenRecording_DataFileCutShort_ReadsNoValueOfAnotherFrame()
+        {
+            string dir = TestFiles.NewFolder();
+            string atfx = Path.Combine(dir, "nas.atfx");
+            Assert.True(new RecordExporter(atfx).ExportNASRecord(TestFiles.NasRecording(dir, "nas", 110, 3)));
+            using (var data = new FileStream(Path.Combine(dir, "nas.dat"), FileMode.Open))
+                data.SetLength(data.Length - 4);
+
+            Assert.True(RecordingManager.Manager.OpenRecording(atfx, out IRecording rec));
+            ISignal rear = rec.Signals[1];
+            rear.GetFrame<double>(1);
+            double[] last = rear.GetFrame<double>(2)[1];
+            Assert.True(RecordingManager.Manager.CloseRecording(atfx));
+            double[] expected = TestFiles.DeviceValues(1, 2);
+            expected[expected.Length - 1] = 0;
+            TestFiles.Near(expected, last);
+        }
+
+        [Fact]
         public void ExportNASFolderRecording_TwoRecordings_BecomeOneAtfx()
         {
             string dir = TestFiles.NewFolder();

@@ -39,8 +39,8 @@ namespace ASAM.ODS.ATFXML
 		private static readonly long FAT32_LIMIT;	
 		/// <summary>
 		/// Shared across all instances and keyed by byte size. Each buffer is allocated once per
-		/// distinct size and kept for the life of the process. Different instances lock different
-		/// objects, so concurrent reads of the same size can share one buffer.
+		/// distinct size and kept for the life of the process. Readers lock the dictionary itself
+		/// while they fill and decode a buffer.
 		/// </summary>
 		private static Dictionary<long, byte[]> dicReadBuffers;
 		#endregion
@@ -270,6 +270,7 @@ namespace ASAM.ODS.ATFXML
 		public float[] ReadDatasEx(long startOffset, long readPointCount, TypeSpec typeSpec)
 		{
 			lock(lockObj)
+			lock (dicReadBuffers)
 			{
 				try
 				{
@@ -302,11 +303,10 @@ namespace ASAM.ODS.ATFXML
 							bufferBytes = new byte[reqBufferSize];
 							dicReadBuffers[reqBufferSize] = bufferBytes;
 						}
-						// The result of Read is ignored. Near the end of the file the tail of the
-						// shared buffer still holds bytes from an earlier call, and those are
-						// decoded as values.
-						fileStream.Read(bufferBytes, 0, bufferBytes.Length);
-						for (int i = 0, j = 0; i < readPointCount; j += 4, i++)
+						// Only the bytes actually read are decoded. Near the end of the file the
+						// remaining points stay zero.
+						int readBytes = fileStream.Read(bufferBytes, 0, bufferBytes.Length);
+						for (int i = 0, j = 0; i < readPointCount && j + 4 <= readBytes; j += 4, i++)
 						{
 							values[i] = BitConverter.ToSingle(bufferBytes, j);
 						}
@@ -319,8 +319,8 @@ namespace ASAM.ODS.ATFXML
 							bufferBytes = new byte[reqBufferSize];
 							dicReadBuffers[reqBufferSize] = bufferBytes;
 						}
-						fileStream.Read(bufferBytes, 0, bufferBytes.Length);
-						for (int i = 0, j = 0; i < readPointCount; j += 8, i++)
+						int readBytes = fileStream.Read(bufferBytes, 0, bufferBytes.Length);
+						for (int i = 0, j = 0; i < readPointCount && j + 8 <= readBytes; j += 8, i++)
 						{
 							values[i] = (float)BitConverter.ToDouble(bufferBytes, j);
 						}
@@ -342,6 +342,7 @@ namespace ASAM.ODS.ATFXML
 		public float[] ReadDatasEx_CRC(long startOffset, long readPointCount, TypeSpec typeSpec,bool isclip)
 		{
 			lock (lockObj)
+			lock (dicReadBuffers)
 			{
 				try
 				{
@@ -372,8 +373,8 @@ namespace ASAM.ODS.ATFXML
 							bufferBytes = new byte[reqBufferSize];
 							dicReadBuffers[reqBufferSize] = bufferBytes;
 						}
-						fileStream.Read(bufferBytes, 0, bufferBytes.Length);
-						for (int i = 0, j = 0; i < readPointCount; j += 4, i++)
+						int readBytes = fileStream.Read(bufferBytes, 0, bufferBytes.Length);
+						for (int i = 0, j = 0; i < readPointCount && j + 4 <= readBytes; j += 4, i++)
 						{
 							values[i] = BitConverter.ToSingle(bufferBytes, j);
 						}
@@ -393,8 +394,8 @@ namespace ASAM.ODS.ATFXML
 							bufferBytes = new byte[reqBufferSize];
 							dicReadBuffers[reqBufferSize] = bufferBytes;
 						}
-						fileStream.Read(bufferBytes, 0, bufferBytes.Length);
-						for (int i = 0, j = 0; i < readPointCount; j += 8, i++)
+						int readBytes = fileStream.Read(bufferBytes, 0, bufferBytes.Length);
+						for (int i = 0, j = 0; i < readPointCount && j + 8 <= readBytes; j += 8, i++)
 						{
 							values[i] = (float)BitConverter.ToDouble(bufferBytes, j);
 						}
@@ -491,9 +492,9 @@ namespace ASAM.ODS.ATFXML
 						{
 							return ret;
 						}
-						// No BinaryReader is created here. If this call opens the stream, bwReader
-						// stays null and a later ReadDatas would throw and return null.
+						// The BinaryReader is created with the stream so a later ReadDatas can use it.
 						fileStream = new FileStream(this.fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+						bwReader = new BinaryReader(fileStream);
 					}
 					fileStream.Seek(localOffset, SeekOrigin.Begin);
 					byte[] dspModule = new byte[ret.Size];
