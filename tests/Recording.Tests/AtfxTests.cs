@@ -52,6 +52,17 @@ namespace Recording.Tests
         }
 
         [Fact]
+        public void OpenRecording_AtfxWithCommentInInstanceData_Opens()
+        {
+            string path = TwoTimeSignals(TestFiles.NewFolder());
+            File.WriteAllText(path, File.ReadAllText(path).Replace("<instance_data>", "<instance_data><!-- hand made -->"));
+
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            Assert.Equal(new[] { "accel", "volt" }, rec.Signals.Select(s => s.Name).ToArray());
+            Assert.True(Manager.CloseRecording(path));
+        }
+
+        [Fact]
         public void OpenRecording_HandMadeSpectrum_TakesXFromStartAndStep()
         {
             string path = TestFiles.Atfx(TestFiles.NewFolder(), "spec", 10, 2.5, "Hz", false, new[]

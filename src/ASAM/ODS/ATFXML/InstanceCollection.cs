@@ -63,6 +63,10 @@ namespace ASAM.ODS.ATFXML
                 {
                     foreach (XmlNode childNode in node.ChildNodes)
                     {
+                        if (childNode.NodeType != XmlNodeType.Element)
+                        {
+                            continue;
+                        }
                         node2 = childNode;
                         ASAM.ODS.BaseModel.AsamBaseEntity entity = this.CreateInstance(childNode); 
                         entity.LoadFromXML(childNode);

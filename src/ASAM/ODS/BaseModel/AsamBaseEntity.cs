@@ -303,6 +303,10 @@ namespace ASAM.ODS.BaseModel
                     }
                     foreach (XmlNode ndRefSub in ndRef.ChildNodes)
                     {
+                        if (ndRefSub.NodeType != XmlNodeType.Element)
+                        {
+                            continue;
+                        }
                         T_EXTERNALREFERENCE extRef = new T_EXTERNALREFERENCE();
                         extRef.LoadFromXML(ndRefSub);
                         m_extRefs.Add(extRef);
