@@ -271,25 +271,25 @@ namespace ASAM.ODS.ApplicationModel.NVH
             {
                switch (param.Name)
                {
-                    case "nvh_type":
+                    case "nvhType":
                         paramSetDsp.nvhType = nvhTyep;
                         break;
-                    case "acquisition/calculation method":
+                    case "acqCalcMethod":
                         paramSetDsp.method = (Common._AcqCalcMethod)Enum.Parse(typeof(Common._AcqCalcMethod), param.Value, true);
                         break;
-                    case "acoustical weighting":
+                    case "weighting":
                         paramSetDsp.weighting = (Common._AcousticWeighting)Enum.Parse(typeof(Common._AcousticWeighting), param.Value, true);
                         break;
-                    case "amplitude scaling":
+                    case "scaling":
                         paramSetDsp.scaling = (Common._AmplitudeScaling)Enum.Parse(typeof(Common._AmplitudeScaling), param.Value, true);
                         break;
-                    case "filter type":
-                        paramSetDsp.filterType =(Common.NVHFilterType)Enum.Parse(typeof(Common.NVHFilterType), param.Value, true);
+                    case "filterType":
+                        paramSetDsp.filterType =(Common.NVHFilterType)(int)Enum.Parse((Type)param.Tag, param.Value, true);
                         break;
-                    case "lin/exp averaging time constant":
-                        // Numeric text is parsed with the invariant culture here, unlike the other
-                        // paths, which use the current culture.
-                        paramSetDsp.fExpConstant = float.Parse(param.Value, CultureInfo.InvariantCulture);
+                    case "fExpConstant":
+                        // Parsed with the current culture, matching how the value was turned to text
+                        // when the entry was built.
+                        paramSetDsp.fExpConstant = float.Parse(param.Value);
                         break;
                     case "_CI_sample rate":
                         paramSetDsp.fSystemSampleRate = float.Parse(param.Value, CultureInfo.InvariantCulture);
@@ -298,10 +298,10 @@ namespace ASAM.ODS.ApplicationModel.NVH
                     // structure.
                     case "emphasis":
                         break;
-                    case "averaging mode":
-                        paramSetDsp.averageMode = (int)((Common.AverageMode)Enum.Parse(typeof(Common.AverageMode), param.Value, true));
+                    case "averageMode":
+                        paramSetDsp.averageMode = (int)Enum.Parse((Type)param.Tag, param.Value, true);
                         break;
-                    case "number of averages":
+                    case "nNumberOfAverage":
                         // Parsed as long, then narrowed to int. Values outside the Int32 range are
                         // truncated by the unchecked cast.
                         paramSetDsp.nNumberOfAverages = (int)long.Parse(param.Value, CultureInfo.InvariantCulture);
