@@ -447,7 +447,7 @@ namespace ASAM.ODS.BaseModel
                     Utils.AddChild(node, CommonConstant.datatype, dataType);
                     // Only the short type name is written. This matches the load side, which
                     // prepends the namespace constant again.
-                    if (dataType == _DataType.DT_ENUM)
+                    if (dataType == _DataType.DT_ENUM && enumType != null)
                     {
                         Utils.AddChild(node, CommonConstant.enumeration_type, enumType.Name);
                     }
