@@ -178,7 +178,7 @@ namespace ASAM.ODS.BaseModel
             {
                 // Only the first test and its first child are examined. Measurements in any other
                 // test or sub-test are never returned here.
-                if (Tests != null && (Tests.Count == 0 || (Tests[0].Children.Count == 0)))
+                if (Tests == null || Tests.Count == 0 || Tests[0].Children.Count == 0)
                 {
                     return null;
                 }
@@ -201,7 +201,7 @@ namespace ASAM.ODS.BaseModel
         {
             get
             {
-                if (Tests != null && Tests.Count == 0)
+                if (Tests == null || Tests.Count == 0)
                 {
                     return null;
                 }
@@ -281,7 +281,7 @@ namespace ASAM.ODS.BaseModel
         /// <returns>true, if an measurement Quantity is successful added or an existing is updated</returns>
         public virtual bool AddMeaQuantity(AoMeasurementQuantity meaQuantity)
         {
-            if (Tests != null && (Tests.Count == 0))
+            if (Tests == null || Tests.Count == 0)
             {
                 return false;
             }
@@ -300,7 +300,7 @@ namespace ASAM.ODS.BaseModel
         /// <returns>true, if an submatrix is successful added or an existing is updated</returns>
         public virtual bool AddSubmatrix(AoSubmatrix submatrix)
         {
-            if (Tests != null && (Tests.Count == 0))
+            if (Tests == null || Tests.Count == 0)
             {
                 return false;
             }
@@ -317,7 +317,7 @@ namespace ASAM.ODS.BaseModel
         /// <returns>true, if an localColumn is successful added or an existing is updated</returns>
         public virtual bool AddLocalColumn(AoLocalColumn localColumn)
         {
-            if (Tests != null && (Tests.Count == 0))
+            if (Tests == null || Tests.Count == 0)
             {
                 return false;
             }
@@ -333,7 +333,7 @@ namespace ASAM.ODS.BaseModel
         /// <returns>true, if the AoExternalComponent was successful added</returns>
         public virtual bool AddExternalComponent(AoExternalComponent comp)
         {
-            if (Tests != null && (Tests.Count == 0))
+            if (Tests == null || Tests.Count == 0)
             {
                 return false;
             }
@@ -348,7 +348,7 @@ namespace ASAM.ODS.BaseModel
         /// <returns>true if the measurement is added successfully</returns>
         public bool AddMeasurement(AoMeasurement measurement)
         {
-            if (Tests != null && (Tests.Count == 0 || (Tests[0].Children.Count == 0)))
+            if (Tests == null || Tests.Count == 0 || Tests[0].Children.Count == 0)
             {
                 return false;
             }
@@ -373,7 +373,7 @@ namespace ASAM.ODS.BaseModel
         /// <returns>false if there is no test, otherwise true</returns>
         public bool AddMeasurement(AoMeasurement measurement, UInt64 subTestId)
         {
-            if (Tests.Count == 0)
+            if (Tests == null || Tests.Count == 0)
                 return false;
 
             // Every sub-test of the first test whose Id matches receives the measurement. The
