@@ -313,6 +313,9 @@ namespace ASAM.ODS.BaseModel
                                     values = Common.Utils.ParseDataString<float>(valueTypeNode.InnerText);
                                 break;
                             case Common._DataType.A_FLOAT64:
+                                valueTypeNode = valueNode.SelectSingleNode(NamespacePrefix + CommonConstant.A_FLOAT64, NsMgr);
+                                if (valueTypeNode != null)
+                                    values = Common.Utils.ParseDataString<double>(valueTypeNode.InnerText);
                                 break;
                             case Common._DataType.A_INT16:
                                 break;
@@ -331,7 +334,7 @@ namespace ASAM.ODS.BaseModel
                             case Common._DataType.A_INT8:
                                 valueTypeNode = valueNode.SelectSingleNode(NamespacePrefix + CommonConstant.A_INT64, NsMgr);
                                 if (valueTypeNode != null)
-                                    values = Common.Utils.ParseDataString<Int64>(valueNode.InnerText);
+                                    values = Common.Utils.ParseDataString<Int64>(valueTypeNode.InnerText);
                                 break;
                             case Common._DataType.A_UINT16:
                                 break;
