@@ -28,9 +28,8 @@ namespace ASAM.ODS.BaseModel
         public AoParameter(string name, DateTime time)
             : this(name)
         {
-            // Only the long time-of-day text, formatted with the current culture, is stored; the
-            // date part is dropped.
-            SetValue(_DataType.Date, time.ToLongTimeString(), null);
+            // The date and time text, formatted with the current culture, is stored.
+            SetValue(_DataType.Date, time.ToString(), null);
         }
 
         public AoParameter(string name, float val)
@@ -173,9 +172,8 @@ namespace ASAM.ODS.BaseModel
             //value data
             Utils.ReadChild<_DataType>(node, CommonConstant.DataType, NamespacePrefix, NsMgr, ref m_dataType);
             Utils.ReadChild<string>(node, CommonConstant.Value, NamespacePrefix, NsMgr, ref m_value);
-			// Only Float values have commas replaced, so a Double value written with a comma keeps
-			// it.
-			if (m_dataType == _DataType.Float && m_value != null)
+			// Float and Double values have commas replaced.
+			if ((m_dataType == _DataType.Float || m_dataType == _DataType.Double) && m_value != null)
 			{
 				m_value = m_value.Replace(",", ".");
 			}
@@ -215,8 +213,11 @@ namespace ASAM.ODS.BaseModel
 						Utils.AddChild(node, CommonConstant.EnumType, t.Name, false);
 					}
 				}
-                // Throws when no ParameterSet is linked, because its Id is read directly.
-                Utils.AddChild(node, CommonConstant.ParameterSet, ParameterSet.Id, false);
+                // When no ParameterSet is linked, the id read on load is written instead.
+                if (ParameterSet != null)
+                    Utils.AddChild(node, CommonConstant.ParameterSet, ParameterSet.Id, false);
+                else
+                    Utils.AddChild(node, CommonConstant.ParameterSet, parentId, false);
             }
             catch (Exception e)
             {
