@@ -6,6 +6,7 @@ namespace ASAM.ODS.BaseModel
     /// A part of a unit under test; it can hang under a whole unit or under another part, which
     /// lets parts nest into a tree.
     /// </summary>
+    [System.Serializable]
     public class AoUnitUnderTestPart : AoUnitUnderTestAbstract
     {
         public const long BID = 22;
