@@ -84,6 +84,9 @@ namespace ASAM.ODS.BaseModel
                 {
                     ApplicationEnumeration enumeration = new ApplicationEnumeration();
                     enumeration.LoadFromXML(item);
+                    if (this.enumerations != null)
+                        this.enumerations.RemoveAll(e => e.Name == enumeration.Name);
+                    this.AddEnumeration(enumeration);
                 }
             }
                 
@@ -95,6 +98,9 @@ namespace ASAM.ODS.BaseModel
                 {
                     ApplicationElement aEle = new ApplicationElement();
                     aEle.LoadFromXML(item);
+                    if (this.elements != null)
+                        this.elements.RemoveAll(e => e.Name == aEle.Name);
+                    this.AddElement(aEle);
                 }
             }
         }
@@ -497,6 +503,9 @@ namespace ASAM.ODS.BaseModel
                 {
                     ApplicationAttribute attribute = new ApplicationAttribute();
                     attribute.LoadFromXML(item);
+                    if (this.attributes != null)
+                        this.attributes.RemoveAll(a => a.Name == attribute.Name);
+                    this.AddAttribute(attribute);
                 }
             }
 
@@ -507,6 +516,7 @@ namespace ASAM.ODS.BaseModel
                 {
                     ApplicationRelationAttribute relation = new ApplicationRelationAttribute();
                     relation.LoadFromXML(item);
+                    this.AddRelation(relation);
                 }
             }
         }
