@@ -57,10 +57,10 @@ namespace ASAM.ODS.CoCo80Model
             ApplicationElement sbTestElement = CreateElement(typeof(CoCo80SubTest).Name, typeof(AoSubTest).Name);
             sbTestElement.AddRelation(new ApplicationRelationAttribute(CommonConstant.Test, typeof(CoCo80Test).Name,
                     CommonConstant.parent_test, CommonConstant.SubTests));
-            // The inverse name is Test, but the measurement element declares this relation under
-            // SubTest, so the two names have to be kept in step by hand.
+            // The inverse name is SubTest, matching the name the measurement element declares this
+            // relation under, so the two names have to be kept in step by hand.
             sbTestElement.AddRelation(new ApplicationRelationAttribute(CommonConstant.Measurements, typeof(CoCo80Measurement).Name,
-                    CommonConstant.children, CommonConstant.Test));
+                    CommonConstant.children, CommonConstant.SubTest));
 
             //measurement quantity
             ApplicationElement meaQuantityElement = CreateElement(typeof(MeaQuantity).Name, typeof(AoMeasurementQuantity).Name);
