@@ -28,8 +28,8 @@ namespace ASAM.ODS.CoCo80Model
         public CoCo80Parameter(string name, DateTime time)
             : this(name)
         {
-            // Only ToLongTimeString is stored, so the date part of the DateTime is not kept.
-            SetValue(_DataType.DT_DATE, time.ToLongTimeString(), null);
+            // The date and the time of the DateTime are both stored as text.
+            SetValue(_DataType.DT_DATE, time.ToString(), null);
         }
 
         public CoCo80Parameter(string name, float val)
@@ -137,9 +137,12 @@ namespace ASAM.ODS.CoCo80Model
                     }
 
                 }
-                // The unit and parameter set are written without null checks; a missing one throws
-                // and is caught below.
-                Utils.AddChild(node, CommonConstant.Unit, Unit.Id, false);
+                // The unit is written only when set; the parameter set is written without a null
+                // check, so a missing one throws and is caught below.
+                if (Unit != null)
+                {
+                    Utils.AddChild(node, CommonConstant.Unit, Unit.Id, false);
+                }
                 Utils.AddChild(node, CommonConstant.ParameterSet, ParameterSet.Id, false);
             }
             catch (Exception exc)
