@@ -159,9 +159,9 @@ namespace ASAM.ODS.NVH
             unit.AddAttribute(new ApplicationAttribute(CommonConstant.Factor, CommonConstant.factor, true));
             unit.AddAttribute(new ApplicationAttribute(CommonConstant.Offset, CommonConstant.offset, true));
             unit.AddRelation(new ApplicationRelationAttribute(CommonConstant.PhysicalDimension, typeof(NVHPhysicalDimension).Name, CommonConstant.phys_dimension, CommonConstant.Units, 1, 1));
-            // Declared with exactly one quantity per unit, while the quantity element links back
-            // to its default unit with the same one-to-one cardinality.
-            unit.AddRelation(new ApplicationRelationAttribute(CommonConstant.Quantities, typeof(NVHQuantity).Name, CommonConstant.quantities, CommonConstant.Unit, 1, 1));
+            // Declared with any number of quantities per unit, while the quantity element links
+            // back to exactly one default unit.
+            unit.AddRelation(new ApplicationRelationAttribute(CommonConstant.Quantities, typeof(NVHQuantity).Name, CommonConstant.quantities, CommonConstant.Unit, 0, many));
             unit.AddRelation(new ApplicationRelationAttribute(CommonConstant.MeaQuantities, typeof(NVHMeasurementQuantity).Name, CommonConstant.measurement_quantities, CommonConstant.Unit, 0, many));
             // No base relation name here; the inverse end is the Unit relation on the parameter
             // element, which is optional with at most one unit.
