@@ -20,40 +20,40 @@ namespace ASAM.ODS.NVH
 		{
 			if (nvhLocalColumn.Independent == 1)
 			{
-				// The fields copied below are read from newAxis without a null check, so a source
-				// that is not an NVHLocalColumn throws here.
+				// The axis type is copied only when the source is an NVHLocalColumn; the other
+				// fields are read from the source column itself.
 				NVHLocalColumn newAxis = nvhLocalColumn as NVHLocalColumn;
 				if (newAxis != null)
 				{
 					axistype = newAxis.axistype;
 				}
 
-				Description = newAxis.Description;
-				if (newAxis.ExternalComponent != null)
+				Description = nvhLocalColumn.Description;
+				if (nvhLocalColumn.ExternalComponent != null)
 				{
-					ExternalComponent = newAxis.ExternalComponent;
+					ExternalComponent = nvhLocalColumn.ExternalComponent;
 				}
 
-				Flags = newAxis.Flags;
-				if (newAxis.GenerationParameters != null)
+				Flags = nvhLocalColumn.Flags;
+				if (nvhLocalColumn.GenerationParameters != null)
 				{
-					GenerationParameters = newAxis.GenerationParameters;
+					GenerationParameters = nvhLocalColumn.GenerationParameters;
 				}
 
-				GlobalFlag = newAxis.GlobalFlag;
-				Independent = newAxis.independent;
-				Maximum = newAxis.Maximum;
-				measQuantityId = newAxis.MeasQuantityId;
-				if (newAxis.MeasurementQuantity != null)
+				GlobalFlag = nvhLocalColumn.GlobalFlag;
+				Independent = nvhLocalColumn.Independent;
+				Maximum = nvhLocalColumn.Maximum;
+				measQuantityId = nvhLocalColumn.MeasQuantityId;
+				if (nvhLocalColumn.MeasurementQuantity != null)
 				{
-					MeasurementQuantity = newAxis.MeasurementQuantity;
+					MeasurementQuantity = nvhLocalColumn.MeasurementQuantity;
 				}
 
-				MeasurementQuantityIndex = newAxis.MeasurementQuantityIndex;
+				MeasurementQuantityIndex = nvhLocalColumn.MeasurementQuantityIndex;
 
-				Minimum = newAxis.Minimum;
-				RawDataType = newAxis.RawDataType;
-				SequenceType = newAxis.SequenceType;
+				Minimum = nvhLocalColumn.Minimum;
+				RawDataType = nvhLocalColumn.RawDataType;
+				SequenceType = nvhLocalColumn.SequenceType;
 			}
 		}
 
