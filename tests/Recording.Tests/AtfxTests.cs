@@ -175,6 +175,24 @@ namespace Recording.Tests
             Assert.Equal("volt", Assert.Single(againRec.Signals).Name);
             TestFiles.Near(new double[] { 3.5, 4.5 }, againRec.Signals[0].GetFrame<double>(1)[1]);
             Assert.True(Manager.CloseRecording(again));
+
+            // three 2D submatrices (x and y column each) beside the X, Y, Z triple make no signal
+            // and are written back
+            string mixed = Path.Combine(dir, "mixed.atfx"), mixedCopy = Path.Combine(dir, "mixedcopy.atfx");
+            string extra = "";
+            for (int k = 0; k < 3; k++)
+            {
+                int id = 400 + 10 * k;
+                extra += $"<NVHSubmatrix><Id>{id}</Id><Name>extra{k}</Name><NumberOfRows>2</NumberOfRows><Measurement>3</Measurement><LocalColumns>{id + 1} {id + 2}</LocalColumns></NVHSubmatrix>"
+                    + $"<NVHLocalColumn><Id>{id + 1}</Id><Name>x{k}</Name><Independent>1</Independent><SequenceRepresentation>implicit_linear</SequenceRepresentation><GenerationParameters>0 1</GenerationParameters><MeaQuantity>15</MeaQuantity><Submatrix>{id}</Submatrix></NVHLocalColumn>"
+                    + $"<NVHLocalColumn><Id>{id + 2}</Id><Name>y{k}</Name><Independent>0</Independent><SequenceRepresentation>implicit_linear</SequenceRepresentation><GenerationParameters>1 1</GenerationParameters><MeaQuantity>105</MeaQuantity><Submatrix>{id}</Submatrix></NVHLocalColumn>";
+            }
+            File.WriteAllText(mixed, File.ReadAllText(block).Replace("</instance_data>", extra + "</instance_data>"));
+            Assert.True(Manager.OpenRecording(mixed, out IRecording mixedRec));
+            Assert.Equal("volt", Assert.Single(mixedRec.Signals).Name);
+            Assert.True(((ODSNVHATFXMLRecording)mixedRec).Write(mixedCopy));
+            Assert.True(Manager.CloseRecording(mixed));
+            Assert.Contains("<Name>extra2</Name>", File.ReadAllText(mixedCopy));
         }
 
         [Fact]

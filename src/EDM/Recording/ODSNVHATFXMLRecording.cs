@@ -841,8 +841,16 @@ namespace EDM.Recording
                 // check whether the atfx file is a 3d recording
                 if (this.Is3DRecording)
                 {
-                    // 3d recording, all subMatrix contain 3 local columns
-                    iSignalCount = Submatrices.Count / 3;
+                    // 3d recording: one signal per X, Y, Z triple, counted by its Y submatrix;
+                    // submatrices outside the triples follow them and make no signal
+                    foreach (AoSubmatrix item in Submatrices)
+                    {
+                        NVHSubmatrix nvhSubmatrix = item as NVHSubmatrix;
+                        if (nvhSubmatrix.XAXisForYAxis != null && nvhSubmatrix.ZAxisForYAxis != null)
+                        {
+                            iSignalCount++;
+                        }
+                    }
                 }
                 else
                 {

@@ -294,8 +294,8 @@ namespace ASAM.ODS.NVH
         }
 
 		/// <summary>
-		/// Links each submatrix to the ones its stored x and z axis ids point at, then reorders all
-		/// submatrices as X, Y, Z triples.
+		/// Links each submatrix to the ones its stored x and z axis ids point at, then puts the X, Y,
+		/// Z triples first and any other submatrices after them, in their order.
 		/// </summary>
 		internal void Rebuild3DRelationOfSubmatrix()
 		{
@@ -367,7 +367,15 @@ namespace ASAM.ODS.NVH
 					newSubMatrixList.Add(yNvhSubMatrix.ZAxisForYAxis); //Z轴
 				}
 
-				// Submatrices not in any triple are dropped from the list.
+				// Submatrices not in any triple follow the triples in their original order.
+				foreach (AoSubmatrix restSubMatrix in Submatrices)
+				{
+					if (!newSubMatrixList.Contains(restSubMatrix))
+					{
+						newSubMatrixList.Add(restSubMatrix);
+					}
+				}
+
 				Submatrices.Clear();
 				Submatrices = newSubMatrixList;
 			}
