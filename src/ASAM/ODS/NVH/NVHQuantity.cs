@@ -28,9 +28,8 @@ namespace ASAM.ODS.NVH
         public override void LoadFromXML(XmlNode node)
         {
             base.LoadFromXML(node);
-            // The unit is read under the DefaultUnit name, while SaveToXML writes it under the
-            // Unit name.
-            Utils.ReadChild<ulong>(node, CommonConstant.DefaultUnit, NamespacePrefix, NsMgr, ref defaultUnitId);
+            // The unit is read under the Unit name, the same name SaveToXML writes it under.
+            Utils.ReadChild<ulong>(node, CommonConstant.Unit, NamespacePrefix, NsMgr, ref defaultUnitId);
             string s = string.Empty;
             Utils.ReadChild<string>(node, CommonConstant.MeaQuantities, NamespacePrefix, NsMgr, ref s);
             if (!string.IsNullOrEmpty(s))
