@@ -84,9 +84,7 @@ namespace ASAM.ODS.NVH
             }
             if (Parameters != null && Parameters.Count > 0)
             {
-                // Only the first parameter's ID is written; any further parameters are dropped on
-                // save.
-                Utils.AddChild(node, CommonConstant.Parameters, Parameters[0].Id);
+                Utils.AddChild(node, CommonConstant.Parameters, BuildIDListString(Parameters));
             }
 			Utils.AddChild(node,CommonConstant.dB,dB);
 			Utils.AddChild(node,CommonConstant.dB_reference_factor,dB_reference_factor);
