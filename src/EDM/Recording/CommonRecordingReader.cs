@@ -204,10 +204,9 @@ namespace EDM.Recording
                                     scaleLinearFactor /= energyFactor;
                                     scaleLinearFactor *= fftLength;
                                     scaleLinearFactor /= sampleRate;
-                                    // fftLength * fftLength * 2 is computed in int before the
-                                    // division, so lengths above about 32768 overflow the int
-                                    // product.
-                                    scaleLinearFactor *= fftLength * fftLength * 2 / sampleRate;
+                                    // fftLength * fftLength * 2 is computed in double before the
+                                    // division, so large lengths do not overflow.
+                                    scaleLinearFactor *= (double)fftLength * fftLength * 2 / sampleRate;
                                     break;
                                 default:
                                     break;
@@ -320,9 +319,7 @@ namespace EDM.Recording
                                     scaleLinearFactor /= energyFactor;
                                     scaleLinearFactor *= fftLength;
                                     scaleLinearFactor /= sampleRate;
-                                    // Same overflow caveat: fftLength * fftLength is an int
-                                    // product before the division.
-                                    scaleLinearFactor *= fftLength * fftLength / sampleRate;
+                                    scaleLinearFactor *= (double)fftLength * fftLength / sampleRate;
                                     break;
                                 default:
                                     break;
@@ -494,7 +491,7 @@ namespace EDM.Recording
                                     scaleLinearFactor /= energyFactor;
                                     scaleLinearFactor *= fftLength;
                                     scaleLinearFactor /= sampleRate;
-                                    scaleLinearFactor *= fftLength * fftLength / sampleRate;
+                                    scaleLinearFactor *= (double)fftLength * fftLength / sampleRate;
                                     scaleLogFactor = 10.0;
                                     break;
                                 default:
@@ -776,14 +773,15 @@ namespace EDM.Recording
             {
                 //'声功率类型
                 // Calculate Weight Value
-                CalculateWeightValue(weightingType, values, out double weightingValue, out double linearValue);
+                CalculateWeightValue(weightingType, values, out double linearValue, out double weightingValue);
                 // Extend Buffer
                 int bufferSize = values[1].Length + 2;
-                // Two slots are added after the bins: weightingValue, then linearValue.
+                // Two slots are added after the bins: linearValue, then weightingValue, as
+                // CommonSignal appends its octave totals.
                 double[] newBuffer = new double[bufferSize];
                 Array.Copy(values[1], newBuffer, bufferSize - 2);
-                newBuffer[bufferSize - 2] = weightingValue;
-                newBuffer[bufferSize - 1] = linearValue;
+                newBuffer[bufferSize - 2] = linearValue;
+                newBuffer[bufferSize - 1] = weightingValue;
                 values[1] = newBuffer;
                 // The totals are included below, so they get the same dB or root conversion as the
                 // bins.
