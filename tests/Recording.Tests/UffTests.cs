@@ -43,6 +43,19 @@ namespace Recording.Tests
             TestFiles.Near(set.Y, rows.Select(r => Num(r[1])).ToArray());
         }
 
+        // A signal that starts at 0.5 s: the view of 0.75 to 1.25 s ends at 1.25 s.
+        [Fact]
+        public void GetGlobalViewData_SignalStartingLate_EndsAtTheGivenX()
+        {
+            var set = new TestFiles.Uff58Set { XMin = 0.5, Dx = 0.25, Y = new double[] { 1, 2, 3, 4, 5, 6, 7, 8 } };
+            string path = TestFiles.WriteBytes(TestFiles.NewFolder(), "late.uff", TestFiles.Uff58File(false, set));
+            Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording rec));
+            double[][] view = rec.Signals[0].GetGlobalViewData(1, 0.75, 1.25, false);
+            RecordingManager.Manager.CloseRecording(path);
+            TestFiles.Near(new double[] { 0.75, 1, 1.25 }, view[0], 1e-9);
+            TestFiles.Near(new double[] { 2, 3, 4 }, view[1]);
+        }
+
         // Several datasets (time and frequency) per form: ASCII and binary, single, double and
         // complex values; CloseRecording then leaves no handle on the file.
         [Theory]

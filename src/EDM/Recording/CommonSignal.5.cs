@@ -466,9 +466,9 @@ namespace EDM.Recording
                             xstart /= 60000;
                         }
                     }
-                    // endxConst is an absolute end position computed as xstart plus endx. It is
+                    // endxConst is the absolute end position taken from endx. It is
                     // the upper bound used for both frame indexing and cache slicing.
-                    var endxConst = xstart + endx;
+                    var endxConst = endx;
                     // Treats the request as the original range when the span covers about one
                     // block, within two steps. Example: blockSize 1024, span 1023.5 steps gives a
                     // difference of 0.5, which is below 2, so it counts as original.
