@@ -700,7 +700,7 @@ namespace EDM.Recording
                                         {
                                             firstIndex++;
                                         }
-                                        if (xValue < endxConst)
+                                        if (xValue <= endxConst)
                                         {
                                             endIndex++;
                                         }

@@ -132,12 +132,12 @@ namespace EDM.Recording
                         double prevX = double.NaN;
 
                         // First pass: cnt counts x values below startx and index counts x values
-                        // below endx. This assumes extractData[0] is ascending, so [cnt, index) is
+                        // not above endx. This assumes extractData[0] is ascending, so [cnt, index) is
                         // the slice inside the range.
                         foreach (double x in extractData[0])
                         {
                             if (x < startx) cnt++;//start
-                            if (x < endx) index++;//end
+                            if (x <= endx) index++;//end
 
                             // Unreachable in practice: the method returns null at the top when
                             // startx1 == endx1. If reached, it would pick the single sample
@@ -173,10 +173,8 @@ namespace EDM.Recording
                         dataItemExtractResult[1] = new double[countValid];
                         prevX = double.NaN;
 
-                        // Points with x exactly equal to endx are counted above but fall outside
-                        // [cnt, index). In that case the trailing slots keep their default 0.0,
-                        // and the duplicate-X trim below removes such zeros when the first x is
-                        // also 0.
+                        // Points with x exactly equal to endx are counted above and fall inside
+                        // [cnt, index), so every counted slot is filled.
                         for (int i1 = cnt; i1 < index; i1++)
                         {
                             if (prevX != extractData[0][i1])
