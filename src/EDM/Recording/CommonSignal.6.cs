@@ -671,12 +671,12 @@ namespace EDM.Recording
 
                     if (Properties.isOctaveTrace || Properties.isSLMTimeTrace || Properties.isSLMSignal)
                     {
-                        // The ")²" suffix is removed only at the very end of the unit before the
-                        // dB prefix is added, because dB values are not shown squared.
+                        // A trailing "²" after ")" is removed before the dB prefix is added,
+                        // because dB values are not shown squared.
                         int iplace = unit.LastIndexOf(")²");
                         if (iplace > -1 && iplace == (unit.Length - 2))
                         {
-                            unit = unit.Substring(0, unit.Length - 2);
+                            unit = unit.Substring(0, unit.Length - 1);
                         }
                         format = string.Format("dB {0}", unit);
                     }
@@ -933,7 +933,7 @@ namespace EDM.Recording
                         int iplace = unit.LastIndexOf(")²");
                         if (iplace > -1 && iplace == (unit.Length - 2))
                         {
-                            unit = unit.Substring(0, unit.Length - 2);
+                            unit = unit.Substring(0, unit.Length - 1);
                         }
                         format = string.Format("dB {0}", unit);
                     }

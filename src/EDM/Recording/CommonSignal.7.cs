@@ -41,7 +41,7 @@ namespace EDM.Recording
                         int pos = unit.LastIndexOf(")²");
                         if (pos > -1 && pos == unit.Length - 2)
                         {
-                            unit = unit.Substring(0, unit.Length - 2);
+                            unit = unit.Substring(0, unit.Length - 1);
                         }
                         result = string.Format("dB {0}", unit);
                     }
