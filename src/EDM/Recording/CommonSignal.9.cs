@@ -337,7 +337,7 @@ namespace EDM.Recording
                 {
                     real = (double)Convert.ChangeType(reals[i], typeof(double), CultureInfo.InvariantCulture);
                     amp = (double)Convert.ChangeType(amplitudes[i], typeof(double), CultureInfo.InvariantCulture);
-                    double tmpa = Math.Acos(real / amp) * Math.PI / 180;
+                    double tmpa = Math.Acos(real / amp);
                     outD[0][i] = tmpa * aFactor;
                     outD[1][i] = amp * Math.Sin(tmpa);
                 }
@@ -407,7 +407,7 @@ namespace EDM.Recording
                 {
                     image = (double)Convert.ChangeType(images[i], typeof(double), CultureInfo.InvariantCulture);
                     amp = (double)Convert.ChangeType(amplitudes[i], typeof(double), CultureInfo.InvariantCulture);
-                    double tmpa = Math.Asin(image / amp) * Math.PI / 180;
+                    double tmpa = Math.Asin(image / amp);
                     outD[0][i] = tmpa * aFactor;
                     outD[1][i] = amp * Math.Cos(tmpa);
                 }
