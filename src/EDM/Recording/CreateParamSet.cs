@@ -186,9 +186,9 @@ namespace EDM.Recording
                     ConstantEnumList.streamOctaveAverageModeNames[(int)fp.averageMode]);
 
                 _set.AddParameter("octave type", _DataType.INT32, fp.octaveType);
-                // Declared INT32 yet given a name from the spectrum format table; ImportSpectrumPS
-                // writes the same key as STRING.
-                _set.AddParameter("spectrum format", _DataType.INT32,
+                // Given a name from the spectrum format table; ImportSpectrumPS writes the same key
+                // as STRING.
+                _set.AddParameter("spectrum format", _DataType.STRING,
                     ConstantEnumList.spectFmtODSNames[(int)fp.spectrumFormat]);
             }
         }
