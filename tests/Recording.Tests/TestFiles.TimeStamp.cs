@@ -124,7 +124,7 @@ namespace Recording.Tests
         }
 
         /// <summary>
-        /// Writes a UTF-8 .gps file of the given lines. (Numbers are parsed in the current culture.)
+        /// Writes a UTF-8 .gps file of the given lines. (Numbers are parsed with a dot, in any culture.)
         /// </summary>
         public static string Gps(string dir, params string[] lines)
         {
@@ -147,7 +147,7 @@ namespace Recording.Tests
 
         private static string N(double v)
         {
-            return v.ToString(System.Globalization.CultureInfo.CurrentCulture);
+            return v.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

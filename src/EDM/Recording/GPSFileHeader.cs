@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using EDM.RecordingInterface;
 using Common;
 using EDM.Recording;
@@ -90,12 +91,12 @@ namespace EDM.Recording
 
             // The first column is divided by 1000, so time is stored in seconds when the file
             // gives milliseconds.
-            info.Time = Convert.ToDouble(elements[0]) / 1000;
-            info.Velocity = Convert.ToDouble(elements[1]);
-            info.DriveDistance = Convert.ToDouble(elements[4]);
+            info.Time = Convert.ToDouble(elements[0], CultureInfo.InvariantCulture) / 1000;
+            info.Velocity = Convert.ToDouble(elements[1], CultureInfo.InvariantCulture);
+            info.DriveDistance = Convert.ToDouble(elements[4], CultureInfo.InvariantCulture);
             info.Lng = ConvertToDeg(elements[5]);
             info.Lat = ConvertToDeg(elements[6]);
-            info.Altitude = Convert.ToDouble(elements[7]);
+            info.Altitude = Convert.ToDouble(elements[7], CultureInfo.InvariantCulture);
             info.UsedSattelites = Convert.ToInt32(elements[8]);
 
             // Latitude and longitude both zero mark a sample without a fix; its position, speed,
@@ -172,7 +173,7 @@ namespace EDM.Recording
         }
 
         //1°08′31.7038″W
-        static readonly Regex regex = new Regex(@"(?<d>\d+)°(?<m>\d+)′(?<s>\d+\.?\d+)""(?<f>[A-Z]+)");
+        static readonly Regex regex = new Regex(@"(?<d>\d+)°(?<m>\d+)′(?<s>\d+\.?\d+)[″""](?<f>[A-Z]+)");
 
         /// <summary>
         /// Converts a degrees-minutes-seconds string with a hemisphere letter to signed decimal
@@ -189,7 +190,7 @@ namespace EDM.Recording
 
             double deg = Convert.ToDouble(d);
             deg += Convert.ToDouble(m) / 60.0;
-            deg += Convert.ToDouble(s) / 3600.0;
+            deg += Convert.ToDouble(s, CultureInfo.InvariantCulture) / 3600.0;
             if (f == "W" || f == "S")
                 return -deg;
 
