@@ -66,10 +66,9 @@ namespace EDM.Recording
                 {
                     try
                     {
-                        // If the current value prints as that text, val is reset to default(T) and
-                        // the parameter text is not read at all. This check looks at the existing
-                        // value of val, not at the parameter.
-                        if (val != null && val.ToString().Contains("0001/1/1 0:00:00"))
+                        // If the parameter text holds that minimum date, val is reset to default(T)
+                        // and the text is not converted.
+                        if (param.Value != null && param.Value.Contains("0001/1/1 0:00:00"))
                             val = default(T);
                         else
                             val =
@@ -774,10 +773,10 @@ namespace EDM.Recording
                 Array.Copy(values[0], stopIndex, dataHigh[0], 0, dataHigh[0].Length);
                 Array.Copy(values[1], stopIndex, dataHigh[1], 0, dataHigh[0].Length);
             }
-            // The spacing is measured from the first two points of each part; the guard above
-            // ensures at least two points.
+            // The spacing is measured from the first two points of each part; a CSV export low
+            // part with fewer than two points has no spacing.
             var xRatioHigh = dataHigh[0][1] - dataHigh[0][0];
-            var xRatioLow = dataLow[0][1] - dataLow[0][0];
+            var xRatioLow = dataLow[0].Length > 1 ? dataLow[0][1] - dataLow[0][0] : double.NaN;
             // Equal spacing means there is nothing to merge, so the high block alone is shown.
             if(Math.Abs(xRatioHigh-xRatioLow) < 1e-06)
             {
