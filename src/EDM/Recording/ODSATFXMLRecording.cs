@@ -411,9 +411,9 @@ namespace EDM.Recording
                     case RecordingType.UFF_BINARAY:
                         break;
                 }
-                // Types that are not handled here still report success, unlike the whole-recording
+                // Types that are not handled here report failure, like the whole-recording
                 // Export overloads, which return false.
-                return true;
+                return false;
             }
             catch (Exception)
             {
