@@ -1558,8 +1558,8 @@ namespace EDM.Recording
                             lastXOfEnd = frameData[0][frameData[1].Length - 1];
                         }
                         //确保每通道长度与帧长度整除
-                        ulong remainder = airWronglyWrittenByte % signal.FrameSize;
-                        if (airWronglyWrittenByte > 0 && remainder != 0)
+                        ulong remainder = (airWronglyWrittenByte - beginByteIndex) % signal.FrameSize;
+                        if (airWronglyWrittenByte > beginByteIndex && remainder != 0)
                         {
                             for (ulong i = 0, j = signal.FrameSize - remainder; i < j; i++)
                             {
@@ -1880,7 +1880,7 @@ namespace EDM.Recording
             }
             catch (Exception ex)
             {
-               
+                throw;
             }
         }
 
