@@ -222,6 +222,26 @@ namespace Recording.Tests
             Assert.True(Manager.CloseRecording(stream));
         }
 
+        [Fact]
+        public void GetArbitaryFrame_VersionTwoAtfx_ReadsBlocksWithinAndAcrossFrames()
+        {
+            string path = TestFiles.Atfx(TestFiles.NewFolder(), "hand", 0, 0.25, "s", true, new[]
+            {
+                new TestFiles.AtfxSignal { Name = "accel", Quantity = "Acceleration", Unit = "m/s^2", UnitExponents = new[] { 1, 0, -2 }, Values = new float[] { 1, 2, 3, 4, 5, 6, 7, 8 } },
+            }, frameCount: 2);
+            // exporter version 2: each frame is one block of four float32 values
+            File.WriteAllText(path, File.ReadAllText(path).Replace("<exporter_version>1.2.0.2</exporter_version>", "<exporter_version>2.0.0.0</exporter_version>")
+                .Replace("<blocksize>4</blocksize>", "<blocksize>16</blocksize>").Replace("<valperblock>1</valperblock>", "<valperblock>4</valperblock>"));
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            var sig = (CommonSignal)rec.Signals[0];
+
+            double[][] within = sig.GetArbitaryFrame(1, 2);
+            TestFiles.Near(new double[] { 0.25, 0.5 }, within[0]);
+            TestFiles.Near(new double[] { 2, 3 }, within[1]);
+            TestFiles.Near(new double[] { 4, 5, 6 }, sig.GetArbitaryFrame(3, 3)[1]);
+            Assert.True(Manager.CloseRecording(path));
+        }
+
         [Theory]
         [InlineData(".uff")]
         [InlineData(".txt")]

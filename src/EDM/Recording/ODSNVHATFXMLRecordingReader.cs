@@ -2161,17 +2161,16 @@ namespace EDM.Recording
                         }
 
                         AoLocalColumn independCulumnZ = null;
-                        // The Z column is column 0 for time or any 3D signal. Column 1 is reached
-                        // only when the first test fails, and its condition also requires
-                        // is3DSignal, so it is chosen only for RPM.
-                        if (nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Time || nvhSigle3D.Properties.is3DSignal)
-                        {
-                            independCulumnZ = zSm.LocalColumns[0];
-                            ef = independCulumnZ.ExternalComponent;
-                        }
-                        else if (nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Rpm && nvhSigle3D.Properties.is3DSignal)
+                        // RPM uses Z column 1 when it exists. Otherwise time, or any 3D signal,
+                        // uses column 0.
+                        if (nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Rpm && zSm.LocalColumns.Count > 1)
                         {
                             independCulumnZ = zSm.LocalColumns[1];
+                            ef = independCulumnZ.ExternalComponent;
+                        }
+                        else if (nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Time || nvhSigle3D.Properties.is3DSignal)
+                        {
+                            independCulumnZ = zSm.LocalColumns[0];
                             ef = independCulumnZ.ExternalComponent;
                         }
 
@@ -3766,14 +3765,14 @@ namespace EDM.Recording
                         {
                             temp = startFrameIndex;
                         }
-                        // For tracebin time signals, X is shifted by the raw Z value of every
-                        // frame in the range. Over several frames the shifts add up. For example,
-                        // Z values 1 and 2 move X by 3.
+                        // For tracebin time signals, each frame's part of X is shifted by that
+                        // frame's raw Z value. For example, Z values 1 and 2 move the first
+                        // frame by 1 and the second by 2.
                         if (!CommonSignal.IsSavedBlockSigStartFromZero && nvhSignal.Properties.nvhType == _NVHType.SIGNAL_TYPE_SOUNDANDVIBRATION_ONEDIMENSIONAL_TRACEBIN
                             && !(nvhSignal.Properties is FrequencyDomainSignalProperties) && !nvhSignal.Name.Contains("TACH") && !nvhSignal.Name.Contains("DemodBlock"))
                         {
                             double start = channelValue[0];
-                            for (int j = 0; j < result[0].Length; j++)
+                            for (int j = (int)((i - startFrameIndex) * framecount); j < Math.Min(result[0].Length, (i - startFrameIndex + 1) * framecount); j++)
                             {
                                 result[0][j] += start;
                             }
@@ -3896,9 +3895,9 @@ namespace EDM.Recording
                         long startFrameIndex = startOffset / byteSize;
                         long endFrameIndex = (startOffset + blocksize) / byteSize;
                         // When the offset is frame-aligned, this yields a whole frame of 1024, not
-                        // 0. In that case the first frame is read entirely from its start.
-                        long channelNumBytesForPreFrame = byteSize - startOffset % byteSize;
-                        long channelNumBytesForCurrentFrame = (startOffset + blocksize) % byteSize;
+                        // 0, unless blocksize is smaller. The count never exceeds blocksize.
+                        long channelNumBytesForPreFrame = Math.Min(byteSize - startOffset % byteSize, blocksize);
+                        long channelNumBytesForCurrentFrame = endFrameIndex > startFrameIndex ? (startOffset + blocksize) % byteSize : 0;
                         long byteFactor = ef.ValueType == TypeSpec.ieeefloat8 ? 8 : 4;
                         long index = 0;
                         //创建一个容器
@@ -3908,11 +3907,10 @@ namespace EDM.Recording
                         {
                             // The partial read skips the first offset-modulo-FrameSize values of
                             // the frame. For example, 476 doubles skip 3808 bytes.
-                            float[] temp1 = efc.ReadDatasEx(ef.GetDataOffset(startFrameIndex) + (byteSize - channelNumBytesForPreFrame) * byteFactor,
+                            float[] temp1 = efc.ReadDatasEx(ef.GetDataOffset(startFrameIndex) + (startOffset % byteSize) * byteFactor,
                               channelNumBytesForPreFrame, (TypeSpec)ef.ValueType);
-                            // If the whole block lies within one frame, this pre-frame copy is
-                            // larger than blocksize. Array.Copy then throws, and the result is
-                            // null.
+                            // If the whole block lies within one frame, this pre-frame copy holds
+                            // the whole block.
                             Array.Copy(temp1, 0, values, index, channelNumBytesForPreFrame);
                             index += channelNumBytesForPreFrame;
                             temp1 = null;
