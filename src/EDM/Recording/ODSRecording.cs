@@ -521,8 +521,8 @@ namespace EDM.Recording
         }
 
         /// <summary>
-        /// This counts as frequency only when the column has no quantity of its own and it is found
-        /// by index. A directly linked quantity gives false.
+        /// The quantity is taken from the column, or found by index when the column has none.
+        /// Without a quantity the result is false.
         /// </summary>
         internal bool IsFrequencySignal(AoLocalColumn column)
         {
@@ -532,6 +532,9 @@ namespace EDM.Recording
                 && odsInstance.MeasQuantities.Count > column.MeasurementQuantityIndex)
             {
                 measQuantity = odsInstance.MeasQuantities[column.MeasurementQuantityIndex];
+            }
+            if (measQuantity != null)
+            {
                 AoPhysicalDimension phyDimension = measQuantity.Unit.PhysDimention;
                 // Time exponent 1 means time axis. Any other exponent is taken as frequency.
                 return phyDimension.TimeExp != 1;
