@@ -223,6 +223,21 @@ namespace Recording.Tests
         }
 
         [Fact]
+        public void ModalAnalysisChange_StaysInTheFileAfterAnnotationsAreSaved()
+        {
+            string path = TwoTimeSignals(TestFiles.NewFolder());
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            var volt = (CommonSignal)rec.Signals[1];
+            volt.FirePropertyChangedEvent(SignalPropertyMembers.ModalAnalysis_ResponseEntity, "NONE", "wheel");
+            Assert.True(volt.AddAnnotation(new AnnotationItem(AnnotationType.Text, volt, "Signal", "note", "", "")));
+            Assert.True(Manager.CloseRecording(path));
+
+            string text = File.ReadAllText(path);
+            Assert.Contains("_CI_ModalAnalysis_ResponseEntity", text);
+            Assert.Contains("<Value>wheel</Value>", text);
+        }
+
+        [Fact]
         public void GetArbitaryFrame_VersionTwoAtfx_ReadsBlocksWithinAndAcrossFrames()
         {
             string path = TestFiles.Atfx(TestFiles.NewFolder(), "hand", 0, 0.25, "s", true, new[]

@@ -1070,8 +1070,8 @@ namespace EDM.Recording
 
                     string sAtfxPath = this.Recording.RecordingProperty.RecordingPath;
                     XmlDocument xmlDoc = paramNode.OwnerDocument;
-                    // The document saved here is the copy GetParameterNode loaded from disk, not
-                    // the recording's in-memory XMLDoc.
+                    // The document saved here is the one GetParameterNode searched, which is the
+                    // recording's in-memory XMLDoc when it has one.
                     xmlDoc.Save(sAtfxPath);
                 }
 
@@ -1144,10 +1144,15 @@ namespace EDM.Recording
             }
             #endregion
             string atfxPath = this.Recording.RecordingProperty.RecordingPath;
-            XmlDocument doc = new XmlDocument();
-            // The file is read fresh from disk, so edits pending in the recording's own
-            // XmlDocument are not seen here.
-            doc.Load(atfxPath);
+            ODSATFXMLRecording xmlRec = this.Recording as ODSATFXMLRecording;
+            XmlDocument doc = xmlRec != null ? xmlRec.XMLDoc : null;
+            // The recording's own XmlDocument is used when present, so later saves of it keep
+            // these edits. Otherwise the file is read from disk.
+            if (doc == null)
+            {
+                doc = new XmlDocument();
+                doc.Load(atfxPath);
+            }
             XmlNode xmlElem = doc.DocumentElement;
             string preFix = AsamBaseEntity.NamespacePrefix;
             XmlNode instance = xmlElem.SelectSingleNode(preFix + CommonConstant.instance_data, AsamBaseEntity.NsMgr);
@@ -1563,8 +1568,10 @@ namespace EDM.Recording
             // Elements are located by the entity's CLR type name under instance_data. The prefixed
             // form is used only when the root element is in the ODS namespace.
             var xpathMQ = "/atfx_file/instance_data/{0}";
+            string prefix = string.Empty;
             if (doc.DocumentElement.NamespaceURI == CommonConstant.odsxmlns)
             {
+                prefix = CommonConstant.prefixOds;
                 xpathMQ = "/" + CommonConstant.prefixOds + "atfx_file/" + CommonConstant.prefixOds + "instance_data/" + CommonConstant.prefixOds + "{0}";
             }
 
@@ -1573,7 +1580,7 @@ namespace EDM.Recording
                 XmlNodeList mqNodeList = doc.DocumentElement.SelectNodes(String.Format(xpathMQ, entity.GetType().Name), nsMgr);
                 foreach (XmlNode mqNode in mqNodeList)
                 {
-                    XmlNode idNode = mqNode.SelectSingleNode(CommonConstant.prefixOds + CommonConstant.Id, nsMgr);
+                    XmlNode idNode = mqNode.SelectSingleNode(prefix + CommonConstant.Id, nsMgr);
 
                     // ulong.Parse throws on an Id that is not numeric. The exception reaches the
                     // caller, where SaveAnnotations turns it into false.
@@ -1581,7 +1588,7 @@ namespace EDM.Recording
 
                     if (mqId == entity.Id)
                     {
-                        XmlNode mimeNode = mqNode.SelectSingleNode(CommonConstant.prefixOds + CommonConstant.MimeType, nsMgr);
+                        XmlNode mimeNode = mqNode.SelectSingleNode(prefix + CommonConstant.MimeType, nsMgr);
                         // The MimeType element exists only while the entity has references. It is
                         // added or removed to match.
                         if (mimeNode == null && entity.ExternalReference.Count > 0)
@@ -1595,7 +1602,7 @@ namespace EDM.Recording
                             mqNode.RemoveChild(mimeNode);
                         }
 
-                        XmlNode externalReferenceNode = mqNode.SelectSingleNode(CommonConstant.prefixOds
+                        XmlNode externalReferenceNode = mqNode.SelectSingleNode(prefix
                             + CommonConstant.ExternalReferences, nsMgr);
                         // The references container is created when needed, removed when empty, and
                         // otherwise cleared so it can be rewritten in full.
