@@ -145,6 +145,45 @@ namespace Recording.Tests
         }
 
         /// <summary>
+        /// A wrapped circular recording of several 5 MiB blocks, whose last read leaves more than a
+        /// block queued, still comes out oldest frame first.
+        /// </summary>
+        [Fact]
+        public void ExportNASRecord_LargeWrappedCircularRecording_StartsAtWriteCursor()
+        {
+            string dir = TestFiles.NewFolder();
+            const int frames = 450000;
+
+            Assert.True(new RecordExporter(Path.Combine(dir, "loop.atfx")).ExportNASRecord(TestFiles.CircularNasRecording(dir, "loop", frames, cursor: 100000)));
+
+            CheckAtfx(Path.Combine(dir, "loop.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { frames, frames });
+        }
+
+        /// <summary>
+        /// A channel whose quantity has no NVH type (0) gets no "nvh_type" parameter; it is
+        /// exported all the same.
+        /// </summary>
+        [Fact]
+        public void ExportNASRecord_QuantityWithoutNvhType_BecomesAtfx()
+        {
+            string dir = TestFiles.NewFolder();
+            string ods = TestFiles.NasRecording(dir, "nas", 110, 3);
+            // nvhType of the first measurement quantity (Front): after the records before the
+            // quantities, its 128-byte label and 40 bytes.
+            int nvhTypeAt = 336 + 32 + 2 * 496 + 3 * 32 + 3 * 152 + 3 * 136 + 128 + 40;
+            foreach (string file in new[] { ods, Path.ChangeExtension(ods, ".dat") })
+            {
+                byte[] bytes = File.ReadAllBytes(file);
+                BitConverter.GetBytes(0).CopyTo(bytes, nvhTypeAt);
+                File.WriteAllBytes(file, bytes);
+            }
+
+            Assert.True(new RecordExporter(Path.Combine(dir, "nas.atfx")).ExportNASRecord(ods));
+
+            CheckAtfx(Path.Combine(dir, "nas.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
+        }
+
+        /// <summary>
         /// Three split parts: p1 and p2 of one recording (split numbers 1, 2), p3 of another. They
         /// are combined into Recording_1/p1_1-2 and Recording_2/p3_1-1, each converted to an ATFX
         /// named after its folder; the combine labels the signal channels Ch1 and Ch2.

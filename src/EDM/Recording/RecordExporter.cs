@@ -1039,9 +1039,9 @@ namespace EDM.Recording {
                 externalComponent.Description = string.Format("Data of {0}", submatrix.Name);
                 externalProcessing += chnInfo.DataComponentFileSize;
                 dependentLocalColumn.ExternalComponent = externalComponent;
-                // No null check here, unlike the older path; the quantity must have an "nvh_type"
-                // parameter.
-                _NVHType nvhType = nvhTypeList.Find(meaq.ParameterSet["nvh_type"].Value.ToString());
+                // As in the older path, a quantity without an "nvh_type" parameter passes null to
+                // the lookup.
+                _NVHType nvhType = nvhTypeList.Find(meaq.ParameterSet["nvh_type"]?.Value?.ToString());
                 AssignMeaqMimeTypeString(meaq, nvhType, 0, false);
 
                 if (ods.IsModalData) {
@@ -1455,10 +1455,11 @@ namespace EDM.Recording {
                         // halfEmpty marks the block that crosses tempfileSize; only the first
                         // count bytes of it are real data and the rest is past the end of the
                         // file.
-                        bool halfEmpty = writeOffset >= tempfileSize;
-                        // For example, with tempfileSize 100 MiB and writeOffset 103 MiB, count is
-                        // 5 MiB minus 3 MiB, which is 2 MiB of valid bytes.
-                        var count = halfEmpty ? Convert.ToInt32(BUFFER_SIZE - (writeOffset - tempfileSize)) : BUFFER_SIZE;
+                        long blockEnd = writeOffset - (cbConvertBuffer.Size - BUFFER_SIZE);
+                        bool halfEmpty = blockEnd >= tempfileSize;
+                        // For example, with tempfileSize 100 MiB and the block ending at 103 MiB,
+                        // count is 5 MiB minus 3 MiB, which is 2 MiB of valid bytes.
+                        var count = halfEmpty ? Convert.ToInt32(BUFFER_SIZE - (blockEnd - tempfileSize)) : BUFFER_SIZE;
                         // In a rotated circular record the closing partial block is kept as
                         // boundaryBuffer and is not converted here; it is replayed later together
                         // with the saved head.
@@ -1467,7 +1468,6 @@ namespace EDM.Recording {
                             // Only the first such block is kept, so a later block cannot overwrite
                             // the boundary bytes once they are captured.
                             if (boundaryBuffer == null && count > 0) {
-                                saveTempBufferSize += (ulong)count;
                                 boundaryBuffer = new byte[count];//为了避免二次赋值,就必须在这里做判断
                                 Array.Copy(recBuffer, boundaryBuffer, count);
                             }
@@ -1530,9 +1530,9 @@ namespace EDM.Recording {
                             // MiB queued and writeOffset 1 MiB past tempfileSize, 2 MiB is
                             // converted.
                             int count = Convert.ToInt32(cbConvertBuffer.Size - (writeOffset - tempfileSize));
-                            recBuffer = new byte[count];
-                            cbConvertBuffer.Get(recBuffer, 0, count);
                             if(count >= 0) {
+                                recBuffer = new byte[count];
+                                cbConvertBuffer.Get(recBuffer, 0, count);
                                 if (odsWrap.ConvertWriteEx(recBuffer, count, 1, saveEfficiency: 0) != 0) {
                                     status.IsError = true;
                                     status.Message = RecordingManager.Manager.GetResourceString("StreamRecording_LocalcolumnError");
