@@ -813,7 +813,8 @@ namespace EDM.Recording
       dataFileList.Where(di => IsPathInFolder(di, dataPath)).ToList().ForEach(di => Utility.DeleteFileEx(di, 0u));
 
       List<string> bmpList = GetAtfxBmpFiles(atfxFileName);
-      bmpList.ForEach(di => Utility.DeleteFileEx(di, 0u));
+      string reportPath = Path.Combine(Utility.AppDataPath, "Report");
+      bmpList.Where(di => IsPathInFolder(di, dataPath) || IsPathInFolder(di, reportPath)).ToList().ForEach(di => Utility.DeleteFileEx(di, 0u));
     }
 
     /// <summary>
@@ -1442,7 +1443,7 @@ namespace EDM.Recording
         if (origRecording != null)
         {
           origRecording.RecordingExported -= handler;
-          this.CloseRecording(origRecording.RecordingProperty.RecordingPath);
+          (origRecording as CommonRecording)?.Close(true);
         }
       }
     }
@@ -1483,11 +1484,8 @@ namespace EDM.Recording
       }
       finally
       {
-        // only close the recording which hold by itself, others should let the sig export handle close here.
-        if (origRecording != null && !this.IsRecordingOpening(origRecording.RecordingProperty.RecordingPath))
-        {
-          this.CloseRecording(origRecording.RecordingProperty.RecordingPath);
-        }
+        // only close the recording created here; a recording the user has open is another object and stays open.
+        (origRecording as CommonRecording)?.Close(true);
       }
     }
 
@@ -2106,8 +2104,10 @@ namespace EDM.Recording
       try
       {
         RecordingInterface.IRecording recording;
+        bool succeeded = false;
         if (Manager.OpenRecording(recordingPath, out recording))
         {
+          succeeded = true;
           var csvFolder = destDir ?? Path.GetDirectoryName(recordingPath);
           var fileName = Path.GetFileNameWithoutExtension(recordingPath);
 
@@ -2131,11 +2131,14 @@ namespace EDM.Recording
               catch { }
             }
 
-            Manager.ExportSignals(signalList, csvFile);
+            if (Manager.ExportSignals(signalList, csvFile) != RecordingInterface.ExportSignalResult.Successfully)
+            {
+              succeeded = false;
+            }
           }
         }
 
-        return true;
+        return succeeded;
       }
       catch (Exception)
       {
@@ -2154,8 +2157,10 @@ namespace EDM.Recording
       try
       {
         RecordingInterface.IRecording recording;
+        bool succeeded = false;
         if (Manager.OpenRecording(recordingPath, out recording))
         {
+          succeeded = true;
           var csvFolder = Path.GetDirectoryName(recordingPath);
           var fileName = Path.GetFileNameWithoutExtension(recordingPath);
 
@@ -2186,11 +2191,14 @@ namespace EDM.Recording
               catch { }
             }
 
-            Manager.ExportSignals(signalList, csvFile);
+            if (Manager.ExportSignals(signalList, csvFile) != RecordingInterface.ExportSignalResult.Successfully)
+            {
+              succeeded = false;
+            }
           }
         }
 
-        return true;
+        return succeeded;
       }
       catch (Exception)
       {
@@ -2328,8 +2336,18 @@ namespace EDM.Recording
                   }
                 }
 
+                if (firstDirectionSymbol == null)
+                {
+                  break;
+                }
+
                 ModalPair mp = new ModalPair();
-                var directionID = int.Parse(tempString.Substring(0, tempString.Length - 1));
+                int directionID;
+                if (!int.TryParse(tempString.Substring(0, tempString.Length - 1), out directionID))
+                {
+                  break;
+                }
+
                 mp.ID = Math.Abs(directionID).ToString();
                 mp.Direction = string.Format("{0}{1}", directionID > 0 ? '+' : '-', firstDirectionSymbol.Value.ToString().ToUpper());
                 splitedArray.Add(mp);
