@@ -60,9 +60,11 @@ namespace EDM.Recording
             {
                 return true;
             }
-            for (int i = 0; i < psw.Length; i++)
+            for (int i = 0; i < Math.Max(psw.Length, szPass.Length); i++)
             {
-                if (psw[i] != szPass[i])
+                byte p = i < psw.Length ? psw[i] : (byte)0;
+                byte s = i < szPass.Length ? szPass[i] : (byte)0;
+                if (p != s)
                 {
                     result = false;
                     break;
