@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Common;
 using System;
 using System.IO;
+using System.Text;
 using System.Windows;
 
 namespace EDM.Recording
@@ -255,7 +256,13 @@ namespace EDM.Recording
             // are not counted.
             while (lineIndex < recordIndex + 1)
             {
-                var c = (char)fs.ReadByte();
+                var b = fs.ReadByte();
+                if (b < 0)
+                {
+                    fs.Close();
+                    return;
+                }
+                var c = (char)b;
                 if (c == '\r')
                 {
                     bCRDetect = true;
@@ -281,7 +288,7 @@ namespace EDM.Recording
                 var c = (char)fs.ReadByte();
             }
 
-            var sw = new StreamWriter(fs);
+            var sw = new StreamWriter(fs, Encoding.ASCII);
             // A positive padLeft2Digit right-aligns numbers and a positive padRight2Text
             // left-aligns text; either way the text is cut to that width so neighbouring fields
             // keep their columns.

@@ -1203,7 +1203,12 @@ namespace EDM.Recording
             // byte clears the pending break.
             while (i < recordIndex + 1)
             {
-                char a = (char)fileStream.ReadByte();
+                int b = fileStream.ReadByte();
+                if (b < 0)
+                {
+                    return;
+                }
+                char a = (char)b;
                 if (a == '\r')
                 {
                     gotBreaker = true;
@@ -1240,12 +1245,13 @@ namespace EDM.Recording
                 else
                     newStr = newStr.PadLeft(padLeft2Digit, ' ');
             }
+            // The text width counts the bytes the writer's UTF-8 makes, so a non-ASCII name does
+            // not run into the next line.
             if (padRight2Text > 0)
             {
-                if (newStr.Length > padRight2Text)
-                    newStr = newStr.Substring(0, padRight2Text);
-                else
-                    newStr = newStr.PadRight(padRight2Text, ' ');
+                while (sw.Encoding.GetByteCount(newStr) > padRight2Text)
+                    newStr = newStr.Substring(0, newStr.Length - 1);
+                newStr += new string(' ', padRight2Text - sw.Encoding.GetByteCount(newStr));
             }
             sw.WriteLine(newStr);
             // Closing the writer also closes fileStream, so the next ASCII read reopens it.
