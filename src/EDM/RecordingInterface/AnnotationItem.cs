@@ -222,7 +222,8 @@ namespace EDM.RecordingInterface
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return annotationType.GetHashCode() ^ (name ?? "").GetHashCode() ^ (description ?? "").GetHashCode()
+                ^ (location ?? "").GetHashCode() ^ (identity ?? "").GetHashCode();
         }
 
         public override string ToString()
