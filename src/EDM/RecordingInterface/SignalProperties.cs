@@ -475,6 +475,7 @@ namespace EDM.RecordingInterface
             bro.acqCalcMethod = this.acqCalcMethod;
             bro.bContainsModalInfo = this.bContainsModalInfo;
             bro.blockSize = this.blockSize;
+            bro.FrameCount = this.FrameCount;
             bro.CurFactorX = this.CurFactorX;
             bro.CurFactorY = this.CurFactorY;
             bro.CurFactorZ = this.CurFactorZ;
