@@ -34,7 +34,7 @@ namespace EDM.Utils.PInvoke
         }
 
         [DllImport("user32.Dll")]
-        public static extern IntPtr RemoveMenu(int hMenu, int nPosition, long wFlags);    
+        public static extern IntPtr RemoveMenu(int hMenu, int nPosition, int wFlags);    
         [DllImport("User32.Dll")]
         public static extern IntPtr GetSystemMenu(int hWnd, bool bRevert);
         [DllImport("User32.Dll")]
@@ -89,7 +89,7 @@ namespace EDM.Utils.PInvoke
         public const int SW_FORCEMINIMIZE = 11;
 
         [DllImport("user32.dll", SetLastError = true)]
-        public static extern Int16 RegisterClipboardFormat(string lpszFormat);
+        public static extern Int32 RegisterClipboardFormat(string lpszFormat);
 
         /// <summary>
         /// Sequential layout so the struct matches the Win32 ICONINFO passed by reference to
