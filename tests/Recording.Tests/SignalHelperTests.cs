@@ -396,7 +396,8 @@ namespace Recording.Tests
             });
             TestFiles.AtfxParameters(path, "ch1", "_CI_testName", "sine sweep",
                 "_CI_testProfile", "[{\"fFreq\":10,\"fProfile\":1,\"fHighAbort\":2,\"fHighAlarm\":1.5,\"fLowAlarm\":0.5,\"fLowAbort\":0.25}]",
-                "_CI_testAbortLimit", "[{\"Key\":\"ch1\",\"Value\":[{\"fStartFreq\":10,\"fStartVal\":2,\"fEndFreq\":20,\"fEndVal\":3},{\"fStartFreq\":20,\"fStartVal\":3,\"fEndFreq\":40,\"fEndVal\":5}]}]");
+                "_CI_testAbortLimit", "[{\"Key\":\"ch1\",\"Value\":[{\"fStartFreq\":10,\"fStartVal\":2,\"fEndFreq\":20,\"fEndVal\":3},{\"fStartFreq\":20,\"fStartVal\":3,\"fEndFreq\":40,\"fEndVal\":5}]}]",
+                "_CI_testNotchLimit", "n/a");
             TestFiles.AtfxSet(path, "NVHMeasurement", null, "SigMap_SrcName", "a.atfx|b.atfx", "SigMap_ChName", "CH1|CH7", "SigMap_ChCount", "1|1", "Channel_Overload", "False|True");
             TestFiles.AtfxSet(path, "NVHTestEquipmentPart", "CH1", "ChannelType", "1", "QuantityName", "Acceleration", "EUName", "g", "EuFactor", "9.80665",
                 "Sensitivity", "100", "SampleRate", "2560", "InputRange", "0", "ChannelStatus", "2", "SensorSN", "SN42", "SensorRange", "50", "Integration", "3");
@@ -437,6 +438,7 @@ namespace Recording.Tests
             // What a recording or signal does not have gives empty answers.
             Assert.Empty(Utility.GetSignalNVHParameter(ch1, "_CI_testType"));
             Assert.Empty(Utility.GetSignalProfileOrLimit(ch1, "_CI_testAlarmLimit"));
+            Assert.Empty(Utility.GetSignalProfileOrLimit(ch1, "_CI_testNotchLimit"));
             RecordingManager.Manager.CloseRecording(path);
 
             string uffPath = TestFiles.WriteBytes(TestFiles.NewFolder(), "plain.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set()));

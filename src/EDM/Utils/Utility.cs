@@ -120,8 +120,8 @@ namespace EDM.Utils
             try
             {
                 // With a timeout of 0 there is a single attempt, and a failure is logged and
-                // returns false. Otherwise the delete is retried up to timeout times with no delay
-                // in between, and true is returned even if every attempt failed.
+                // returns false. Otherwise the delete is retried up to timeout times about 1 ms
+                // apart, and false is returned if the file still exists.
                 if (timeout == 0)
                 {
                     File.Delete(fileName);
@@ -139,11 +139,12 @@ namespace EDM.Utils
                         catch (Exception)
                         {
                             // ignored
+                            System.Threading.Thread.Sleep(1);
                         }
                     }
                 }
 
-                return true;
+                return !File.Exists(fileName);
             }
             catch (Exception ex)
             {
@@ -539,10 +540,10 @@ namespace EDM.Utils
         /// <param name="defaultEncoding"></param>
         public static Encoding GetEncoding(string fileName, Encoding defaultEncoding)
         {
-            FileStream fs = new FileStream(fileName, FileMode.Open);
-            Encoding encoding = GetEncoding(fs, defaultEncoding);
-            fs.Close();
-            return encoding;
+            using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                return GetEncoding(fs, defaultEncoding);
+            }
         }
 
         /// <summary>
@@ -583,9 +584,7 @@ namespace EDM.Utils
                 {
                     targetEncoding = System.Text.Encoding.BigEndianUnicode;
                 }
-                // FF FE followed by FF is excluded from UTF-16 LE, so for that sequence the
-                // default encoding is kept.
-                if (byte1 == 0xFF && byte2 == 0xFE && byte3 != 0xFF)
+                if (byte1 == 0xFF && byte2 == 0xFE)
                 {
                     targetEncoding = System.Text.Encoding.Unicode;
                 }
@@ -609,13 +608,13 @@ namespace EDM.Utils
             Stream stream = new FileStream(recordingPath, FileMode.Open, FileAccess.Read, FileShare.Read);
             BinaryReader reader = new BinaryReader(stream, Encoding.Default);
             Byte[] chars = reader.ReadBytes(4);
-            // These BOM checks need a third specific byte. UTF-16 text whose first character is
-            // not 'A' or a byte 00 is passed on to the UTF-8 scan instead.
+            // The big-endian and UTF-8 checks need a third specific byte. Big-endian UTF-16 text
+            // whose third byte is not 00 is passed on to the UTF-8 scan instead.
             if ((chars[0] == 0xFE) && (chars[1] == 0xFF) && (chars[2] == 0x00))
             {
                 e = Encoding.BigEndianUnicode;
             }
-            else if ((chars[0] == 0xFF) && (chars[1] == 0xFE) && (chars[2] == 0x41))
+            else if ((chars[0] == 0xFF) && (chars[1] == 0xFE))
             {
                 e = Encoding.Unicode;
             }
@@ -740,11 +739,11 @@ namespace EDM.Utils
                     charByteCounter--;
                 }
             }
-            // Data that ends partway through a multi-byte sequence throws instead of returning
-            // false, so GetEncodingBOM lets the exception reach its caller.
+            // Data that ends partway through a multi-byte sequence is not valid UTF-8, so false
+            // is returned.
             if (charByteCounter > 1)
             {
-                throw new Exception("unexcepted byte format.");
+                return false;
             }
             return true;
         }
@@ -1462,7 +1461,7 @@ namespace EDM.Utils
         /// </summary>
         public static string GetValidValues(float fValue, int digits)
         {
-            var strDot = ".";
+            var strDot = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
             if (digits <= 0)
             {
                 return fValue.ToString();
@@ -1538,7 +1537,7 @@ namespace EDM.Utils
                     if (parameterKey == NVHParameterSet.PARA_CI_TEST_PROFILE)
                     {
                         var profile = Utility.JsonDeserialize<List<ProfileElemDsp>>(value);
-                        foreach (var item in profile)
+                        foreach (var item in profile ?? new List<ProfileElemDsp>())
                         {
                             var info = new List<String>()
                             {
@@ -1557,7 +1556,7 @@ namespace EDM.Utils
                         parameterKey == NVHParameterSet.PARA_CI_TEST_NOTCH_LIMIT)
                     {
                         var limit = Utility.JsonDeserialize<SortedList<string, List<SpiderChannelLimitElem>>>(value);
-                        foreach (KeyValuePair<string, List<SpiderChannelLimitElem>> item in limit)
+                        foreach (KeyValuePair<string, List<SpiderChannelLimitElem>> item in limit ?? new SortedList<string, List<SpiderChannelLimitElem>>())
                         {
                             List<string> chn = new List<string>();
                             chn.Add(item.Key);
@@ -1942,8 +1941,9 @@ namespace EDM.Utils
                     TimeStampReader.GetFrameDataUseTimeStamp(rec.Signals[0], i * rec.Signals[0].FrameSize, (i + 1) * rec.Signals[0].FrameSize - 1, bw);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Log(ex);
                 if (bw != null)
                 {
                     bw.Close();
@@ -1952,10 +1952,11 @@ namespace EDM.Utils
                 if (fs != null)
                 {
                     fs.Close();
-                    // Closing also happens in finally, so this path disposes the objects twice and
-                    // swallows the error; the partial .tsdat file stays on disk.
+                    // Closing also happens in finally, so this path disposes the objects twice;
+                    // the error is logged and the partial .tsdat file is removed.
                     fs.Dispose();
                 }
+                DeleteFileEx(tsdataPath);
             }
             finally
             {
