@@ -52,6 +52,17 @@ namespace Recording.Tests
         }
 
         [Fact]
+        public void OpenRecording_AtfxWithCommentInInstanceData_Opens()
+        {
+            string path = TwoTimeSignals(TestFiles.NewFolder());
+            File.WriteAllText(path, File.ReadAllText(path).Replace("<instance_data>", "<instance_data><!-- hand made -->"));
+
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            Assert.Equal(new[] { "accel", "volt" }, rec.Signals.Select(s => s.Name).ToArray());
+            Assert.True(Manager.CloseRecording(path));
+        }
+
+        [Fact]
         public void OpenRecording_HandMadeSpectrum_TakesXFromStartAndStep()
         {
             string path = TestFiles.Atfx(TestFiles.NewFolder(), "spec", 10, 2.5, "Hz", false, new[]
@@ -164,6 +175,24 @@ namespace Recording.Tests
             Assert.Equal("volt", Assert.Single(againRec.Signals).Name);
             TestFiles.Near(new double[] { 3.5, 4.5 }, againRec.Signals[0].GetFrame<double>(1)[1]);
             Assert.True(Manager.CloseRecording(again));
+
+            // three 2D submatrices (x and y column each) beside the X, Y, Z triple make no signal
+            // and are written back
+            string mixed = Path.Combine(dir, "mixed.atfx"), mixedCopy = Path.Combine(dir, "mixedcopy.atfx");
+            string extra = "";
+            for (int k = 0; k < 3; k++)
+            {
+                int id = 400 + 10 * k;
+                extra += $"<NVHSubmatrix><Id>{id}</Id><Name>extra{k}</Name><NumberOfRows>2</NumberOfRows><Measurement>3</Measurement><LocalColumns>{id + 1} {id + 2}</LocalColumns></NVHSubmatrix>"
+                    + $"<NVHLocalColumn><Id>{id + 1}</Id><Name>x{k}</Name><Independent>1</Independent><SequenceRepresentation>implicit_linear</SequenceRepresentation><GenerationParameters>0 1</GenerationParameters><MeaQuantity>15</MeaQuantity><Submatrix>{id}</Submatrix></NVHLocalColumn>"
+                    + $"<NVHLocalColumn><Id>{id + 2}</Id><Name>y{k}</Name><Independent>0</Independent><SequenceRepresentation>implicit_linear</SequenceRepresentation><GenerationParameters>1 1</GenerationParameters><MeaQuantity>105</MeaQuantity><Submatrix>{id}</Submatrix></NVHLocalColumn>";
+            }
+            File.WriteAllText(mixed, File.ReadAllText(block).Replace("</instance_data>", extra + "</instance_data>"));
+            Assert.True(Manager.OpenRecording(mixed, out IRecording mixedRec));
+            Assert.Equal("volt", Assert.Single(mixedRec.Signals).Name);
+            Assert.True(((ODSNVHATFXMLRecording)mixedRec).Write(mixedCopy));
+            Assert.True(Manager.CloseRecording(mixed));
+            Assert.Contains("<Name>extra2</Name>", File.ReadAllText(mixedCopy));
         }
 
         [Fact]
@@ -191,6 +220,41 @@ namespace Recording.Tests
             TestFiles.Near(new double[] { 1, 2 }, sig.GetFrame<double>(0)[1]);
             TestFiles.Near(new double[] { 3, 4 }, sig.GetFrame<double>(1)[1]);
             Assert.True(Manager.CloseRecording(stream));
+        }
+
+        [Fact]
+        public void ModalAnalysisChange_StaysInTheFileAfterAnnotationsAreSaved()
+        {
+            string path = TwoTimeSignals(TestFiles.NewFolder());
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            var volt = (CommonSignal)rec.Signals[1];
+            volt.FirePropertyChangedEvent(SignalPropertyMembers.ModalAnalysis_ResponseEntity, "NONE", "wheel");
+            Assert.True(volt.AddAnnotation(new AnnotationItem(AnnotationType.Text, volt, "Signal", "note", "", "")));
+            Assert.True(Manager.CloseRecording(path));
+
+            string text = File.ReadAllText(path);
+            Assert.Contains("_CI_ModalAnalysis_ResponseEntity", text);
+            Assert.Contains("<Value>wheel</Value>", text);
+        }
+
+        [Fact]
+        public void GetArbitaryFrame_VersionTwoAtfx_ReadsBlocksWithinAndAcrossFrames()
+        {
+            string path = TestFiles.Atfx(TestFiles.NewFolder(), "hand", 0, 0.25, "s", true, new[]
+            {
+                new TestFiles.AtfxSignal { Name = "accel", Quantity = "Acceleration", Unit = "m/s^2", UnitExponents = new[] { 1, 0, -2 }, Values = new float[] { 1, 2, 3, 4, 5, 6, 7, 8 } },
+            }, frameCount: 2);
+            // exporter version 2: each frame is one block of four float32 values
+            File.WriteAllText(path, File.ReadAllText(path).Replace("<exporter_version>1.2.0.2</exporter_version>", "<exporter_version>2.0.0.0</exporter_version>")
+                .Replace("<blocksize>4</blocksize>", "<blocksize>16</blocksize>").Replace("<valperblock>1</valperblock>", "<valperblock>4</valperblock>"));
+            Assert.True(Manager.OpenRecording(path, out IRecording rec));
+            var sig = (CommonSignal)rec.Signals[0];
+
+            double[][] within = sig.GetArbitaryFrame(1, 2);
+            TestFiles.Near(new double[] { 0.25, 0.5 }, within[0]);
+            TestFiles.Near(new double[] { 2, 3 }, within[1]);
+            TestFiles.Near(new double[] { 4, 5, 6 }, sig.GetArbitaryFrame(3, 3)[1]);
+            Assert.True(Manager.CloseRecording(path));
         }
 
         [Theory]

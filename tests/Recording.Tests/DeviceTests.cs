@@ -56,6 +56,25 @@ namespace Recording.Tests
         }
 
         [Fact]
+        public void OpenRecording_DataFileCutShort_ReadsNoValueOfAnotherFrame()
+        {
+            string dir = TestFiles.NewFolder();
+            string atfx = Path.Combine(dir, "nas.atfx");
+            Assert.True(new RecordExporter(atfx).ExportNASRecord(TestFiles.NasRecording(dir, "nas", 110, 3)));
+            using (var data = new FileStream(Path.Combine(dir, "nas.dat"), FileMode.Open))
+                data.SetLength(data.Length - 4);
+
+            Assert.True(RecordingManager.Manager.OpenRecording(atfx, out IRecording rec));
+            ISignal rear = rec.Signals[1];
+            rear.GetFrame<double>(1);
+            double[] last = rear.GetFrame<double>(2)[1];
+            Assert.True(RecordingManager.Manager.CloseRecording(atfx));
+            double[] expected = TestFiles.DeviceValues(1, 2);
+            expected[expected.Length - 1] = 0;
+            TestFiles.Near(expected, last);
+        }
+
+        [Fact]
         public void ExportNASFolderRecording_TwoRecordings_BecomeOneAtfx()
         {
             string dir = TestFiles.NewFolder();
@@ -126,6 +145,45 @@ namespace Recording.Tests
         }
 
         /// <summary>
+        /// A wrapped circular recording of several 5 MiB blocks, whose last read leaves more than a
+        /// block queued, still comes out oldest frame first.
+        /// </summary>
+        [Fact]
+        public void ExportNASRecord_LargeWrappedCircularRecording_StartsAtWriteCursor()
+        {
+            string dir = TestFiles.NewFolder();
+            const int frames = 450000;
+
+            Assert.True(new RecordExporter(Path.Combine(dir, "loop.atfx")).ExportNASRecord(TestFiles.CircularNasRecording(dir, "loop", frames, cursor: 100000)));
+
+            CheckAtfx(Path.Combine(dir, "loop.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { frames, frames });
+        }
+
+        /// <summary>
+        /// A channel whose quantity has no NVH type (0) gets no "nvh_type" parameter; it is
+        /// exported all the same.
+        /// </summary>
+        [Fact]
+        public void ExportNASRecord_QuantityWithoutNvhType_BecomesAtfx()
+        {
+            string dir = TestFiles.NewFolder();
+            string ods = TestFiles.NasRecording(dir, "nas", 110, 3);
+            // nvhType of the first measurement quantity (Front): after the records before the
+            // quantities, its 128-byte label and 40 bytes.
+            int nvhTypeAt = 336 + 32 + 2 * 496 + 3 * 32 + 3 * 152 + 3 * 136 + 128 + 40;
+            foreach (string file in new[] { ods, Path.ChangeExtension(ods, ".dat") })
+            {
+                byte[] bytes = File.ReadAllBytes(file);
+                BitConverter.GetBytes(0).CopyTo(bytes, nvhTypeAt);
+                File.WriteAllBytes(file, bytes);
+            }
+
+            Assert.True(new RecordExporter(Path.Combine(dir, "nas.atfx")).ExportNASRecord(ods));
+
+            CheckAtfx(Path.Combine(dir, "nas.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
+        }
+
+        /// <summary>
         /// Three split parts: p1 and p2 of one recording (split numbers 1, 2), p3 of another. They
         /// are combined into Recording_1/p1_1-2 and Recording_2/p3_1-1, each converted to an ATFX
         /// named after its folder; the combine labels the signal channels Ch1 and Ch2.
@@ -150,6 +208,26 @@ namespace Recording.Tests
             Assert.True(converter.ConvertDATATFXFileSimple(folders), converter.ErrorMSG);
             CheckAtfx(Path.Combine(folders[0], "p1_1-2.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 3, 3 });
             CheckAtfx(Path.Combine(folders[1], "p3_1-1.atfx"), new[] { "Ch1", "Ch2" }, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 1, 1 });
+        }
+
+        /// <summary>
+        /// A last part whose .ods is empty is left out of the combined .ods, which keeps the first
+        /// part's channel table.
+        /// </summary>
+        [Fact]
+        public void CombineDRDFiles_EmptyLastOds_KeepsChannelTable()
+        {
+            string dir = TestFiles.NewFolder();
+            Guid guid = Guid.NewGuid();
+            var datx = new[] { TestFiles.DrdPart(dir, "p1", guid, 1, 0, 2), TestFiles.DrdPart(dir, "p2", guid, 2, 2, 1) };
+            File.WriteAllBytes(Path.ChangeExtension(datx[1], ".ods"), new byte[0]);
+            var files = datx.Concat(datx.Select(f => Path.ChangeExtension(f, ".ods"))).Concat(datx.Select(f => Path.ChangeExtension(f, ".ext"))).ToArray();
+
+            List<string> folders = new DRDConverter().CombineDRDFiles(files);
+
+            // The channel table: 2 channels of 496 bytes after the 336-byte header and the 32-byte table header.
+            byte[] before = File.ReadAllBytes(Path.ChangeExtension(datx[0], ".ods")).Skip(368).Take(2 * 496).ToArray();
+            Assert.Equal(before, File.ReadAllBytes(Path.Combine(folders[0], "p1.ods")).Skip(368).Take(2 * 496).ToArray());
         }
 
         [Fact]

@@ -841,8 +841,16 @@ namespace EDM.Recording
                 // check whether the atfx file is a 3d recording
                 if (this.Is3DRecording)
                 {
-                    // 3d recording, all subMatrix contain 3 local columns
-                    iSignalCount = Submatrices.Count / 3;
+                    // 3d recording: one signal per X, Y, Z triple, counted by its Y submatrix;
+                    // submatrices outside the triples follow them and make no signal
+                    foreach (AoSubmatrix item in Submatrices)
+                    {
+                        NVHSubmatrix nvhSubmatrix = item as NVHSubmatrix;
+                        if (nvhSubmatrix.XAXisForYAxis != null && nvhSubmatrix.ZAxisForYAxis != null)
+                        {
+                            iSignalCount++;
+                        }
+                    }
                 }
                 else
                 {
@@ -1550,8 +1558,8 @@ namespace EDM.Recording
                             lastXOfEnd = frameData[0][frameData[1].Length - 1];
                         }
                         //确保每通道长度与帧长度整除
-                        ulong remainder = airWronglyWrittenByte % signal.FrameSize;
-                        if (airWronglyWrittenByte > 0 && remainder != 0)
+                        ulong remainder = (airWronglyWrittenByte - beginByteIndex) % signal.FrameSize;
+                        if (airWronglyWrittenByte > beginByteIndex && remainder != 0)
                         {
                             for (ulong i = 0, j = signal.FrameSize - remainder; i < j; i++)
                             {
@@ -1872,7 +1880,7 @@ namespace EDM.Recording
             }
             catch (Exception ex)
             {
-               
+                throw;
             }
         }
 
