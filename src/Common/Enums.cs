@@ -326,8 +326,8 @@ namespace Common
     /// scaling (CommonRecording.GetFormat). 10000 to 110000 are the DisplayFormat suffixes EURMS2,
     /// EUPeak, EURMS, EU2HZ, EU2SecHZ, EUPeakPeak, adBSI, adBUS, vdBSI, vdBUS and SqrtEU2SecHZ;
     /// 120000 is the square root of EU²/Hz. Each group of callers has its own names for these, so
-    /// the names of one value are aliases; the labels and factors of CommonSignal.4/.6/.7/.8 and
-    /// CommonRecordingReader fix which is which. The values from 130000 on are no DisplayFormat
+    /// the names of one value are aliases; the labels and factors of CommonSignal (DisplayFormat, MinMaxAndDisplayUnits,
+    /// Labels, OdsElements) and CommonRecordingReader fix which is which. The values from 130000 on are no DisplayFormat
     /// suffix. Display names are in ConstantEnumList.spectrumScalingTypeNames.
     /// </summary>
     public enum _SpectrumScalingType
