@@ -601,9 +601,6 @@ namespace EDM.Utils
 
         public static Encoding GetEncodingBOM(string recordingPath)
         {
-            byte[] unicodeBytes = new byte[] { 0xFF, 0xFE, 0x41 };
-            byte[] bigUnicodeBytes = new byte[] { 0xFE, 0xFF, 0x00 };
-            byte[] utf8Bytes = new byte[] { 0xEF, 0xBB, 0xBF };
             Encoding e = Encoding.Default;
             Stream stream = new FileStream(recordingPath, FileMode.Open, FileAccess.Read, FileShare.Read);
             BinaryReader reader = new BinaryReader(stream, Encoding.Default);
