@@ -20,12 +20,12 @@ namespace EDM.RecordingInterface
         /// <summary>
         /// Display-name overrides shared by every instance; only Log is renamed, to "Logarithmic".
         /// </summary>
-        static System.Collections.Generic.Dictionary<DisplayFormatX, string> nameAdpater;
+        static System.Collections.Generic.Dictionary<DisplayFormatX, string> nameAdapter;
         
         static DisplayFormatXList()
         {
-            nameAdpater = new System.Collections.Generic.Dictionary<DisplayFormatX, string>();
-            nameAdpater.Add(DisplayFormatX.Log, "Logarithmic");
+            nameAdapter = new System.Collections.Generic.Dictionary<DisplayFormatX, string>();
+            nameAdapter.Add(DisplayFormatX.Log, "Logarithmic");
         }
 
         public DisplayFormatXList()
@@ -33,7 +33,7 @@ namespace EDM.RecordingInterface
             base.init(RecordingConstantEnumList.xDisplayFormats.Length,
             RecordingConstantEnumList.xDisplayFormats, RecordingConstantEnumList.xDisplayFormatNames);
 
-            this.NameAdapter = nameAdpater;
+            this.NameAdapter = nameAdapter;
 
             // With a name found in the adapter, the normal name check is skipped.
             this.SkipCheckNameAdapterIfFound = true;

@@ -965,11 +965,11 @@ namespace EDM.Utils
 
         public static string ToChannelRangeString(this UInt64 val)
         {
-            foreach (var enumVale in Enum.GetValues(typeof(SpiderInputRange)))
+            foreach (var enumValue in Enum.GetValues(typeof(SpiderInputRange)))
             {
-                if ((int)val == (int)enumVale)
+                if ((int)val == (int)enumValue)
                 {
-                    return enumVale.ToString();
+                    return enumValue.ToString();
                 }
             }
             return string.Empty;
@@ -991,13 +991,13 @@ namespace EDM.Utils
 
         public static string ToChannelStatusString(this UInt64 bitFlags)
         {
-            foreach (var enumVale in Enum.GetValues(typeof(SpiderSensorInputMode)))
+            foreach (var enumValue in Enum.GetValues(typeof(SpiderSensorInputMode)))
             {
                 // XOR equals zero only on an exact match, so a flag word with any extra bit set
                 // maps to no mode.
-                if ((bitFlags ^ (ulong)InputMode2BitFlags((SpiderSensorInputMode)enumVale)) == 0)
+                if ((bitFlags ^ (ulong)InputMode2BitFlags((SpiderSensorInputMode)enumValue)) == 0)
                 {
-                    return enumVale.ToString();
+                    return enumValue.ToString();
                 }
             }
             return string.Empty;
@@ -1217,11 +1217,11 @@ namespace EDM.Utils
             // When no exact match is found, the out value stays IepeAcDiff and false is returned.
             // GetInputMode ignores that return value.
             inputMode = SpiderSensorInputMode.IepeAcDiff;
-            foreach (var enumVale in Enum.GetValues(typeof(SpiderSensorInputMode)))
+            foreach (var enumValue in Enum.GetValues(typeof(SpiderSensorInputMode)))
             {
-                if ((bitFlags ^ (int)InputMode2BitFlags((SpiderSensorInputMode)enumVale)) == 0)
+                if ((bitFlags ^ (int)InputMode2BitFlags((SpiderSensorInputMode)enumValue)) == 0)
                 {
-                    inputMode = (SpiderSensorInputMode)enumVale;
+                    inputMode = (SpiderSensorInputMode)enumValue;
                     return true;
                 }
             }
@@ -1304,7 +1304,7 @@ namespace EDM.Utils
                 if ((info.Attributes & FieldAttributes.Literal) == FieldAttributes.Literal && info.FieldType == typeof(string))
                 {
                     var id = info.GetValue(null)?.ToString();
-                    if (KeyParametes.Contains(id)) keyParaList.Add(id);
+                    if (KeyParameters.Contains(id)) keyParaList.Add(id);
                     else otherParaList.Add(id);
                     // Some parameters mark the start of a test-type group. The group header is
                     // added right after that parameter, so the field order in NVHParameterSet
@@ -1384,7 +1384,7 @@ namespace EDM.Utils
 
             return retList;
         }
-        private static HashSet<string> KeyParametes { get; } = new HashSet<string>()
+        private static HashSet<string> KeyParameters { get; } = new HashSet<string>()
                   {NVHParameterSet.PARA_CI_TEST_PROFILE, NVHParameterSet.PARA_CI_TEST_RUN_FOLDER, NVHParameterSet.PARA_CI_TEST_SCHEDULE, NVHParameterSet.PARA_CI_TEST_ABORT_LIMIT, NVHParameterSet.PARA_CI_TEST_NAME, NVHParameterSet.PARA_CI_TEST_TYPE, NVHParameterSet.PARA_CI_TEST_STATUS, NVHParameterSet.PARA_CI_TEST_STOP_REASON,
                 NVHParameterSet.PARA_CI_TEST_ALARM_LIMIT, NVHParameterSet.PARA_CI_TEST_SPIDER_SN, NVHParameterSet.PARA_CI_TEST_NOTCH_LIMIT, NVHParameterSet.PARA_CI_TEST_FULL_LEVEL_ELAPSED, NVHParameterSet.PARA_CI_TEST_REMAINING, NVHParameterSet.PARA_CI_TEST_TOTAL_ELAPSED, NVHParameterSet.PARA_CI_TEST_CONTROL_PEAK, NVHParameterSet.PARA_CI_TEST_CONTROL_RMS,
                 NVHParameterSet.PARA_CI_TEST_TARGET_PEAK, NVHParameterSet.PARA_CI_TEST_TARGET_RMS, NVHParameterSet.PARA_CI_TEST_DISPLACEMENT_PK_PK, NVHParameterSet.PARA_CI_TEST_VELOCITY_PK, NVHParameterSet.PARA_CI_TEST_DRIVE_PK, NVHParameterSet.PARA_CI_TEST_CURRENT_FREQ, NVHParameterSet.PARA_CI_TEST_VCS_LEVEL, NVHParameterSet.PARA_CI_TEST_SWEEP_COUNT,
@@ -1514,10 +1514,10 @@ namespace EDM.Utils
             if (sig != null && !string.IsNullOrEmpty(parameterKey))
             {
                 var value = sig.GetParameter<string>(parameterKey);
-                string tyep = sig.GetParameterType(parameterKey);
+                string type = sig.GetParameterType(parameterKey);
                 if (!string.IsNullOrEmpty(value))
                 {
-                    list.Add(tyep);
+                    list.Add(type);
                     list.Add(value);
                 }
             }
