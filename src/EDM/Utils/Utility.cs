@@ -1397,8 +1397,8 @@ namespace EDM.Utils
         {
             List<List<string>> listStr = new List<List<string>>();
 
-            PropertyInfo[] dicProStrings = item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
-            foreach (var propertyInfo in dicProStrings)
+            PropertyInfo[] properties = item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
+            foreach (var propertyInfo in properties)
             {
                 if (propertyInfo.Name == "RecordingProperties" || propertyInfo.Name.StartsWith("DicTrace") || propertyInfo.Name.Equals("CreateTime"))
                     continue;
@@ -1418,16 +1418,16 @@ namespace EDM.Utils
             }
             if (showPublicField)
             {
-                var dicFieldStrings = item.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
-                foreach (var propertyInfo in dicFieldStrings)
+                var fields = item.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
+                foreach (var fieldInfo in fields)
                 {
-                    if (propertyInfo.Name == "multiSineTonesInfo")
+                    if (fieldInfo.Name == "multiSineTonesInfo")
                         continue;
-                    var propValue = propertyInfo.GetValue(item)?.ToString();
+                    var propValue = fieldInfo.GetValue(item)?.ToString();
                     if (!string.IsNullOrEmpty(propValue))
                     {
                         List<string> strProperty = new List<string>();
-                        strProperty.Add(propertyInfo.Name);
+                        strProperty.Add(fieldInfo.Name);
                         strProperty.Add(propValue);
                         listStr.Add(strProperty);
                     }
@@ -2089,7 +2089,7 @@ namespace EDM.Utils
         private static Dictionary<int, string> IsGPSLost(ISignal signal)
         {
             var v = signal.GetFrame(0);
-            int is_timestamp_sig = 0;
+            int markerCount = 0;
             Dictionary<int, string> retDic = new Dictionary<int, string>();
             if (signal is TimeStampSignal)
             {
@@ -2117,7 +2117,7 @@ namespace EDM.Utils
                         if (TimeStampReader.IsGPSLostInFront(signal, toleranceSecond))
                         {
                             retDic.Add(0, "**** TS lost ****");
-                            is_timestamp_sig++;
+                            markerCount++;
                         }
                     }
                     else if (i == v[0].Length)
@@ -2127,8 +2127,8 @@ namespace EDM.Utils
                         {
                             // Each marker already inserted shifts later rows down by one, so the
                             // key is the row index plus the number of markers added so far.
-                            retDic.Add(i + is_timestamp_sig, "**** TS lost ****");
-                            is_timestamp_sig++;
+                            retDic.Add(i + markerCount, "**** TS lost ****");
+                            markerCount++;
                         }
                     }
                     else
@@ -2137,8 +2137,8 @@ namespace EDM.Utils
                         {
                             // A gap is reported when two consecutive stamps differ by at least the
                             // tolerance, in the same display units as v[0].
-                            retDic.Add(i + is_timestamp_sig, "**** TS lost ****");
-                            is_timestamp_sig++;
+                            retDic.Add(i + markerCount, "**** TS lost ****");
+                            markerCount++;
                         }
                     }
                 }
