@@ -41,7 +41,7 @@ namespace EDM.RecordingInterface
             if (part != null)
             {
                 this.Quantity = part.QuantityName;
-                this.sensitivity = (float)part.Sensitivity;
+                this.sensitivity = part.Sensitivity;
                 // A zero EUFactor is treated as 1 to avoid dividing by zero.
                 this.Factor = (float)(1.0 / (part.EUFactor == 0 ? 1 : part.EUFactor));
                 this.Unit = string.Format("mV/({0})", part.EUName);

@@ -662,7 +662,7 @@ namespace EDM.RecordingInterface
         /// <summary>
         /// Signals start at the common base time until a real timestamp is assigned.
         /// </summary>
-        public DateTimeNano generatedTime = (DateTimeNano)CommonConstant.BaseTime;
+        public DateTimeNano generatedTime = CommonConstant.BaseTime;
         /// <summary>
         /// -1 marks that no min/max index has been set yet.
         /// </summary>

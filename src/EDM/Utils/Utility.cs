@@ -896,7 +896,7 @@ namespace EDM.Utils
                     // used and copied into eu for the later columns.
                     if (string.IsNullOrEmpty(eu.Name))
                     {
-                        calStandardValInV = GetValidValues((float)equipmentPart.Sensitivity, 4) + (string.IsNullOrEmpty(equipmentPart.EUName) ? "" : (" mv/(" + equipmentPart.EUName + ")"));
+                        calStandardValInV = GetValidValues(equipmentPart.Sensitivity, 4) + (string.IsNullOrEmpty(equipmentPart.EUName) ? "" : (" mv/(" + equipmentPart.EUName + ")"));
                         eu.Name = equipmentPart.EUName;
                     }
                     else
