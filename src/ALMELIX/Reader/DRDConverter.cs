@@ -477,8 +477,7 @@ namespace ALMELIX.Reader
                 if (each.Count != each.Distinct().Count())
                 {
                     //duplicate numbers present, return just one split
-                    List<int> temp = new List<int> { 0, totalFileCount };
-                    validSplitRanges.Add(temp);
+                    validSplitRanges.Add(new List<int> { 0, totalFileCount });
                     return validSplitRanges;
                 }
 
@@ -1028,7 +1027,6 @@ namespace ALMELIX.Reader
                                 if (currentFileEnd.ulExtDataLength[j] < 32 || currentFileEnd.ulExtDataLength[j] > (ulong)fileStream.Length)
                                     throw new InvalidDataException("The extract data length read from the file is out of range.");
                                 int dataSize = (int)(currentFileEnd.ulExtDataLength[j] - 32) / 2; // -32 for end size
-                                int Size = dataSize;
                                 if (dataSize > maxExtractDataBytes - extractDataArraysOffset[xExtractDataBlockSize] ||
                                     dataSize > maxExtractDataBytes - extractDataArraysOffset[yExtractDataBlockSize])
                                     throw new InvalidDataException("The extract data length read from the file is out of range.");
@@ -1065,7 +1063,7 @@ namespace ALMELIX.Reader
                                 fileStream.Seek(currentOffset, SeekOrigin.Begin);
                                 fileStream.Read(tempExtractDataArrayX, extractDataArraysOffset[xExtractDataBlockSize], dataSize);
 
-                                currentOffset += Size;
+                                currentOffset += dataSize;
                                 extractDataArraysOffset[xExtractDataBlockSize] += dataSize;
                                 extractDataArrays[xExtractDataBlockSize] = tempExtractDataArrayX;
 
@@ -1088,7 +1086,7 @@ namespace ALMELIX.Reader
                                 fileStream.Seek(currentOffset, SeekOrigin.Begin);
                                 fileStream.Read(tempExtractDataArrayY, extractDataArraysOffset[yExtractDataBlockSize], dataSize);
 
-                                currentOffset += Size;
+                                currentOffset += dataSize;
                                 extractDataArraysOffset[yExtractDataBlockSize] += dataSize;
                                 extractDataArrays[yExtractDataBlockSize] = tempExtractDataArrayY;
 

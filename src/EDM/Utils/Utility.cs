@@ -565,8 +565,7 @@ namespace EDM.Utils
                 //定位文件流开始
                 stream.Seek(0, SeekOrigin.Begin);
                 //当从内存流中顺序取出4个byte型数据
-                int byte1int = stream.ReadByte();
-                byte1 = Convert.ToByte(byte1int);
+                byte1 = Convert.ToByte(stream.ReadByte());
                 byte2 = Convert.ToByte(stream.ReadByte());
                 if (stream.Length >= 3)
                 {
