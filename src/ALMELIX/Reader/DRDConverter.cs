@@ -1020,27 +1020,27 @@ namespace ALMELIX.Reader
                                 byte[] tempExtractDataArrayX = new byte[maxExtractDataBytes];
                                 byte[] tempExtractDataArrayY = new byte[maxExtractDataBytes];
 
-                                int xExtractDataBlockSize = j * 2; // x information for block j
-                                int yExtractDataBlockSize = (j * 2) + 1; // y information for block j
+                                int xExtractDataBlockIndex = j * 2; // x information for block j
+                                int yExtractDataBlockIndex = (j * 2) + 1; // y information for block j
 
                                 //using block size of extract data
                                 if (currentFileEnd.ulExtDataLength[j] < 32 || currentFileEnd.ulExtDataLength[j] > (ulong)fileStream.Length)
                                     throw new InvalidDataException("The extract data length read from the file is out of range.");
                                 int dataSize = (int)(currentFileEnd.ulExtDataLength[j] - 32) / 2; // -32 for end size
-                                if (dataSize > maxExtractDataBytes - extractDataArraysOffset[xExtractDataBlockSize] ||
-                                    dataSize > maxExtractDataBytes - extractDataArraysOffset[yExtractDataBlockSize])
+                                if (dataSize > maxExtractDataBytes - extractDataArraysOffset[xExtractDataBlockIndex] ||
+                                    dataSize > maxExtractDataBytes - extractDataArraysOffset[yExtractDataBlockIndex])
                                     throw new InvalidDataException("The extract data length read from the file is out of range.");
 
                                 //if this is the first piece of data, clear the extractDataArrays
                                 if (i == minIndex)
                                 {
-                                    extractDataArrays[xExtractDataBlockSize] = new byte[maxExtractDataBytes];
-                                    extractDataArrays[yExtractDataBlockSize] = new byte[maxExtractDataBytes];
+                                    extractDataArrays[xExtractDataBlockIndex] = new byte[maxExtractDataBytes];
+                                    extractDataArrays[yExtractDataBlockIndex] = new byte[maxExtractDataBytes];
                                 }
 
                                 //temp arrays going to be editted and returned to extractDataArrays
-                                extractDataArrays[xExtractDataBlockSize].CopyTo(tempExtractDataArrayX, 0);
-                                extractDataArrays[yExtractDataBlockSize].CopyTo(tempExtractDataArrayY, 0);
+                                extractDataArrays[xExtractDataBlockIndex].CopyTo(tempExtractDataArrayX, 0);
+                                extractDataArrays[yExtractDataBlockIndex].CopyTo(tempExtractDataArrayY, 0);
 
                                 byte[] extractHeadByte = new byte[nExtractHeadLen];
 
@@ -1061,11 +1061,11 @@ namespace ALMELIX.Reader
                                 currentOffset += nExtractHeadLen; //go to extractData
 
                                 fileStream.Seek(currentOffset, SeekOrigin.Begin);
-                                fileStream.Read(tempExtractDataArrayX, extractDataArraysOffset[xExtractDataBlockSize], dataSize);
+                                fileStream.Read(tempExtractDataArrayX, extractDataArraysOffset[xExtractDataBlockIndex], dataSize);
 
                                 currentOffset += dataSize;
-                                extractDataArraysOffset[xExtractDataBlockSize] += dataSize;
-                                extractDataArrays[xExtractDataBlockSize] = tempExtractDataArrayX;
+                                extractDataArraysOffset[xExtractDataBlockIndex] += dataSize;
+                                extractDataArrays[xExtractDataBlockIndex] = tempExtractDataArrayX;
 
 
                                 //the combined EXTRACTHEADY is equal to the first extract head Y of the channel data
@@ -1084,11 +1084,11 @@ namespace ALMELIX.Reader
                                 currentOffset += nExtractHeadYLen; //go to extractData
 
                                 fileStream.Seek(currentOffset, SeekOrigin.Begin);
-                                fileStream.Read(tempExtractDataArrayY, extractDataArraysOffset[yExtractDataBlockSize], dataSize);
+                                fileStream.Read(tempExtractDataArrayY, extractDataArraysOffset[yExtractDataBlockIndex], dataSize);
 
                                 currentOffset += dataSize;
-                                extractDataArraysOffset[yExtractDataBlockSize] += dataSize;
-                                extractDataArrays[yExtractDataBlockSize] = tempExtractDataArrayY;
+                                extractDataArraysOffset[yExtractDataBlockIndex] += dataSize;
+                                extractDataArrays[yExtractDataBlockIndex] = tempExtractDataArrayY;
 
                                 countChData++;
                             }
@@ -1112,8 +1112,8 @@ namespace ALMELIX.Reader
                             {
                                 if (currentFileEnd.ulExtDataLength[j] != 0)
                                 {
-                                    int xExtractDataBlockSize = j * 2; // x information for block j
-                                    int yExtractDataBlockSize = (j * 2) + 1; // y information for block j
+                                    int xExtractDataBlockIndex = j * 2; // x information for block j
+                                    int yExtractDataBlockIndex = (j * 2) + 1; // y information for block j
 
                                     //first write extract head x start block size
                                     byte[] extractHeadXArrayBytes = new byte[nExtractHeadLen];
@@ -1128,13 +1128,13 @@ namespace ALMELIX.Reader
                                     totalCopiedLen += nExtractHeadLen;
 
                                     //write extract body data x information
-                                    if (extractDataArrays[xExtractDataBlockSize] != null)
+                                    if (extractDataArrays[xExtractDataBlockIndex] != null)
                                     {
                                         fileStreamOutputEXT.Seek(totalCopiedLen, SeekOrigin.Begin);
-                                        fileStreamOutputEXT.Write(extractDataArrays[xExtractDataBlockSize], 0, extractDataArraysOffset[xExtractDataBlockSize]);
+                                        fileStreamOutputEXT.Write(extractDataArrays[xExtractDataBlockIndex], 0, extractDataArraysOffset[xExtractDataBlockIndex]);
                                     }
 
-                                    totalCopiedLen += extractDataArraysOffset[xExtractDataBlockSize];
+                                    totalCopiedLen += extractDataArraysOffset[xExtractDataBlockIndex];
 
                                     //repeat process for y info
                                     byte[] extractHeadYArrayBytes = new byte[nExtractHeadYLen];
@@ -1148,13 +1148,13 @@ namespace ALMELIX.Reader
 
                                     totalCopiedLen += nExtractHeadYLen;
 
-                                    if (extractDataArrays[yExtractDataBlockSize] != null)
+                                    if (extractDataArrays[yExtractDataBlockIndex] != null)
                                     {
                                         fileStreamOutputEXT.Seek(totalCopiedLen, SeekOrigin.Begin);
-                                        fileStreamOutputEXT.Write(extractDataArrays[yExtractDataBlockSize], 0, extractDataArraysOffset[yExtractDataBlockSize]);
+                                        fileStreamOutputEXT.Write(extractDataArrays[yExtractDataBlockIndex], 0, extractDataArraysOffset[yExtractDataBlockIndex]);
                                     }
 
-                                    totalCopiedLen += extractDataArraysOffset[yExtractDataBlockSize];
+                                    totalCopiedLen += extractDataArraysOffset[yExtractDataBlockIndex];
                                 }
                             }
 
