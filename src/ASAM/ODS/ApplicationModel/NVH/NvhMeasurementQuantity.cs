@@ -99,8 +99,8 @@ namespace ASAM.ODS.ApplicationModel.NVH
             newParameter = new AoParameter("fAmplitudeFactor", Common._DataType.DT_FLOAT, amplitudeFactor.ToString());
             paramSet.AddParameter(newParameter);
             //acoustical weighting mode
-            Common._AcousticWeighting acousticWeighing = Common._AcousticWeighting.WEIGHTING_A;
-            newParameter = new AoParameter("weighting", Common._DataType.DT_ENUM, acousticWeighing.ToString());
+            Common._AcousticWeighting acousticWeighting = Common._AcousticWeighting.WEIGHTING_A;
+            newParameter = new AoParameter("weighting", Common._DataType.DT_ENUM, acousticWeighting.ToString());
             newParameter.Tag = typeof(Common._AcousticWeighting);
             paramSet.AddParameter(newParameter);            
             //amplitude scaling mode
@@ -114,8 +114,8 @@ namespace ASAM.ODS.ApplicationModel.NVH
             newParameter.Tag = typeof(Common._SpectrumFormat);
             paramSet.AddParameter(newParameter);
             //average mode
-            Common.SpectrumAverageMode sepAvgenumndex = Common.SpectrumAverageMode.Linear;
-            newParameter = new AoParameter("averageMode", Common._DataType.DT_ENUM, sepAvgenumndex.ToString());
+            Common.SpectrumAverageMode averageMode = Common.SpectrumAverageMode.Linear;
+            newParameter = new AoParameter("averageMode", Common._DataType.DT_ENUM, averageMode.ToString());
             newParameter.Tag = typeof(Common.SpectrumAverageMode);
             paramSet.AddParameter(newParameter);
             //experience constant of exponential average  
@@ -266,13 +266,13 @@ namespace ASAM.ODS.ApplicationModel.NVH
                 throw new ArgumentException("Nvh Mesaurement Quantity Parameter Error!");
             }
             // Parsing is case-insensitive. A name that is not a member of the enum throws.
-            Common._NVHType nvhTyep = (Common._NVHType)Enum.Parse(typeof(Common._NVHType),m_measurementParameters["nvhType"].Value, true);
+            Common._NVHType nvhType = (Common._NVHType)Enum.Parse(typeof(Common._NVHType),m_measurementParameters["nvhType"].Value, true);
             foreach (AoParameter param in m_measurementParameters.Parameters)
             {
                switch (param.Name)
                {
                     case "nvhType":
-                        paramSetDsp.nvhType = nvhTyep;
+                        paramSetDsp.nvhType = nvhType;
                         break;
                     case "acqCalcMethod":
                         paramSetDsp.method = (Common._AcqCalcMethod)Enum.Parse(typeof(Common._AcqCalcMethod), param.Value, true);
