@@ -58,15 +58,15 @@ namespace ASAM.ODS.BaseModel
         /// </summary>
         public void SaveToXML(XmlNode node)
         {
-            foreach (ApplicationEnumeration enumka in ApplicationEnumberations)
+            foreach (ApplicationEnumeration enumeration in ApplicationEnumberations)
             {
                 System.Xml.XmlNode vNode = Utils.AddAndReturnChild(node, CommonConstant.application_enumeration,"");
-                enumka.SaveToXML(vNode);
+                enumeration.SaveToXML(vNode);
             }
             foreach (ApplicationElement element in this.elements)
             {
-                System.Xml.XmlNode appEmlement = Utils.AddAndReturnChild(node, CommonConstant.application_element,"");
-                element.SaveToXML(appEmlement); 
+                System.Xml.XmlNode appElementNode = Utils.AddAndReturnChild(node, CommonConstant.application_element,"");
+                element.SaveToXML(appElementNode); 
             }
         }
 
@@ -174,10 +174,10 @@ namespace ASAM.ODS.BaseModel
         /// </summary>
         private System.Collections.Generic.List<EnumerationItem> GetEnumItems(System.Type enumType)
         {
-            System.Collections.Generic.List<EnumerationItem> GetEnumItems;
+            System.Collections.Generic.List<EnumerationItem> enumItems;
             if (enumType.IsEnum)
             {
-                GetEnumItems = new System.Collections.Generic.List<EnumerationItem>();
+                enumItems = new System.Collections.Generic.List<EnumerationItem>();
                 System.Array values = System.Enum.GetValues(enumType);
                 string[] names = System.Enum.GetNames(enumType);
                 // GetNames and GetValues return the members in the same order, sorted by value, so
@@ -189,10 +189,10 @@ namespace ASAM.ODS.BaseModel
                         EnumerationItem item = new EnumerationItem();
                         item.Name = names[i];
                         item.Value = ((int)values.GetValue(i)).ToString();
-                        GetEnumItems.Add(item);
+                        enumItems.Add(item);
 
                     }
-                    return GetEnumItems;
+                    return enumItems;
                 }
                 return null;
 
