@@ -1175,7 +1175,7 @@ namespace ASAM.ODS.BaseModel
             // parameter of its set has a unit; every other quantity is removed from the
             // measurement below.
             List<AoMeasurementQuantity> lstValidate = new List<AoMeasurementQuantity>();
-            List<AoSubmatrix> lstRedudunt = new List<AoSubmatrix>();
+            List<AoSubmatrix> lstRedundant = new List<AoSubmatrix>();
             foreach (AoSubmatrix matrix in this.Measurement.Submatrices)
             {
                 if (matrix.LocalColumns.Count > 1)
@@ -1193,11 +1193,11 @@ namespace ASAM.ODS.BaseModel
                 }
                 else
                 {
-                    lstRedudunt.Add(matrix);
+                    lstRedundant.Add(matrix);
                 }
             }
             //remove redundant Submatrix
-            foreach (AoSubmatrix matrix in lstRedudunt)
+            foreach (AoSubmatrix matrix in lstRedundant)
             {
                 // Removal happens after the loop because the submatrix list cannot change while it
                 // is being enumerated.
@@ -1368,10 +1368,10 @@ namespace ASAM.ODS.BaseModel
                     odsObjects.AddInstance(user);
                 }
             }
-            CoCo80Environment coco80Enviroment = Environment as CoCo80Environment;
-            if(coco80Enviroment != null)
+            CoCo80Environment coco80Environment = Environment as CoCo80Environment;
+            if(coco80Environment != null)
             {
-                odsObjects.AddInstance(coco80Enviroment.Device);
+                odsObjects.AddInstance(coco80Environment.Device);
             }
         }
 
