@@ -1468,10 +1468,10 @@ namespace ASAM.ODS.BaseModel
 
             if (this.Measurement.Submatrices.Count > 0)
             {
-                foreach (AoSubmatrix column in this.Measurement.Submatrices)
+                foreach (AoSubmatrix matrix in this.Measurement.Submatrices)
                 {
                     child = Utils.AddAndReturnChild(node, CommonConstant.Submatrix, "");
-                    column.SaveToXML(child);
+                    matrix.SaveToXML(child);
                 }
             }
             #endregion
@@ -1541,9 +1541,9 @@ namespace ASAM.ODS.BaseModel
             {
                 foreach (XmlNode childNode in childNodes)
                 {
-                    AoSubmatrix column = new AoSubmatrix();
-                    column.LoadFromXML(childNode);
-                    this.AddSubmatrix(column);
+                    AoSubmatrix matrix = new AoSubmatrix();
+                    matrix.LoadFromXML(childNode);
+                    this.AddSubmatrix(matrix);
                 }
             }
 
