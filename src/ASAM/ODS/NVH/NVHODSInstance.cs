@@ -616,13 +616,13 @@ namespace ASAM.ODS.NVH
 
             (measurement as NVHMeasurement).Rebuild3DRelationOfSubmatrix();
 
-            NVHMeasurement nvhTemeasurement = Measurement as NVHMeasurement;
+            NVHMeasurement nvhMeasurement = Measurement as NVHMeasurement;
 
-            nvhTemeasurement.Device = (tTE as NVHTestEquipment);
+            nvhMeasurement.Device = (tTE as NVHTestEquipment);
 
             foreach(AoTestEquipmentPart tep in tTEParts)
             {
-                nvhTemeasurement.AddTestEquipment(tep);
+                nvhMeasurement.AddTestEquipment(tep);
             }
 
             foreach (AoParameterSet paramSet in tParamSets)
