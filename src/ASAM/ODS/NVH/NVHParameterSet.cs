@@ -415,7 +415,7 @@ namespace ASAM.ODS.NVH
                 case _NVHType.ASAM_NVHT_TTF:
                     // These octave types are remapped to other types in ImportBase before their
                     // name is stored.
-                    ImportOcatveParamSet(quandsp);
+                    ImportOctaveParamSet(quandsp);
                     break;
             }
         }
@@ -587,7 +587,7 @@ namespace ASAM.ODS.NVH
         /// <summary>
         /// averageMode indexes the stream/octave mode names here, not the spectrum ones.
         /// </summary>
-        private void ImportOcatveParamSet(AoParamSetDSP quandsp)
+        private void ImportOctaveParamSet(AoParamSetDSP quandsp)
         {
             ImportBase(quandsp);
             AddParameter(avgmode, _DataType.DT_STRING, ConstantEnumList.streamOctaveAverageModeNames[quandsp.averageMode]);
@@ -618,7 +618,7 @@ namespace ASAM.ODS.NVH
         }
 
         /// <summary>
-        /// When nOctaveType is above 0 ImportOcatveParamSet runs ImportBase again, so the base
+        /// When nOctaveType is above 0 ImportOctaveParamSet runs ImportBase again, so the base
         /// parameters and avgmode are added a second time, subject to AddChildInstance.
         /// </summary>
         private void ImportStream(AoParamSetDSP quandsp)
@@ -630,7 +630,7 @@ namespace ASAM.ODS.NVH
             AddParameter(linexpavgtimeconstant, _DataType.DT_FLOAT, quandsp.fExpConstant);
             if (quandsp.nOctaveType > 0)
             {
-                ImportOcatveParamSet(quandsp);
+                ImportOctaveParamSet(quandsp);
             }
         }
         private void ImportRefStreamedParamSet(AoParamSetDSP quandsp)
