@@ -67,9 +67,9 @@ namespace ASAM.ODS.NVH
         private string sensorSN = null;
 
         /// <summary>
-        /// Member variable for intergration
+        /// Member variable for integration
         /// </summary>
-        private int intergration = 0;
+        private int integration = 0;
 
         /// <summary>
         /// Member variable for EUName
@@ -109,7 +109,7 @@ namespace ASAM.ODS.NVH
         /// <summary>
         /// Member variable for Len
         /// </summary>
-        private float fLem = 0;
+        private float fLen = 0;
 
         /// <summary>
         /// Member variable for Mas
@@ -259,8 +259,8 @@ namespace ASAM.ODS.NVH
         /// </summary>
         public int Intergration
         {
-            get { return intergration; }
-            set { intergration = value; }
+            get { return integration; }
+            set { integration = value; }
         }
 
         /// <summary>
@@ -327,12 +327,12 @@ namespace ASAM.ODS.NVH
         }
 
         /// <summary>
-        /// Gets or sets the fLem
+        /// Gets or sets the fLen
         /// </summary>
         public float Len
         {
-            get { return fLem; }
-            set { fLem = value; }
+            get { return fLen; }
+            set { fLen = value; }
         }
 
         /// <summary>
@@ -466,7 +466,7 @@ namespace ASAM.ODS.NVH
             Utils.ReadChild<string>(node, CommonConstant.QuantityName, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.strQuantityName);
             Utils.ReadChild<ulong>(node, CommonConstant.DtType, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.dataType);
             Utils.ReadChild<ulong>(node, CommonConstant.Rank, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.rank);
-            Utils.ReadChild<float>(node, CommonConstant.Len, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.fLem);
+            Utils.ReadChild<float>(node, CommonConstant.Len, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.fLen);
             Utils.ReadChild<float>(node, CommonConstant.Mas, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.fMas);
             Utils.ReadChild<float>(node, CommonConstant.Tim, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.fTim);
             Utils.ReadChild<float>(node, CommonConstant.Cur, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.fCur);
@@ -476,7 +476,7 @@ namespace ASAM.ODS.NVH
             Utils.ReadChild<float>(node, CommonConstant.Angle, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.fAngle);
             Utils.ReadChild<float>(node, CommonConstant.SensorRange, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.sensorRange);
             Utils.ReadChild<string>(node, CommonConstant.SensorSN, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.sensorSN);
-            Utils.ReadChild<int>(node, CommonConstant.Integration, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.intergration);
+            Utils.ReadChild<int>(node, CommonConstant.Integration, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.integration);
         }
 
         /// <summary>
@@ -519,7 +519,7 @@ namespace ASAM.ODS.NVH
             Utils.AddChild(node, CommonConstant.QuantityName, strQuantityName);
             Utils.AddChild(node, CommonConstant.DtType, dataType);
             Utils.AddChild(node, CommonConstant.Rank, rank);
-            Utils.AddChild(node, CommonConstant.Len, fLem);
+            Utils.AddChild(node, CommonConstant.Len, fLen);
             Utils.AddChild(node, CommonConstant.Mas, fMas);
             Utils.AddChild(node, CommonConstant.Tim, fTim);
             Utils.AddChild(node, CommonConstant.Cur, fCur);
@@ -530,7 +530,7 @@ namespace ASAM.ODS.NVH
             Utils.AddChild(node, CommonConstant.SensorRange, sensorRange);
             // SensorSN, LabelTitle, EUName and QuantityName may be null when never set or loaded.
             Utils.AddChild(node, CommonConstant.SensorSN, sensorSN);
-            Utils.AddChild(node, CommonConstant.Integration, intergration);
+            Utils.AddChild(node, CommonConstant.Integration, integration);
         }
 
         #endregion Xml configuration
