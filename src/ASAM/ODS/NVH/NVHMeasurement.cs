@@ -329,9 +329,9 @@ namespace ASAM.ODS.NVH
 
 			if (isRelation)
 			{
-				List<NVHSubmatrix> yInitList = new List<NVHSubmatrix>();
+				List<NVHSubmatrix> xList = new List<NVHSubmatrix>();
 				List<NVHSubmatrix> yList = new List<NVHSubmatrix>();
-				List<NVHSubmatrix> noYList = new List<NVHSubmatrix>();
+				List<NVHSubmatrix> zList = new List<NVHSubmatrix>();
 
 				foreach (AoSubmatrix testSubMatrix2 in Submatrices)
 				{
@@ -341,11 +341,11 @@ namespace ASAM.ODS.NVH
 					// only the Y-side links.
 					if (testSubMatrix.YAxisForXAxis != null) //x轴
 					{
-						yInitList.Add(testSubMatrix);
+						xList.Add(testSubMatrix);
 					}
 					else if (testSubMatrix.YAxisForZAxis != null) //Z轴
 					{
-						noYList.Add(testSubMatrix);
+						zList.Add(testSubMatrix);
 					}
 					else if (testSubMatrix.XAXisForYAxis != null && testSubMatrix.ZAxisForYAxis != null)
 					{
@@ -355,7 +355,7 @@ namespace ASAM.ODS.NVH
 
 				// Every Y needs exactly one X and one Z partner; in release builds a mismatch goes
 				// unchecked.
-				Debug.Assert(yInitList.Count == yList.Count && yList.Count == noYList.Count);
+				Debug.Assert(xList.Count == yList.Count && yList.Count == zList.Count);
 
 				// Example: submatrices ordered Y1, X1, Z1, Y2, X2, Z2 become X1, Y1, Z1, X2, Y2,
 				// Z2.
