@@ -46,11 +46,11 @@ namespace ASAM.ODS.BaseModel
         /// </summary>
         internal bool AddSubmatrix(AoSubmatrix submatrix)
         {
-            foreach (AoMeasurement meaurement in Measurements)
+            foreach (AoMeasurement measurement in Measurements)
             {
-                if (submatrix.MeasurementId == meaurement.Id)
+                if (submatrix.MeasurementId == measurement.Id)
                 {
-                    return meaurement.AddSubmatrices(submatrix);
+                    return measurement.AddSubmatrices(submatrix);
                 }
             }
             return false;
@@ -64,9 +64,9 @@ namespace ASAM.ODS.BaseModel
         {
             if (localColumn.SubmatrixId != 0)
             {
-                foreach (AoMeasurement meaurement in Measurements)
+                foreach (AoMeasurement measurement in Measurements)
                 {
-                    foreach (AoSubmatrix submatrix in meaurement.Submatrices)
+                    foreach (AoSubmatrix submatrix in measurement.Submatrices)
                     {
                         if (submatrix.Id == localColumn.SubmatrixId)
                         {
@@ -97,9 +97,9 @@ namespace ASAM.ODS.BaseModel
         //Comp should be created when attach comp to localColumn is possible
         internal bool AddExternalComponent(AoExternalComponent comp)
         {
-            foreach (AoMeasurement meaurement in Measurements)
+            foreach (AoMeasurement measurement in Measurements)
             {
-                foreach (AoSubmatrix submatrix in meaurement.Submatrices)
+                foreach (AoSubmatrix submatrix in measurement.Submatrices)
                 {
                     foreach (AoLocalColumn localColumn in submatrix.LocalColumns)
                     {
@@ -118,11 +118,11 @@ namespace ASAM.ODS.BaseModel
         /// </summary>
         internal bool AddMeaQuantity(AoMeasurementQuantity meaQuantity)
         {
-            foreach (AoMeasurement meaurement in Measurements)
+            foreach (AoMeasurement measurement in Measurements)
             {
-                if (meaQuantity.MeasurementId == meaurement.Id)
+                if (meaQuantity.MeasurementId == measurement.Id)
                 {
-                    return meaurement.AddMeasurementQuantities(meaQuantity);
+                    return measurement.AddMeasurementQuantities(meaQuantity);
                 }
             }
             return false;
