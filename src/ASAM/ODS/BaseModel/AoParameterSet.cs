@@ -85,10 +85,10 @@ namespace ASAM.ODS.BaseModel
         /// <summary>
         /// Checks only the ids read from XML, not the parameters already linked in m_parameters.
         /// </summary>
-        public bool Contians(ulong paremterId)
+        public bool Contians(ulong parameterId)
         {
             if (parameterIDs == null) return false;
-            return parameterIDs.Contains(paremterId);
+            return parameterIDs.Contains(parameterId);
         }
 
         public virtual void ImportFormDSPStruct(AoParamSetDSP quandsp)

@@ -48,9 +48,9 @@ namespace ASAM.ODS.BaseModel
             set { m_measurementQuantities = value; }
         }
 
-        public void AddMeasurementQuantity(AoMeasurementQuantity measurementQuantitie)
+        public void AddMeasurementQuantity(AoMeasurementQuantity measurementQuantity)
         {
-            AddChildInstance(ref m_measurementQuantities, measurementQuantitie);
+            AddChildInstance(ref m_measurementQuantities, measurementQuantity);
         }
 
         public AoEnvironment Environment
