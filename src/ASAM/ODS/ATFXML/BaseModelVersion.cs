@@ -14,10 +14,10 @@ namespace ASAM.ODS.ATFXML
         /// <summary>
         /// Used until LoadFromXML or the setter replaces it.
         /// </summary>
-        private readonly string defualtVersion = "asam29";
+        private readonly string defaultVersion = "asam29";
         public BaseModelVersion()
         {
-            baseModelVersion = defualtVersion;
+            baseModelVersion = defaultVersion;
         }
 
         public string ModelVersion

@@ -43,10 +43,10 @@ namespace ASAM.ODS.ATFXML
 		#region IXmlSerializer 成员
 		public void SaveToXML(XmlNode node)
 		{
-			foreach (ExternalFileComponent fileCompnent in this.fileComponents)
+			foreach (ExternalFileComponent fileComponent in this.fileComponents)
 			{
 				XmlNode comNode= Utils.AddAndReturnChild(node, CommonConstant.component, "");
-				fileCompnent.SaveToXML(comNode);				
+				fileComponent.SaveToXML(comNode);				
 			}
 		}
 
