@@ -56,7 +56,7 @@ namespace ASAM.ODS.ATFXML
 
         public void LoadFromXML(System.Xml.XmlNode node)
         {
-            System.Xml.XmlNode node2 = null;
+            System.Xml.XmlNode currentNode = null;
             try
             {
                 if (node.ChildNodes != null && node.ChildNodes.Count > 0)
@@ -67,7 +67,7 @@ namespace ASAM.ODS.ATFXML
                         {
                             continue;
                         }
-                        node2 = childNode;
+                        currentNode = childNode;
                         ASAM.ODS.BaseModel.AsamBaseEntity entity = this.CreateInstance(childNode); 
                         entity.LoadFromXML(childNode);
                         this.AddInstance(entity);
@@ -78,7 +78,7 @@ namespace ASAM.ODS.ATFXML
             {
                 if (delLog != null)
                 {
-                    delLog(node2.Name);
+                    delLog(currentNode.Name);
                     delLog(exp.StackTrace);
                     delLog(exp.Message);
                 }
@@ -92,22 +92,22 @@ namespace ASAM.ODS.ATFXML
 
         private ASAM.ODS.BaseModel.AsamBaseEntity CreateInstance(System.Xml.XmlNode node)
         {
-            string child = node.Name;
-            if (child.IndexOf("CoCo80", 0, System.StringComparison.OrdinalIgnoreCase) > -1 || child == "MeaQuantity")
+            string typeName = node.Name;
+            if (typeName.IndexOf("CoCo80", 0, System.StringComparison.OrdinalIgnoreCase) > -1 || typeName == "MeaQuantity")
             {
-                child = "ASAM.ODS.CoCo80Model." + child;
+                typeName = "ASAM.ODS.CoCo80Model." + typeName;
             }
             else
-                if(child.Substring(0 , 3) == "Nvh")
+                if(typeName.Substring(0 , 3) == "Nvh")
                 {
-                    child = "ASAM.ODS.BaseModel." + "Ao" + child;
+                    typeName = "ASAM.ODS.BaseModel." + "Ao" + typeName;
                 }
                 else
                 {
-                    child = "ASAM.ODS.NVH." + child; 
+                    typeName = "ASAM.ODS.NVH." + typeName; 
                 }
 
-            Type type = System.Type.GetType(child);
+            Type type = System.Type.GetType(typeName);
 
 #if (DEBUG)
             object vObject = type.InvokeMember(null, this.bf, null, null, null);
