@@ -379,11 +379,11 @@ namespace ASAM.ODS.ATFXML
 							values[i] = BitConverter.ToSingle(bufferBytes, j);
 						}
 
-						byte[] bisplt = new byte[4];
-						fileStream.Read(bisplt, 0, bisplt.Length);
+						byte[] skippedBytes = new byte[4];
+						fileStream.Read(skippedBytes, 0, skippedBytes.Length);
 						if (isclip)
 						{
-							fileStream.Read(bisplt, 0, bisplt.Length);
+							fileStream.Read(skippedBytes, 0, skippedBytes.Length);
 						}
 					}
 					else if (typeSpec == TypeSpec.Double)
@@ -399,11 +399,11 @@ namespace ASAM.ODS.ATFXML
 						{
 							values[i] = (float)BitConverter.ToDouble(bufferBytes, j);
 						}
-						byte[] bisplt = new byte[4];
-						fileStream.Read(bisplt, 0, bisplt.Length);
+						byte[] skippedBytes = new byte[4];
+						fileStream.Read(skippedBytes, 0, skippedBytes.Length);
 						if (isclip)
 						{
-							fileStream.Read(bisplt, 0, bisplt.Length);
+							fileStream.Read(skippedBytes, 0, skippedBytes.Length);
 						}
 					}
 					return values;
