@@ -101,21 +101,21 @@ namespace ASAM.ODS.BaseModel
         {
             // The DSP name is trimmed on import but exported as it is.
             label = TrimUnitString(unitdsp.name);
-            phyDimentionIndex = (int)unitdsp.phys_Dimension;
+            phyDimentionIndex = unitdsp.phys_Dimension;
             // fDisplaceFactor is truncated to int and kept only so that it can be written back on
             // export.
             reserved0 = (int)unitdsp.fDisplaceFactor;
-            factor = (double)unitdsp.factor;
-            offset = (double)unitdsp.offset;
+            factor = unitdsp.factor;
+            offset = unitdsp.offset;
         }
 
         public virtual void ExportToDSPStruct(ref AoUnitDSP unitdsp)
         {
             unitdsp.name = label;
-            unitdsp.phys_Dimension = (int)phyDimentionIndex;
-            unitdsp.fDisplaceFactor = (int)reserved0;
-            unitdsp.factor = (double)factor;
-            unitdsp.offset = (double)offset;
+            unitdsp.phys_Dimension = phyDimentionIndex;
+            unitdsp.fDisplaceFactor = reserved0;
+            unitdsp.factor = factor;
+            unitdsp.offset = offset;
         }
 
         public override void LoadFromXML(System.Xml.XmlNode node)

@@ -376,7 +376,7 @@ namespace ASAM.ODS.BaseModel
             }
             if (column.SubmatrixIndex < this.Measurement.Submatrices.Count)
             {
-                AoSubmatrix matrix = (AoSubmatrix)this.Measurement.Submatrices[column.SubmatrixIndex];
+                AoSubmatrix matrix = this.Measurement.Submatrices[column.SubmatrixIndex];
                 matrix.AddLocalColumns(column);
                 return true;
             }

@@ -43,7 +43,7 @@ namespace ASAM.ODS.NVH
             // The cast yields null if the default measurement is not an NVHMeasurement; the
             // Measurement getter then falls back to the uncast default.
             measurement = environment.DefaultMeasurement as NVHMeasurement;
-            appModel = new NVHApplicationModel() as BaseModel.ApplicationModel;
+            appModel = new NVHApplicationModel();
             appModel.IntializeModel();
         }
         

@@ -504,11 +504,11 @@ namespace ASAM.ODS.NVH
             // Scaling is done in float, so a gain of 2.5 is written as 25000, and very large gains
             // lose precision or reach infinity.
             float num = this.calibGain * 10000;
-            Utils.AddChild(node, CommonConstant.CalibGain, (float)num);
+            Utils.AddChild(node, CommonConstant.CalibGain, num);
             // CalibOffset is written unscaled in both modes, matching how it is read.
             Utils.AddChild(node, CommonConstant.CalibOffset, calibOffset);
             num = Sensitivity * 10000;
-            Utils.AddChild(node, CommonConstant.Sensitivity, (float)num);
+            Utils.AddChild(node, CommonConstant.Sensitivity, num);
             Utils.AddChild(node, CommonConstant.Weighting, fWeighting);
             // Spaces in the unit name would make the unit unusable in downstream EGT/EGK files, so
             // it is trimmed before writing.
