@@ -123,8 +123,7 @@ namespace ASAM.ODS.ATFXML
 
         private string GetNodeName(ASAM.ODS.BaseModel.AsamBaseEntity entity)
         {
-            string nodeName = entity.GetType().Name.Replace("Ao", string.Empty);
-            return nodeName;
+            return entity.GetType().Name.Replace("Ao", string.Empty);
         }
         public void AddInstance(ASAM.ODS.BaseModel.AsamBaseEntity entity)
         {

@@ -499,8 +499,7 @@ namespace ASAM.ODS.BaseModel
                 sb.Append(" ");
             }
             // TrimEnd drops the trailing space left after the last id.
-            string retStr = sb.ToString().TrimEnd();
-            return retStr;
+            return sb.ToString().TrimEnd();
         }
         protected List<UInt64> ParseIDListString(string str)
         {
@@ -532,8 +531,7 @@ namespace ASAM.ODS.BaseModel
                 sb.Append(str_split);
             }
             // TrimEnd only removes white space, so a non-blank separator stays at the end.
-            string retStr = sb.ToString().TrimEnd();
-            return retStr;
+            return sb.ToString().TrimEnd();
         }
 
         protected List<T> ParseListString<T>(string str, string str_split)

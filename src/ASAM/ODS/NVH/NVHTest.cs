@@ -36,7 +36,6 @@ namespace ASAM.ODS.NVH
             }
             get
             {
-                AoMeasurement measurement;
                 // With no children, the getter creates an NVHMeasurement linked back to this test
                 // and stores it. Reading Measurement therefore never finds an empty list, even on
                 // a fresh test.
@@ -49,8 +48,7 @@ namespace ASAM.ODS.NVH
                     m_children.Add(newMea);
                 }
                 // Returns null if the first child is not an AoMeasurement.
-                measurement = m_children[0] as AoMeasurement;
-                return measurement;
+                return m_children[0] as AoMeasurement;
             }
         }
 
