@@ -26,11 +26,11 @@ namespace EDM.Recording
             if (startx1 == endx1) return null;
             // The reduced path runs only for ODS NVH ATFX recordings whose documentation major
             // version is at least 2. Every other recording gets null.
-            bool tflag = (this.Recording is ODSNVHATFXMLRecording &&
+            bool is2DataPointODSNVH = (this.Recording is ODSNVHATFXMLRecording &&
                 ((this.Recording as ODSNVHATFXMLRecording).Documentation.DocVersion.Major >= 2));
             // Only continuous time signals with FrameSize 1 or 2 use this path; FrameSize is the
             // number of samples per frame here.
-            if ((this.Type == SignalType.Time) && (Properties.nvhType != _NVHType.BlockSignal) && (FrameSize == 1 || FrameSize == 2) && tflag)
+            if ((this.Type == SignalType.Time) && (Properties.nvhType != _NVHType.BlockSignal) && (FrameSize == 1 || FrameSize == 2) && is2DataPointODSNVH)
             {
                 int i, j, m, n;
                 ulong dimCount;
@@ -102,7 +102,7 @@ namespace EDM.Recording
                 {
                     int[] keys = new int[minmaxDataCache.Keys.Count];
                     int keyIndex = 0;
-                    int maxSmallThanKey = 0;
+                    int smallestFittingKey = 0;
                     foreach (int key in minmaxDataCache.Keys)
                     {
                         keys[keyIndex++] = key;
@@ -115,7 +115,7 @@ namespace EDM.Recording
                     {
                         if (reducedBlockDataRatio >= key)
                         {
-                            maxSmallThanKey = key;
+                            smallestFittingKey = key;
                             break;
                         }
                     }
@@ -123,7 +123,7 @@ namespace EDM.Recording
                     // The levels come from minmaxDataCache, but the data comes from
                     // globalDataExtractor. Both are set together in mme_ExtractingProgressChanged,
                     // so they must stay in step.
-                    double[][] extractData = globalDataExtractor.GetExtractResult(maxSmallThanKey);
+                    double[][] extractData = globalDataExtractor.GetExtractResult(smallestFittingKey);
                     if (extractData != null)
                     {
                         int cnt, index;
