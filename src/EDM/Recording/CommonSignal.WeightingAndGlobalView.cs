@@ -466,9 +466,6 @@ namespace EDM.Recording
                             xstart /= 60000;
                         }
                     }
-                    // endxConst is the absolute end position taken from endx. It is
-                    // the upper bound used for both frame indexing and cache slicing.
-                    var endxConst = endx;
                     // Treats the request as the original range when the span covers about one
                     // block, within two steps. Example: blockSize 1024, span 1023.5 steps gives a
                     // difference of 0.5, which is below 2, so it counts as original.
@@ -499,8 +496,8 @@ namespace EDM.Recording
                         }
                         try
                         {
-                            if (endxConst >= xstart)
-                                fsOfEnd = (ulong)(Math.Floor((double)(endxConst - xstart) / step / fs));
+                            if (endx >= xstart)
+                                fsOfEnd = (ulong)(Math.Floor((double)(endx - xstart) / step / fs));
                             else
                                 fsOfEnd = 0;
                             if (fsOfEnd >= fc)
@@ -535,8 +532,8 @@ namespace EDM.Recording
                         }
                         try
                         {
-                            if (endxConst >= xstart)
-                                frameIndexOfEndx = System.Convert.ToUInt64((endxConst - xstart) / step - (fsOfEnd * fs));
+                            if (endx >= xstart)
+                                frameIndexOfEndx = System.Convert.ToUInt64((endx - xstart) / step - (fsOfEnd * fs));
                             else
                                 frameIndexOfEndx = 0;
                             if (frameIndexOfEndx >= fs)
@@ -655,9 +652,9 @@ namespace EDM.Recording
                                 {
                                     int firstIndex, endIndex;
                                     firstIndex = endIndex = 0;
-                                    // Counts cached x values below startx and below endxConst. The
+                                    // Counts cached x values below startx and below endx. The
                                     // half-open range [firstIndex, endIndex) is the part that gets
-                                    // copied. With startx=2, endxConst=5 and x={1,2,3,4,5,6},
+                                    // copied. With startx=2, endx=5 and x={1,2,3,4,5,6},
                                     // firstIndex=1, endIndex=4 and length=3.
                                     foreach (var xValue in cachedValues[0])
                                     {
@@ -665,7 +662,7 @@ namespace EDM.Recording
                                         {
                                             firstIndex++;
                                         }
-                                        if (xValue < endxConst)
+                                        if (xValue < endx)
                                         {
                                             endIndex++;
                                         }
@@ -700,16 +697,16 @@ namespace EDM.Recording
                                         {
                                             firstIndex++;
                                         }
-                                        if (xValue <= endxConst)
+                                        if (xValue <= endx)
                                         {
                                             endIndex++;
                                         }
                                         // In the two-point-per-frame format, each x value can
                                         // appear twice in a row. Only the first point of each run
-                                        // of equal x values inside [startx, endxConst] is kept,
+                                        // of equal x values inside [startx, endx] is kept,
                                         // and the length is counted the same way in both passes so
                                         // the arrays match exactly.
-                                        if (xValue >= startx && xValue <= endxConst)
+                                        if (xValue >= startx && xValue <= endx)
                                         {
                                             if (prevValue != xValue)
                                             {
@@ -731,7 +728,7 @@ namespace EDM.Recording
                                     prevValue = Double.NaN;
                                     for (int i = firstIndex; i < endIndex; i++)
                                     {
-                                        if (cachedValues[0][i] >= startx && cachedValues[0][i] <= endxConst)
+                                        if (cachedValues[0][i] >= startx && cachedValues[0][i] <= endx)
                                         {
                                             if (prevValue != cachedValues[0][i])
                                             {
