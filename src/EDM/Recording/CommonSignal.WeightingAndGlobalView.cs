@@ -620,11 +620,11 @@ namespace EDM.Recording
                     if ((requestDataCount > 1 || (fs < 3 && is2DataPointODSNVH)) && minmaxDataCache != null)
                     {
                         int[] cacheFrameKeyList = new int[minmaxDataCache.Keys.Count];
-                        int cacheState = 0;
+                        int keyIndex = 0;
                         int cachedMinMaxKey = 0;
                         foreach (var newKey in minmaxDataCache.Keys)
                         {
-                            cacheFrameKeyList[cacheState++] = newKey;
+                            cacheFrameKeyList[keyIndex++] = newKey;
                         }
                         Array.Sort(cacheFrameKeyList);
                         foreach (var newKey in cacheFrameKeyList)
@@ -755,7 +755,7 @@ namespace EDM.Recording
                     {
                         if (numberOfEntries != 0)
                         {
-                            bool hasIOException = false;
+                            bool hasInsufficientMemory = false;
                             MemoryFailPoint failpoint = null;
                             try
                             {
@@ -769,11 +769,11 @@ namespace EDM.Recording
                             }
                             catch (InsufficientMemoryException)
                             {
-                                hasIOException = true;
+                                hasInsufficientMemory = true;
                             }
                             // When memory is short, only the remaining part of the start frame is
                             // read, using a buffer of size fs instead of the full range.
-                            if (hasIOException)
+                            if (hasInsufficientMemory)
                             {
                                 rawdata[0] = rawdata[1] = null;
                                 if (numberOfEntries > 10485760)
@@ -787,7 +787,7 @@ namespace EDM.Recording
                                 rawdata[1] = new double[numberOfEntries];
                             }
                             double[][] tempFrameData = null;
-                            if (hasIOException)
+                            if (hasInsufficientMemory)
                             {
                                 tempFrameData = OnFrameDataRequired((int)fsOfStart);
                                 if (tempFrameData == null)
@@ -1048,11 +1048,11 @@ namespace EDM.Recording
                     // the start value, for example when the frame is padded with copies of the
                     // first x.
                     int pointCount = rawdata[0].Length;
-                    var lastValue = rawdata[0][0];
+                    var valueOfFirstX = rawdata[0][0];
                     int lastPointCount = 0;
                     while (!(--pointCount < 0))
                     {
-                        if (Math.Abs(lastValue - rawdata[0][pointCount]) < 10E-07)
+                        if (Math.Abs(valueOfFirstX - rawdata[0][pointCount]) < 10E-07)
                         {
                             lastPointCount++;
                         }
