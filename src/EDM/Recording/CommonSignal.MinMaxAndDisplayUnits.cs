@@ -96,7 +96,7 @@ namespace EDM.Recording
                 // The point count of the requested span is compared with the cache keys to pick an
                 // extraction level.
                 double reducedBlockDataRatio = (double)dimCount;
-                double[][] dataItemExtractResult = new double[(int)(2)][];
+                double[][] dataItemExtractResult = new double[2][];
 
                 if (minmaxDataCache != null)
                 {
@@ -199,14 +199,14 @@ namespace EDM.Recording
                 if (dataItemExtractResult[0] == null || dataItemExtractResult[1] == null) return null;
 
                 //去重复增加数据
-                int lengthOfX = dataItemExtractResult[(int)(0)].Length;
-                double valueOfFirstX = dataItemExtractResult[(int)(0)][(int)(0)];
+                int lengthOfX = dataItemExtractResult[0].Length;
+                double valueOfFirstX = dataItemExtractResult[0][0];
                 int countSameValueX = 0;
                 // Trailing entries whose x is within 1e-6 of the first x are counted from the end.
                 // A one-element result is left as is.
-                while (--lengthOfX >= 0 && dataItemExtractResult[(int)(0)].Length > 1)
+                while (--lengthOfX >= 0 && dataItemExtractResult[0].Length > 1)
                 {
-                    if (Math.Abs(valueOfFirstX - dataItemExtractResult[(int)(0)][(int)(lengthOfX)]) < (1e-6))
+                    if (Math.Abs(valueOfFirstX - dataItemExtractResult[0][lengthOfX]) < (1e-6))
                     {
                         countSameValueX++;
                     }
@@ -219,13 +219,13 @@ namespace EDM.Recording
 
                 if (countSameValueX > 0)
                 {
-                    double[][] extractResultWithoutDuplicateX = new double[(int)(2)][];
-                    extractResultWithoutDuplicateX[(int)(0)] = new double[dataItemExtractResult[(int)(0)].Length - countSameValueX];
+                    double[][] extractResultWithoutDuplicateX = new double[2][];
+                    extractResultWithoutDuplicateX[0] = new double[dataItemExtractResult[0].Length - countSameValueX];
                     // Only the leading Length - countSameValueX points are kept in both x and y,
                     // so the two arrays stay the same length.
-                    Array.Copy(dataItemExtractResult[(int)(0)], extractResultWithoutDuplicateX[(int)(0)], extractResultWithoutDuplicateX[(int)(0)].Length);
-                    extractResultWithoutDuplicateX[(int)(1)] = new double[dataItemExtractResult[(int)(1)].Length - countSameValueX];
-                    Array.Copy(dataItemExtractResult[(int)(1)], extractResultWithoutDuplicateX[(int)(1)], extractResultWithoutDuplicateX[(int)(1)].Length);
+                    Array.Copy(dataItemExtractResult[0], extractResultWithoutDuplicateX[0], extractResultWithoutDuplicateX[0].Length);
+                    extractResultWithoutDuplicateX[1] = new double[dataItemExtractResult[1].Length - countSameValueX];
+                    Array.Copy(dataItemExtractResult[1], extractResultWithoutDuplicateX[1], extractResultWithoutDuplicateX[1].Length);
 
                     bool lTooLong = dataItemExtractResult[0].Length > 10485760;
                     dataItemExtractResult = null;
