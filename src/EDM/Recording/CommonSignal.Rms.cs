@@ -31,7 +31,7 @@ namespace EDM.Recording
 			long count = values[0].Length;
 			if (NeedCutoffFreqData(sds.APSOctaveType))
 				count = (int)Math.Ceiling(count * 0.9);
-			long endIndex = (long)count - 1;
+			long endIndex = count - 1;
 			double step = this.Properties.xStep;
 
             if (this.Properties.isSLMSignal || this.Properties.isHistogram)
@@ -41,7 +41,7 @@ namespace EDM.Recording
                 return;
             }
 
-            if ((this.signalType == EDM.RecordingInterface.SignalType.Frequency) && (IsRMSFrequencyRangeEnabled || IsRMSFrequencyDispEnabled) && values[0].Length > (int)2)
+            if ((this.signalType == EDM.RecordingInterface.SignalType.Frequency) && (IsRMSFrequencyRangeEnabled || IsRMSFrequencyDispEnabled) && values[0].Length > 2)
 			{
 				if (IsRMSFrequencyRangeEnabled)
 				{
@@ -74,15 +74,15 @@ namespace EDM.Recording
 					startIndex = 0;
 				if (endIndex < 0)
 				{
-					sigProperties.overallRMS = (double)0;
+					sigProperties.overallRMS = 0;
 					return;
 				}
 				if (endIndex > values[0].Length - 1)
 					endIndex = values[0].Length - 1;
 				count = endIndex - startIndex + 1;
-				if (count < (long)1)
+				if (count < 1)
 				{
-					sigProperties.overallRMS = (double)0;
+					sigProperties.overallRMS = 0;
 					return;
 				}
 			}
@@ -101,7 +101,7 @@ namespace EDM.Recording
 					    rms += outY;
 				}
 
-				if (count > (long)1)
+				if (count > 1)
 				{
 					// Divides the sum by the bin-width factor of the FFT window. A single-bin
 					// range is not scaled.
@@ -128,7 +128,7 @@ namespace EDM.Recording
 					real = (values[1][2 * i] * values[1][2 * i] + values[1][2 * i + 1] * values[1][2 * i + 1]);
 					rms += real;
 				}
-				if (count > (long)1)
+				if (count > 1)
 				{
 					rms /= FFTWork.GetBinWidthByWindowType(sp.windowType);
 				}
@@ -905,12 +905,12 @@ namespace EDM.Recording
 		/// </summary>
 		protected internal virtual double GetUnitFactor(int dimension)
 		{
-			return (double)0;
+			return 0;
 		}
 
 		protected internal virtual double GetUnitOffset(int dimension)
 		{
-			return (double)0;
+			return 0;
 		}
 	}
 }
