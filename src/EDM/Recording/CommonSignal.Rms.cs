@@ -121,12 +121,10 @@ namespace EDM.Recording
 				{
 					endIndex /= 2;
 				}
-				double real;
 				for (long i = startIndex; i < endIndex; i++)
 				{
 					// Adds |z|², which is re² + im², for the bin.
-					real = (values[1][2 * i] * values[1][2 * i] + values[1][2 * i + 1] * values[1][2 * i + 1]);
-					rms += real;
+					rms += (values[1][2 * i] * values[1][2 * i] + values[1][2 * i + 1] * values[1][2 * i + 1]);
 				}
 				if (count > 1)
 				{
