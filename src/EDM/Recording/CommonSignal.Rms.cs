@@ -230,8 +230,8 @@ namespace EDM.Recording
 				return result;
 			try
 			{
-				double singal = 0.0;
-                ulong singalSize = 0;
+				double sumOfSquares = 0.0;
+                ulong sampleCount = 0;
 
 				if (IsOverallRMSForTimeSignals)
 				{
@@ -242,8 +242,8 @@ namespace EDM.Recording
 							// RMS is sqrt(Σy² / n). For example, y values 3 and 4 give sqrt(25/2),
 							// about 3.54.
 							double block = parFrame[1].Sum(yValue => Math.Pow(yValue, 2));
-							singal += block;
-							singalSize += (ulong)parFrame[1].Length;
+							sumOfSquares += block;
+							sampleCount += (ulong)parFrame[1].Length;
 						}
 					}
 					else
@@ -259,14 +259,14 @@ namespace EDM.Recording
 							{
 								ApplyEUSetting(values, default);
                                 double block = values[1].Sum(yValue => Math.Pow(yValue, 2));
-                                singal += block;
-                                singalSize += (ulong)values[1].Length;
+                                sumOfSquares += block;
+                                sampleCount += (ulong)values[1].Length;
 							}
 						}
 					}
 
-					if (singalSize > 0 && singal >= 0)
-						result = Math.Sqrt(singal / singalSize);
+					if (sampleCount > 0 && sumOfSquares >= 0)
+						result = Math.Sqrt(sumOfSquares / sampleCount);
 				}
 				else
 				{
@@ -334,11 +334,11 @@ namespace EDM.Recording
 							// GetRange throws when start + length passes the end. The catch below
 							// turns that into NaN.
 							double block = parFrame[1].ToList().GetRange(startIndex, actualLength).Sum(yValue => Math.Pow(yValue, 2));
-							singal += block;
-							singalSize += (ulong)actualLength;
+							sumOfSquares += block;
+							sampleCount += (ulong)actualLength;
 						}
-						if (singalSize > 0 && singal >= 0)
-							result = Math.Sqrt(singal / singalSize);
+						if (sampleCount > 0 && sumOfSquares >= 0)
+							result = Math.Sqrt(sumOfSquares / sampleCount);
 					}
 					else
 					{
@@ -441,8 +441,8 @@ namespace EDM.Recording
             try
             {
                 double result = double.NaN;
-                double singal = 0.0;
-                ulong singalSize = 0;
+                double sumOfSquares = 0.0;
+                ulong sampleCount = 0;
                 if (IsOverallRMSForTimeSignals)
                 {
                     if (sig.frameCount == 0 || sig.Properties.nvhType == _NVHType.DEBRIEF || (RecordingManager.Manager.SoftwareMode.IsPA() && sig.Properties.NvhType == _NVHType.TIMEDOMAIN && sig is ILiveSignal))
@@ -454,8 +454,8 @@ namespace EDM.Recording
                             {
                                 block += yValue * yValue;
                             }
-                            singal += block;
-                            singalSize += (ulong)parFrame[1].Length;
+                            sumOfSquares += block;
+                            sampleCount += (ulong)parFrame[1].Length;
                         }
                     }
                     else
@@ -473,16 +473,16 @@ namespace EDM.Recording
                                 {
                                     block += yValue * yValue;
                                 }
-                                singal += block;
-                                singalSize += (ulong)values[1].Length;
+                                sumOfSquares += block;
+                                sampleCount += (ulong)values[1].Length;
                             }
                         }
                     }
 
                     // A result needs a positive sum. An all-zero signal gives no result, so
                     // overallRMS and the listeners are left untouched.
-                    if (singalSize > 0 && singal > 0)
-                        result = Math.Sqrt(singal / singalSize);
+                    if (sampleCount > 0 && sumOfSquares > 0)
+                        result = Math.Sqrt(sumOfSquares / sampleCount);
                 }
                 else
                 {
@@ -560,11 +560,11 @@ namespace EDM.Recording
                                 if (index++ > endIndex) break;
                                 block += yValue * yValue;
                             }
-                            singal += block;
-                            singalSize += (ulong)(endIndex - startIndex + 1);
+                            sumOfSquares += block;
+                            sampleCount += (ulong)(endIndex - startIndex + 1);
                         }
-                        if (singalSize > 0 && singal > 0)
-                            result = Math.Sqrt(singal / singalSize);
+                        if (sampleCount > 0 && sumOfSquares > 0)
+                            result = Math.Sqrt(sumOfSquares / sampleCount);
                     }
                     else
                     {
@@ -593,8 +593,8 @@ namespace EDM.Recording
         public double GetRecordSignalRMSValue(double startx, double endx)
         {
             double result = double.NaN;
-            double singal = 0;
-            ulong singalSize = 0;
+            double sumOfSquares = 0;
+            ulong sampleCount = 0;
 
             int frameSize = (int)this.FrameSize, frameCount = (int)this.FrameCount;
             double xStart = this.sigProperties.xStart, xStep = this.sigProperties.xStep;
@@ -654,8 +654,8 @@ namespace EDM.Recording
                         if (index++ > xIndexEnd) break;
                         block += yValue * yValue;
                     }
-                    singal += block;
-                    singalSize += (ulong)(xIndexEnd - xIndexStart + 1);
+                    sumOfSquares += block;
+                    sampleCount += (ulong)(xIndexEnd - xIndexStart + 1);
                 }
             }
             else
@@ -674,9 +674,9 @@ namespace EDM.Recording
                             continue;
                         block += yValue * yValue;
                     }
-                    singal += block;
+                    sumOfSquares += block;
                     // The first frame counts from xIndexStart to its end.
-                    singalSize += (ulong)(frame[1].Length - xIndexStart);
+                    sampleCount += (ulong)(frame[1].Length - xIndexStart);
 
                     // Three-dimensional data and non-MEASURE two-dimensional data are read one
                     // frame at a time. Otherwise the middle frames come in one combined read.
@@ -695,8 +695,8 @@ namespace EDM.Recording
                                 {
                                     block += yValue * yValue;
                                 }
-                                singal += block;
-                                singalSize += (ulong)frame[1].Length;
+                                sumOfSquares += block;
+                                sampleCount += (ulong)frame[1].Length;
                             }
                         }
                     }
@@ -715,8 +715,8 @@ namespace EDM.Recording
                                 {
                                     block += yValue * yValue;
                                 }
-                                singal += block;
-                                singalSize += (ulong)frame[1].Length;
+                                sumOfSquares += block;
+                                sampleCount += (ulong)frame[1].Length;
                             }
                         }
                     }
@@ -734,14 +734,14 @@ namespace EDM.Recording
                                 break;
                             block += yValue * yValue;
                         }
-                        singal += block;
+                        sumOfSquares += block;
                         // The last frame counts indexes 0..xIndexEnd inclusive.
-                        singalSize += (ulong)(xIndexEnd + 1);
+                        sampleCount += (ulong)(xIndexEnd + 1);
                     }
                 }
             }
-            if (singalSize > 0 && singal > 0)
-                result = Math.Sqrt(singal / singalSize);
+            if (sampleCount > 0 && sumOfSquares > 0)
+                result = Math.Sqrt(sumOfSquares / sampleCount);
 
             return result;
         }
