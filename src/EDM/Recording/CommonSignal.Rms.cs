@@ -575,11 +575,11 @@ namespace EDM.Recording
                 {
                     sig.sigProperties.overallRMS = result;
                     sig.onTimeSignalRMSDone?.Invoke(sig, null);
-					var rmsCollection = rmsDic.Count;
+					var pendingCount = rmsDic.Count;
 					// Pauses after each signal so listeners are not flooded. The pause is 100 ms
 					// for up to 8 pending signals, 20 ms for up to 32, and 1 ms otherwise.
 					// SpinUntil on false simply waits out the timeout.
-					var delayCount = rmsCollection <= 8 ? 100 : rmsCollection <= 32 ? 20 : 1;
+					var delayCount = pendingCount <= 8 ? 100 : pendingCount <= 32 ? 20 : 1;
 					SpinWait.SpinUntil(() => false, delayCount);
                 }
             }
