@@ -719,7 +719,7 @@ namespace EDM.Recording
         {
             // The display format is derived by offsetting the scaling type from 1140. This relies
             // on the DisplayFormat and _SpectrumScalingType enums keeping that alignment.
-            displayFormat = (DisplayFormat)1140 + (int)spectrum;
+            displayFormat = DisplayFormat.Common__SpectrumScalingType_Begin + (int)spectrum;
             zAxisQuantity = ZAxisQuantity.NotUsed;
             if(engiUnit =="" )
             engiUnit = UnitY;
@@ -812,7 +812,7 @@ namespace EDM.Recording
 
         virtual public double[][] GetFrame(int frameIndex, _SpectrumScalingType spectrum, string engiUnit = "")
         {
-            DisplayFormat dspFormat = (DisplayFormat)1140 + (int)spectrum;
+            DisplayFormat dspFormat = DisplayFormat.Common__SpectrumScalingType_Begin + (int)spectrum;
             this.DisplayFormat = (DisplayFormat)spectrum;
 
             if (Type == SignalType.Frequency)
