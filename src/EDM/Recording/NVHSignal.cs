@@ -551,7 +551,7 @@ namespace EDM.Recording
                     {
                         if ((freqSignalProprty == null || freqSignalProprty.octaveType <= 0)
                             && !(
-                            sigProperties.nvhType == (_NVHType)14
+                            sigProperties.nvhType == _NVHType.ShockResponseSpectrum
                             || sigProperties.isSweptSineAPS || sigProperties.isSweptSineCPS || sigProperties.isSweptSineFRF
                             || sigProperties.isSLMSignal || sigProperties.isSLMHistogram
                             || sigProperties.isHistogram 
