@@ -244,7 +244,6 @@ namespace EDM.Recording
                     }
                     if (frameData != null)
                     {
-                        //ND-2145
                         if (i == 0)
                         {
                             firstPoint = frameData;
@@ -428,7 +427,6 @@ namespace EDM.Recording
                     this.Properties.isSLMHistogram == false &&
                     this.Properties.isHistogram == false)
                 {
-                    // ND-14290
                     if (this.Properties.liveSignalType == LiveSignalType.PA && (this.Recording == null || name.Contains("TACH")))
                     {
                         return null;

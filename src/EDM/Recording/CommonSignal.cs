@@ -1018,7 +1018,7 @@ namespace EDM.Recording
                 {
                     scale = Math.Pow(defaultFactor, unitExponent);
                 }
-                else // SPK-25840
+                else
                 {
                     if (Properties.nvhType == _NVHType.PowerSpectrumReciprocal)
                     {
