@@ -1259,7 +1259,7 @@ namespace EDM.Recording
                 {
                     writableCount = writableCount + 1;
                 }
-                string timeFormater = "MMM-dd-yyyy HH:mm:ss.fff";
+                string timeFormat = "MMM-dd-yyyy HH:mm:ss.fff";
                 // Shows milliseconds only when the frame spans 5 seconds or less. Longer spans
                 // print whole seconds.
                 if (!tempTemplate.isOnlyYAxisData && tempTemplate.isXValueRelate && (signal.Type == SignalType.Time || signal.Properties.SignalType == SignalType.Time))
@@ -1287,11 +1287,11 @@ namespace EDM.Recording
                         
                         if(dayDiff.TotalSeconds <= 5)
                         {
-                            timeFormater  = "MMM-dd-yyyy HH:mm:ss.fff";
+                            timeFormat  = "MMM-dd-yyyy HH:mm:ss.fff";
                         }
                         else 
                         {
-                            timeFormater = "MMM-dd-yyyy HH:mm:ss";
+                            timeFormat = "MMM-dd-yyyy HH:mm:ss";
                         }
                     }
                 }
@@ -1335,7 +1335,7 @@ namespace EDM.Recording
                                     xTimeAxisXL = TimeAxisHelper.DateTimeToXLDateEx(signal.Properties.generatedTime.AddMinutes(xyData[0][i] * myTimeFactor));
                                 }
                                 DateTime tempTime = TimeAxisHelper.XLDateToDateTimeEx(xTimeAxisXL);
-                                string tempTimeStr = tempTime.ToString(timeFormater, DateTimeFormatInfo.InvariantInfo);
+                                string tempTimeStr = tempTime.ToString(timeFormat, DateTimeFormatInfo.InvariantInfo);
                                 append +=  tempTimeStr + string.Format(CultureInfo.InvariantCulture, "{0}", Separator);
                             }
                             else if (signal is ILiveSignal && signal.Properties.SignalType != SignalType.Frequency)
@@ -1453,7 +1453,7 @@ namespace EDM.Recording
             double[][] data = new double[sigCount + 1][];
             double startX = 0, endX = 0, lowerY = 0, higherY = 0;  //signal arguments
             string append = null;
-            string timeFormater = "MMM-dd-yyyy HH:mm:ss.fff";
+            string timeFormat = "MMM-dd-yyyy HH:mm:ss.fff";
             Dictionary<ISignal, int> sigBatchedColumns = new Dictionary<ISignal, int>();
             int step = CalculateStep(frameCount); // for work progress
             for (int i = 0; i < frameCount; i++)
@@ -1514,7 +1514,7 @@ namespace EDM.Recording
                                 , Separator);
                             }
                         }
-                        int batchColumue = 1;
+                        int signalBatchedColumns = 1;
                         if (signal.IsComplexData)
                         {
                             DisplayFormatController displayformatController = new DisplayFormatController(signal.DisplayFormat);
@@ -1554,19 +1554,19 @@ namespace EDM.Recording
                                     break;
                                 case DisplayFormatY.RealImaginary:
                                     typeSym = "Y-Real_frm{0}{1}Y-Image_frm{0}{1}";
-                                    batchColumue = 2;
+                                    signalBatchedColumns = 2;
                                     break;
                                 case DisplayFormatY.MagPhase:
                                     typeSym = "Y-Mag_frm{0}{1}Y-Phase_frm{0}{1}";
-                                    batchColumue = 2;
+                                    signalBatchedColumns = 2;
                                     break;
                                 case DisplayFormatY.dBMagPhase:
                                     typeSym = "Y-dBMag_frm{0}{1}Y-Phase_frm{0}{1}";
-                                    batchColumue = 2;
+                                    signalBatchedColumns = 2;
                                     break;
                                 case DisplayFormatY.LogMagPhase:
                                     typeSym = "Y-LogMag_frm{0}{1}Y-Phase_frm{0}{1}";
-                                    batchColumue = 2;
+                                    signalBatchedColumns = 2;
                                     break;
                                 case DisplayFormatY.Polar:
                                 case DisplayFormatY.Vector:
@@ -1598,7 +1598,7 @@ namespace EDM.Recording
                             "Y{0}"
                             , Separator);
                         }
-                        sigBatchedColumns[signal] = batchColumue;
+                        sigBatchedColumns[signal] = signalBatchedColumns;
                     }
                 }
                 signal = signals[0];
@@ -1626,11 +1626,11 @@ namespace EDM.Recording
                             }
                             if(dayDiff.TotalSeconds <= 5)
                             {
-                                timeFormater  = "MMM-dd-yyyy HH:mm:ss.fff";
+                                timeFormat  = "MMM-dd-yyyy HH:mm:ss.fff";
                             }
                             else 
                             {
-                                timeFormater = "MMM-dd-yyyy HH:mm:ss";
+                                timeFormat = "MMM-dd-yyyy HH:mm:ss";
                             }
                         }
                     }
@@ -1678,7 +1678,7 @@ namespace EDM.Recording
                                 xTimeAxisXL = TimeAxisHelper.DateTimeToXLDateEx(signal.Properties.generatedTime.AddMinutes(data[0][index] * myTimeFactor));
                             }
                             DateTime tempTime = TimeAxisHelper.XLDateToDateTimeEx(xTimeAxisXL);
-                            string tempTimeStr = tempTime.ToString(timeFormater, DateTimeFormatInfo.InvariantInfo);
+                            string tempTimeStr = tempTime.ToString(timeFormat, DateTimeFormatInfo.InvariantInfo);
                             append = append +tempTimeStr+ string.Format(CultureInfo.InvariantCulture, "{0}", Separator);
                         }
                         else append += string.Format(CultureInfo.InvariantCulture,

@@ -1170,10 +1170,10 @@ namespace EDM.Recording
                     ownUser.Password="(N/A)";
                     nvODS.AddUser(ownUser);
                     ODSFileHeader fileHeader = new ODSFileHeader();
-                    ChannelTableHeader chanelTableHeader = new ChannelTableHeader();
+                    ChannelTableHeader channelTableHeader = new ChannelTableHeader();
                     // The header is read from the source .ods file, not from the converted atfx
                     // file.
-                    RecordExporter.ReadFileHeaderAndChannelTable(eachfile, ref fileHeader, ref chanelTableHeader);
+                    RecordExporter.ReadFileHeaderAndChannelTable(eachfile, ref fileHeader, ref channelTableHeader);
                     nvODS.ODSHeader = fileHeader;
                     // This cast throws if the header's create time holds no value.
                     rec.Measurement.MeasurementBegin = (DateTime)fileHeader.tmCreateTime._SystemTime;
@@ -1323,12 +1323,12 @@ namespace EDM.Recording
                 {
                     var PeakFile = Path.ChangeExtension(file, PEAKExtension);
 
-                    long fileSzie = 0;
+                    long fileSize = 0;
                     int maxChannel=0;
                     int maxMinChannel, minMaxChannel, minMinChannel ;
                     minMaxChannel=minMinChannel= maxMinChannel =0;
 
-                     var peakstatus = RecordingManager.Manager.GetMinMaxExtractInfo(file, ref fileSzie, ref maxChannel, ref minMaxChannel, ref minMinChannel, ref maxMinChannel);
+                     var peakstatus = RecordingManager.Manager.GetMinMaxExtractInfo(file, ref fileSize, ref maxChannel, ref minMaxChannel, ref minMinChannel, ref maxMinChannel);
 
                      if (File.Exists(file) && File.Exists(PeakFile) && !peakstatus)
                     {
@@ -1371,9 +1371,9 @@ namespace EDM.Recording
                                 Int64 flag = peeksReader.ReadInt64();
                                 if (flag == CommonConstant.MinMaxFlag)
                                 {
-                                    fileSzie = peeksReader.ReadInt64();
+                                    fileSize = peeksReader.ReadInt64();
 
-                                    if (fileSzie != recFileSize)
+                                    if (fileSize != recFileSize)
                                     {
                                         // Disposing this writer also disposes originalFS. The
                                         // enclosing using blocks then dispose the stream again,
