@@ -462,8 +462,8 @@ namespace EDM.Recording
 						{
 							fileStream.Seek(-versionBufferLength, SeekOrigin.End);
 
-							var verionFlag = reader.ReadInt64();
-							if (verionFlag == Common.CommonConstant.MinMaxFlag)
+							var versionFlag = reader.ReadInt64();
+							if (versionFlag == Common.CommonConstant.MinMaxFlag)
 							{
 								long dataOffset = reader.ReadInt64(); //记录minmax数据存储起止位置 
 								List<long> lenTable = new List<long>(128); /* 长度表为各个项目的存储长度 */
@@ -722,7 +722,7 @@ namespace EDM.Recording
 		/// In threaded mode, progress goes through the worker, which raises the event on the
 		/// worker's synchronisation context. Otherwise the event is raised directly.
 		/// </summary>
-		private void ReportProgress(ExtractStep extractStep,int perent)
+		private void ReportProgress(ExtractStep extractStep,int percent)
 		{
 			//计算抽取的进度而不是进度条
 			this.Step = extractStep;
@@ -730,7 +730,7 @@ namespace EDM.Recording
 			if (this.IsThread  ||                
 			    this.bwExtractor != null && this.bwExtractor.IsBusy)
 			{
-				this.bwExtractor.ReportProgress(perent, this.Step);
+				this.bwExtractor.ReportProgress(percent, this.Step);
 			}
 			else
 			{
@@ -899,8 +899,8 @@ namespace EDM.Recording
 					{
 						fileStream.Seek(-versionBufferLength, SeekOrigin.End);
 
-						var verionFlag = reader.ReadInt64();
-						if (verionFlag == CommonConstant.MinMaxFlag)
+						var versionFlag = reader.ReadInt64();
+						if (versionFlag == CommonConstant.MinMaxFlag)
 						{
 							long dataOffset = reader.ReadInt64();			/* 记录minmax数据存储起止位置 */
 							List<long> lenTable = new List<long>();         /* 长度表为各个项目的存储长度 */
@@ -1998,35 +1998,35 @@ namespace EDM.Recording
 		/// <returns>抽点后的结果集</returns>
 		internal double[][] CutDataWithRange(double[][] source, double startx, double endx)
 		{
-			int cutedStart, cutedEnd;
-			cutedStart = cutedEnd = -1;
+			int cutStart, cutEnd;
+			cutStart = cutEnd = -1;
 			int length = source[0].Length;
 
 			// The range runs from the first x >= startx to the first x >= endx, both inclusive. It
 			// relies on x increasing.
 			for (int i = 0; i < length; i++)
 			{
-				if (source[0][i] >= startx && cutedStart == -1)
+				if (source[0][i] >= startx && cutStart == -1)
 				{
-					cutedStart = i;
+					cutStart = i;
 				}
 
-				if (source[0][i] >= endx && cutedEnd == -1)
+				if (source[0][i] >= endx && cutEnd == -1)
 				{
-					cutedEnd = i;
+					cutEnd = i;
 					break;
 				}
 			}
 
 			// If no valid range is found, the source is returned uncut.
-			if (cutedEnd > cutedStart)
+			if (cutEnd > cutStart)
 			{
-				length = cutedEnd - cutedStart + 1;
+				length = cutEnd - cutStart + 1;
 				var retValues = new double[2][];
 				retValues[0] = new double[length];
 				retValues[1] = new double[length];
-				System.Array.Copy(source[0], cutedStart, retValues[0], 0, length);
-				System.Array.Copy(source[1], cutedStart, retValues[1], 0, length);
+				System.Array.Copy(source[0], cutStart, retValues[0], 0, length);
+				System.Array.Copy(source[1], cutStart, retValues[1], 0, length);
 				return retValues;
 			}
 			else
