@@ -101,12 +101,12 @@ namespace EDM.Recording
                 {
                     var xcl = relatedSubmatrix.GetIndependentColumn();
                     AoExternalComponent com = null;
-                    var reccording = Recording as ODSNVHATFXMLRecording;
+                    var recording = Recording as ODSNVHATFXMLRecording;
                     if (xcl != null)
                     {
-                        if (xcl.ExternalComponent != null && reccording != null)
+                        if (xcl.ExternalComponent != null && recording != null)
                         {
-                            var exLists = reccording.ExternalFiles;
+                            var exLists = recording.ExternalFiles;
                             com = xcl.ExternalComponent;
                             if (exLists.FileComponents.Count > 1)
                             {
@@ -536,9 +536,9 @@ namespace EDM.Recording
                 // This block assumes the submatrix has an independent column of NVH type; with
                 // DEBUG defined the assert fires otherwise.
                 Debug.Assert(curLocalColumn != null);
-                var freqSignalProprty = sigProperties as FrequencyDomainSignalProperties;
+                var freqSignalProperty = sigProperties as FrequencyDomainSignalProperties;
                 // Octave or SLM data without a positive stored rate falls back to 51200.
-                if (((freqSignalProprty != null && freqSignalProprty.octaveType>0)
+                if (((freqSignalProperty != null && freqSignalProperty.octaveType>0)
                     ||(sigProperties.isSLMHistogram || sigProperties.isSLMHistogram || sigProperties.isSLMSignal)) && 
                     !(sigProperties.samplingRate > 0))
                 {
@@ -549,7 +549,7 @@ namespace EDM.Recording
                     var tmpSampleRate = Single.NaN;
                     if (curType == SignalType.Frequency)
                     {
-                        if ((freqSignalProprty == null || freqSignalProprty.octaveType <= 0)
+                        if ((freqSignalProperty == null || freqSignalProperty.octaveType <= 0)
                             && !(
                             sigProperties.nvhType == _NVHType.ShockResponseSpectrum
                             || sigProperties.isSweptSineAPS || sigProperties.isSweptSineCPS || sigProperties.isSweptSineFRF
@@ -987,12 +987,12 @@ namespace EDM.Recording
             {
                 var startIndex = phyUnit.Name.IndexOf('(');
                 var endIndex = phyUnit.Name.LastIndexOf(')');
-                var fomula = phyUnit.Name;
+                var formula = phyUnit.Name;
                 if (endIndex > startIndex && startIndex > -1)
                 {
-                    fomula = fomula.Substring(startIndex + 1, endIndex - startIndex - 1);
+                    formula = formula.Substring(startIndex + 1, endIndex - startIndex - 1);
                 }
-                var unit = SensitivityController.GetUnit(GetQuantity(dimension), fomula);
+                var unit = SensitivityController.GetUnit(GetQuantity(dimension), formula);
                 if (unit != null && Math.Abs(unit.Factor) > 1e-12)
                 {
                     factor = unit.Factor;
@@ -1721,8 +1721,8 @@ namespace EDM.Recording
 
                 if (cl.MeasurementQuantity.Quantity != null)
                 {
-                    var xquantiy = Utils.Utility.AddAndReturnChild(meaQuanAo, "XQuantity", String.Empty);
-                    cl.MeasurementQuantity.Quantity.SaveToXML(xquantiy);
+                    var xquantity = Utils.Utility.AddAndReturnChild(meaQuanAo, "XQuantity", String.Empty);
+                    cl.MeasurementQuantity.Quantity.SaveToXML(xquantity);
 
                     var xunit = Utils.Utility.AddAndReturnChild(meaQuanAo, "XUnit", String.Empty);
                     cl.MeasurementQuantity.Unit.SaveToXML(xunit);
