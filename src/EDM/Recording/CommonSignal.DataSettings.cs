@@ -944,7 +944,7 @@ namespace EDM.Recording
         public bool IsHSignalSupportAVDConversion(out int HSignalIntegratIndex, out bool isAvdAsDenominator)
         {
             HSignalIntegratIndex = 0;
-            int intergrateStandard = 0;
+            int integrateStandard = 0;
             isAvdAsDenominator = false;
 
             if (Properties.NvhType == _NVHType.User || Properties.nvhType == _NVHType.FlexRegTacho)
@@ -968,7 +968,7 @@ namespace EDM.Recording
                     }
                     if (string.Equals(numerator, unit.ToLower()))
                     {
-                        intergrateStandard = 1;
+                        integrateStandard = 1;
                     }
                 }
                 string[] velAll = SensitivityController.GetUnitNames(CommonConstant.WellKnownVelocity);
@@ -980,7 +980,7 @@ namespace EDM.Recording
                     }
                     if (string.Equals(numerator, unit.ToLower()))
                     {
-                        intergrateStandard = 2;
+                        integrateStandard = 2;
                     }
                 }
                 string[] dispAll = SensitivityController.GetUnitNames(CommonConstant.WellKnownDisplacement);
@@ -992,12 +992,12 @@ namespace EDM.Recording
                     }
                     if (string.Equals(numerator, unit.ToLower()))
                     {
-                        intergrateStandard = 3;
+                        integrateStandard = 3;
                     }
                 }
 
                 // When both sides are AVD units, no conversion is done.
-                if (HSignalIntegratIndex > 0 && intergrateStandard > 0)//分子分母都满足积分和微分的条件，则不进行积分微分的处理,返回false
+                if (HSignalIntegratIndex > 0 && integrateStandard > 0)//分子分母都满足积分和微分的条件，则不进行积分微分的处理,返回false
                 {
                     HSignalIntegratIndex = 0;
                     return false;
@@ -1006,11 +1006,11 @@ namespace EDM.Recording
                 {
                     return true;
                 }
-                else if (intergrateStandard > 0)
+                else if (integrateStandard > 0)
                 {
                     // When only the second group matched, its index is returned and
                     // isAvdAsDenominator is set.
-                    HSignalIntegratIndex = intergrateStandard;
+                    HSignalIntegratIndex = integrateStandard;
                     isAvdAsDenominator = true;
                     return true;
                 }

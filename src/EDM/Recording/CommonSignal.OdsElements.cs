@@ -670,15 +670,15 @@ namespace EDM.Recording
                     // and kept.
                     if (tag != null)
                     {
-                        NVHMeasurement msurment = instance.Measurement as NVHMeasurement;
-                        if (msurment != null)
+                        NVHMeasurement measurement = instance.Measurement as NVHMeasurement;
+                        if (measurement != null)
                         {
-                            if (msurment.Device != null)
+                            if (measurement.Device != null)
                             {
                                 try
                                 {
                                     // Only support int
-                                    msurment.Device.MasterSN = (ulong)System.Convert.ToInt32(tag.ToString());
+                                    measurement.Device.MasterSN = (ulong)System.Convert.ToInt32(tag.ToString());
                                     tag = null;
                                 }
                                 catch (Exception e)

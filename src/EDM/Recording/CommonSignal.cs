@@ -632,36 +632,36 @@ namespace EDM.Recording
         public virtual string GetLabelWithoutFormatPrefix(int dimension)
         {
             string qn = GetDisplayLabel(GetQuantity(dimension));
-            string yDispalyLabel = string.Empty;
+            string displayLabel = string.Empty;
             if (!RecordingManager.Manager.SoftwareMode.IsVDCOrVDS())
             {
-                yDispalyLabel = FormatLabelWithoutFormatPrefix(qn, dimension);
+                displayLabel = FormatLabelWithoutFormatPrefix(qn, dimension);
             }
             else
             {
-                yDispalyLabel = FormatVDCLabelWithoutFormatPrefix(qn, dimension);
+                displayLabel = FormatVDCLabelWithoutFormatPrefix(qn, dimension);
             }
 
             // When no label is formatted, the X or Y unit is used. Dimensions other than 0 and 1
             // give an empty string.
-            if (string.IsNullOrEmpty(yDispalyLabel))
+            if (string.IsNullOrEmpty(displayLabel))
             {
                 if (dimension == 0)
                 {
-                    yDispalyLabel = UnitX;
+                    displayLabel = UnitX;
                 }
                 else if (dimension == 1)
                 {
-                    yDispalyLabel = UnitY;
+                    displayLabel = UnitY;
                 }
-                if (string.IsNullOrEmpty(yDispalyLabel))
+                if (string.IsNullOrEmpty(displayLabel))
                 {
-                    yDispalyLabel = string.Empty;
+                    displayLabel = string.Empty;
                 }
 
             }
 
-            return yDispalyLabel;
+            return displayLabel;
         }
 
         #endregion Properties

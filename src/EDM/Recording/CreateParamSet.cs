@@ -45,7 +45,7 @@ namespace EDM.Recording
                         if (fs.octaveType < 1) // octave type == 0: spectrum
                             ImportSpectrumPS(signal);
                         else
-                            ImportOcatvePS(signal);
+                            ImportOctavePS(signal);
                     }
                     break;
                 case _NVHType.NVH_SPECTRUM_FREQUENCY:
@@ -61,7 +61,7 @@ namespace EDM.Recording
                 case _NVHType.NVH_OCTTRACE_TIME:
                 case _NVHType.NVH_OCTTRACEDAT_SOUND:
                 case _NVHType.NVH_OCTTRACEDAT_ACCELERATION:
-                    ImportOcatvePS(signal);
+                    ImportOctavePS(signal);
                     break;
             }
         }
@@ -174,7 +174,7 @@ namespace EDM.Recording
         /// Writes the octave settings: the averaging mode comes from the stream/octave name table
         /// and the octave type is stored as a plain integer.
         /// </summary>
-        void ImportOcatvePS(ISignal signal)
+        void ImportOctavePS(ISignal signal)
         {
             ImportBase(signal);
 
