@@ -1633,33 +1633,33 @@ namespace EDM.Recording
                         switch (item.ToString())
                         {
                             case "Signal":
-                                var mylCAI = item as ChartAnnotationItem;
-                                if (mylCAI != null)
+                                var chartItem = item as ChartAnnotationItem;
+                                if (chartItem != null)
                                 {
                                     // Chart annotations with settings store font and colour;
                                     // without settings they store position only.
-                                    if (mylCAI.AnnotationSetting != null)
+                                    if (chartItem.AnnotationSetting != null)
                                     {
-                                        var mycais = mylCAI.AnnotationSetting;
-                                        measQuan.AddExternalReference(mylCAI.Description, mylCAI.Location,
-                                            mylCAI.ViewType.ToString(), mylCAI.FirstIndex, mylCAI.LastIndex,
-                                            mylCAI.IsMarkerValid,mylCAI.FrameIndex, mycais.FontColorArgb,
-                                            mycais.Family, mycais.IsBold, mycais.IsItalic, mycais.IsUnderline,
-                                            mycais.FontSize, mycais.BackColorArgb, mylCAI.RawText);
+                                        var chartSettings = chartItem.AnnotationSetting;
+                                        measQuan.AddExternalReference(chartItem.Description, chartItem.Location,
+                                            chartItem.ViewType.ToString(), chartItem.FirstIndex, chartItem.LastIndex,
+                                            chartItem.IsMarkerValid,chartItem.FrameIndex, chartSettings.FontColorArgb,
+                                            chartSettings.Family, chartSettings.IsBold, chartSettings.IsItalic, chartSettings.IsUnderline,
+                                            chartSettings.FontSize, chartSettings.BackColorArgb, chartItem.RawText);
                                     }
                                     else
                                     {
-                                        measQuan.AddExternalReference(mylCAI.Description, mylCAI.Location,
-                                            mylCAI.ViewType.ToString(), mylCAI.FirstIndex, mylCAI.LastIndex,
-                                            mylCAI.IsMarkerValid, mylCAI.FrameIndex);
+                                        measQuan.AddExternalReference(chartItem.Description, chartItem.Location,
+                                            chartItem.ViewType.ToString(), chartItem.FirstIndex, chartItem.LastIndex,
+                                            chartItem.IsMarkerValid, chartItem.FrameIndex);
                                     }
                                 }
                                 else if (item.AnnotationSetting != null)
                                 {
-                                    var cais = item.AnnotationSetting;
+                                    var settings = item.AnnotationSetting;
                                     measQuan.AddExternalReference(item.Description, item.Location,
-                                        cais.FontColorArgb, cais.Family, cais.IsBold, cais.IsItalic,
-                                        cais.IsUnderline, cais.FontSize, cais.BackColorArgb, item.RawText);
+                                        settings.FontColorArgb, settings.Family, settings.IsBold, settings.IsItalic,
+                                        settings.IsUnderline, settings.FontSize, settings.BackColorArgb, item.RawText);
                                 }
 
                                 break;
