@@ -123,20 +123,20 @@ namespace EDM.Recording
             }
         }
 
-        private void CopyAoUnit(AoUnit sour, AoUnit desc)
+        private void CopyAoUnit(AoUnit target, AoUnit source)
         {
-            if (sour == null)
-                sour = new AoUnit();
-            sour.Name = desc.Name;
-            sour.Factor = desc.Factor;
-            sour.Offset = desc.Offset;
+            if (target == null)
+                target = new AoUnit();
+            target.Name = source.Name;
+            target.Factor = source.Factor;
+            target.Offset = source.Offset;
         }
 
-        private void CopyAoUnit(AoUnit sour, string name, double factor, double offset)
+        private void CopyAoUnit(AoUnit target, string name, double factor, double offset)
         {
-            sour.Name = name;
-            sour.Factor = factor;
-            sour.Offset = offset;
+            target.Name = name;
+            target.Factor = factor;
+            target.Offset = offset;
         }
 
         /// <summary>
@@ -887,20 +887,20 @@ namespace EDM.Recording
             }
         }
 
-        private void CopyAoUnit(ASAM.ODS.BaseModel.AoUnit sour, ASAM.ODS.BaseModel.AoUnit desc)
+        private void CopyAoUnit(ASAM.ODS.BaseModel.AoUnit target, ASAM.ODS.BaseModel.AoUnit source)
         {
-            if (sour == null)
-                sour = new ASAM.ODS.BaseModel.AoUnit();
-            sour.Name = desc.Name;
-            sour.Factor = desc.Factor;
-            sour.Offset = desc.Offset;
+            if (target == null)
+                target = new ASAM.ODS.BaseModel.AoUnit();
+            target.Name = source.Name;
+            target.Factor = source.Factor;
+            target.Offset = source.Offset;
         }
 
-        private void CopyAoUnit(ASAM.ODS.BaseModel.AoUnit sour, string name, double factor, double offset)
+        private void CopyAoUnit(ASAM.ODS.BaseModel.AoUnit target, string name, double factor, double offset)
         {
-            sour.Name = name;
-            sour.Factor = factor;
-            sour.Offset = offset;
+            target.Name = name;
+            target.Factor = factor;
+            target.Offset = offset;
         }
 
         /// <summary>
