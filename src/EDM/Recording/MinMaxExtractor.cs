@@ -1317,10 +1317,10 @@ namespace EDM.Recording
 			{
 				// The original first and last points are kept so they can be restored if grouping
 				// drops them.
-				var negativeX = temp[0][temp[0].Length - 1];
-				var negativeY = temp[1][temp[1].Length - 1];
-				var positiveX =temp[0][0];
-				var positiveY =temp[1][0];
+				var lastX = temp[0][temp[0].Length - 1];
+				var lastY = temp[1][temp[1].Length - 1];
+				var firstX =temp[0][0];
+				var firstY =temp[1][0];
 
 				int actDisCount = (dispCount == -1) ? MaxDisplayCount : dispCount;
 
@@ -1368,9 +1368,9 @@ namespace EDM.Recording
 
 				// Exact equality of x values decides whether the first and last groups already
 				// start and end at the original endpoints.
-				bool isFirstStart = seekValue == positiveX;
+				bool isFirstStart = seekValue == firstX;
 				var seekValue1 = retByte[0][cacheSize - 1];
-				bool isLastStart = seekValue1 == negativeX;
+				bool isLastStart = seekValue1 == lastX;
 
 				int retArrayLength = 0;
 				int tKey = 0;
@@ -1401,20 +1401,20 @@ namespace EDM.Recording
 
 				if (!isFirstStart && !isLastStart)
 				{
-					byte1[0][0] = positiveX;
-					byte1[1][0] = positiveY;
-					byte1[0][retArrayLength-1] = negativeX;
-					byte1[1][retArrayLength-1] = negativeY;
+					byte1[0][0] = firstX;
+					byte1[1][0] = firstY;
+					byte1[0][retArrayLength-1] = lastX;
+					byte1[1][retArrayLength-1] = lastY;
 				}
 				else if(!isLastStart)
 				{
-					byte1[0][retArrayLength-1] = negativeX;
-					byte1[1][retArrayLength-1] = negativeY;		
+					byte1[0][retArrayLength-1] = lastX;
+					byte1[1][retArrayLength-1] = lastY;		
 				}
 				else if (!isFirstStart)
 				{
-					byte1[0][0] = positiveX;
-					byte1[1][0] = positiveY;
+					byte1[0][0] = firstX;
+					byte1[1][0] = firstY;
 				}
 
 				System.Array.Copy(retByte[0], 0, byte1[0], tKey, cacheSize);
@@ -1547,10 +1547,10 @@ namespace EDM.Recording
 
 				// Unused table slots are padded with zero, so the table is always exactly 128
 				// entries and the trailer keeps its fixed 1056-byte size.
-				long minusOne = 0;
+				long unusedEntry = 0;
 				for (int i = lenTable.Count; i < 128; i++)
 				{
-					writer.Write(minusOne);
+					writer.Write(unusedEntry);
 				}
 				// Four ints make up the 16-byte version stamp at the very end of the file.
 				writer.Write(Utility.AppVersion.Major);
@@ -1678,10 +1678,10 @@ namespace EDM.Recording
 					writer.Write(lenTable[i]);
 				}
 
-				long minusOne = 0;
+				long unusedEntry = 0;
 				for (int i = lenTable.Count; i < 128; i++)
 				{
-					writer.Write(minusOne);
+					writer.Write(unusedEntry);
 				}
 				writer.Write(Utility.AppVersion.Major);
 				writer.Write(Utility.AppVersion.Minor);
