@@ -1686,7 +1686,7 @@ namespace EDM.Recording
             try
             {
                 RecordingType type = RecordingManager.Manager.GetRecordingTypeByFileName(savePath);
-                var bExistFreq = false;
+                var bExistTime = false;
                 // WAV and TDMS exports require at least one time signal. Without one, the export
                 // is cancelled and the status says so.
                 if ((type == RecordingType.WAV || type == RecordingType.TDMS) && origRecording.Signals.Count > 0)
@@ -1695,12 +1695,12 @@ namespace EDM.Recording
                     {
                         if (signal.Type == SignalType.Time)
                         {
-                            bExistFreq = true;
+                            bExistTime = true;
                             break;
                         }
                     }
                 }
-                if (!bExistFreq && ((type == RecordingType.WAV || type == RecordingType.TDMS)))
+                if (!bExistTime && ((type == RecordingType.WAV || type == RecordingType.TDMS)))
                 {
 
                     if (delStatus != null)
@@ -1948,11 +1948,11 @@ namespace EDM.Recording
             double value1 = list[index1];
             double value2 = list[index2];
 
-            double rslt2 = (double)(0.00000001);
+            double tolerance = (double)(0.00000001);
 
             double flt = value1 - value2;
 
-            if ((flt < rslt2) && (flt > 0) || flt == 0)
+            if ((flt < tolerance) && (flt > 0) || flt == 0)
             {
                 return 0;
             }
