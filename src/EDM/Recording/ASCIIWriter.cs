@@ -152,7 +152,7 @@ namespace EDM.Recording
                 //deal with decimal
                 int followingNineIndex = 0;
                 int longestNines = 0;
-                int lostNines = 0;  //begin of 9s
+                int ninesBeginIdx = 0;  //begin of 9s
                 tailZeros = 0;
 
                 // The second scan walks left to right and finds the longest run of '9'. It reuses
@@ -163,14 +163,14 @@ namespace EDM.Recording
                     if (ch == '9')
                     {
                         if (tailZeros == 0)
-                            lostNines = i;
+                            ninesBeginIdx = i;
                         tailZeros++;
                     }
                     else
                     {
                         if (tailZeros >= longestNines)
                         {
-                            followingNineIndex = lostNines;
+                            followingNineIndex = ninesBeginIdx;
                             longestNines = tailZeros;
                         }
                         tailZeros = 0;
@@ -180,7 +180,7 @@ namespace EDM.Recording
                 // longer than an earlier one to replace it.
                 if (tailZeros > longestNines)
                 {
-                    followingNineIndex = lostNines;
+                    followingNineIndex = ninesBeginIdx;
                     longestNines = tailZeros;
                 }
 
