@@ -125,9 +125,9 @@ namespace EDM.Recording
 
                         if (frame != null)
                         {
-                            foreach (double var in frame[1])
+                            foreach (double value in frame[1])
                             {
-                                bw.Write(var);
+                                bw.Write(value);
                             }
                             offset += memberCount;
                         }
@@ -257,18 +257,18 @@ namespace EDM.Recording
             // of Atan2 is converted only when degrees are requested. Example: real 1, imaginary 1
             // gives 1.414 and 45 degrees.
             if (outPhaseUnit == PhaseUnit.Degree) aFactor = 180.0 / Math.PI;
-            double sqrtTmp = 0;
-            double atanTmp = 0;
+            double real = 0;
+            double image = 0;
             try
             {
                 for (int i = 0; i < len; i++)
                 {
-                    sqrtTmp = (double)Convert.ChangeType(reals[i], typeof(double), CultureInfo.InvariantCulture);
-                    atanTmp = (double)Convert.ChangeType(images[i], typeof(double), CultureInfo.InvariantCulture);
-                    outD[0][i] = Math.Sqrt(Math.Pow(sqrtTmp, 2) + Math.Pow(atanTmp, 2));
+                    real = (double)Convert.ChangeType(reals[i], typeof(double), CultureInfo.InvariantCulture);
+                    image = (double)Convert.ChangeType(images[i], typeof(double), CultureInfo.InvariantCulture);
+                    outD[0][i] = Math.Sqrt(Math.Pow(real, 2) + Math.Pow(image, 2));
                     // Atan2 keeps the quadrant and returns a value in -pi..pi, so a zero real part
                     // gives no division by zero.
-                    outD[1][i] = Math.Atan2(atanTmp, sqrtTmp) * aFactor;
+                    outD[1][i] = Math.Atan2(image, real) * aFactor;
                 }
             }
             catch (Exception)
@@ -337,9 +337,9 @@ namespace EDM.Recording
                 {
                     real = (double)Convert.ChangeType(reals[i], typeof(double), CultureInfo.InvariantCulture);
                     amp = (double)Convert.ChangeType(amplitudes[i], typeof(double), CultureInfo.InvariantCulture);
-                    double tmpa = Math.Acos(real / amp);
-                    outD[0][i] = tmpa * aFactor;
-                    outD[1][i] = amp * Math.Sin(tmpa);
+                    double angle = Math.Acos(real / amp);
+                    outD[0][i] = angle * aFactor;
+                    outD[1][i] = amp * Math.Sin(angle);
                 }
             }
             catch (Exception)
@@ -407,9 +407,9 @@ namespace EDM.Recording
                 {
                     image = (double)Convert.ChangeType(images[i], typeof(double), CultureInfo.InvariantCulture);
                     amp = (double)Convert.ChangeType(amplitudes[i], typeof(double), CultureInfo.InvariantCulture);
-                    double tmpa = Math.Asin(image / amp);
-                    outD[0][i] = tmpa * aFactor;
-                    outD[1][i] = amp * Math.Cos(tmpa);
+                    double angle = Math.Asin(image / amp);
+                    outD[0][i] = angle * aFactor;
+                    outD[1][i] = amp * Math.Cos(angle);
                 }
             }
             catch (Exception)
