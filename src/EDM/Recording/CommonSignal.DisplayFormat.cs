@@ -103,14 +103,14 @@ namespace EDM.Recording
             {
                 // Outside the default integration mode the reference is looked up by the mode name
                 // rather than by the y-axis quantity.
-                string uint1 = Properties.integrationMode.ToString();
+                string quantityName = Properties.integrationMode.ToString();
                 if (Properties.integrationMode == IntegrationMode.Default)
                 {
-                    uint1 = GetQuantity(1);
+                    quantityName = GetQuantity(1);
                 }
 
                 float selecteddBRef = 1;
-                selecteddBRef = SensitivityController.GetSelecteddBRef(uint1);
+                selecteddBRef = SensitivityController.GetSelecteddBRef(quantityName);
                 // A near-zero reference is ignored so Log10 never receives zero.
                 if (Math.Abs(selecteddBRef) > 1e-15)
                 {
@@ -136,7 +136,7 @@ namespace EDM.Recording
             {
                 if (nvhType == _NVHType.FFT || nvhType == _NVHType.THD)
                 {
-                    string uint1 = GetQuantity(1);
+                    string quantityName = GetQuantity(1);
                     // Swept-sine THD data in FFT form is converted directly to dB of value/100,
                     // e.g. 10 gives 20 * log10(0.1) = -20. A zero gives -Infinity, which is
                     // clamped to -400. The method then returns without applying the reference or

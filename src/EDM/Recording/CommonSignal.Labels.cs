@@ -595,7 +595,7 @@ namespace EDM.Recording
                                         break;                                    
                                 }
                             }
-                            string label1 = "{0} {1} {2}";
+                            string labelFormat = "{0} {1} {2}";
                             string prefix = string.Empty;
                             string postfix = string.Empty;
                             string power = "²";
@@ -690,7 +690,7 @@ namespace EDM.Recording
 
                             string yLabel = string.Empty;
                             if (Properties.nvhType == _NVHType.SingleOrderOverallLevel || Properties.nvhType == _NVHType.SlantOverallLevel){
-                                yLabel = string.Format(label1, prefix, unit, string.Empty);
+                                yLabel = string.Format(labelFormat, prefix, unit, string.Empty);
                             }
                             else if (dfY != DisplayFormatY.Phase && dfY != DisplayFormatY.UnwrapPhase)
                             {
@@ -723,7 +723,7 @@ namespace EDM.Recording
                                                     FormatUnitPowerString(ref unit, power, sst);
                                                 }
                                             }
-                                            yLabel = string.Format(label1, prefix, unit, "(RMS)");
+                                            yLabel = string.Format(labelFormat, prefix, unit, "(RMS)");
                                             break;
                                         }
                                     case _SpectrumScalingType.PeakPeak:
@@ -735,7 +735,7 @@ namespace EDM.Recording
                                                 unit = unit.Remove(pos, 1);
                                             }
                                         }
-                                        yLabel = string.Format(label1, prefix, unit, "(peak-peak)");
+                                        yLabel = string.Format(labelFormat, prefix, unit, "(peak-peak)");
                                         break;
                                     case _SpectrumScalingType.Peak:
                                         if (!string.IsNullOrEmpty(power))
@@ -755,7 +755,7 @@ namespace EDM.Recording
                                         }
                                         else
                                         {
-                                            yLabel = string.Format(label1, prefix, unit, "(0-peak)");
+                                            yLabel = string.Format(labelFormat, prefix, unit, "(0-peak)");
                                         }
 
                                         break;
@@ -768,7 +768,7 @@ namespace EDM.Recording
                                                 unit = unit.Remove(pos, 1);
                                             }
                                         }
-                                        yLabel = string.Format(label1, prefix, unit, "(RMS)");
+                                        yLabel = string.Format(labelFormat, prefix, unit, "(RMS)");
                                         break;
                                     case _SpectrumScalingType.UnitSquare_OnHertz:
                                         if (!string.IsNullOrEmpty(power) && unit.LastIndexOf(")" + power) == -1 &&
@@ -779,7 +779,7 @@ namespace EDM.Recording
                                                 FormatUnitPowerString(ref unit, power, sst);
                                             }
                                         }
-                                        yLabel = string.Format(label1, prefix, unit, "/ Hz");
+                                        yLabel = string.Format(labelFormat, prefix, unit, "/ Hz");
                                         break;
                                     case _SpectrumScalingType.UnitSquare_S_OnHertz:
                                         if (!string.IsNullOrEmpty(power) && unit.LastIndexOf(")" + power) == -1 &&
@@ -790,7 +790,7 @@ namespace EDM.Recording
                                                 FormatUnitPowerString(ref unit, power, sst);
                                             }
                                         }
-                                        yLabel = string.Format(label1, prefix, unit, "* S / Hz");
+                                        yLabel = string.Format(labelFormat, prefix, unit, "* S / Hz");
                                         break;
                                     case _SpectrumScalingType.SqrtUnitSquare_OnHertz:
                                         if (!string.IsNullOrEmpty(power) && unit.LastIndexOf(")" + power) == -1 &&
@@ -817,7 +817,7 @@ namespace EDM.Recording
                                         yLabel = string.Format("{0} Sqrt({1})", prefix, sUnitB);
                                         break;
                                     default:
-                                        if (string.IsNullOrEmpty(prefix)) yLabel = unit; else yLabel = string.Format(label1, prefix, unit, string.Empty);
+                                        if (string.IsNullOrEmpty(prefix)) yLabel = unit; else yLabel = string.Format(labelFormat, prefix, unit, string.Empty);
                                         break;
                                 }
                             }
