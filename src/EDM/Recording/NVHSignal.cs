@@ -1077,9 +1077,9 @@ namespace EDM.Recording
         {
             var col = GetSpecialLocalColumn(dimension);
             Debug.Assert(col != null);
-            var unit = col.MeasurementQuantity;
-            Debug.Assert(unit != null);
-            var phyunit = unit.Unit;
+            var meaQuan = col.MeasurementQuantity;
+            Debug.Assert(meaQuan != null);
+            var phyunit = meaQuan.Unit;
             // This writes the trimmed name back into the shared unit object, so every later reader
             // sees the trimmed form.
             phyunit.Name = TrimUnitString(phyunit.Name);
