@@ -1175,8 +1175,8 @@ namespace EDM.Recording
                     {
                         if (!tempTemplate.isTransferSensitivity)
                         {
-                            double valUser = (cmSignal as CommonSignal).ChnSensitivity.GetStandardValue();
-                            double valOri = (cmSignal as CommonSignal).ChnSensitivity.GetStandardOrigValue();
+                            double valUser = cmSignal.ChnSensitivity.GetStandardValue();
+                            double valOri = cmSignal.ChnSensitivity.GetStandardOrigValue();
                             if (valUser != 0 && valOri!=0 && Math.Abs(valUser - valOri) > 1e-6)
                             {
                                 // This divides valUser by itself, so ratio is always 1 and no

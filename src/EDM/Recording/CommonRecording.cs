@@ -1741,7 +1741,7 @@ namespace EDM.Recording
                     if (status != null)
                     {
                         status.CurrentExportDestFileName = savePath;
-                        status.ExportInformation = string.Format("Recording_ExportRecordingData {0}-{1}", (int)30, (int)100);
+                        status.ExportInformation = string.Format("Recording_ExportRecordingData {0}-{1}", 30, 100);
                         status.Percent = 30;
                         delStatus(status);
                     }
@@ -1755,7 +1755,7 @@ namespace EDM.Recording
                         if (status != null)
                         {
                             status.CurrentExportDestFileName = savePath;
-                            status.ExportInformation = string.Format("ExportRecordingData {0}-{1}", (int)80, (int)100);
+                            status.ExportInformation = string.Format("ExportRecordingData {0}-{1}", 80, 100);
                             status.Percent = 80;
                             delStatus(status);
                         }
@@ -1765,7 +1765,7 @@ namespace EDM.Recording
                     if (status != null)
                     {
                         status.CurrentExportDestFileName = savePath;
-                        status.ExportInformation = string.Format("ExportRecordingData {0}-{1}", (int)90, (int)100);
+                        status.ExportInformation = string.Format("ExportRecordingData {0}-{1}", 90, 100);
                         status.Percent = 90;
                         delStatus(status);
                     }
@@ -1794,7 +1794,7 @@ namespace EDM.Recording
                     if (status != null)
                     {
                         status.CurrentExportDestFileName = savePath;
-                        status.ExportInformation = string.Format("ExportRecordingData {0}-{1}", (int)100, (int)100);
+                        status.ExportInformation = string.Format("ExportRecordingData {0}-{1}", 100, 100);
                         status.Percent = 100;
                         delStatus(status);
                     }
@@ -1948,7 +1948,7 @@ namespace EDM.Recording
             double value1 = list[index1];
             double value2 = list[index2];
 
-            double tolerance = (double)(0.00000001);
+            double tolerance = 0.00000001;
 
             double flt = value1 - value2;
 

@@ -960,7 +960,7 @@ namespace EDM.Recording
                             dBRefForHist = SensitivityController.GetSelecteddBRef(this.GetQuantity(0));
                             if (Math.Abs(dBRefForHist) > 0.0000000001)
                             {
-                                br = -20 * Math.Log10((double)dBRefForHist);
+                                br = -20 * Math.Log10(dBRefForHist);
                             }
 
                             for (int i = 0; i < values[0].Length; i++)

@@ -628,7 +628,7 @@ namespace EDM.Recording
                                         strWeight = "(A)";
                                         isDB = true;
                                     }
-                                    prefix = "dB" + strWeight + SensitivityController.GetFormateddBRefString(GetQuantity((int)dimension));
+                                    prefix = "dB" + strWeight + SensitivityController.GetFormateddBRefString(GetQuantity(dimension));
                                     break;
                                 case DisplayFormatY.LogMag:
                                     prefix = "LogMag";

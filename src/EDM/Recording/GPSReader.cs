@@ -609,10 +609,10 @@ namespace EDM.Recording
                 {
                     // The x value is the global point index. For frame 2 with 1024 points it
                     // starts at 2048.
-                    data[0][i] = (UInt64)signal.FrameSize * (UInt64)frameIndex + i;
+                    data[0][i] = signal.FrameSize * (UInt64)frameIndex + i;
                     // Reads are sequential from the position set above. The order of position,
                     // then loop, matters because all stamps share one reader.
-                    data[1][i] = (UInt64)br.ReadUInt64();
+                    data[1][i] = br.ReadUInt64();
                 }
 
                 return data as T[][];
@@ -666,10 +666,10 @@ namespace EDM.Recording
                 UInt64[][] data = new UInt64[2][];
                 data[0] = new UInt64[1];
                 data[1] = new UInt64[1];
-                for (UInt64 i = 0; i < (UInt64)1; i++)
+                for (UInt64 i = 0; i < 1; i++)
                 {
                     data[0][i] = (UInt64)frameIndex + i;
-                    data[1][i] = (UInt64)br.ReadUInt64();
+                    data[1][i] = br.ReadUInt64();
                 }
 
                 return data as T[][];
@@ -720,8 +720,8 @@ namespace EDM.Recording
                 data[1] = new UInt64[count];
                 for (UInt64 i = 0; i < count; i++)
                 {
-                    data[0][i] = (UInt64)signal.FrameSize * (UInt64)startFrameIndex + i;
-                    data[1][i] = (UInt64)br.ReadUInt64();
+                    data[0][i] = signal.FrameSize * (UInt64)startFrameIndex + i;
+                    data[1][i] = br.ReadUInt64();
                 }
 
                 return data as T[][];
@@ -770,7 +770,7 @@ namespace EDM.Recording
                 for (UInt64 i = 0; i < count; i++)
                 {
                     data[0][i] = (UInt64)startFrameIndex + i;
-                    data[1][i] = (UInt64)br.ReadUInt64();
+                    data[1][i] = br.ReadUInt64();
                 }
 
                 return data as T[][];

@@ -837,7 +837,7 @@ namespace EDM.Recording
 
 			// Only time signals of ATFX recordings look at the merged trailer. Everything else
 			// checks the side file.
-			if((int)recording.RecordingProperty.RecordingType == (int)RecordingType.ODS_ATF_XML &&
+			if(recording.RecordingProperty.RecordingType == RecordingType.ODS_ATF_XML &&
 				this.ExtractingSource.Type == SignalType.Time)
 			{
 				var odsRecording = recording as ODSRecording;

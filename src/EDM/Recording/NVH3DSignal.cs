@@ -335,7 +335,7 @@ namespace EDM.Recording
             // Each signal owns three consecutive submatrices in x, y, z order, so signal n starts
             // at index n*3; e.g. signal 2 uses submatrices 6, 7 and 8.
             int nXIndex = (int) signalIndex * 3;
-            int nCount = (int) pRecording.odsInstance.Submatrices.Count;
+            int nCount = pRecording.odsInstance.Submatrices.Count;
             // The last signal's x submatrix must leave room for two more, so the start index may
             // be at most Count - 3.
             Debug.Assert(nXIndex <= nCount - 3);

@@ -911,7 +911,7 @@ namespace EDM.Recording
                             Array.Copy(dataHigh[0], highIndex, mergedData[0], lowIndex, highLength);
                             if (resampleFlag)
                             {
-                                Array.Copy(dataHigh[1], (int)(highIndex * zoomFactor), mergedData[1], (int)lowYIndex, (int)highYLength);
+                                Array.Copy(dataHigh[1], highIndex * zoomFactor, mergedData[1], lowYIndex, highYLength);
                             }
                             else
                             {
@@ -1689,7 +1689,7 @@ namespace EDM.Recording
             // again at the trace level.
             if (relatedSubmatrix != null)
             {
-                var curSubmatrix = relatedSubmatrix as AoSubmatrix;
+                var curSubmatrix = relatedSubmatrix;
                 var curVNode = Utils.Utility.AddAndReturnChild(traceNode, "RelatedSubmatrix", string.Empty);
                 curSubmatrix.SaveToXML(curVNode);
                 foreach (AoLocalColumn item in curSubmatrix.LocalColumns)
@@ -1699,7 +1699,7 @@ namespace EDM.Recording
             }
             if (relatedColumn != null)
             {
-                var relaLocCol = relatedColumn as AoLocalColumn;
+                var relaLocCol = relatedColumn;
                 SaveLocalColumn(traceNode, relaLocCol);
             }
 
