@@ -1764,8 +1764,7 @@ namespace EDM.Recording
         private double GetTimeFactorInTicks()
         {
             // Converts the factor to 100-ns DateTime ticks, since one second is 10,000,000 ticks.
-            double ret = GetTimeFactor() * 10000000;
-            return ret;
+            return GetTimeFactor() * 10000000;
         }
 
         #region WriteSignal

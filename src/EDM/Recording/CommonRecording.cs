@@ -1403,9 +1403,7 @@ namespace EDM.Recording
 
         public static IRecording ImportFile(String path, bool reload = false)
         {
-            IRecording rec = null;
-
-            return rec;
+            return null;
         }
 
         private static bool OnSignalODSPropertiesRequired(SignalAdapterStructure sas, int sigIndex, out SignalProperties sigProperties, out bool bApplyToRemaining)

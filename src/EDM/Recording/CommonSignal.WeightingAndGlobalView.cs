@@ -232,8 +232,6 @@ namespace EDM.Recording
         {
             try
             {
-                double[][] firstPoint;
-
                 ulong i;
                 for (i = 0; i < FrameCount; i++)
                 {
@@ -246,8 +244,7 @@ namespace EDM.Recording
                     {
                         if (i == 0)
                         {
-                            firstPoint = frameData;
-                            var xStart = firstPoint[0][0];
+                            var xStart = frameData[0][0];
                             if (value < xStart)
                             {
                                 return new Tuple<ulong, ulong>(0, 0);

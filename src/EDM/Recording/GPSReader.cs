@@ -212,8 +212,7 @@ namespace EDM.Recording
         }
         public override AoPhysicalDimension GetPhysicDimension(int dimension)
         {
-            AoPhysicalDimension physicalDimension = SensitivityController.GetPhyDimensionByQuantity(GetQuantity(dimension));
-            return physicalDimension;
+            return SensitivityController.GetPhyDimensionByQuantity(GetQuantity(dimension));
         }
 
         /// <summary>
@@ -287,9 +286,7 @@ namespace EDM.Recording
 
         public override List<String> GetYLabel()
         {
-            List<String> labelList = new List<String>() { GetUnit((Int32)ChannelDimension.Dimension_Y) };
-
-            return labelList;
+            return new List<String>() { GetUnit((Int32)ChannelDimension.Dimension_Y) };
         }
     }
 
@@ -981,8 +978,7 @@ namespace EDM.Recording
         }
         public override AoPhysicalDimension GetPhysicDimension(int dimension)
         {
-            AoPhysicalDimension physicalDimension = SensitivityController.GetPhyDimensionByQuantity(GetQuantity(dimension));
-            return physicalDimension;
+            return SensitivityController.GetPhyDimensionByQuantity(GetQuantity(dimension));
         }
 
         /// <summary>
@@ -1241,9 +1237,7 @@ namespace EDM.Recording
 
         public override List<String> GetYLabel()
         {
-            List<String> labelList = new List<String>() { GetUnit((Int32)ChannelDimension.Dimension_Y) };
-
-            return labelList;
+            return new List<String>() { GetUnit((Int32)ChannelDimension.Dimension_Y) };
         }
 
 

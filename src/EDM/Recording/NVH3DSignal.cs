@@ -426,8 +426,7 @@ namespace EDM.Recording
 
         public override string GetLabel(int dimension)
         {
-            string label = GetExportLabel(dimension);
-            return label;
+            return GetExportLabel(dimension);
         }
 
         public override string GetQuantityName(int dimension)

@@ -1200,8 +1200,7 @@ namespace EDM.Recording
         /// <returns>the label of the coordinate</returns>
         public override String GetLabel(int dimension)
         {
-            var retVal = GetExportLabel(dimension);
-            return retVal;
+            return GetExportLabel(dimension);
         }
 
         public override List<string> GetYLabel()
