@@ -1405,17 +1405,17 @@ namespace EDM.Recording
                 if (isBinary == false && toBinary == true)
                 {
                     //二进制头文件第一行需要记录数据的字节数
-                    long cica = B_BytesPerPoint * PointsCount;
-                    string cici = cica.ToString().PadLeft(12, ' ');
+                    long dataByteCount = B_BytesPerPoint * PointsCount;
+                    string dataByteCountField = dataByteCount.ToString().PadLeft(12, ' ');
 
-                    string cucu = "    58b" + "     1" + "     2" + "          11" + cici + "     0" + "     0" + "           0" + "           0";
-                    headerWriter.WriteLine(cucu);
+                    string datasetNumberLine = "    58b" + "     1" + "     2" + "          11" + dataByteCountField + "     0" + "     0" + "           0" + "           0";
+                    headerWriter.WriteLine(datasetNumberLine);
                     recIndex = 1;
                 }
                 else if (isBinary == true && toBinary == false)
                 {
-                    string cucu = "    58";
-                    headerWriter.WriteLine(cucu);
+                    string datasetNumberLine = "    58";
+                    headerWriter.WriteLine(datasetNumberLine);
                     recIndex = 1;
                 }
 
