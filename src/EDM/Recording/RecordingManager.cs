@@ -1356,7 +1356,7 @@ namespace EDM.Recording
     internal RecordingInterface.ExportRecordingResult ExportRecordingFile(
       RecordingInterface.IRecording origRecording,
       string saveFileName,
-      RecordingInterface.RecordingExportedEventHandler hanlder)
+      RecordingInterface.RecordingExportedEventHandler handler)
     {
       RecordingInterface.RecordingType recordingType = GetRecordingTypeByFileName(saveFileName);
       try
@@ -1366,7 +1366,7 @@ namespace EDM.Recording
           return RecordingInterface.ExportRecordingResult.OrignalRecordingError;
         }
 
-        origRecording.RecordingExported += hanlder;
+        origRecording.RecordingExported += handler;
         if (origRecording.CanExport(recordingType))
         {
           try
@@ -1394,7 +1394,7 @@ namespace EDM.Recording
       {
         if (origRecording != null)
         {
-          origRecording.RecordingExported -= hanlder;
+          origRecording.RecordingExported -= handler;
         }
       }
     }
