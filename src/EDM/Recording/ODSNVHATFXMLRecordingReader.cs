@@ -205,7 +205,7 @@ namespace EDM.Recording
                 // NVH3DSignal. In a 2D recording both axes share the signal's relatedSubmatrix.
                 if (is3D)//判断是否是3D录音
                 {
-                    NVH3DSignal nvhSigle3D = nvhSignal as NVH3DSignal;
+                    NVH3DSignal nvhSignal3D = nvhSignal as NVH3DSignal;
                     bool isFRFX = false;
                     if (nvhSignal.Type == SignalType.Frequency)//判断是否是FRF横坐标的特例
                     {
@@ -215,9 +215,9 @@ namespace EDM.Recording
                         // generation path below is skipped.
                         isFRFX = fp != null ? fp.octaveType > 0 : false;
                     }
-                    AoSubmatrix xSm = nvhSigle3D.submatrix_x;
-                    AoSubmatrix ySm = nvhSigle3D.submatrix_y;
-                    AoSubmatrix zSm = nvhSigle3D.submatrix_z;
+                    AoSubmatrix xSm = nvhSignal3D.submatrix_x;
+                    AoSubmatrix ySm = nvhSignal3D.submatrix_y;
+                    AoSubmatrix zSm = nvhSignal3D.submatrix_z;
 
                     // A 3D result always has three slots, whatever the submatrix dimensions. Slot
                     // 2 holds one Z value for the requested frame.
@@ -227,19 +227,19 @@ namespace EDM.Recording
                     //FreqX轴为频谱修正类型，此时频率轴参数位于y轴Channle（因为显示图片的源数据与实际存储的数据的位置不同）
                     if (isFRFX || nvhSignal.Properties.isSweptSineFHIS)//判断是否是FRF横坐标的特例 isFRFX属性曾经丢失
                     {
-                        AoLocalColumn independenColumnX = xSm.LocalColumns[0];
-                        AoLocalColumn independenColumnY = ySm.LocalColumns[0];
+                        AoLocalColumn independentColumnX = xSm.LocalColumns[0];
+                        AoLocalColumn independentColumnY = ySm.LocalColumns[0];
                         // For FRF, both X and Y use the signal's FrameSize, not the X submatrix's
                         // NumberOfRows.
                         long frameSize = (long)nvhSignal.FrameSize;
                         //step
-                        double step = independenColumnX.GenerationParameters[1];
+                        double step = independentColumnX.GenerationParameters[1];
                         //start
-                        double startValue = independenColumnX.GenerationParameters[0];
+                        double startValue = independentColumnX.GenerationParameters[0];
                         result[theIndex] = new double[frameSize];
                         result[theIndex + 1] = new double[frameSize];
 
-                        AoExternalComponent efc1 = independenColumnY.ExternalComponent;
+                        AoExternalComponent efc1 = independentColumnY.ExternalComponent;
                         Debug.Assert(efc1 != null);
                         // When the recording has several binary files, the component is found by
                         // matching the file Identifier to the column's FilenameURL. If nothing
@@ -319,7 +319,7 @@ namespace EDM.Recording
                             // From document version 1202 on, the FRF X axis has its own external
                             // component in the X submatrix. It is read with the same frame
                             // addressing as Y.
-                            efc1 = independenColumnX.ExternalComponent;
+                            efc1 = independentColumnX.ExternalComponent;
                             Debug.Assert(efc1 != null);
                             if (efs.FileComponents.Count > 1)
                             {
@@ -356,26 +356,26 @@ namespace EDM.Recording
                             Array.Copy(values, 0, result[theIndex], 0, frameSize);
                         }
 
-                        AoLocalColumn independCulumnZ = null;
+                        AoLocalColumn independentColumnZ = null;
                         // The Z quantity picks the Z column. RPM is local column 1 and time is
                         // local column 0. Any other quantity falls back to column 0 below.
                         if (zQtt == ZAxisQuantity.Rpm)
                         {
                             // This assumes the Z submatrix has at least two columns when RPM is
                             // requested. A shorter list throws and the frame comes back null.
-                            independCulumnZ = zSm.LocalColumns[1];
-                            efc1 = independCulumnZ.ExternalComponent;
+                            independentColumnZ = zSm.LocalColumns[1];
+                            efc1 = independentColumnZ.ExternalComponent;
                         }
                         else if (zQtt == ZAxisQuantity.Time)
                         {
-                            independCulumnZ = zSm.LocalColumns[0];
-                            efc1 = independCulumnZ.ExternalComponent;
+                            independentColumnZ = zSm.LocalColumns[0];
+                            efc1 = independentColumnZ.ExternalComponent;
                         }
 
-                        if (independCulumnZ == null)
+                        if (independentColumnZ == null)
                         {
-                            independCulumnZ = zSm.LocalColumns[0];
-                            efc1 = independCulumnZ.ExternalComponent;
+                            independentColumnZ = zSm.LocalColumns[0];
+                            efc1 = independentColumnZ.ExternalComponent;
                         }
                         if (efs.FileComponents.Count > 1)
                         {
@@ -633,8 +633,8 @@ namespace EDM.Recording
                             }
                         }
 
-                        AoLocalColumn independenColumn = ySm.LocalColumns[0];
-                        efc1 = independenColumn.ExternalComponent;
+                        AoLocalColumn independentColumn = ySm.LocalColumns[0];
+                        efc1 = independentColumn.ExternalComponent;
                         if (efs.FileComponents.Count > 1)
                         {
                             foreach (ExternalFileComponent itemefc in efs.FileComponents)
@@ -684,9 +684,9 @@ namespace EDM.Recording
                             }
                         }
                         if ((nvhSignal.Properties.isHistogram || nvhSignal.Properties.isSLMHistogram)
-                           && independenColumn.GenerationParameters != null && independenColumn.GenerationParameters.Length > 0)
+                           && independentColumn.GenerationParameters != null && independentColumn.GenerationParameters.Length > 0)
                         {
-                            long resolution = (long)independenColumn.GenerationParameters[0];
+                            long resolution = (long)independentColumn.GenerationParameters[0];
                             //HIS设置为log形式时，resolution可能会为0
                             if (resolution > 0 && values != null)
                             {
@@ -708,24 +708,24 @@ namespace EDM.Recording
                         Array.Copy(values, result[theIndex], values.Length);
                         values = null;
 
-                        AoLocalColumn independenColumn1 = null;
+                        AoLocalColumn independentColumn1 = null;
                         // RPM uses Z column 1 only when it exists. Otherwise time, or any 3D
                         // signal, uses column 0.
                         if ((zQtt == ZAxisQuantity.Rpm) && (zSm.LocalColumns.Count > 1))
                         {
-                            independenColumn1 = zSm.LocalColumns[1];
-                            efc1 = independenColumn1.ExternalComponent;
+                            independentColumn1 = zSm.LocalColumns[1];
+                            efc1 = independentColumn1.ExternalComponent;
                         }
                         else if ((zQtt == ZAxisQuantity.Time) || nvhSignal.Properties.is3DSignal)
                         {
-                            independenColumn1 = zSm.LocalColumns[0];
-                            efc1 = independenColumn1.ExternalComponent;
+                            independentColumn1 = zSm.LocalColumns[0];
+                            efc1 = independentColumn1.ExternalComponent;
                         }
 
-                        if (independenColumn1 == null)
+                        if (independentColumn1 == null)
                         {
-                            independenColumn1 = zSm.LocalColumns[0];
-                            efc1 = independenColumn1.ExternalComponent;
+                            independentColumn1 = zSm.LocalColumns[0];
+                            efc1 = independentColumn1.ExternalComponent;
                         }
                         if (efs.FileComponents.Count > 1)
                         {
@@ -786,9 +786,9 @@ namespace EDM.Recording
                         // after any scaling by the Y column resolution above. A signal with both
                         // parameters is multiplied twice.
                         if ((nvhSignal.Properties.isHistogram || nvhSignal.Properties.isSLMHistogram)
-                        && independenColumn1.GenerationParameters != null && independenColumn1.GenerationParameters.Length > 0)
+                        && independentColumn1.GenerationParameters != null && independentColumn1.GenerationParameters.Length > 0)
                         {
-                            long resolution = (long)independenColumn1.GenerationParameters[0];
+                            long resolution = (long)independentColumn1.GenerationParameters[0];
                             //HIS设置为log形式时，resolution可能会为0
                             if (resolution > 0 && result[1] != null)
                             {
@@ -827,11 +827,11 @@ namespace EDM.Recording
                           : false;
                     }
                     AoExternalComponent efc1;
-                    AoLocalColumn independenColumn = sm.GetIndependentColumn();
+                    AoLocalColumn independentColumn = sm.GetIndependentColumn();
                     AoLocalColumn zColumn = nvhSignal.relatedColumn;
                     // Without an independent column there is no X axis to build, so the frame is
                     // null.
-                    if (independenColumn == null)
+                    if (independentColumn == null)
                     {
                         return null;
                     }
@@ -913,8 +913,8 @@ namespace EDM.Recording
                         {
                             // The SLM reference level is parameter 7 of the independent column. It
                             // is negated and passed as a scaling offset.
-                            double xRef = independenColumn.GenerationParameters != null && independenColumn.GenerationParameters.Length > 7
-                              ? independenColumn.GenerationParameters[7] : 0.0;
+                            double xRef = independentColumn.GenerationParameters != null && independentColumn.GenerationParameters.Length > 7
+                              ? independentColumn.GenerationParameters[7] : 0.0;
                             CommonRecordingReader.ScaleFrameData(channelValue, nvhSignal.Properties.scaleFactor, -1 * xRef,
                                 nvhSignal.Properties.isSLMSignal);
                         }
@@ -1010,9 +1010,9 @@ namespace EDM.Recording
                             if (nvhATFXMLRe.Documentation.DocVersion < CommonConstant.ODSDocumentVersion1202)
                             {
                                 //step
-                                double step = independenColumn.GenerationParameters[1];
+                                double step = independentColumn.GenerationParameters[1];
                                 //start
-                                double startValue = independenColumn.GenerationParameters[0];
+                                double startValue = independentColumn.GenerationParameters[0];
                                 result[theIndex] = new double[frameSize];
                                 result[theIndex + 1] = new double[frameSize];
 
@@ -1113,7 +1113,7 @@ namespace EDM.Recording
                                 }
                                 Array.Copy(values, 0, result[theIndex + 1], 0, frameSize);
 
-                                efc1 = independenColumn.ExternalComponent;
+                                efc1 = independentColumn.ExternalComponent;
                                 Debug.Assert(efc1 != null);
                                 if (efs.FileComponents.Count > 1)
                                 {
@@ -1153,7 +1153,7 @@ namespace EDM.Recording
                         {
                             // Non-FRF spectra always generate X from parameters. They never read
                             // an X column from file.
-                            double step = independenColumn.GenerationParameters[1];
+                            double step = independentColumn.GenerationParameters[1];
                             Debug.Assert(step > 0.0);
                             // Octave band comparison and pole test comparison are always linear.
                             // Parameter 2 is not consulted for them.
@@ -1162,7 +1162,7 @@ namespace EDM.Recording
                             {
                                 result[theIndex] = new double[framecount];
                                 double startValue = 0;
-                                startValue = independenColumn.GenerationParameters[0];
+                                startValue = independentColumn.GenerationParameters[0];
                                 for (int i = 0; i < framecount; i++)
                                 {
                                     result[theIndex][i] = startValue + i * step;
@@ -1175,11 +1175,11 @@ namespace EDM.Recording
                                 double startValue = 0;
                                 // A missing parameter 2 counts as linear, because double.Epsilon
                                 // passes the "not above epsilon" test below.
-                                double stepFlags = independenColumn.GenerationParameters.Length > 2 ? independenColumn.GenerationParameters[2] : double.Epsilon;
+                                double stepFlags = independentColumn.GenerationParameters.Length > 2 ? independentColumn.GenerationParameters[2] : double.Epsilon;
                                 if (Math.Abs(stepFlags) <= double.Epsilon)// it is linear format
                                 {
                                     nvhSignal.Properties.xAxisLogFormat = false;
-                                    startValue = independenColumn.GenerationParameters[0];
+                                    startValue = independentColumn.GenerationParameters[0];
                                     for (int i = 0; i < framecount; i++)
                                     {
                                         result[theIndex][i] = startValue + i * step;
@@ -1188,7 +1188,7 @@ namespace EDM.Recording
                                 else// it is log format
                                 {
                                     nvhSignal.Properties.xAxisLogFormat = true; ;
-                                    startValue = independenColumn.GenerationParameters[0];
+                                    startValue = independentColumn.GenerationParameters[0];
                                     for (int i = 0; i < framecount; i++)
                                     {
                                         result[theIndex][i] = startValue * Math.Pow(step, i);
@@ -1316,11 +1316,11 @@ namespace EDM.Recording
                         // non-frequency X axes use the stored column only when it returns exactly
                         // this many values.
                         long framecount = sm.NumberOfRows / sm.FrameCount;
-                        if (independenColumn != null)
+                        if (independentColumn != null)
                         {
-                            if (independenColumn.ExternalComponent != null)
+                            if (independentColumn.ExternalComponent != null)
                             {
-                                efc1 = independenColumn.ExternalComponent;
+                                efc1 = independentColumn.ExternalComponent;
                                 if (efs.FileComponents.Count > 1)
                                 {
                                     foreach (ExternalFileComponent itemefc in efs.FileComponents)
@@ -1386,7 +1386,7 @@ namespace EDM.Recording
                             // step unless it is near zero, in which case 1/samplingRate is used. A
                             // timestamp signal always uses xStep.
                             double step2;
-                            step2 = independenColumn.GenerationParameters[1];
+                            step2 = independentColumn.GenerationParameters[1];
 
                             if(nvhSignal.Properties.isVCSTTHOptimizedAbort)
                             {
@@ -1429,7 +1429,7 @@ namespace EDM.Recording
                             // 0 of the independent column instead of xStart.
                             if (nvhSignal.Properties.NvhType == _NVHType.SIGNAL_TYPE_SOUNDANDVIBRATION_LEVEL_VS_ANGLE ||
                                 nvhSignal.Properties.NvhType == _NVHType.SIGNAL_TYPE_SOUNDANDVIBRATION_ONEDIMENSIONAL_MEASSEG)
-                                start2 = independenColumn.GenerationParameters[0] + frameIndex * step2 * framecount;
+                                start2 = independentColumn.GenerationParameters[0] + frameIndex * step2 * framecount;
 
                             //增加VCS远场噪声触发点的实现 
                             if ((nvhSignal.Properties.isVCSShockSignal) 
@@ -1538,8 +1538,8 @@ namespace EDM.Recording
                             // scaleFactor.
                             if (nvhSignal.Properties.isSLMTimeTrace)
                             {
-                                double xRef = independenColumn.GenerationParameters != null && independenColumn.GenerationParameters.Length > 7
-                               ? independenColumn.GenerationParameters[7] : 0.0;
+                                double xRef = independentColumn.GenerationParameters != null && independentColumn.GenerationParameters.Length > 7
+                               ? independentColumn.GenerationParameters[7] : 0.0;
                                 CommonRecordingReader.ScaleFrameData(channelValue, nvhSignal.Properties.scaleFactor, -1 * xRef, false);
                             }
                             else
@@ -1643,19 +1643,19 @@ namespace EDM.Recording
 
                 // For 3D signals the X, Y and Z submatrices replace the shared 2D submatrix, and Y
                 // is always read from column 0 of the Y submatrix.
-                NVH3DSignal nvhSigle3D = nvhSignal as NVH3DSignal;
-                if (nvhSigle3D != null)
+                NVH3DSignal nvhSignal3D = nvhSignal as NVH3DSignal;
+                if (nvhSignal3D != null)
                 {
-                    sm1 = nvhSigle3D.submatrix_x;
-                    sm2 = nvhSigle3D.submatrix_y;
-                    sm3 = nvhSigle3D.submatrix_z;
+                    sm1 = nvhSignal3D.submatrix_x;
+                    sm2 = nvhSignal3D.submatrix_y;
+                    sm3 = nvhSignal3D.submatrix_z;
                 }
 
-                AoLocalColumn independenColumn = sm1.GetIndependentColumn();
+                AoLocalColumn independentColumn = sm1.GetIndependentColumn();
                 AoLocalColumn zColumn = nvhSignal.relatedColumn;
 
 
-                if (nvhSigle3D != null)
+                if (nvhSignal3D != null)
                 {
                     zColumn = sm2.LocalColumns[0];
                 }
@@ -1676,7 +1676,7 @@ namespace EDM.Recording
                     }
                 }
 
-                if (independenColumn == null)
+                if (independentColumn == null)
                 {
                     return null;
                 }
@@ -1759,7 +1759,7 @@ namespace EDM.Recording
                 else
                 {
                     double step;
-                    step = independenColumn.GenerationParameters[1];
+                    step = independentColumn.GenerationParameters[1];
                     // When parameter 1 is near zero the spacing is not stored, so 1/samplingRate
                     // is used. A sampling rate of 0 then gives an infinite step.
                     if (Math.Abs(step) <= 1.0E-6)//非等步长
@@ -1791,7 +1791,7 @@ namespace EDM.Recording
 
                     if (nvhSignal.Properties.NvhType == _NVHType.SIGNAL_TYPE_SOUNDANDVIBRATION_LEVEL_VS_ANGLE ||
                         nvhSignal.Properties.NvhType == _NVHType.SIGNAL_TYPE_SOUNDANDVIBRATION_ONEDIMENSIONAL_MEASSEG)
-                        startY = independenColumn.GenerationParameters[0] + startFrameIndex * step * framecount;
+                        startY = independentColumn.GenerationParameters[0] + startFrameIndex * step * framecount;
 
                     result[theIndex] = new double[framecount * theframeCount];
                     for (long i = 0; i < result[theIndex].Length; i++)
@@ -1905,8 +1905,8 @@ namespace EDM.Recording
                     // parameter 7. Only SLM signals pass the SLM flag to ScaleFrameData.
                     if (nvhSignal.Properties.isSLMSignal || nvhSignal.Properties.isSLMTimeTrace)
                     {
-                        double xRef = independenColumn.GenerationParameters != null && independenColumn.GenerationParameters.Length > 7
-                           ? independenColumn.GenerationParameters[7] : 0.0;
+                        double xRef = independentColumn.GenerationParameters != null && independentColumn.GenerationParameters.Length > 7
+                           ? independentColumn.GenerationParameters[7] : 0.0;
                         CommonRecordingReader.ScaleFrameData(channelValue, nvhSignal.Properties.scaleFactor, -1 * xRef,
                             nvhSignal.Properties.isSLMSignal);
                     }
@@ -1935,21 +1935,21 @@ namespace EDM.Recording
                     channelValue = null;
                 }
 
-                if (nvhSigle3D != null)
+                if (nvhSignal3D != null)
                 {
                     channelValue = null;
-                    AoLocalColumn independenColumn1 = null;
+                    AoLocalColumn independentColumn1 = null;
                     // Z uses the signal's own ZAxisQuantity here, not a caller-supplied one. RPM
                     // needs a second Z column. Otherwise column 0 serves time or 3D signals.
-                    if ((nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Rpm) && (sm3.LocalColumns.Count > 1))
+                    if ((nvhSignal3D.ZAxisQuantity == ZAxisQuantity.Rpm) && (sm3.LocalColumns.Count > 1))
                     {
-                        independenColumn1 = sm3.LocalColumns[1];
-                        efc1 = independenColumn1.ExternalComponent;
+                        independentColumn1 = sm3.LocalColumns[1];
+                        efc1 = independentColumn1.ExternalComponent;
                     }
-                    else if ((nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Time) || nvhSigle3D.Properties.is3DSignal)
+                    else if ((nvhSignal3D.ZAxisQuantity == ZAxisQuantity.Time) || nvhSignal3D.Properties.is3DSignal)
                     {
-                        independenColumn1 = sm3.LocalColumns[0];
-                        efc1 = independenColumn1.ExternalComponent;
+                        independentColumn1 = sm3.LocalColumns[0];
+                        efc1 = independentColumn1.ExternalComponent;
                     }
 
                     if (efs.FileComponents.Count > 1)
@@ -2035,16 +2035,16 @@ namespace EDM.Recording
                 float[] values = null;
                 if (is3D)//判断是否是3D录音
                 {
-                    NVH3DSignal nvhSigle3D = nvhSignal as NVH3DSignal;
+                    NVH3DSignal nvhSignal3D = nvhSignal as NVH3DSignal;
                     bool isFRFX = false;
                     if (nvhSignal.Type == SignalType.Frequency)//判断是否是FRF横坐标的特例
                     {
                         FrequencyDomainSignalProperties fp = nvhSignal.Properties as FrequencyDomainSignalProperties;
                         isFRFX = fp != null ? fp.octaveType > 0 : false;
                     }
-                    AoSubmatrix xSm = nvhSigle3D.submatrix_x;
-                    AoSubmatrix ySm = nvhSigle3D.submatrix_y;
-                    AoSubmatrix zSm = nvhSigle3D.submatrix_z;
+                    AoSubmatrix xSm = nvhSignal3D.submatrix_x;
+                    AoSubmatrix ySm = nvhSignal3D.submatrix_y;
+                    AoSubmatrix zSm = nvhSignal3D.submatrix_z;
 
                     result = new double[3][];
                     int theIndex = 0;
@@ -2052,20 +2052,20 @@ namespace EDM.Recording
                     //FreqX轴为频谱修正类型，此时频率轴参数位于y轴Channle（因为显示图片的源数据与实际存储的数据的位置不同）
                     if (isFRFX || nvhSignal.Properties.isSweptSineFHIS)//判断是否是FRF横坐标的特例 isFRFX属性曾经丢失
                     {
-                        AoLocalColumn independenColumnX;
-                        AoLocalColumn independenColumnY;
-                        independenColumnX = xSm.LocalColumns[0];
-                        independenColumnY = ySm.LocalColumns[0];
+                        AoLocalColumn independentColumnX;
+                        AoLocalColumn independentColumnY;
+                        independentColumnX = xSm.LocalColumns[0];
+                        independentColumnY = ySm.LocalColumns[0];
 
                         long frameSize = (long)nvhSignal.FrameSize;
                         //step
-                        double step = independenColumnX.GenerationParameters[1];
+                        double step = independentColumnX.GenerationParameters[1];
                         //start
-                        double startValue = independenColumnX.GenerationParameters[0];
+                        double startValue = independentColumnX.GenerationParameters[0];
                         result[theIndex] = new double[frameSize];
                         result[theIndex + 1] = new double[frameSize];
 
-                        AoExternalComponent ef = independenColumnY.ExternalComponent;
+                        AoExternalComponent ef = independentColumnY.ExternalComponent;
                         Debug.Assert(ef != null);
                         if (efs.FileComponents.Count > 1)
                         {
@@ -2124,7 +2124,7 @@ namespace EDM.Recording
                         }
                         else
                         {
-                            ef = independenColumnX.ExternalComponent;
+                            ef = independentColumnX.ExternalComponent;
                             Debug.Assert(ef != null);
                             if (efs.FileComponents.Count > 1)
                             {
@@ -2160,24 +2160,24 @@ namespace EDM.Recording
                             Array.Copy(values, 0, result[theIndex], 0, frameSize);
                         }
 
-                        AoLocalColumn independCulumnZ = null;
+                        AoLocalColumn independentColumnZ = null;
                         // RPM uses Z column 1 when it exists. Otherwise time, or any 3D signal,
                         // uses column 0.
-                        if (nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Rpm && zSm.LocalColumns.Count > 1)
+                        if (nvhSignal3D.ZAxisQuantity == ZAxisQuantity.Rpm && zSm.LocalColumns.Count > 1)
                         {
-                            independCulumnZ = zSm.LocalColumns[1];
-                            ef = independCulumnZ.ExternalComponent;
+                            independentColumnZ = zSm.LocalColumns[1];
+                            ef = independentColumnZ.ExternalComponent;
                         }
-                        else if (nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Time || nvhSigle3D.Properties.is3DSignal)
+                        else if (nvhSignal3D.ZAxisQuantity == ZAxisQuantity.Time || nvhSignal3D.Properties.is3DSignal)
                         {
-                            independCulumnZ = zSm.LocalColumns[0];
-                            ef = independCulumnZ.ExternalComponent;
+                            independentColumnZ = zSm.LocalColumns[0];
+                            ef = independentColumnZ.ExternalComponent;
                         }
 
-                        if (independCulumnZ == null)
+                        if (independentColumnZ == null)
                         {
-                            independCulumnZ = zSm.LocalColumns[0];
-                            ef = independCulumnZ.ExternalComponent;
+                            independentColumnZ = zSm.LocalColumns[0];
+                            ef = independentColumnZ.ExternalComponent;
                         }
                         if (efs.FileComponents.Count > 1)
                         {
@@ -2514,8 +2514,8 @@ namespace EDM.Recording
                             }
                         }
 
-                        AoLocalColumn independenColumn = ySm.LocalColumns[0];
-                        efc1 = independenColumn.ExternalComponent;
+                        AoLocalColumn independentColumn = ySm.LocalColumns[0];
+                        efc1 = independentColumn.ExternalComponent;
                         if (efs.FileComponents.Count > 1)
                         {
                             foreach (ExternalFileComponent itemefc in efs.FileComponents)
@@ -2564,9 +2564,9 @@ namespace EDM.Recording
                         }
 
                         if ((nvhSignal.Properties.isHistogram || nvhSignal.Properties.isSLMHistogram)
-                    && independenColumn.GenerationParameters != null && independenColumn.GenerationParameters.Length > 0)
+                    && independentColumn.GenerationParameters != null && independentColumn.GenerationParameters.Length > 0)
                         {
-                            long resolution = (long)independenColumn.GenerationParameters[0];
+                            long resolution = (long)independentColumn.GenerationParameters[0];
                             //HIS设置为log形式时，resolution可能会为0
                             if (resolution > 0 && values != null)
                             {
@@ -2584,22 +2584,22 @@ namespace EDM.Recording
                         result[theIndex] = new double[values.Length];
                         Array.Copy(values, result[theIndex], values.Length);
                         values = null;
-                        AoLocalColumn independenColumn1 = null;
-                        if (nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Rpm && zSm.LocalColumns.Count > 1)
+                        AoLocalColumn independentColumn1 = null;
+                        if (nvhSignal3D.ZAxisQuantity == ZAxisQuantity.Rpm && zSm.LocalColumns.Count > 1)
                         {
-                            independenColumn1 = zSm.LocalColumns[1];
-                            efc1 = independenColumn1.ExternalComponent;
+                            independentColumn1 = zSm.LocalColumns[1];
+                            efc1 = independentColumn1.ExternalComponent;
                         }
-                        else if ((nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Time) || nvhSigle3D.Properties.is3DSignal)
+                        else if ((nvhSignal3D.ZAxisQuantity == ZAxisQuantity.Time) || nvhSignal3D.Properties.is3DSignal)
                         {
-                            independenColumn1 = zSm.LocalColumns[0];
-                            efc1 = independenColumn1.ExternalComponent;
+                            independentColumn1 = zSm.LocalColumns[0];
+                            efc1 = independentColumn1.ExternalComponent;
                         }
 
-                        if (independenColumn1 == null)
+                        if (independentColumn1 == null)
                         {
-                            independenColumn1 = zSm.LocalColumns[0];
-                            efc1 = independenColumn1.ExternalComponent;
+                            independentColumn1 = zSm.LocalColumns[0];
+                            efc1 = independentColumn1.ExternalComponent;
                         }
 
                         if (efs.FileComponents.Count > 1)
@@ -2654,9 +2654,9 @@ namespace EDM.Recording
                         }
 
                         if ((nvhSignal.Properties.isHistogram || nvhSignal.Properties.isSLMHistogram)
-                        && independenColumn1.GenerationParameters != null && independenColumn1.GenerationParameters.Length > 0)
+                        && independentColumn1.GenerationParameters != null && independentColumn1.GenerationParameters.Length > 0)
                         {
-                            long resolution = (long)independenColumn1.GenerationParameters[0];
+                            long resolution = (long)independentColumn1.GenerationParameters[0];
                             //HIS设置为log形式时，resolution可能会为0
                             if (resolution > 0 && result[1] != null)
                             {
@@ -2690,9 +2690,9 @@ namespace EDM.Recording
                           : false;
                     }
 
-                    AoLocalColumn independenColumn = sm.GetIndependentColumn();
+                    AoLocalColumn independentColumn = sm.GetIndependentColumn();
                     AoLocalColumn zColumn = nvhSignal.relatedColumn;
-                    if (independenColumn == null)
+                    if (independentColumn == null)
                     {
                         return null;
                     }
@@ -2763,8 +2763,8 @@ namespace EDM.Recording
 
                         if (theIndex == 1)
                         {
-                            double xRef = independenColumn.GenerationParameters != null && independenColumn.GenerationParameters.Length > 7
-                               ? independenColumn.GenerationParameters[7] : 0.0;
+                            double xRef = independentColumn.GenerationParameters != null && independentColumn.GenerationParameters.Length > 7
+                               ? independentColumn.GenerationParameters[7] : 0.0;
                             CommonRecordingReader.ScaleFrameData(values, nvhSignal.Properties.scaleFactor, -1 * xRef,
                                 nvhSignal.Properties.isSLMSignal);
                         }
@@ -2991,7 +2991,7 @@ namespace EDM.Recording
                         }
                         else
                         {
-                            step = independenColumn.GenerationParameters[1];
+                            step = independentColumn.GenerationParameters[1];
                             Debug.Assert(step > 0.0);
                             // Octave band and pole test comparison X is geometric here, each point
                             // the previous one times step. In GetFrame<T> the same types are
@@ -3000,7 +3000,7 @@ namespace EDM.Recording
                                 nvhSignal.Properties.NvhType == _NVHType.SIGNAL_TYPE_SOUNDANDVIBRATION_POLETECT_COMPARISION)
                             {
                                 result[theIndex] = new double[framecount];
-                                start = independenColumn.GenerationParameters[0];
+                                start = independentColumn.GenerationParameters[0];
                                 //20150330 自动化xy扫描
                                 result[theIndex][0] = start;
                                 for (int i = 1; i < framecount; i++)
@@ -3015,7 +3015,7 @@ namespace EDM.Recording
                                 //20130404 parse Multi-frame 
                                 double startValue = 0;
                                 // A missing parameter 2 counts as linear.
-                                double stepFlags = independenColumn.GenerationParameters.Length > 2 ? independenColumn.GenerationParameters[2] : double.Epsilon;
+                                double stepFlags = independentColumn.GenerationParameters.Length > 2 ? independentColumn.GenerationParameters[2] : double.Epsilon;
                                 if (Math.Abs(stepFlags) <= double.Epsilon)// it is linear format
                                 {
                                     // The && binds before the ||. Input histograms, and any type
@@ -3026,7 +3026,7 @@ namespace EDM.Recording
                                         && nvhSignal.Properties.NvhType != _NVHType.SIGNAL_TYPE_SOUNDANDVIBRATION_SCREEN_CROSSING_RATE)
                                     {
                                         nvhSignal.Properties.xAxisLogFormat = false;
-                                        startValue = independenColumn.GenerationParameters[0];
+                                        startValue = independentColumn.GenerationParameters[0];
                                         for (int i = 0; i < framecount; i++)
                                         {
                                             result[theIndex][i] = startValue + i * step;
@@ -3044,7 +3044,7 @@ namespace EDM.Recording
                                 else// it is log format
                                 {
                                     nvhSignal.Properties.xAxisLogFormat = true;
-                                    startValue = independenColumn.GenerationParameters[0];
+                                    startValue = independentColumn.GenerationParameters[0];
                                     for (int i = 0; i < framecount; i++)
                                     {
                                         result[theIndex][i] = startValue * Math.Pow(step, i);
@@ -3172,9 +3172,9 @@ namespace EDM.Recording
                         long currentCols = framecount;
 
                         AoExternalComponent ef = null;
-                        if (independenColumn != null && independenColumn.ExternalComponent != null)
+                        if (independentColumn != null && independentColumn.ExternalComponent != null)
                         {
-                            ef = independenColumn.ExternalComponent;
+                            ef = independentColumn.ExternalComponent;
                             if (efs.FileComponents.Count > 1)
                             {
                                 foreach (ExternalFileComponent itemefc in efs.FileComponents)
@@ -3237,8 +3237,8 @@ namespace EDM.Recording
                         else
                         {
                             result[theIndex] = new double[currentCols];
-                            step = independenColumn.GenerationParameters[1];
-                            start = independenColumn.GenerationParameters[0];
+                            step = independentColumn.GenerationParameters[1];
+                            start = independentColumn.GenerationParameters[0];
                             Debug.Assert(step > 0.0);
                             // Swept-sine spectra choose linear or logarithmic X from parameter 2.
                             // Parameter 2 is required here, and a shorter parameter list throws.
@@ -3246,7 +3246,7 @@ namespace EDM.Recording
                                 || nvhSignal.Properties.isSweptSineFRF)
                             {
                                 //20150227 修正为应该为linear时，显示log；应该为log时，显示为linear的错误
-                                double stepFlags = independenColumn.GenerationParameters[2];
+                                double stepFlags = independentColumn.GenerationParameters[2];
                                 if (Math.Abs(stepFlags) <= Double.Epsilon)// it is linear format
                                 {
                                     nvhSignal.Properties.xAxisLogFormat = false;
@@ -3279,9 +3279,9 @@ namespace EDM.Recording
                                 // axis start is still parameter 0, and a missing parameter 2
                                 // counts as linear.
                                 double xStart;
-                                if (independenColumn.GenerationParameters.Length > 2)
+                                if (independentColumn.GenerationParameters.Length > 2)
                                 {
-                                    xStart = independenColumn.GenerationParameters[2];
+                                    xStart = independentColumn.GenerationParameters[2];
                                 }
                                 else
                                 {
@@ -3434,22 +3434,22 @@ namespace EDM.Recording
                 AoSubmatrix sm1 = nvhSignal.relatedSubmatrix;
                 AoSubmatrix sm2 = nvhSignal.relatedSubmatrix;
                 AoSubmatrix sm3 = nvhSignal.relatedSubmatrix;
-                NVH3DSignal nvhSigle3D = signal as NVH3DSignal;
+                NVH3DSignal nvhSignal3D = signal as NVH3DSignal;
                
                 if (signal is ILiveSignal && nvhSignal.relatedSubmatrix == null && SoftwareModeExtension.IsPA(RecordingManager.Manager.SoftwareMode)) //实时录音的行为改变
                 {
                     return signal.GetFrame((int)signal.FrameCount - 1);
                 }
-                if (nvhSigle3D != null)
+                if (nvhSignal3D != null)
                 {
-                    sm1 = nvhSigle3D.submatrix_x;
-                    sm2 = nvhSigle3D.submatrix_y;
-                    sm3 = nvhSigle3D.submatrix_z;
+                    sm1 = nvhSignal3D.submatrix_x;
+                    sm2 = nvhSignal3D.submatrix_y;
+                    sm3 = nvhSignal3D.submatrix_z;
                 }
 
-                AoLocalColumn independenColumn = sm1.GetIndependentColumn();
+                AoLocalColumn independentColumn = sm1.GetIndependentColumn();
                 AoLocalColumn zColumn = nvhSignal.relatedColumn;
-                if (nvhSigle3D != null)
+                if (nvhSignal3D != null)
                 {
                     zColumn = sm2.LocalColumns[0];
                 }
@@ -3468,7 +3468,7 @@ namespace EDM.Recording
                     }
                 }
                 #region void2DX
-                if (independenColumn == null)
+                if (independentColumn == null)
                 {
                     return null;
                 }
@@ -3551,7 +3551,7 @@ namespace EDM.Recording
                 else
                 {
                     double step;
-                    step = independenColumn.GenerationParameters[1];
+                    step = independentColumn.GenerationParameters[1];
                     if (Math.Abs(step) <= 1.0E-6)//非等步长
                     {
                         step = 1.0 / nvhSignal.Properties.samplingRate;
@@ -3580,7 +3580,7 @@ namespace EDM.Recording
                     double startY = theStart + startFrameIndex * step * framecount;
                     if (nvhSignal.Properties.NvhType == _NVHType.SIGNAL_TYPE_SOUNDANDVIBRATION_LEVEL_VS_ANGLE ||
                         nvhSignal.Properties.NvhType == _NVHType.SIGNAL_TYPE_SOUNDANDVIBRATION_ONEDIMENSIONAL_MEASSEG)
-                        startY = independenColumn.GenerationParameters[0] + startFrameIndex * step * framecount;
+                        startY = independentColumn.GenerationParameters[0] + startFrameIndex * step * framecount;
                     result[theIndex] = new double[framecount * theframeCount];
                     for (long i = 0; i < result[theIndex].Length; i++)
                     {
@@ -3674,8 +3674,8 @@ namespace EDM.Recording
                 {
                     if (nvhSignal.Properties.isSLMSignal || nvhSignal.Properties.isSLMTimeTrace)
                     {
-                        double xRef = independenColumn.GenerationParameters != null && independenColumn.GenerationParameters.Length > 7
-                       ? independenColumn.GenerationParameters[7] : 0.0;
+                        double xRef = independentColumn.GenerationParameters != null && independentColumn.GenerationParameters.Length > 7
+                       ? independentColumn.GenerationParameters[7] : 0.0;
                         CommonRecordingReader.ScaleFrameData(channelValue, nvhSignal.Properties.scaleFactor, -1 * xRef,
                             nvhSignal.Properties.isSLMSignal);
                     }
@@ -3705,24 +3705,24 @@ namespace EDM.Recording
                 }
                 #endregion
                 #region void2DZ
-                if (nvhSigle3D != null)
+                if (nvhSignal3D != null)
                 {
                     channelValue = null;
-                    AoLocalColumn independenColumn1 = null;
-                    if ((nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Rpm) && (sm3.LocalColumns.Count > 1))
+                    AoLocalColumn independentColumn1 = null;
+                    if ((nvhSignal3D.ZAxisQuantity == ZAxisQuantity.Rpm) && (sm3.LocalColumns.Count > 1))
                     {
-                        independenColumn1 = sm3.LocalColumns[1];
-                        efc1 = independenColumn1.ExternalComponent;
+                        independentColumn1 = sm3.LocalColumns[1];
+                        efc1 = independentColumn1.ExternalComponent;
                     }
-                    else if ((nvhSigle3D.ZAxisQuantity == ZAxisQuantity.Time) || nvhSigle3D.Properties.is3DSignal)
+                    else if ((nvhSignal3D.ZAxisQuantity == ZAxisQuantity.Time) || nvhSignal3D.Properties.is3DSignal)
                     {
-                        independenColumn1 = sm3.LocalColumns[0];
-                        efc1 = independenColumn1.ExternalComponent;
+                        independentColumn1 = sm3.LocalColumns[0];
+                        efc1 = independentColumn1.ExternalComponent;
                     }
-                    if (independenColumn1 == null)
+                    if (independentColumn1 == null)
                     {
-                        independenColumn1 = sm3.LocalColumns[0];
-                        efc1 = independenColumn1.ExternalComponent;
+                        independentColumn1 = sm3.LocalColumns[0];
+                        efc1 = independentColumn1.ExternalComponent;
                     }
 
                     if (efs.FileComponents.Count > 1)
@@ -3823,16 +3823,16 @@ namespace EDM.Recording
                 //获取频谱测量信号测量提重相关信息
                 AoSubmatrix sm = nvhSignal.relatedSubmatrix;
                 result = new double[sm.Dimensions][];
-                AoLocalColumn independenColumn = sm.GetIndependentColumn();
+                AoLocalColumn independentColumn = sm.GetIndependentColumn();
                 AoLocalColumn zColumn = nvhSignal.relatedColumn;
-                if (independenColumn == null)
+                if (independentColumn == null)
                 {
                     return null;
                 }
                 int theIndex = 0;
                 double step;
                 double start;
-                step = independenColumn.GenerationParameters[1];
+                step = independentColumn.GenerationParameters[1];
                 // A near-zero stored step means the spacing is not stored, so 1/samplingRate is
                 // used instead.
                 if (Math.Abs(step) <= 1.0E-6)//非等步长
@@ -3955,8 +3955,8 @@ namespace EDM.Recording
                 {
                     if (nvhSignal.Properties.isSLMSignal || nvhSignal.Properties.isSLMTimeTrace)
                     {
-                        double xRef = independenColumn.GenerationParameters != null && independenColumn.GenerationParameters.Length > 7
-                       ? independenColumn.GenerationParameters[7] : 0.0;
+                        double xRef = independentColumn.GenerationParameters != null && independentColumn.GenerationParameters.Length > 7
+                       ? independentColumn.GenerationParameters[7] : 0.0;
                         CommonRecordingReader.ScaleFrameData(values, nvhSignal.Properties.scaleFactor, -1 * xRef, nvhSignal.Properties.isSLMSignal);
                     }
                     else
