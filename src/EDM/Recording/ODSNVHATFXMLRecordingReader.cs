@@ -135,11 +135,11 @@ namespace EDM.Recording
                     // "E:\new\r.atfx" becomes "E:\new\a.bin".
                     foreach (ExternalFileComponent efc in externalFiles.FileComponents)
                     {
-                        string orignalFileName = Path.GetFileName(efc.FileName);
+                        string originalFileName = Path.GetFileName(efc.FileName);
                         // This uses the RecordingPath already stored on the recording, not the
                         // recordingPath argument. The two must point into the same folder for the
                         // data files to resolve.
-                        string newFileName = Path.Combine(Path.GetDirectoryName(this.Recording.RecordingProperty.RecordingPath), orignalFileName);
+                        string newFileName = Path.Combine(Path.GetDirectoryName(this.Recording.RecordingProperty.RecordingPath), originalFileName);
                         if (newFileName != efc.FileName)
                         {
                             efc.FileName = newFileName;
@@ -806,10 +806,10 @@ namespace EDM.Recording
                     // buffer. The latest frame is returned whatever frameIndex was asked.
                     if (nvhSignal is ILiveSignal && nvhSignal.relatedSubmatrix == null && SoftwareModeExtension.IsPA(RecordingManager.Manager.SoftwareMode)) //实时录音的行为改变
                     {
-                        double[][] _reslut = nvhSignal.GetFrame((int)nvhSignal.FrameCount - 1);
+                        double[][] latestFrame = nvhSignal.GetFrame((int)nvhSignal.FrameCount - 1);
                         // The live path returns double[][]. The cast gives null unless T is
                         // double.
-                        return _reslut as T[][];
+                        return latestFrame as T[][];
                     }
 
                     AoSubmatrix sm = nvhSignal.relatedSubmatrix;
