@@ -166,13 +166,13 @@ namespace EDM.Recording
                     external = extFiles.FileComponents[0];
                 }
                 Debug.Assert(external != null);
-                AoSubmatrix submtrix = odsRecording.GetSubmatrixByIndex(signalIndex);
+                AoSubmatrix submatrix = odsRecording.GetSubmatrixByIndex(signalIndex);
                 // One array per submatrix dimension: slot 0 receives the x axis and slot 1 the y
                 // values.
-                Double[][] destResult = new Double[submtrix.Dimensions][];
+                Double[][] destResult = new Double[submatrix.Dimensions][];
                 Single[] oneDimensionFrameData;
                 Boolean isFrequency = false;
-                AoLocalColumn independentColumn = submtrix.GetIndependentColumn();
+                AoLocalColumn independentColumn = submatrix.GetIndependentColumn();
                 AoLocalColumn dependentColumn = null;
 
                 if (independentColumn != null)
@@ -186,7 +186,7 @@ namespace EDM.Recording
                 if (isFrequency)
                 {
                     ISignal signal = recording[signalIndex];
-                    Int64 orderSpectrumCoutFrameLen = submtrix.NumberOfRows;
+                    Int64 orderSpectrumCountFrameLen = submatrix.NumberOfRows;
                     Int64 orderSpectrumCountStep = 0;
                     AoExternalComponent odsExternal = null;
 
@@ -203,23 +203,23 @@ namespace EDM.Recording
                         case _NVHType.ORDER_RPM_SPECTRUM_3:
                             {
                                 // get order axis
-                                dependentColumn = submtrix.LocalColumns[(frameIndex * 2) + 1];
+                                dependentColumn = submatrix.LocalColumns[(frameIndex * 2) + 1];
 
-                                AoLocalColumn orderColumnInDepedentColumnPair;
-                                orderColumnInDepedentColumnPair = submtrix.LocalColumns[((frameIndex + 1) * 2)];
-                                Debug.Assert(orderColumnInDepedentColumnPair != null && dependentColumn != null);
+                                AoLocalColumn orderColumnInDependentColumnPair;
+                                orderColumnInDependentColumnPair = submatrix.LocalColumns[((frameIndex + 1) * 2)];
+                                Debug.Assert(orderColumnInDependentColumnPair != null && dependentColumn != null);
                                 // Generation parameters 1, 2 and 3 are read as the geometric
                                 // factor, the start value and the number of valid orders.
-                                Int64 orderLen = (Int64)orderColumnInDepedentColumnPair.GenerationParameters[3];
+                                Int64 orderLen = (Int64)orderColumnInDependentColumnPair.GenerationParameters[3];
                                 // Rows not covered by valid orders are padding; the values are
                                 // copied in after them.
-                                Int64 paddingOrderLen = orderSpectrumCoutFrameLen - orderLen;
-                                Double orderFactor = orderColumnInDepedentColumnPair.GenerationParameters[1];
-                                Double orderAxisStart = orderColumnInDepedentColumnPair.GenerationParameters[2];
-                                destResult[index] = new Double[orderSpectrumCoutFrameLen];
+                                Int64 paddingOrderLen = orderSpectrumCountFrameLen - orderLen;
+                                Double orderFactor = orderColumnInDependentColumnPair.GenerationParameters[1];
+                                Double orderAxisStart = orderColumnInDependentColumnPair.GenerationParameters[2];
+                                destResult[index] = new Double[orderSpectrumCountFrameLen];
                                 // Two extra slots past the row count take generation parameters 6
                                 // and 7 of the value column.
-                                destResult[index + 1] = new Double[orderSpectrumCoutFrameLen + 2];
+                                destResult[index + 1] = new Double[orderSpectrumCountFrameLen + 2];
                                 // Walks down from the start value, dividing by the factor each
                                 // step. With start 1, factor 2 and padding 3, slots 3,2,1,0 get 1,
                                 // 0.5, 0.25, 0.125.
@@ -233,7 +233,7 @@ namespace EDM.Recording
                                 }
                                 // Continues upward from the boundary by multiplying, so the whole
                                 // axis is geometric in the factor.
-                                for (Int64 j = paddingOrderLen + 1; j < orderSpectrumCoutFrameLen; ++j)// fill padding order data
+                                for (Int64 j = paddingOrderLen + 1; j < orderSpectrumCountFrameLen; ++j)// fill padding order data
                                 {
                                     destResult[index][j] = destResult[index][j - 1] * orderFactor;
                                 }
@@ -264,8 +264,8 @@ namespace EDM.Recording
                                     CommonRecordingReader.ScaleFrameData(oneDimensionFrameData, signal.Properties.scaleFactor, 0, false);
                                 }
                                 // copy data from order spectrum
-                                destResult[index][orderSpectrumCoutFrameLen] = dependentColumn.GenerationParameters[6];
-                                destResult[index][orderSpectrumCoutFrameLen + 1] =
+                                destResult[index][orderSpectrumCountFrameLen] = dependentColumn.GenerationParameters[6];
+                                destResult[index][orderSpectrumCountFrameLen + 1] =
                                     dependentColumn.GenerationParameters[7];
                                 oneDimensionFrameData = null;
 
@@ -283,8 +283,8 @@ namespace EDM.Recording
                         default:
                             {
                                 Double xStep = independentColumn.GenerationParameters[1];
-                                destResult[index] = new Double[orderSpectrumCoutFrameLen];
-                                while (orderSpectrumCountStep < orderSpectrumCoutFrameLen) // fill valid order data
+                                destResult[index] = new Double[orderSpectrumCountFrameLen];
+                                while (orderSpectrumCountStep < orderSpectrumCountFrameLen) // fill valid order data
                                 {
                                     destResult[index][orderSpectrumCountStep] = orderSpectrumCountStep * xStep;
                                     ++orderSpectrumCountStep;
@@ -292,7 +292,7 @@ namespace EDM.Recording
                                 ++index;
                                 // Here there is one value column per frame right after the
                                 // independent column, so frame f is column f+1.
-                                dependentColumn = submtrix.LocalColumns[frameIndex + 1];
+                                dependentColumn = submatrix.LocalColumns[frameIndex + 1];
                                 odsExternal = dependentColumn.ExternalComponent;
                                 Debug.Assert(odsExternal != null);
 
@@ -345,7 +345,7 @@ namespace EDM.Recording
                     ISignal signal = recording[signalIndex];
                     // A time trace stores all frames in one column; rows divided by frame count
                     // gives the samples per frame, and a frame count of zero throws.
-                    Int64 frameLen = submtrix.NumberOfRows / submtrix.FrameCount;
+                    Int64 frameLen = submatrix.NumberOfRows / submatrix.FrameCount;
                     Double step = independentColumn.GenerationParameters[1];
                     // Frame start continues from the signal start. With xStart 0, step 0.001 and
                     // 1024 samples, frame 2 starts at 2.048.
@@ -359,7 +359,7 @@ namespace EDM.Recording
                     }
                     ++index;
                     // All frames share value column 1 and are told apart only by offset.
-                    dependentColumn = submtrix.LocalColumns[1];
+                    dependentColumn = submatrix.LocalColumns[1];
                     AoExternalComponent odsExternal = dependentColumn.ExternalComponent;
                     Debug.Assert(odsExternal != null);
 
@@ -401,14 +401,14 @@ namespace EDM.Recording
                 // are returned as read.
                 if (isFrequency)
                 {
-                    Int32 dimensionCout;
+                    Int32 fftLength;
                     ISignal signal = recording[signalIndex];
-                    dimensionCout = (Int32)signal.FrameSize;
+                    fftLength = (Int32)signal.FrameSize;
 
                     FrequencyDomainSignalProperties freProp = signal.Properties as FrequencyDomainSignalProperties;
 
                     // if signal is frequency domain signal, need to convert it to target domain.
-                    CalculateFrameData(destResult, format, freProp, dimensionCout);
+                    CalculateFrameData(destResult, format, freProp, fftLength);
                 }
                 // The frame is built as double; any other T gives null from the cast.
                 return destResult as T[][];
