@@ -421,15 +421,15 @@ namespace EDM.Recording
                 List<AoMeasurementQuantity> meaquanValid = new List<AoMeasurementQuantity>();
                 meaquanValid.Add(relatedSubmatrix.GetIndependentColumn().MeasurementQuantity);
                 meaquanValid.Add(relatedColumn.MeasurementQuantity);
-                List<AoMeasurementQuantity> meaquanDisvalid = new List<AoMeasurementQuantity>();
+                List<AoMeasurementQuantity> meaquanInvalid = new List<AoMeasurementQuantity>();
                 foreach (AoMeasurementQuantity item in r.MeasQuantities)
                 {
                     if (!meaquanValid.Contains(item))
                     {
-                        meaquanDisvalid.Add(item);
+                        meaquanInvalid.Add(item);
                     }
                 }
-                foreach (AoMeasurementQuantity item in meaquanDisvalid)
+                foreach (AoMeasurementQuantity item in meaquanInvalid)
                 {
                     r.odsInstance.ParamSets.Remove(item.ParameterSet);
                     r.MeasQuantities.Remove(item);
@@ -682,15 +682,15 @@ namespace EDM.Recording
                 meaquanValid.Add(submatrix_x.LocalColumns[0].MeasurementQuantity);
                 meaquanValid.Add(submatrix_y.LocalColumns[0].MeasurementQuantity);
                 meaquanValid.Add(submatrix_z.LocalColumns[0].MeasurementQuantity);
-                List<AoMeasurementQuantity> meaquanDisvalid = new List<AoMeasurementQuantity>();
+                List<AoMeasurementQuantity> meaquanInvalid = new List<AoMeasurementQuantity>();
                 foreach (AoMeasurementQuantity item in r.MeasQuantities)
                 {
                     if (!meaquanValid.Contains(item))
                     {
-                        meaquanDisvalid.Add(item);
+                        meaquanInvalid.Add(item);
                     }
                 }
-                foreach (AoMeasurementQuantity item in meaquanDisvalid)
+                foreach (AoMeasurementQuantity item in meaquanInvalid)
                 {
                     r.odsInstance.ParamSets.Remove(item.ParameterSet);
                     r.MeasQuantities.Remove(item);
@@ -1001,11 +1001,11 @@ namespace EDM.Recording
                     else
                     {
                         List<int> coupleChnIndexList = new List<int>();
-                        bool isDiscontious = false;
+                        bool isDiscontinuous = false;
                         int signalIndex = 0;
                         for (int iCount = 0; iCount < iSignalCount; iCount++)
                         {
-                            isDiscontious = false;
+                            isDiscontinuous = false;
                             // The two-dimensional layout is searched in pairs: pass iCount tries
                             // channel indexes from iCount up to 2*iCount+1. Example: iCount 2
                             // covers indexes 2 to 5.
@@ -1024,7 +1024,7 @@ namespace EDM.Recording
                                         }
                                         else
                                         {
-                                            isDiscontious = true;
+                                            isDiscontinuous = true;
                                         }
                                     }
                                     catch
@@ -1038,10 +1038,10 @@ namespace EDM.Recording
                             }
                             else
                             {
-                                // isDiscontious is reset at the start of every pass and is only
+                                // isDiscontinuous is reset at the start of every pass and is only
                                 // set in the other branch, so here it is always false and this
                                 // branch never runs.
-                                if (isDiscontious) //如果不连续的，从后向前添加外键
+                                if (isDiscontinuous) //如果不连续的，从后向前添加外键
                                 {
                                     for (int ichn = maxChnIndex; ichn > iCount; ichn--)
                                     {
@@ -1310,7 +1310,7 @@ namespace EDM.Recording
                 #region 只导出部分必要的信号与参数信息
                 Dictionary<ulong, int> indexOfPhyDim = new Dictionary<ulong, int>();
                 List<AoPhysicalDimension> airphyDims = new List<AoPhysicalDimension>();
-                int indexOfOdsInstnace = 0;
+                int indexOfOdsInstance = 0;
                 foreach (AoPhysicalDimension dim in this.PhyDimensions)
                 {
 
@@ -1319,22 +1319,22 @@ namespace EDM.Recording
                     dim.ExportToDSPStruct(ref structpd);
                     nvhObj.ImportFormDSPStruct(structpd);
                     airphyDims.Add(nvhObj);
-                    indexOfPhyDim[dim.Id] = indexOfOdsInstnace;
-                    indexOfOdsInstnace++;
+                    indexOfPhyDim[dim.Id] = indexOfOdsInstance;
+                    indexOfOdsInstance++;
                 }
 
                 Dictionary<ulong, int> indexOfUnit = new Dictionary<ulong, int>();
                 List<AoUnit> airunits = new List<AoUnit>();
                 bool isSecondUnit = false;
                 ulong idOfSecondUnit = 0;
-                indexOfOdsInstnace = 0;
+                indexOfOdsInstance = 0;
                 foreach (AoUnit unit in this.UnitGroup.Units)
                 {
                     AoUnit nvhUnit = new NVHUnit();
                     Common.AoUnitDSP structu = new Common.AoUnitDSP();
                     unit.ExportToDSPStruct(ref structu);
                     nvhUnit.ImportFormDSPStruct(structu);
-                    indexOfUnit[unit.Id] = indexOfOdsInstnace; //单位在ODS原文件的UnitGroup中的索引
+                    indexOfUnit[unit.Id] = indexOfOdsInstance; //单位在ODS原文件的UnitGroup中的索引
                     // Units refer to physical dimensions by their index in the new list rather
                     // than by source id, so physical dimensions must be mapped before units.
                     nvhUnit.PhyDimentionIndex = indexOfPhyDim[unit.PhyDimentionId];
@@ -1345,22 +1345,22 @@ namespace EDM.Recording
                         idOfSecondUnit = unit.Id;
                     }
 
-                    indexOfOdsInstnace++;
+                    indexOfOdsInstance++;
                 }
 
                 Dictionary<ulong, int> indexOfQuantity = new Dictionary<ulong, int>();
-                List<AoQuantity> airquanitties = new List<AoQuantity>();
-                indexOfOdsInstnace = 0;
+                List<AoQuantity> airquantities = new List<AoQuantity>();
+                indexOfOdsInstance = 0;
                 foreach (AoQuantity quantity in this.QuantityGroup.Quantities)
                 {
                     AoQuantity nvhQuantity = new NVHQuantity();
                     Common.AoQuantityDSP structq = new Common.AoQuantityDSP();
                     quantity.ExportToDSPStruct(ref structq);
                     nvhQuantity.ImportFormDSPStruct(structq);
-                    airquanitties.Add(nvhQuantity);
-                    indexOfQuantity[quantity.Id] = indexOfOdsInstnace;
+                    airquantities.Add(nvhQuantity);
+                    indexOfQuantity[quantity.Id] = indexOfOdsInstance;
 
-                    indexOfOdsInstnace++;
+                    indexOfOdsInstance++;
                 }
 
                 // When no time unit in the source is seconds, the time unit is replaced by a
@@ -1394,7 +1394,7 @@ namespace EDM.Recording
                 {
                     airOdsInstance.AddUnit(unit);
                 }
-                foreach (AoQuantity quantity in airquanitties)
+                foreach (AoQuantity quantity in airquantities)
                 {
                     airOdsInstance.AddQuantity(quantity);
                 }
@@ -1418,17 +1418,17 @@ namespace EDM.Recording
                 }
 
                 Dictionary<string, int> indexOfSubmatrix = new Dictionary<string, int>();
-                foreach (AoSubmatrix subMtrix in this.Submatrices)
+                foreach (AoSubmatrix submatrix in this.Submatrices)
                 {
-                    AoSubmatrix nvhMtrix = new NVHSubmatrix();
+                    AoSubmatrix nvhSubmatrix = new NVHSubmatrix();
                     Common.AoSubmatrixDSP structm = new Common.AoSubmatrixDSP();
-                    subMtrix.ExportToDSPStruct(ref structm);
-                    nvhMtrix.ImportFormDSPStruct(structm);
-                    nvhMtrix.Measurement = destRecording.Measurement;
-                    airOdsInstance.AddSubmatrix(nvhMtrix);
+                    submatrix.ExportToDSPStruct(ref structm);
+                    nvhSubmatrix.ImportFormDSPStruct(structm);
+                    nvhSubmatrix.Measurement = destRecording.Measurement;
+                    airOdsInstance.AddSubmatrix(nvhSubmatrix);
                     // Keyed by submatrix name. A duplicate name overwrites the earlier entry, so
                     // that name then resolves to the last submatrix.
-                    indexOfSubmatrix[nvhMtrix.Name] = airOdsInstance.Submatrices.Count - 1;
+                    indexOfSubmatrix[nvhSubmatrix.Name] = airOdsInstance.Submatrices.Count - 1;
                 }
                 #endregion
                 #endregion
