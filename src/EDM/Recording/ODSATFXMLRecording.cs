@@ -683,14 +683,14 @@ namespace EDM.Recording
 
             string filePath = String.Empty;
             bool isUnvFile = Path.GetExtension(toPath).EndsWith("unv");
-            string uffExtention = isUnvFile ? "unv" : "uff";
-            string bufferUFFExtention = isUnvFile ? "bunv" : "buff";
+            string uffExtension = isUnvFile ? "unv" : "uff";
+            string bufferUFFExtension = isUnvFile ? "bunv" : "buff";
             foreach (var signal in Signals)
             {
-                filePath = $@"{directory}\{fileName}.{(type == RecordingType.UFF_ASCII ? uffExtention : bufferUFFExtention)}";
+                filePath = $@"{directory}\{fileName}.{(type == RecordingType.UFF_ASCII ? uffExtension : bufferUFFExtension)}";
                 if (signal.Type == SignalType.Frequency)
                 {
-                    filePath = $@"{directory}\{fileName}_{signal.Name}.{(type == RecordingType.UFF_ASCII ? uffExtention : bufferUFFExtention)}";
+                    filePath = $@"{directory}\{fileName}_{signal.Name}.{(type == RecordingType.UFF_ASCII ? uffExtension : bufferUFFExtension)}";
                 }
                 fileNames.Add(filePath);
             }
