@@ -1989,14 +1989,14 @@ namespace EDM.Recording
     /// </summary>
     /// <param name="oldPath">the old path name</param>
     /// <param name="newName">the new file name</param>
-    /// <param name="withExtention">last DOT means extention?</param>
+    /// <param name="withExtension">last DOT means extention?</param>
     /// <returns>new path name</returns>
-    internal string ReplaceFileName(string oldPath, string newName, bool withExtention)
+    internal string ReplaceFileName(string oldPath, string newName, bool withExtension)
     {
       string retFilePath = null;
 
       var dir = Path.GetDirectoryName(oldPath);
-      if (withExtention)
+      if (withExtension)
       {
         retFilePath = dir + "\\" + newName;
       }
@@ -2152,7 +2152,7 @@ namespace EDM.Recording
     /// <param name="recordingPath">the recording path of measurement data</param>      
     /// <param name="onlyFRF">true then only export frf</param>      
     /// <returns>true, export success</returns>
-    internal bool ExportAllSignalToUFF(string recordingPath, bool onlyFRF, bool isUNVFormate = false)
+    internal bool ExportAllSignalToUFF(string recordingPath, bool onlyFRF, bool isUNVFormat = false)
     {
       try
       {
@@ -2181,7 +2181,7 @@ namespace EDM.Recording
             List<RecordingInterface.ISignal> signalList = new List<RecordingInterface.ISignal>(1);
             signalList.Add(sig);
 
-            var csvFile = Path.Combine(csvFolder, fileName + "_" + sig.Name + (isUNVFormate ? ".unv" : ".uff"));
+            var csvFile = Path.Combine(csvFolder, fileName + "_" + sig.Name + (isUNVFormat ? ".unv" : ".uff"));
             if (File.Exists(csvFile))
             {
               try
