@@ -1043,15 +1043,15 @@ namespace EDM.Recording
             }
 
             DisplayFormat originalSelDisplayFormat = SensitivityController.GetVDCSelectedDisplayFormat(quantityName);
-            DisplayFormatX originalDsplayFormatX;
+            DisplayFormatX originalDisplayFormatX;
             DisplayFormatY originalDisplayFormatY;
             Common._SpectrumScalingType originalSpcScaleType;
-            CommonRecording.GetFormat(out originalDsplayFormatX, out originalDisplayFormatY, out originalSpcScaleType, originalSelDisplayFormat);
+            CommonRecording.GetFormat(out originalDisplayFormatX, out originalDisplayFormatY, out originalSpcScaleType, originalSelDisplayFormat);
 
             // DisplayFormat values are the sum of an X part, a Y part and a scaling part. The
             // stored X and Y parts are kept, and only the scaling part is replaced by the one
             // chosen above.
-            DisplayFormat displayFormat = (DisplayFormat)((int)originalDsplayFormatX + (int)originalDisplayFormatY + (int)spcScaleType);
+            DisplayFormat displayFormat = (DisplayFormat)((int)originalDisplayFormatX + (int)originalDisplayFormatY + (int)spcScaleType);
             SetVDCSelectedDisplayformat(quantityName, displayFormat);
         }
 
@@ -1295,7 +1295,7 @@ namespace EDM.Recording
             // Found out a mixed use case that user put "m/s" to *.prj <EU> tag => trigger exception
             if (string.IsNullOrEmpty(euUnit) || string.IsNullOrEmpty(defaultUnit)) { return; }
 
-            List<NVHUnit> ee = null;
+            List<NVHUnit> defaultQuantityUnits = null;
             foreach (string key in dicUnitOfQuantity.Keys)
             {
                 List<NVHUnit> units = dicUnitOfQuantity[key];
@@ -1304,7 +1304,7 @@ namespace EDM.Recording
                 {
                     if ((u.Name != null && u.Name.ToLower() == defaultUnit.ToLower()))
                     {
-                        ee = units;
+                        defaultQuantityUnits = units;
                         isFind = true;
                         break;
                     }
@@ -1312,9 +1312,9 @@ namespace EDM.Recording
                 if (isFind) break;
             }
 
-            if (ee !=null)
+            if (defaultQuantityUnits !=null)
             {
-                foreach (NVHUnit u in ee)
+                foreach (NVHUnit u in defaultQuantityUnits)
                 {
                     if (u.Name != null && euUnit.ToLower().Contains(u.Name.ToLower()))
                     {
@@ -1416,77 +1416,77 @@ namespace EDM.Recording
 
                     if (index == 0)
                     {
-                        string ff = unit.Substring(0, jIndex);
-                        if (!string.IsNullOrEmpty(ff.Trim()))
+                        string textBeforeGroup = unit.Substring(0, jIndex);
+                        if (!string.IsNullOrEmpty(textBeforeGroup.Trim()))
                         {
-                            string starstr = "";
+                            string startstr = "";
                             string endstr = "";
                             for (int i = 0; i < trimchars.Length; i++)
                             {
-                                if (ff.StartsWith(trimchars[i].ToString()))
+                                if (textBeforeGroup.StartsWith(trimchars[i].ToString()))
                                 {
-                                    starstr = trimchars[i].ToString();
+                                    startstr = trimchars[i].ToString();
                                 }
-                                if (ff.EndsWith(trimchars[i].ToString()))
+                                if (textBeforeGroup.EndsWith(trimchars[i].ToString()))
                                 {
                                     endstr = trimchars[i].ToString();
                                 }
                             }
-                            ff = ff.Trim(trimchars);
-                            if (!string.IsNullOrEmpty(starstr))
-                                unitList.Add(starstr);
-                            unitList.Add(ff);
+                            textBeforeGroup = textBeforeGroup.Trim(trimchars);
+                            if (!string.IsNullOrEmpty(startstr))
+                                unitList.Add(startstr);
+                            unitList.Add(textBeforeGroup);
                             if (!string.IsNullOrEmpty(endstr))
                                 unitList.Add(endstr);
                         }
                     }
 
-                    string ee = unit.Substring(jIndex + 1, iIndex - jIndex - 1);
+                    string textInGroup = unit.Substring(jIndex + 1, iIndex - jIndex - 1);
                     // If the closing parenthesis is the last character, the start index is clamped
                     // to stay inside the string. The length is zero in that case.
-                    string gg = unit.Substring((iIndex + 1) >= unit.Length ? unit.Length - 1 : (iIndex + 1), iiNext - iIndex - 1);
-                    if (!string.IsNullOrEmpty(ee.Trim()))
+                    string textAfterGroup = unit.Substring((iIndex + 1) >= unit.Length ? unit.Length - 1 : (iIndex + 1), iiNext - iIndex - 1);
+                    if (!string.IsNullOrEmpty(textInGroup.Trim()))
                     {
-                        string starstr = "";
+                        string startstr = "";
                         string endstr = "";
                         for (int i = 0; i < trimchars.Length; i++)
                         {
-                            if (ee.StartsWith(trimchars[i].ToString()))
+                            if (textInGroup.StartsWith(trimchars[i].ToString()))
                             {
-                                starstr = trimchars[i].ToString();
+                                startstr = trimchars[i].ToString();
                             }
-                            if (ee.EndsWith(trimchars[i].ToString()))
+                            if (textInGroup.EndsWith(trimchars[i].ToString()))
                             {
                                 endstr = trimchars[i].ToString();
                             }
                         }
-                        ee = ee.Trim(trimchars);
-                        if (!string.IsNullOrEmpty(starstr))
-                            unitList.Add(starstr);
-                        unitList.Add(ee);
+                        textInGroup = textInGroup.Trim(trimchars);
+                        if (!string.IsNullOrEmpty(startstr))
+                            unitList.Add(startstr);
+                        unitList.Add(textInGroup);
                         if (!string.IsNullOrEmpty(endstr))
                             unitList.Add(endstr);
                     }
 
-                    if (!string.IsNullOrEmpty(gg.Trim()))
+                    if (!string.IsNullOrEmpty(textAfterGroup.Trim()))
                     {
-                        string starstr = "";
+                        string startstr = "";
                         string endstr = "";
                         for (int i = 0; i < trimchars.Length; i++)
                         {
-                            if (gg.StartsWith(trimchars[i].ToString()))
+                            if (textAfterGroup.StartsWith(trimchars[i].ToString()))
                             {
-                                starstr = trimchars[i].ToString();
+                                startstr = trimchars[i].ToString();
                             }
-                            if (gg.EndsWith(trimchars[i].ToString()))
+                            if (textAfterGroup.EndsWith(trimchars[i].ToString()))
                             {
                                 endstr = trimchars[i].ToString();
                             }
                         }
-                        gg = gg.Trim(trimchars);
-                        if (!string.IsNullOrEmpty(starstr))
-                            unitList.Add(starstr);
-                        unitList.Add(gg);
+                        textAfterGroup = textAfterGroup.Trim(trimchars);
+                        if (!string.IsNullOrEmpty(startstr))
+                            unitList.Add(startstr);
+                        unitList.Add(textAfterGroup);
                         if (!string.IsNullOrEmpty(endstr))
                             unitList.Add(endstr);
                     }
@@ -1569,18 +1569,18 @@ namespace EDM.Recording
                 }
             }
 
-            DisplayFormatController aa = new DisplayFormatController(format);
+            DisplayFormatController formatController = new DisplayFormatController(format);
 
             // Mantis: 24982 We need specify these formats for acc and vel.
-            if ((aa.SpecScalType == Common._SpectrumScalingType.PowerSpectralDensity) 
-                || (aa.SpecScalType == Common._SpectrumScalingType.RmsSpectralDensity)
-                || (aa.SpecScalType == Common._SpectrumScalingType.PowerSpd)
-                || (aa.SpecScalType == Common._SpectrumScalingType.AutoPower))
+            if ((formatController.SpecScalType == Common._SpectrumScalingType.PowerSpectralDensity) 
+                || (formatController.SpecScalType == Common._SpectrumScalingType.RmsSpectralDensity)
+                || (formatController.SpecScalType == Common._SpectrumScalingType.PowerSpd)
+                || (formatController.SpecScalType == Common._SpectrumScalingType.AutoPower))
             {
                 // For these four density-type scalings, the format is rebuilt from the X part and
                 // the scaling type with the fixed base 130 added, so the Y part of the stored
                 // value is not used.
-                format = (DisplayFormat)((int)aa.XFormat + 130 + (int)aa.SpecScalType);
+                format = (DisplayFormat)((int)formatController.XFormat + 130 + (int)formatController.SpecScalType);
             }
 
             return format;
@@ -1759,8 +1759,8 @@ namespace EDM.Recording
             // exponent ratio, for example 2 for a squared acceleration.
             foreach (string key in dicWellknownPhyDim.Keys)
             {
-                NVHPhysicalDimension wellKonwnPhyDim = dicWellknownPhyDim[key];
-                double res = IsPhyMatch(physicDim, wellKonwnPhyDim);
+                NVHPhysicalDimension wellKnownPhyDim = dicWellknownPhyDim[key];
+                double res = IsPhyMatch(physicDim, wellKnownPhyDim);
                 if (res > 0)
                 {
                     // power is the exponent ratio from IsPhyMatch, for example 2 when the input is
@@ -1792,8 +1792,8 @@ namespace EDM.Recording
             power = 0;
             foreach (string key in dicWellknownPhyDim.Keys)
             {
-                NVHPhysicalDimension wellKonwnPhyDim = dicWellknownPhyDim[key];
-                double res = IsPhyMatch(physicDim, wellKonwnPhyDim);
+                NVHPhysicalDimension wellKnownPhyDim = dicWellknownPhyDim[key];
+                double res = IsPhyMatch(physicDim, wellKnownPhyDim);
                 if (res > 0)
                 {
                     power = res;
@@ -1806,7 +1806,7 @@ namespace EDM.Recording
                     }
 
                     // Mantis 4401
-                    if (inputQuantity == CommonConstant.WellKnownSPL && wellKonwnPhyDim.TimeExp == -1 && wellKonwnPhyDim.LengthExp == 1)
+                    if (inputQuantity == CommonConstant.WellKnownSPL && wellKnownPhyDim.TimeExp == -1 && wellKnownPhyDim.LengthExp == 1)
                     {
                         break;
                     }
@@ -1848,8 +1848,8 @@ namespace EDM.Recording
             power = 0;
             foreach (string key in dicWellknownPhyDim.Keys)
             {
-                NVHPhysicalDimension wellKonwnPhyDim = dicWellknownPhyDim[key];
-                double res = IsPhyMatch(physicDim, wellKonwnPhyDim);
+                NVHPhysicalDimension wellKnownPhyDim = dicWellknownPhyDim[key];
+                double res = IsPhyMatch(physicDim, wellKnownPhyDim);
                 if (res > 0)
                 {
                     // As in the normal-mode overload, the last match in dictionary order wins
@@ -1948,19 +1948,19 @@ namespace EDM.Recording
         {
             float angleP1 = GetQuantityRatio(p1.AngleExp, p1.AngleExpDen, p2.AngleExp, p2.AngleExpDen);
             float currentP1 = GetQuantityRatio(p1.CurrentExp, p1.CurrentExpDen, p2.CurrentExp, p2.CurrentExpDen);
-            float lenghtP1 = GetQuantityRatio(p1.LengthExp, p1.LengthExpDen, p2.LengthExp, p2.LengthExpDen);
+            float lengthP1 = GetQuantityRatio(p1.LengthExp, p1.LengthExpDen, p2.LengthExp, p2.LengthExpDen);
             float lumIntensityP1 = GetQuantityRatio(p1.LuminousIntensityExp, p1.LuminousIntensityExpDen, p2.LuminousIntensityExp, p2.LuminousIntensityExpDen);
             float massP1 = GetQuantityRatio(p1.MassExp, p1.MassExpDen, p2.MassExp, p2.MassExpDen);
             float molarAmountP1 = GetQuantityRatio(p1.MolarAmountExp, p1.MolarAmountExpDen, p2.MolarAmountExp, p2.MolarAmountExpDen);
             float temperatureP1 = GetQuantityRatio(p1.TemperatureExp, p1.TemperatureExpDen, p2.TemperatureExp, p2.TemperatureExpDen);
             float timeP1 = GetQuantityRatio(p1.TimeExp, p1.TimeExpDen, p2.TimeExp, p2.TimeExpDen);
-            if (angleP1 == -1 || currentP1 == -1 || lenghtP1 == -1 ||
+            if (angleP1 == -1 || currentP1 == -1 || lengthP1 == -1 ||
                 massP1 == -1 || molarAmountP1 == -1 || temperatureP1 == -1 || timeP1 == -1)
             {
                 return -1;
             }
 
-            float[] ratios = new float[8] { angleP1, currentP1, lenghtP1, lumIntensityP1,
+            float[] ratios = new float[8] { angleP1, currentP1, lengthP1, lumIntensityP1,
                                             massP1, molarAmountP1, temperatureP1, timeP1};
             List<float> diffList = new List<float>();
             foreach (float f in ratios) { if (f > 0) { diffList.Add(f); } }
@@ -2423,11 +2423,11 @@ namespace EDM.Recording
                             {
                                 // With no parentheses, the single token is split on '/' so that
                                 // each part can be parsed on its own.
-                                string[] suberUnits = units[0].Split(new char[] { '/' });
+                                string[] subUnits = units[0].Split(new char[] { '/' });
                                 units.RemoveAt(0);
-                                for (int i = 0; i < suberUnits.Length; i++)
+                                for (int i = 0; i < subUnits.Length; i++)
                                 {
-                                    units.Add(suberUnits[i]);
+                                    units.Add(subUnits[i]);
                                 }
                             }
 
@@ -2672,11 +2672,11 @@ namespace EDM.Recording
                             // part can be parsed on its own.
                             if (units.Count == 1)
                             {
-                                string[] suberUnits = units[0].Split(new char[] { '/' });
+                                string[] subUnits = units[0].Split(new char[] { '/' });
                                 units.RemoveAt(0);
-                                for (int i = 0; i < suberUnits.Length; i++)
+                                for (int i = 0; i < subUnits.Length; i++)
                                 {
-                                    units.Add(suberUnits[i]);
+                                    units.Add(subUnits[i]);
                                 }
                             }
 
