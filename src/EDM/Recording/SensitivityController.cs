@@ -1580,7 +1580,7 @@ namespace EDM.Recording
                 // For these four density-type scalings, the format is rebuilt from the X part and
                 // the scaling type with the fixed base 130 added, so the Y part of the stored
                 // value is not used.
-                format = (DisplayFormat)((int)formatController.XFormat + 130 + (int)formatController.SpecScalType);
+                format = (DisplayFormat)((int)formatController.XFormat + (int)DisplayFormatY.dBMag + (int)formatController.SpecScalType);
             }
 
             return format;
