@@ -598,7 +598,7 @@ namespace EDM.Recording
                 else
                 {
                     int gpsnum = 0;
-                    bool last_gpsisVaild = true;
+                    bool last_gpsisValid = true;
                     // lostsegments is static and reset here, so concurrent calls share and
                     // overwrite one counter.
                     lostsegments = 0;
@@ -638,16 +638,16 @@ namespace EDM.Recording
                                 if (GPSStatus == 0)
                                 {
                                     gpsnum++;
-                                    last_gpsisVaild = false;
+                                    last_gpsisValid = false;
                                 }
                                 else
                                 {
-                                    if (!last_gpsisVaild && (gpsnum * 5) >= configduration)
+                                    if (!last_gpsisValid && (gpsnum * 5) >= configduration)
                                     {
                                         lostsegments++;
                                         gpsnum = 0;
                                     }
-                                    last_gpsisVaild = true;
+                                    last_gpsisValid = true;
                                 }
                             }
                         }
@@ -679,11 +679,11 @@ namespace EDM.Recording
                                 if (GPSStatus == 0)
                                 {
                                     gpsnum++;
-                                    last_gpsisVaild = false;
+                                    last_gpsisValid = false;
                                 }
                                 else
                                 {
-                                    if (!last_gpsisVaild)
+                                    if (!last_gpsisValid)
                                     {
                                         if ((gpsnum * 5) >= configduration)
                                         {
@@ -691,7 +691,7 @@ namespace EDM.Recording
                                             gpsnum = 0;
                                         }
                                     }
-                                    last_gpsisVaild = true;
+                                    last_gpsisValid = true;
                                 }
 
                             }
@@ -713,16 +713,16 @@ namespace EDM.Recording
                                 if (GPSStatus == 0)
                                 {
                                     gpsnum++;
-                                    last_gpsisVaild = false;
+                                    last_gpsisValid = false;
                                 }
                                 else
                                 {
-                                    if (!last_gpsisVaild && (gpsnum * 5) >= configduration)
+                                    if (!last_gpsisValid && (gpsnum * 5) >= configduration)
                                     {
                                         lostsegments++;
                                         gpsnum = 0;
                                     }
-                                    last_gpsisVaild = true;
+                                    last_gpsisValid = true;
                                 }
                             }
                         }
@@ -2164,8 +2164,8 @@ namespace EDM.Recording
 
                     deltime = (decimal)DateTimeNano.SubTimeNano(ttime1, time);
 
-                    decimal refernece = deltime / samplate ;
-                    result += refernece;
+                    decimal reference = deltime / samplate ;
+                    result += reference;
                     ulong returndex = (ulong)Math.Round(result);
                     timeDiff = (double)((result - returndex) * samplate);
                     return returndex;
@@ -2281,8 +2281,8 @@ namespace EDM.Recording
 
                     deltime = (decimal)DateTimeNano.SubTimeNano(ttime1, time);
 
-                    decimal refernece = deltime / samplate_2;
-                    result += refernece;
+                    decimal reference = deltime / samplate_2;
+                    result += reference;
                     ulong returndex = (ulong)Math.Round(result);
                     indexoffset = result - returndex;
                     timeDiff = (result - returndex) * samplate_2;
