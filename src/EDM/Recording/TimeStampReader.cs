@@ -457,7 +457,7 @@ namespace EDM.Recording
                     dtoft[1] = new double[framesize];
                     for (int i = 0; i < framesize; ++i)
                     {
-                        dtoft[0][i] = ((tr.gpsTimeCount[i] - timecount) * 32 * size + time);
+                        dtoft[0][i] = ((tr.gpsTimeCount[i] - timecount) * GPSPerTimeCountSize * size + time);
 
                         timecount = tr.gpsTimeCount[i];
                         time = dtoft[0][i];
@@ -498,7 +498,7 @@ namespace EDM.Recording
                                 // Here row 0 is not accumulated and the step count uses (int)d / 5
                                 // without the +1. This path therefore gives per-interval values,
                                 // unlike the cached-recording path above.
-                                dtoft[0][i] = ((tr.gpsTimeCount[i] - timecount) * 32 * size);
+                                dtoft[0][i] = ((tr.gpsTimeCount[i] - timecount) * GPSPerTimeCountSize * size);
                                 timecount = tr.gpsTimeCount[i];
                                 dtoft[1][i] = DateTimeNano.SubTimeNano(time1, tr.time_ab[i]._SystemTime.LocalTime());
                                 time1 = tr.time_ab[i]._SystemTime.LocalTime();
