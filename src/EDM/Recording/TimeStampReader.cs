@@ -296,7 +296,7 @@ namespace EDM.Recording
             IRecording ts_rec1;
             if (TimeStampDic.TryGetValue(origSig, out ts_rec1))
             {
-                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
                 samplate = tr.Samplingpoints_Real;
             }
             else
@@ -309,7 +309,7 @@ namespace EDM.Recording
                     if (RecordingManager.Manager.OpenRecording(ts, out recTss) == true)
                     {
                         BindSignalTimestampRecording(origSig, recTss);
-                        TimeStampReader tr = ((recTss.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                        TimeStampReader tr = ((recTss.Signals[0]) as TimeStampSignal).Header;
                         samplate = tr.Samplingpoints_Real;
                     }
                 }
@@ -333,7 +333,7 @@ namespace EDM.Recording
                 IRecording ts_rec1;
                 if (TimeStampDic.TryGetValue(origSig, out ts_rec1))
                 {
-                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
                     samplate = tr.Samplingpoints_Real;
                     gpssamplate = tr.SamplingPoints;
                     count = tr.time_ab.Count();
@@ -359,7 +359,7 @@ namespace EDM.Recording
                         IRecording recTss;
                         if (RecordingManager.Manager.OpenRecording(ts, out recTss) == true)
                         {
-                            TimeStampReader tr = ((recTss.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                            TimeStampReader tr = ((recTss.Signals[0]) as TimeStampSignal).Header;
                             samplate = tr.Samplingpoints_Real;
                             gpssamplate = tr.SamplingPoints;
                             count = tr.time_ab.Count();
@@ -400,7 +400,7 @@ namespace EDM.Recording
                     IRecording ts_rec1;
                     if (TimeStampDic.TryGetValue(origSig, out ts_rec1))
                     {
-                        TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                        TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
                         if (tr.time_ab?.Count == 0)
                             return gps;
                         int count = 0;
@@ -444,7 +444,7 @@ namespace EDM.Recording
                 IRecording ts_rec1;
                 if (TimeStampDic.TryGetValue(origSig, out ts_rec1))
                 {
-                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
                     double[][] dtoft = new double[2][];
 
                     double timecount = tr.GPSTimeCountStart;
@@ -483,7 +483,7 @@ namespace EDM.Recording
                         IRecording recTss;
                         if (RecordingManager.Manager.OpenRecording(ts, out recTss) == true)
                         {
-                            TimeStampReader tr = ((recTss.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                            TimeStampReader tr = ((recTss.Signals[0]) as TimeStampSignal).Header;
                             double[][] dtoft = new double[2][];
 
                             double timecount = tr.GPSTimeCountStart;
@@ -527,7 +527,7 @@ namespace EDM.Recording
             IRecording ts_rec1;
             if (TimeStampDic.TryGetValue(origSig, out ts_rec1))
             {
-                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
                 samplate = tr.Samplingpoints_Norminal;
             }
             else
@@ -540,7 +540,7 @@ namespace EDM.Recording
                     if (RecordingManager.Manager.OpenRecording(ts, out recTss) == true)
                     {
 
-                        TimeStampReader tr = ((recTss.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                        TimeStampReader tr = ((recTss.Signals[0]) as TimeStampSignal).Header;
                         samplate = tr.Samplingpoints_Norminal;
                     }
                 }
@@ -785,7 +785,7 @@ namespace EDM.Recording
                         time1 = new DateTimeNano(),
                         time2 = new DateTimeNano();
                     UInt32 samplingpoints_ts = reader.ReadUInt32();
-                    bool bIsTimeStamp1588 = ((UInt32)samplingpoints_ts == 15888);
+                    bool bIsTimeStamp1588 = (samplingpoints_ts == 15888);
                     if (bIsTimeStamp1588)
                     {
                         samplingPoints = (uint)reader.ReadSingle();
@@ -796,7 +796,7 @@ namespace EDM.Recording
                         UInt32 gpscount = reader.ReadUInt32();
                         dtn = systemTime._SystemTime.LocalTime();
                     }//v3
-                    else if ((UInt32)samplingpoints_ts == 13508)
+                    else if (samplingpoints_ts == 13508)
                     {
                         samplingPoints = (uint)reader.ReadSingle();
                         reader.ReadBytes(36);
@@ -867,12 +867,12 @@ namespace EDM.Recording
                             dtn = time1.AddSecondsEx(-Validtime);
                         }
                     }
-                    else if ((UInt32)samplingpoints_ts == 12345)
+                    else if (samplingpoints_ts == 12345)
                     {
                         samplingPoints = (uint)reader.ReadSingle();
                         if (norminalSamplate <= 0)
                             norminalSamplate = samplingPoints;
-                        count = ((int)fs.Length - 4) / ((int)(SystemTime.Size + 12 + 44));
+                        count = ((int)fs.Length - 4) / (SystemTime.Size + 12 + 44);
                         if (count < 3)
                         {
                             SystemTime t = new SystemTime();
@@ -1002,8 +1002,8 @@ namespace EDM.Recording
                 using (BinaryReader reader = new BinaryReader(fs))
                 {
                     UInt32 samplingpoints_ts = reader.ReadUInt32();
-                    IsTimeStamp1588 = ((UInt32)samplingpoints_ts == 15888);
-                    if ((UInt32)samplingpoints_ts == 13508)
+                    IsTimeStamp1588 = (samplingpoints_ts == 15888);
+                    if (samplingpoints_ts == 13508)
                     {
                         includeGPS = true;
                         samplingPoints = (uint)reader.ReadSingle();
@@ -1036,7 +1036,7 @@ namespace EDM.Recording
                         }
 
                     }
-                    else if ((UInt32)samplingpoints_ts == 12345)
+                    else if (samplingpoints_ts == 12345)
                     {
                         includeGPS = true;
                         samplingPoints = (uint)reader.ReadSingle();
@@ -1045,7 +1045,7 @@ namespace EDM.Recording
                         // records are SystemTime plus 14 uint32 fields. The divisor does not
                         // subtract the float, so the record count is derived from the length minus
                         // 4 only.
-                        count = ((int)fs.Length - 4) / ((int)(SystemTime.Size + 12 + 44));
+                        count = ((int)fs.Length - 4) / (SystemTime.Size + 12 + 44);
                         for (int i = 0; i < count; i++)
                         {
                             SystemTime t = new SystemTime();
@@ -1210,7 +1210,7 @@ namespace EDM.Recording
                         sw.Write("version " + samplingpoints_ts.ToString());
                         sw.Write(Environment.NewLine);
                     }
-                    if ((UInt32)samplingpoints_ts == 13508)
+                    if (samplingpoints_ts == 13508)
                     {
                         samplingpoints_ts = (uint)reader.ReadSingle();
                         Boolean gps = System.Convert.ToBoolean(reader.ReadUInt32());
@@ -1266,7 +1266,7 @@ namespace EDM.Recording
                             {
                                 if (i != 0)
                                 {
-                                    sw.Write(((int)i).ToString() + "  ");
+                                    sw.Write(i.ToString() + "  ");
                                     sw.Write(time.ToString() + "  ");
                                     sw.Write("nGPSStatus " + GPSStatus.ToString() + "  ");
                                     sw.Write("lon " + lon.ToString() + "  ");
@@ -1337,7 +1337,7 @@ namespace EDM.Recording
                         sw.Write("version " + samplingpoints_ts.ToString());
                         sw.Write(Environment.NewLine);
                     }
-                    if ((UInt32)samplingpoints_ts == 13508)
+                    if (samplingpoints_ts == 13508)
                     {
                         samplingpoints_ts = (uint)reader.ReadSingle();
                         Boolean gps = System.Convert.ToBoolean(reader.ReadUInt32());
@@ -1396,7 +1396,7 @@ namespace EDM.Recording
                             {
                                 if (i != 0)
                                 {
-                                    sw.Write(((int)i).ToString() + "  ");
+                                    sw.Write(i.ToString() + "  ");
                                     sw.Write("GPSTimeCount " + gpscount.ToString() + "  ");
                                     // The unsigned subtraction wraps if a count falls below the
                                     // start count, which gives a huge index.
@@ -1505,7 +1505,7 @@ namespace EDM.Recording
                     // Each count step stands for GPSPerTimeCountLen samples. Example: counts 100 →
                     // 900 over 1 s gives 800 * 32 / 1 = 25600 samples per second.
                     samplingrates_real =
-                        (gpscount - GPSTimeCountStart_2) * (uint)GPSPerTimeCountLen
+                        (gpscount - GPSTimeCountStart_2) * GPSPerTimeCountLen
                         / DateTimeNano.SubTimeNano(time0, time1);
                     isRealsamplate = true;
                 }
@@ -1594,7 +1594,7 @@ namespace EDM.Recording
                 if (TimeStampDic.TryGetValue(sig, out ts_rec1))
                 {
                     double unitFactor = SensitivityController.GetUnitFactor(CommonConstant.WellKnownTime, CommonSignal.GetValueUnitName(sig.GetUnit(0)));
-                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
 
                     int framesize = (int)sig.FrameSize;
                     ulong startpoint = (ulong)frameIndex * (ulong)framesize;
@@ -1767,7 +1767,7 @@ namespace EDM.Recording
                 IRecording ts_rec1;
                 if (TimeStampDic.TryGetValue(sig, out ts_rec1))
                 {
-                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
 
                     ulong datanum = 0;
                     double gpssame = tr.GPSPerSignalPointSize;
@@ -1917,7 +1917,7 @@ namespace EDM.Recording
                 IRecording ts_rec1;
                 if (TimeStampDic.TryGetValue(sig, out ts_rec1))
                 {
-                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
 
                     ulong datanum = 0;
                     double gpssame = tr.GPSPerSignalPointSize;
@@ -2028,7 +2028,7 @@ namespace EDM.Recording
                 if (GetSourceName(signaltts.Key).Equals(origSig))
                 {
                     ISignal currentsig = signaltts.Key;
-                    TimeStampReader tr = ((signaltts.Value.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                    TimeStampReader tr = ((signaltts.Value.Signals[0]) as TimeStampSignal).Header;
                     return RealTime(currentsig, tr, refpointIndex);
                 }
             }
@@ -2043,7 +2043,7 @@ namespace EDM.Recording
                 IRecording ts_rec1;
                 if (TimeStampDic.TryGetValue(sig, out ts_rec1))
                 {
-                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                    TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
                     return RealTime(sig, tr, refpointIndex);
                 }
             }
@@ -2129,7 +2129,7 @@ namespace EDM.Recording
             IRecording ts_rec1;
             if (TimeStampDic.TryGetValue(origSig, out ts_rec1))
             {
-                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
 
                 decimal gpssame = (decimal)tr.GPSPerSignalPointSize;
                 decimal everyTime = 0;
@@ -2159,7 +2159,7 @@ namespace EDM.Recording
                     if (time >= ttime2)
                     {
                         timeDiff = DateTimeNano.SubTimeNano(ttime2, time);
-                        return (ulong)origSig.Properties.BlockSize - 1;
+                        return origSig.Properties.BlockSize - 1;
                     }
 
                     deltime = (decimal)DateTimeNano.SubTimeNano(ttime1, time);
@@ -2244,7 +2244,7 @@ namespace EDM.Recording
             IRecording ts_rec1;
             if (TimeStampDic.TryGetValue(origSig, out ts_rec1))
             {
-                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
 
                 decimal gpssame = (decimal)tr.GPSPerSignalPointSize;
                 decimal everyTime = 0;
@@ -2276,7 +2276,7 @@ namespace EDM.Recording
                         timeDiff = (decimal)DateTimeNano.SubTimeNano(ttime2, time);
                         indexoffset =10000;
                         samplate = 1 / samplate_2;
-                        return (ulong)origSig.Properties.BlockSize - 1;
+                        return origSig.Properties.BlockSize - 1;
                     }
 
                     deltime = (decimal)DateTimeNano.SubTimeNano(ttime1, time);
@@ -2371,7 +2371,7 @@ namespace EDM.Recording
 
             if (TimeStampDic.TryGetValue(origSig, out ts_rec1))
             {
-                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
 
                 decimal gpssame = (decimal)tr.GPSPerSignalPointSize;
                 decimal timediff = 0;
@@ -2428,8 +2428,8 @@ namespace EDM.Recording
                         time = ttime1.AddNanoSeconds((long)(result * samplate * (decimal)1000000000));
                         return time;
                     }
-                    decimal everyTime = ((decimal)tr.GPSCount[(int)count - 1] - (decimal)tr.GPSCount[(int)count - 2]) * gpssame;
-                    timediff = (decimal)DateTimeNano.SubTimeNano(tr.time_ab[(int)count - 2]._SystemTime.LocalTime(), tr.time_ab[(int)count - 1]._SystemTime.LocalTime());
+                    decimal everyTime = ((decimal)tr.GPSCount[count - 1] - (decimal)tr.GPSCount[count - 2]) * gpssame;
+                    timediff = (decimal)DateTimeNano.SubTimeNano(tr.time_ab[count - 2]._SystemTime.LocalTime(), tr.time_ab[count - 1]._SystemTime.LocalTime());
                     samplate = timediff / everyTime;
                     timediff = result * samplate;
                     decimal nano = timediff * 1000000000;
@@ -2566,7 +2566,7 @@ namespace EDM.Recording
             IRecording ts_rec1;
             if (TimeStampDic.TryGetValue(origSig, out ts_rec1))
             {
-                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
                 return tr.GPSCount.Count;
             }
             else
@@ -2579,7 +2579,7 @@ namespace EDM.Recording
                     if (RecordingManager.Manager.OpenRecording(ts, out recTss) == true)
                     {
                         BindSignalTimestampRecording(origSig, recTss);
-                        TimeStampReader tr = ((recTss.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                        TimeStampReader tr = ((recTss.Signals[0]) as TimeStampSignal).Header;
                         return tr.GPSCount.Count;
                     }
                 }
@@ -2596,7 +2596,7 @@ namespace EDM.Recording
         static public void BindSignalTimestampRecording(ISignal origSig, IRecording ts_rec1)
         {
             TimeStampDic[origSig] = ts_rec1;
-            var tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+            var tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
             tr.samplingPoints_norminal = origSig.Properties.samplingRate;
             tr.GPSTimeCountStart += SamplingStartCorrection(tr.samplingPoints_norminal, tr.SamplingPoints);
             // A signal counts as having a stamp source only when a second accepted stamp was seen,
@@ -2720,7 +2720,7 @@ namespace EDM.Recording
             DateTimeNano start = origSig.Properties.GeneratedTime, end, sTime, eTime;
             if (TimeStampDic.TryGetValue(origSig, out ts_rec1))
             {
-                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
                 uint count = (uint)tr.time_ab.Count;
                 end = FindEndTime(origSig);
 
@@ -2846,7 +2846,7 @@ namespace EDM.Recording
             DateTimeNano start, end, sTime, eTime;
             if (TimeStampDic.TryGetValue(origSig, out ts_rec1))
             {
-                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+                TimeStampReader tr = ((ts_rec1.Signals[0]) as TimeStampSignal).Header;
                 uint count = (uint)tr.time_ab.Count;
                 start = origSig.Properties.GeneratedTime;
                 end = FindEndTime(origSig);
@@ -2922,7 +2922,7 @@ namespace EDM.Recording
                         so_path.Substring(0, so_path.Length - 3) == ts_path.Substring(0, ts_path.Length - 5))
                     {
                         ISignal currentsig = ts.Key;
-                        TimeStampReader tr = ((signal) as TimeStampSignal).Header as TimeStampReader;
+                        TimeStampReader tr = ((signal) as TimeStampSignal).Header;
                         int count = tr.time_ab.Count;
                         DateTimeNano start = currentsig.Properties.GeneratedTime;
                         if (count > 0)
@@ -2957,7 +2957,7 @@ namespace EDM.Recording
                         so_path.Substring(0, so_path.Length - 3) == ts_path.Substring(0, ts_path.Length - 5))
                     {
                         ISignal currentsig = ts.Key;
-                        TimeStampReader tr = ((signal) as TimeStampSignal).Header as TimeStampReader;
+                        TimeStampReader tr = ((signal) as TimeStampSignal).Header;
                         int count = tr.time_ab.Count;
                         DateTimeNano end = FindEndTime(currentsig);
                         if (count > 0)
@@ -2981,7 +2981,7 @@ namespace EDM.Recording
         /// </summary>
         public static void UpdateSignalSamp(IRecording ts_rec, ISignal signal)
         {
-            TimeStampReader tr = ((ts_rec.Signals[0]) as TimeStampSignal).Header as TimeStampReader;
+            TimeStampReader tr = ((ts_rec.Signals[0]) as TimeStampSignal).Header;
             if (signal.Properties.isUseTimeStamp)
             {
                 signal.Properties.samplingRate = tr.Samplingpoints_Real;
