@@ -269,13 +269,13 @@ namespace EDM.Recording
                         if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                         {
                             values = efc.ReadDatas(efc1.StartOffset, frameSize,
-                            efc1.ValueOffset + frameIndex * frameSize, (TypeSpec)efc1.ValueType);
+                            efc1.ValueOffset + frameIndex * frameSize, efc1.ValueType);
 
                         }
                         else
                         {
                             values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), frameSize,
-                            (TypeSpec)efc1.ValueType);
+                            efc1.ValueType);
                         }
 
                         // theIndex is 0 here, so this condition holds and the Y values of the FRF
@@ -340,12 +340,12 @@ namespace EDM.Recording
                             if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                             {
                                 values = efc.ReadDatas(efc1.StartOffset, frameSize,
-                                efc1.ValueOffset + frameIndex * frameSize, (TypeSpec)efc1.ValueType);
+                                efc1.ValueOffset + frameIndex * frameSize, efc1.ValueType);
                             }
                             else
                             {
                                 values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), frameSize,
-                                (TypeSpec)efc1.ValueType);
+                                efc1.ValueType);
                             }
                             // theIndex is still 0 on this path, so the X values read from file are
                             // not scaled.
@@ -397,12 +397,12 @@ namespace EDM.Recording
                         if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                         {
                             values = efc.ReadDatas(efc1.StartOffset, 1,
-                            efc1.ValueOffset + frameIndex, (TypeSpec)efc1.ValueType);
+                            efc1.ValueOffset + frameIndex, efc1.ValueType);
                         }
                         else
                         {
                             values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), 1,
-                            (TypeSpec)efc1.ValueType);
+                            efc1.ValueType);
                         }
                         result[theIndex + 2] = new double[1];
                         result[theIndex + 2][0] = values[0];
@@ -445,12 +445,12 @@ namespace EDM.Recording
                         if (efc1.ValueType == TypeSpec.ieeefloat8)
                         {
                             values = efc.ReadDatas(efc1.StartOffset + frameIndex * frameSize * 8, frameSize, efc1.ValueOffset,
-                                                   (TypeSpec)efc1.ValueType);
+                                                   efc1.ValueType);
                         }
                         else
                         {
                             values = efc.ReadDatas(efc1.StartOffset + frameIndex * frameSize * 4, frameSize, efc1.ValueOffset,
-                                                   (TypeSpec)efc1.ValueType);
+                                                   efc1.ValueType);
                         }
 
                         // theIndex was advanced to 1 above, so the SLM Y values are always scaled
@@ -522,13 +522,13 @@ namespace EDM.Recording
                             }
                             if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                             {
-                                values = efc.ReadDatas(efc1.StartOffset, (long)numberOfRows,
-                                    (int)efc1.ValueOffset + frameIndex * numberOfRows, (TypeSpec)efc1.ValueType);
+                                values = efc.ReadDatas(efc1.StartOffset, numberOfRows,
+                                    (int)efc1.ValueOffset + frameIndex * numberOfRows, efc1.ValueType);
                             }
                             else
                             {
                                 values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), (int)numberOfRows,
-                                    (TypeSpec)efc1.ValueType);
+                                    efc1.ValueType);
 
                             }
                         }
@@ -658,12 +658,12 @@ namespace EDM.Recording
                         if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                         {
                             values = efc.ReadDatas(efc1.StartOffset, channelValueLength, efc1.ValueOffset + frameIndex * channelValueLength,
-                                (TypeSpec)efc1.ValueType);
+                                efc1.ValueType);
                         }
                         else
                         {
                             values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), channelValueLength,
-                                (TypeSpec)efc1.ValueType);
+                                efc1.ValueType);
 
                         }
                         // theIndex is 1 at this point, so the Y values are always scaled. SLM time
@@ -746,12 +746,12 @@ namespace EDM.Recording
                         if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                         {
                             values = efc.ReadDatas(efc1.StartOffset, 1,
-                                                   efc1.ValueOffset + frameIndex, (TypeSpec)efc1.ValueType);
+                                                   efc1.ValueOffset + frameIndex, efc1.ValueType);
                         }
                         else
                         {
                             values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), 1,
-                                                   (TypeSpec)efc1.ValueType);
+                                                   efc1.ValueType);
                         }
 
                         if (values == null)
@@ -878,7 +878,7 @@ namespace EDM.Recording
                                 {
                                     valuesa[j] = start;
                                 }
-                                Array.Copy(valuesa, 0, result[0], (long)(i * framecount), valuesa.Length);
+                                Array.Copy(valuesa, 0, result[0], i * framecount, valuesa.Length);
                             }
                             channelValue = new float[sm.NumberOfRows];
                             for (int i = 0; i < sm.FrameCount; i++)
@@ -887,8 +887,8 @@ namespace EDM.Recording
                                 // slot. A block larger than the per-frame row count overruns the
                                 // next slot, or the array end, and throws.
                                 float[] newValue = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock,
-                                  (TypeSpec)efc1.ValueType);
-                                Array.Copy(newValue, 0, channelValue, (long)(i * framecount), newValue.Length);
+                                  efc1.ValueType);
+                                Array.Copy(newValue, 0, channelValue, i * framecount, newValue.Length);
                             }
                         }
                         else
@@ -899,13 +899,13 @@ namespace EDM.Recording
                                 // 8 or 4 bytes per value. X keeps the full-length zero array from
                                 // above.
                                 channelValue = efc.ReadDatas(efc1.StartOffset + frameIndex * framecount * 8, framecount,
-                                    efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset, efc1.ValueType);
 
                             }
                             else
                             {
                                 channelValue = efc.ReadDatas(efc1.StartOffset + frameIndex * framecount * 4, framecount,
-                                   efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                   efc1.ValueOffset, efc1.ValueType);
                             }
                         }
 
@@ -967,20 +967,20 @@ namespace EDM.Recording
                             // Newer documents read a full block of ValuePerBlock values, which may
                             // differ from the per-frame row count used for X.
                             channelValue = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), efc1.ValuePerBlock
-                         , (TypeSpec)efc1.ValueType);
+                         , efc1.ValueType);
                         }
                         else
                         {
                             if (efc1.ValueType == TypeSpec.ieeefloat8)
                             {
                                 channelValue = efc.ReadDatas(efc1.StartOffset + frameIndex * framecount * 8, framecount,
-                                    efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset, efc1.ValueType);
 
                             }
                             else
                             {
                                 channelValue = efc.ReadDatas(efc1.StartOffset + frameIndex * framecount * 4, framecount,
-                                   efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                   efc1.ValueOffset, efc1.ValueType);
                             }
                         }
                         if (theIndex == 1)
@@ -1037,12 +1037,12 @@ namespace EDM.Recording
                                 if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                                 {
                                     values = efc.ReadDatas(efc1.StartOffset, frameSize,
-                                    efc1.ValueOffset + frameIndex * frameSize, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset + frameIndex * frameSize, efc1.ValueType);
                                 }
                                 else
                                 {
                                     values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), frameSize,
-                                    (TypeSpec)efc1.ValueType);
+                                    efc1.ValueType);
 
                                 }
 
@@ -1098,12 +1098,12 @@ namespace EDM.Recording
                                 if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                                 {
                                     values = efc.ReadDatas(efc1.StartOffset, frameSize,
-                                    efc1.ValueOffset + frameIndex * frameSize, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset + frameIndex * frameSize, efc1.ValueType);
                                 }
                                 else
                                 {
                                     values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), frameSize,
-                                    (TypeSpec)efc1.ValueType);
+                                    efc1.ValueType);
 
                                 }
 
@@ -1133,12 +1133,12 @@ namespace EDM.Recording
                                 if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                                 {
                                     values = efc.ReadDatas(efc1.StartOffset, frameSize,
-                                    efc1.ValueOffset + frameIndex * frameSize, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset + frameIndex * frameSize, efc1.ValueType);
                                 }
                                 else
                                 {
                                     values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), frameSize,
-                                    (TypeSpec)efc1.ValueType);
+                                    efc1.ValueType);
 
                                 }
                                 if (theIndex == 1)
@@ -1225,13 +1225,13 @@ namespace EDM.Recording
                         {
                             channelValue = efc.ReadDatas(efc1.StartOffset, channelValueLength,
                                                      channelValueLength * frameIndex + efc1.ValueOffset,
-                                                     (TypeSpec)efc1.ValueType);
+                                                     efc1.ValueType);
                         }
                         else
                         {
                             channelValue = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex),
                                                      channelValueLength,
-                                                     (TypeSpec)efc1.ValueType);
+                                                     efc1.ValueType);
 
                         }
 
@@ -1339,19 +1339,19 @@ namespace EDM.Recording
                                 if (nvhATFXMLRe.Documentation.DocVersion.Major >= 2)
                                 {
                                     channelValue = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), efc1.ValuePerBlock,
-                                        (TypeSpec)efc1.ValueType);
+                                        efc1.ValueType);
                                 }
                                 else
                                 {
                                     if (efc1.ValueType == TypeSpec.ieeefloat8)
                                     {
                                         channelValue = efc.ReadDatas(efc1.StartOffset + frameIndex * framecount * 8, framecount,
-                                            efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                            efc1.ValueOffset, efc1.ValueType);
                                     }
                                     else
                                     {
                                         channelValue = efc.ReadDatas(efc1.StartOffset + frameIndex * framecount * 4, framecount,
-                                           efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                           efc1.ValueOffset, efc1.ValueType);
                                     }
                                 }
                             }
@@ -1502,20 +1502,20 @@ namespace EDM.Recording
                             }
                             if (buffer == null)
                                 channelValue = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), efc1.ValuePerBlock,
-                                                     (TypeSpec)efc1.ValueType);
+                                                     efc1.ValueType);
                         }
                         else
                         {
                             if (efc1.ValueType == TypeSpec.ieeefloat8)
                             {
                                 channelValue = efc.ReadDatas(efc1.StartOffset + frameIndex * framecount * 8, framecount,
-                                    efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset, efc1.ValueType);
 
                             }
                             else
                             {
                                 channelValue = efc.ReadDatas(efc1.StartOffset + frameIndex * framecount * 4, framecount,
-                                   efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                   efc1.ValueOffset, efc1.ValueType);
                             }
                         }
                         // The first stored value of the two-row abort frame is repeated across
@@ -1719,7 +1719,7 @@ namespace EDM.Recording
                         // at most FrameSize values, or the copy overruns the buffer and throws.
                         for (int i = startFrameIndex; i <= endFrameIndex; i++)
                         {
-                            float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, (TypeSpec)efc1.ValueType);
+                            float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, efc1.ValueType);
                             Array.Copy(temp, 0, channelValue, index, efc1.ValuePerBlock);
                             index += (int)efc1.ValuePerBlock;
                         }
@@ -1734,13 +1734,13 @@ namespace EDM.Recording
                                 end = efc1.Length;
                             }
                             channelValue = efc.ReadDatas(efc1.StartOffset + startFrameIndex * framecount * 8, end,
-                                efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                efc1.ValueOffset, efc1.ValueType);
 
                         }
                         else
                         {
                             channelValue = efc.ReadDatas(efc1.StartOffset + startFrameIndex * framecount * 4, framecount * theframeCount,
-                               efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                               efc1.ValueOffset, efc1.ValueType);
                         }
                     }
                 }
@@ -1847,7 +1847,7 @@ namespace EDM.Recording
                         int index = 0;
                         for (int i = startFrameIndex; i <= endFrameIndex; i++)
                         {
-                            float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, (TypeSpec)efc1.ValueType);
+                            float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, efc1.ValueType);
                             // The all-NaN check only writes a debug message. The block is still
                             // copied into the result.
                             bool flag = true;
@@ -1882,13 +1882,13 @@ namespace EDM.Recording
                             end = efc1.Length;
                         }
                         channelValue = efc.ReadDatas(efc1.StartOffset + startFrameIndex * framecount * 8, end,
-                            efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                            efc1.ValueOffset, efc1.ValueType);
 
                     }
                     else
                     {
                         channelValue = efc.ReadDatas(efc1.StartOffset + startFrameIndex * framecount * 4, framecount * theframeCount,
-                           efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                           efc1.ValueOffset, efc1.ValueType);
 
                     }
                 }
@@ -1976,12 +1976,12 @@ namespace EDM.Recording
                         if (nvhATFXMLRe.Documentation.DocVersion.Major >= 2)
                         {
                             channelValue = efc.ReadDatasEx(efc1.GetDataOffset(i), 1,
-                                                   (TypeSpec)efc1.ValueType);
+                                                   efc1.ValueType);
                         }
                         else
                         {
                             channelValue = efc.ReadDatas(efc1.StartOffset, 1,
-                                                   efc1.ValueOffset + i, (TypeSpec)efc1.ValueType);
+                                                   efc1.ValueOffset + i, efc1.ValueType);
 
                         }
                         if (channelValue == null)
@@ -2086,12 +2086,12 @@ namespace EDM.Recording
                         if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                         {
                             values = efc.ReadDatas(ef.StartOffset, frameSize,
-                                   ef.ValueOffset + frameIndex * frameSize, (TypeSpec)ef.ValueType);
+                                   ef.ValueOffset + frameIndex * frameSize, ef.ValueType);
                         }
                         else
                         {
                             values = efc.ReadDatasEx(ef.GetDataOffset(frameIndex), frameSize,
-                                (TypeSpec)ef.ValueType);
+                                ef.ValueType);
 
                         }
 
@@ -2145,12 +2145,12 @@ namespace EDM.Recording
                             if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                             {
                                 values = efc.ReadDatas(ef.StartOffset, frameSize,
-                                   ef.ValueOffset + frameIndex * frameSize, (TypeSpec)ef.ValueType);
+                                   ef.ValueOffset + frameIndex * frameSize, ef.ValueType);
                             }
                             else
                             {
                                 values = efc.ReadDatasEx(ef.GetDataOffset(frameIndex), frameSize,
-                                    (TypeSpec)ef.ValueType);
+                                    ef.ValueType);
 
                             }
                             if (theIndex == 1)
@@ -2197,12 +2197,12 @@ namespace EDM.Recording
                         if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                         {
                             values = efc.ReadDatas(ef.StartOffset, 1,
-                                       ef.ValueOffset + frameIndex, (TypeSpec)ef.ValueType);
+                                       ef.ValueOffset + frameIndex, ef.ValueType);
                         }
                         else
                         {
                             values = efc.ReadDatasEx(ef.GetDataOffset(frameIndex), 1,
-                                (TypeSpec)ef.ValueType);
+                                ef.ValueType);
                         }
                         result[theIndex + 2] = new double[1];
                         result[theIndex + 2][0] = values[0];
@@ -2238,7 +2238,7 @@ namespace EDM.Recording
                             int index = 0;
                             for (int i = 0; i < frameCount1; i++)
                             {
-                                float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, (TypeSpec)efc1.ValueType);
+                                float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, efc1.ValueType);
                                 Array.Copy(temp, 0, values, index, efc1.ValuePerBlock);
                                 index += (int)efc1.ValuePerBlock;
                             }
@@ -2253,12 +2253,12 @@ namespace EDM.Recording
                                     end1 = efc1.Length;
                                 }
                                 values = efc.ReadDatas(efc1.StartOffset, end1,
-                                    efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset, efc1.ValueType);
                             }
                             else
                             {
                                 values = efc.ReadDatas(efc1.StartOffset, frameCount1,
-                                    efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset, efc1.ValueType);
                             }
                         }
                         // A short X read is padded with zeros up to one value per frame.
@@ -2326,7 +2326,7 @@ namespace EDM.Recording
                             int index = 0;
                             for (int i = 0; i < frameCount1; i++)
                             {
-                                float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, (TypeSpec)efc1.ValueType);
+                                float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, efc1.ValueType);
                                 Array.Copy(temp, 0, values, index, efc1.ValuePerBlock);
                                 index += (int)efc1.ValuePerBlock;
                             }
@@ -2335,7 +2335,7 @@ namespace EDM.Recording
                         {
 
                             values = efc.ReadDatas(efc1.StartOffset, frameSize * frameCount1,
-                                efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                efc1.ValueOffset, efc1.ValueType);
 
                         }
 
@@ -2398,12 +2398,12 @@ namespace EDM.Recording
                             if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                             {
                                 values = efc.ReadDatas(efc1.StartOffset, numberOfRows,
-                                    (int)efc1.ValueOffset + frameIndex * numberOfRows, (TypeSpec)efc1.ValueType);
+                                    (int)efc1.ValueOffset + frameIndex * numberOfRows, efc1.ValueType);
                             }
                             else
                             {
                                 values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), numberOfRows,
-                                    (TypeSpec)efc1.ValueType);
+                                    efc1.ValueType);
                             }
                         }
                         if (values != null && values.Length == numberOfRows)
@@ -2541,12 +2541,12 @@ namespace EDM.Recording
                             // length. For complex data that length is already doubled.
                             values = efc.ReadDatas(efc1.StartOffset, channelValueLength,
                                                channelValueLength * frameIndex + efc1.ValueOffset,
-                                               (TypeSpec)efc1.ValueType);
+                                               efc1.ValueType);
                         }
                         else
                         {
                             values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), channelValueLength,
-                                               (TypeSpec)efc1.ValueType);
+                                               efc1.ValueType);
                         }
 
                         if (theIndex == 1)
@@ -2621,12 +2621,12 @@ namespace EDM.Recording
                         if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                         {
                             values = efc.ReadDatas(efc1.StartOffset, 1,
-                                               efc1.ValueOffset + frameIndex, (TypeSpec)efc1.ValueType);
+                                               efc1.ValueOffset + frameIndex, efc1.ValueType);
                         }
                         else
                         {
                             values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), 1,
-                                               (TypeSpec)efc1.ValueType);
+                                               efc1.ValueType);
                         }
 
                         if (values == null)
@@ -2734,15 +2734,15 @@ namespace EDM.Recording
                                 {
                                     valuesa[j] = start;
                                 }
-                                Array.Copy(valuesa, 0, result[0], (long)(i * numberOfRows), valuesa.Length);
+                                Array.Copy(valuesa, 0, result[0], i * numberOfRows, valuesa.Length);
                             }
                             values = new float[sm.NumberOfRows];
                             for (int i = 0; i < sm.FrameCount; i++)
                             {
 
                                 float[] valuesb = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock,
-                                    (TypeSpec)efc1.ValueType);
-                                Array.Copy(valuesb, 0, values, (long)(i * numberOfRows), valuesb.Length);
+                                    efc1.ValueType);
+                                Array.Copy(valuesb, 0, values, i * numberOfRows, valuesb.Length);
                             }
                         }
                         else
@@ -2750,13 +2750,13 @@ namespace EDM.Recording
                             if (efc1.ValueType == TypeSpec.ieeefloat8)
                             {
                                 values = efc.ReadDatas(efc1.StartOffset + frameIndex * numberOfRows * 8, numberOfRows,
-                              efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                              efc1.ValueOffset, efc1.ValueType);
 
                             }
                             else
                             {
                                 values = efc.ReadDatas(efc1.StartOffset + frameIndex * numberOfRows * 4, numberOfRows,
-                                    efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset, efc1.ValueType);
                             }
 
                         }
@@ -2813,7 +2813,7 @@ namespace EDM.Recording
                         if (nvhATFXMLRe.Documentation.DocVersion.Major >= 2)
                         {
                             channelValue = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), efc1.ValuePerBlock
-                       , (TypeSpec)efc1.ValueType);
+                       , efc1.ValueType);
 
                         }
                         else
@@ -2821,13 +2821,13 @@ namespace EDM.Recording
                             if (efc1.ValueType == TypeSpec.ieeefloat8)
                             {
                                 channelValue = efc.ReadDatas(efc1.StartOffset + frameIndex * numberOfRows * 8, numberOfRows,
-                                    efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset, efc1.ValueType);
 
                             }
                             else
                             {
                                 channelValue = efc.ReadDatas(efc1.StartOffset + frameIndex * numberOfRows * 4, numberOfRows,
-                                    efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset, efc1.ValueType);
                             }
 
                         }
@@ -2887,12 +2887,12 @@ namespace EDM.Recording
                                 if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                                 {
                                     values = efc.ReadDatas(efc1.StartOffset, frameSize,
-                                    efc1.ValueOffset + frameIndex * frameSize, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset + frameIndex * frameSize, efc1.ValueType);
                                 }
                                 else
                                 {
                                     values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), frameSize,
-                                    (TypeSpec)efc1.ValueType);
+                                    efc1.ValueType);
                                 }
 
                                 if (theIndex + 1 == 1)
@@ -2941,12 +2941,12 @@ namespace EDM.Recording
                                 if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                                 {
                                     values = efc.ReadDatas(efc1.StartOffset, frameSize,
-                                    efc1.ValueOffset + frameIndex * frameSize, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset + frameIndex * frameSize, efc1.ValueType);
                                 }
                                 else
                                 {
                                     values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), frameSize,
-                                     (TypeSpec)efc1.ValueType);
+                                     efc1.ValueType);
                                 }
 
                                 if (theIndex + 1 == 1)
@@ -2975,12 +2975,12 @@ namespace EDM.Recording
                                 if (nvhATFXMLRe.Documentation.DocVersion.Major < 2)
                                 {
                                     values = efc.ReadDatas(efc1.StartOffset, frameSize,
-                                    efc1.ValueOffset + frameIndex * frameSize, (TypeSpec)efc1.ValueType);
+                                    efc1.ValueOffset + frameIndex * frameSize, efc1.ValueType);
                                 }
                                 else
                                 {
                                     values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex), frameSize,
-                                    (TypeSpec)efc1.ValueType);
+                                    efc1.ValueType);
                                 }
                                 if (theIndex == 1)
                                 {
@@ -3078,14 +3078,14 @@ namespace EDM.Recording
                         {
                             values = efc.ReadDatas(efc1.StartOffset, channelValueLength,
                                                         channelValueLength * frameIndex + efc1.ValueOffset,
-                                                        (TypeSpec)efc1.ValueType);
+                                                        efc1.ValueType);
 
                         }
                         else
                         {
                             values = efc.ReadDatasEx(efc1.GetDataOffset(frameIndex),
                                                   channelValueLength,
-                                                  (TypeSpec)efc1.ValueType);
+                                                  efc1.ValueType);
                         }
 
                         if (theIndex == 1)
@@ -3193,7 +3193,7 @@ namespace EDM.Recording
                             if (nvhATFXMLRe.Documentation.DocVersion.Major >= 2)
                             {
                                 values = efc.ReadDatasEx(ef.GetDataOffset(frameIndex), ef.ValuePerBlock
-                            , (TypeSpec)ef.ValueType);
+                            , ef.ValueType);
 
                             }
                             else
@@ -3201,13 +3201,13 @@ namespace EDM.Recording
                                 if (ef.ValueType == TypeSpec.ieeefloat8)
                                 {
                                     values = efc.ReadDatas(ef.StartOffset + frameIndex * framecount * 8, framecount,
-                                        ef.ValueOffset, (TypeSpec)ef.ValueType);
+                                        ef.ValueOffset, ef.ValueType);
 
                                 }
                                 else
                                 {
                                     values = efc.ReadDatas(ef.StartOffset + frameIndex * framecount * 4, framecount,
-                                       ef.ValueOffset, (TypeSpec)ef.ValueType);
+                                       ef.ValueOffset, ef.ValueType);
                                 }
                             }
                         }
@@ -3329,7 +3329,7 @@ namespace EDM.Recording
                         if (nvhATFXMLRe.Documentation.DocVersion.Major >= 2)
                         {
                             values = efc.ReadDatasEx(ef.GetDataOffset(frameIndex), channelValueLength
-                        , (TypeSpec)ef.ValueType);
+                        , ef.ValueType);
 
                         }
                         else
@@ -3337,7 +3337,7 @@ namespace EDM.Recording
                             // Old documents place frame k at ValueOffset plus k times the channel
                             // length, doubled for complex data.
                             values = efc.ReadDatas(ef.StartOffset, channelValueLength,
-                                   ef.ValueOffset + frameIndex * channelValueLength, (TypeSpec)ef.ValueType);
+                                   ef.ValueOffset + frameIndex * channelValueLength, ef.ValueType);
                         }
 
                         if (theIndex == 1)
@@ -3510,7 +3510,7 @@ namespace EDM.Recording
                         int index = 0;
                         for (int i = startFrameIndex; i <= endFrameIndex; i++)
                         {
-                            float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, (TypeSpec)efc1.ValueType);
+                            float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, efc1.ValueType);
                             Array.Copy(temp, 0, channelValue, index, efc1.ValuePerBlock);
                             index += (int)efc1.ValuePerBlock;
                         }
@@ -3525,13 +3525,13 @@ namespace EDM.Recording
                                 end = efc1.Length;
                             }
                             channelValue = efc.ReadDatas(efc1.StartOffset + startFrameIndex * framecount * 8, end,
-                                efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                                efc1.ValueOffset, efc1.ValueType);
 
                         }
                         else
                         {
                             channelValue = efc.ReadDatas(efc1.StartOffset + startFrameIndex * framecount * 4, framecount * theframeCount,
-                               efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                               efc1.ValueOffset, efc1.ValueType);
 
                         }
 
@@ -3638,7 +3638,7 @@ namespace EDM.Recording
                         int index = 0;
                         for (int i = startFrameIndex; i <= endFrameIndex; i++)
                         {
-                            float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, (TypeSpec)efc1.ValueType);
+                            float[] temp = efc.ReadDatasEx(efc1.GetDataOffset(i), efc1.ValuePerBlock, efc1.ValueType);
                             Array.Copy(temp, 0, channelValue, index, efc1.ValuePerBlock);
                             index += (int)efc1.ValuePerBlock;
                         }
@@ -3654,13 +3654,13 @@ namespace EDM.Recording
                             end = efc1.Length;
                         }
                         channelValue = efc.ReadDatas(efc1.StartOffset + startFrameIndex * framecount * 8, end,
-                            efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                            efc1.ValueOffset, efc1.ValueType);
 
                     }
                     else
                     {
                         channelValue = efc.ReadDatas(efc1.StartOffset + startFrameIndex * framecount * 4, framecount * theframeCount,
-                           efc1.ValueOffset, (TypeSpec)efc1.ValueType);
+                           efc1.ValueOffset, efc1.ValueType);
 
                     }
 
@@ -3748,12 +3748,12 @@ namespace EDM.Recording
                         if (nvhATFXMLRe.Documentation.DocVersion.Major >= 2)
                         {
                             channelValue = efc.ReadDatasEx(efc1.GetDataOffset(i), 1,
-                                                   (TypeSpec)efc1.ValueType);
+                                                   efc1.ValueType);
                         }
                         else
                         {
                             channelValue = efc.ReadDatas(efc1.StartOffset, 1,
-                                                   efc1.ValueOffset + i, (TypeSpec)efc1.ValueType);
+                                                   efc1.ValueOffset + i, efc1.ValueType);
 
                         }
                         if (channelValue == null)
@@ -3844,7 +3844,7 @@ namespace EDM.Recording
                 start = startOffset * step;
 
                 result[theIndex] = new double[blocksize];
-                for (long i = 0; i < (long)blocksize; i++)
+                for (long i = 0; i < blocksize; i++)
                 {
                     result[theIndex][i] = start + i * step;
                 }
@@ -3908,7 +3908,7 @@ namespace EDM.Recording
                             // The partial read skips the first offset-modulo-FrameSize values of
                             // the frame. For example, 476 doubles skip 3808 bytes.
                             float[] temp1 = efc.ReadDatasEx(ef.GetDataOffset(startFrameIndex) + (startOffset % byteSize) * byteFactor,
-                              channelNumBytesForPreFrame, (TypeSpec)ef.ValueType);
+                              channelNumBytesForPreFrame, ef.ValueType);
                             // If the whole block lies within one frame, this pre-frame copy holds
                             // the whole block.
                             Array.Copy(temp1, 0, values, index, channelNumBytesForPreFrame);
@@ -3918,7 +3918,7 @@ namespace EDM.Recording
                         //读取中部数据
                         for (long i = startFrameIndex + 1; i < endFrameIndex; i++)
                         {
-                            float[] temp = efc.ReadDatasEx(ef.GetDataOffset(i), ef.ValuePerBlock, (TypeSpec)ef.ValueType);
+                            float[] temp = efc.ReadDatasEx(ef.GetDataOffset(i), ef.ValuePerBlock, ef.ValueType);
                             Array.Copy(temp, 0, values, index, ef.ValuePerBlock);
                             index += ef.ValuePerBlock;
                             temp = null;
@@ -3927,7 +3927,7 @@ namespace EDM.Recording
                         if (channelNumBytesForCurrentFrame > 0)
                         {
                             float[] temp2 = efc.ReadDatasEx(ef.GetDataOffset(endFrameIndex),
-                              channelNumBytesForCurrentFrame, (TypeSpec)ef.ValueType);
+                              channelNumBytesForCurrentFrame, ef.ValueType);
                             Array.Copy(temp2, 0, values, index, channelNumBytesForCurrentFrame);
                             temp2 = null;
                         }
@@ -3939,12 +3939,12 @@ namespace EDM.Recording
                     {
                         //日志，20130404 录音回放结束后储存错误，下面是导致崩溃问题的解决
                         values = efc.ReadDatas(ef.StartOffset + startOffset * 8, blocksize,
-                         ef.ValueOffset, (TypeSpec)ef.ValueType);
+                         ef.ValueOffset, ef.ValueType);
                     }
                     else
                     {
                         values = efc.ReadDatas(ef.StartOffset + startOffset * 4, blocksize,
-                       ef.ValueOffset, (TypeSpec)ef.ValueType);
+                       ef.ValueOffset, ef.ValueType);
 
                     }
                 }
