@@ -1675,7 +1675,7 @@ namespace EDM.Recording
                     sourcePattern.ExportToDSPStruct(ref tempP);
                     nvhPattern.ImportFormDSPStruct(tempP);
                     airOdsInstance.AddParameterSet(nvhPattern);
-                    (nvhPattern as NVHParameterSet).MeaQuantity = airMeaQuan;
+                    nvhPattern.MeaQuantity = airMeaQuan;
                 }
 
                 Dictionary<string, AoLocalColumn> airLC = new Dictionary<string, AoLocalColumn>();
