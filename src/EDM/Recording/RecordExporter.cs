@@ -697,7 +697,7 @@ namespace EDM.Recording {
             List<AoMeasurementQuantity> meaqHadDataColumn = new List<AoMeasurementQuantity>();
             foreach (var sub in preGenerateSubmatrix.Values) {
                 if (sub.LocalColumns.Count > 1) atfx.Measurement.Submatrices.Add(sub);
-                else if (sub.LocalColumns.Count == 1) meaqHadDataColumn.Add((sub.LocalColumns[0] as AoLocalColumn).MeasurementQuantity);
+                else if (sub.LocalColumns.Count == 1) meaqHadDataColumn.Add(sub.LocalColumns[0].MeasurementQuantity);
             }
             List<AoMeasurementQuantity> meaqNeedCheck = new List<AoMeasurementQuantity>();
             foreach (var hascode in checkLocalColumnsDic.Keys) {
@@ -1079,7 +1079,7 @@ namespace EDM.Recording {
             List<AoMeasurementQuantity> meaqHadDataColumn = new List<AoMeasurementQuantity>();
             foreach (var sub in preGenerateSubmatrix.Values) {
                 if (sub.LocalColumns.Count > 1) atfx.Measurement.Submatrices.Add(sub);
-                else if (sub.LocalColumns.Count == 1) meaqHadDataColumn.Add((sub.LocalColumns[0] as AoLocalColumn).MeasurementQuantity);
+                else if (sub.LocalColumns.Count == 1) meaqHadDataColumn.Add(sub.LocalColumns[0].MeasurementQuantity);
             }
             List<AoMeasurementQuantity> meaqNeedCheck = new List<AoMeasurementQuantity>();
             foreach (var hascode in checkLocalColumnsDic.Keys) {
