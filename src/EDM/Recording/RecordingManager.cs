@@ -1120,7 +1120,6 @@ namespace EDM.Recording
                   if ((type == RecordingInterface.RecordingType.CSV || type == RecordingInterface.RecordingType.ASCII) && sig.Properties.isMultiResolutionSignal)
                     sig.IsMRSignalExportToCSV = true;
                 }
-                //// fix issue NVH-3666.
                 else if (isOpenMinMax)
                 {
                   sig.MinMaxExtract(512, 512, false);
