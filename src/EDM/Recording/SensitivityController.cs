@@ -123,7 +123,7 @@ namespace EDM.Recording
             phyDim.LengthExp = 2; phyDim.MassExp = 1; phyDim.TimeExp = -2; phyDim.CurrentExp = 0; phyDim.TemperatureExp = 0; phyDim.MolarAmountExp = 0; phyDim.LuminousIntensityExp = 0; phyDim.AngleExp = 0;
             dicWellknownPhyDim.Add(CommonConstant.WellKnownMoment, phyDim);
 
-            // Mantis 11856 Smart Chart Unit-less and dB are mixed up.
+            // Smart Chart Unit-less and dB are mixed up.
             phyDim = new NVHPhysicalDimension();
             phyDim.LengthExp = 0; phyDim.MassExp = 0; phyDim.TimeExp = 0; phyDim.CurrentExp = 0; phyDim.TemperatureExp = 0; phyDim.MolarAmountExp = 0; phyDim.LuminousIntensityExp = 0; phyDim.AngleExp = 0;
             dicWellknownPhyDim.Add(CommonConstant.WellKnownLevel, phyDim);
@@ -811,7 +811,7 @@ namespace EDM.Recording
             curQuantity.Name = CommonConstant.WellKnownMoment;
             dicQuantities[CommonConstant.WellKnownMoment] = curQuantity;
 
-            // Mantis 11856 Smart Chart Unit-less and dB are mixed up.
+            // Smart Chart Unit-less and dB are mixed up.
             lstUnits = new List<ASAM.ODS.NVH.NVHUnit>();
             curUnit = new ASAM.ODS.NVH.NVHUnit();
             curUnit.Name = "dB";
@@ -882,7 +882,7 @@ namespace EDM.Recording
             curQuantity.Name = CommonConstant.WellKnownHumidity;
             dicQuantities[CommonConstant.WellKnownHumidity] = curQuantity;
 
-            // Mantis 11856 Smart Chart Unit-less and dB are mixed up.
+            // Smart Chart Unit-less and dB are mixed up.
             lstUnits = new List<ASAM.ODS.NVH.NVHUnit>();
             curUnit = new ASAM.ODS.NVH.NVHUnit();
             // Cycle has one unnamed unit with factor 1.
@@ -898,7 +898,7 @@ namespace EDM.Recording
             curQuantity.Name = CommonConstant.WellKnownCycle;
             dicQuantities[CommonConstant.WellKnownCycle] = curQuantity;
 
-            // Ticket 11886 Add sound intensity unit (w/m²).
+            // Add sound intensity unit (w/m²).
             lstUnits = new List<NVHUnit>();
             curUnit = new NVHUnit();
             curUnit.Name = "w/m²";
@@ -916,7 +916,7 @@ namespace EDM.Recording
             curQuantity.Name = CommonConstant.WellKnownSoundIntensity;
             dicQuantities[CommonConstant.WellKnownSoundIntensity] = curQuantity;
 
-            // Ticket 17435: Add "Altitude" measurand type in the channel display mode properties.
+            // Add "Altitude" measurand type in the channel display mode properties.
             lstUnits = new List<ASAM.ODS.NVH.NVHUnit>();
             curUnit = new ASAM.ODS.NVH.NVHUnit();
             curUnit.Name = "m";
@@ -931,7 +931,6 @@ namespace EDM.Recording
             lstUnits.Add(curUnit);
 
             dicUnitOfQuantity.Add(CommonConstant.WellKnownAltitude, lstUnits);
-            // Mantis 17574
             dicSelectedEU[CommonConstant.WellKnownAltitude] = curUnit;
 
             curQuantity = new NVHQuantity();
@@ -990,7 +989,7 @@ namespace EDM.Recording
 
         public static void SetVDCSelectedDisplayformat(string quantityName, DisplayFormat format) 
         {
-            // Mantis 20737, remove "^2" and "²".
+            // Remove "^2" and "²".
             quantityName = quantityName.Replace("^2", string.Empty);
             quantityName = quantityName.Replace("²", string.Empty);
 
@@ -1251,7 +1250,7 @@ namespace EDM.Recording
                                 offset = -14.695948804;
                                 break;
                             case "p.u.":
-                            case "Amp^2": // Mantis 0019112
+                            case "Amp^2":
                             // Any unknown label, plus "p.u." and "Amp^2", becomes this
                             // dimensionless quantity with all exponents zero.
                             default:	// Count
@@ -1571,7 +1570,7 @@ namespace EDM.Recording
 
             DisplayFormatController formatController = new DisplayFormatController(format);
 
-            // Mantis: 24982 We need specify these formats for acc and vel.
+            // We need specify these formats for acc and vel.
             if ((formatController.SpecScalType == Common._SpectrumScalingType.PowerSpectralDensity) 
                 || (formatController.SpecScalType == Common._SpectrumScalingType.RmsSpectralDensity)
                 || (formatController.SpecScalType == Common._SpectrumScalingType.PowerSpd)
@@ -1785,7 +1784,7 @@ namespace EDM.Recording
             return selectedUnit;
         }
 
-        // Mantis 12230. v/A
+        // v/A
         public static NVHUnit GetSelectedEU(AoPhysicalDimension physicDim, string inputQuantity, out double power)
         {
             string matchQuantityKey = string.Empty;
@@ -1805,7 +1804,6 @@ namespace EDM.Recording
                         break;
                     }
 
-                    // Mantis 4401
                     if (inputQuantity == CommonConstant.WellKnownSPL && wellKnownPhyDim.TimeExp == -1 && wellKnownPhyDim.LengthExp == 1)
                     {
                         break;
@@ -2283,7 +2281,7 @@ namespace EDM.Recording
                     strSecond = unitLabel;
                     unitLabel = "Hours";
                     break;
-                case "Amp^2": // Mantis 0019112
+                case "Amp^2":
                     break;
                 default:
                     break;
@@ -2379,7 +2377,7 @@ namespace EDM.Recording
                         ret = true;
                         break;
                     case "p.u.":
-                    case "Amp^2": // Mantis 0019112
+                    case "Amp^2":
                     // Any unknown label, plus "p.u." and "Amp^2", becomes this dimensionless
                     // quantity with all exponents zero. ret is true at this point.
                     default:	// Count
@@ -2563,7 +2561,7 @@ namespace EDM.Recording
                     strSecond = unitLabel;
                     unitLabel = "Hours";
                     break;
-                case "Amp^2": // Mantis 0019112
+                case "Amp^2":
                     break;
                 default:
                     break;
@@ -2635,7 +2633,7 @@ namespace EDM.Recording
                         ret = true;
                         break;
                     case "p.u.":
-                    case "Amp^2": // Mantis 0019112
+                    case "Amp^2":
                     default:	// Count
                         quantityName = "PI Quantity Type";
                         phyDim.LengthExp = 0;
