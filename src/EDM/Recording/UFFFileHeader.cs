@@ -59,18 +59,18 @@ namespace EDM.Recording
         float zValue_R7F6;
         R8F1_SpecificDataType dataType_R8F1;
         int expoLength_R8F2, expoForce_R8F3, expoTempe_R8F4;
-        string lable_R8F5, unit_R8F6;
+        string label_R8F5, unit_R8F6;
         R8F1_SpecificDataType dataType_R9F1;
         int expoLength_R9F2, expoForce_R9F3, expoTempe_R9F4;
-        string lable_R9F5, unit_R9F6;
+        string label_R9F5, unit_R9F6;
         R8F1_SpecificDataType dataType_R10F1;
         int expoLength_R10F2, expoForce_R10F3, expoTempe_R10F4;
-        string lable_R10F5, unit_R10F6;
+        string label_R10F5, unit_R10F6;
         R8F1_SpecificDataType dataType_R11F1;
         private int expoLength_R11F2;
         private int expoForce_R11F3;
         private int expoTempe_R11F4;
-        private string lable_R11F5;
+        private string label_R11F5;
         private string unit_R11F6;
 
         public string Record1 { get { return _R1; } }
@@ -98,25 +98,25 @@ namespace EDM.Recording
         public int AbscissaLengthExponent { get { return expoLength_R8F2; } }
         public int AbscissaForceExponent { get { return expoForce_R8F3; } }
         public int AbscissaTempExponent { get { return expoTempe_R8F4; } }
-        public string AbscissaLabel { get { return lable_R8F5; } }
+        public string AbscissaLabel { get { return label_R8F5; } }
         public string AbscissaUnit { get { return unit_R8F6; } }
         public R8F1_SpecificDataType OrdiNumDataType { get { return dataType_R9F1; } }
         public int OrdiNumLengthExponent { get { return expoLength_R9F2; } }
         public int OrdiNumForceExponent { get { return expoForce_R9F3; } }
         public int OrdiNumTempExponent { get { return expoTempe_R9F4; } }
-        public string OrdiNumLabel { get { return lable_R9F5; } }
+        public string OrdiNumLabel { get { return label_R9F5; } }
         public string OrdiNumUnit { get { return unit_R9F6; } }
         public R8F1_SpecificDataType OrdiDenomDataType { get { return dataType_R10F1; } }
         public int OrdiDenomLengthExponent { get { return expoLength_R10F2; } }
         public int OrdiDenomForceExponent { get { return expoForce_R10F3; } }
         public int OrdiDenomTempExponent { get { return expoTempe_R10F4; } }
-        public string OrdiDenomLabel { get { return lable_R10F5; } }
+        public string OrdiDenomLabel { get { return label_R10F5; } }
         public string OrdiDenomUnit { get { return unit_R10F6; } }
         public R8F1_SpecificDataType ZDataType { get { return dataType_R11F1; } }
         public int ZLengthExponent { get { return expoLength_R11F2; } }
         public int ZForceExponent { get { return expoForce_R11F3; } }
         public int ZTempExponent { get { return expoTempe_R11F4; } }
-        public string ZLabel { get { return lable_R11F5; } }
+        public string ZLabel { get { return label_R11F5; } }
         public string ZUnit { get { return unit_R11F6; } }
         //----------------------------------------------------------------------
         /// <summary>
@@ -1354,14 +1354,14 @@ namespace EDM.Recording
             expoLength_R8F2 = ((UFFRecordLineSub08)recordLines[8]).Fields[1].GetValue<int>();
             expoForce_R8F3 = ((UFFRecordLineSub08)recordLines[8]).Fields[2].GetValue<int>();
             expoTempe_R8F4 = ((UFFRecordLineSub08)recordLines[8]).Fields[3].GetValue<int>();
-            lable_R8F5 = ((UFFRecordLineSub08)recordLines[8]).Fields[4].GetValue<string>();
+            label_R8F5 = ((UFFRecordLineSub08)recordLines[8]).Fields[4].GetValue<string>();
             unit_R8F6 = ((UFFRecordLineSub08)recordLines[8]).Fields[5].GetValue<string>();
 
             dataType_R9F1 = ((UFFRecordLineSub09)recordLines[9]).Fields[0].GetValue<R8F1_SpecificDataType>();
             expoLength_R9F2 = ((UFFRecordLineSub09)recordLines[9]).Fields[1].GetValue<int>();
             expoForce_R9F3 = ((UFFRecordLineSub09)recordLines[9]).Fields[2].GetValue<int>();
             expoTempe_R9F4 = ((UFFRecordLineSub09)recordLines[9]).Fields[3].GetValue<int>();
-            lable_R9F5 = ((UFFRecordLineSub09)recordLines[9]).Fields[4].GetValue<string>();
+            label_R9F5 = ((UFFRecordLineSub09)recordLines[9]).Fields[4].GetValue<string>();
             unit_R9F6 = ((UFFRecordLineSub09)recordLines[9]).Fields[5].GetValue<string>();
 
             //分母
@@ -1369,14 +1369,14 @@ namespace EDM.Recording
             expoLength_R10F2 = ((UFFRecordLineSub10)recordLines[10]).Fields[1].GetValue<int>();
             expoForce_R10F3 = ((UFFRecordLineSub10)recordLines[10]).Fields[2].GetValue<int>();
             expoTempe_R10F4 = ((UFFRecordLineSub10)recordLines[10]).Fields[3].GetValue<int>();
-            lable_R10F5 = ((UFFRecordLineSub10)recordLines[10]).Fields[4].GetValue<string>();
+            label_R10F5 = ((UFFRecordLineSub10)recordLines[10]).Fields[4].GetValue<string>();
             unit_R10F6 = ((UFFRecordLineSub10)recordLines[10]).Fields[5].GetValue<string>();
             //第四维
             dataType_R11F1 = ((UFFRecordLineSub11)recordLines[b_NumberOfAsciiLines]).Fields[0].GetValue<R8F1_SpecificDataType>();
             expoLength_R11F2 = ((UFFRecordLineSub11)recordLines[b_NumberOfAsciiLines]).Fields[1].GetValue<int>();
             expoForce_R11F3 = ((UFFRecordLineSub11)recordLines[b_NumberOfAsciiLines]).Fields[2].GetValue<int>();
             expoTempe_R11F4 = ((UFFRecordLineSub11)recordLines[b_NumberOfAsciiLines]).Fields[3].GetValue<int>();
-            lable_R11F5 = ((UFFRecordLineSub11)recordLines[b_NumberOfAsciiLines]).Fields[4].GetValue<string>();
+            label_R11F5 = ((UFFRecordLineSub11)recordLines[b_NumberOfAsciiLines]).Fields[4].GetValue<string>();
             unit_R11F6 = ((UFFRecordLineSub11)recordLines[b_NumberOfAsciiLines]).Fields[5].GetValue<string>();
 
             return bHeaderInfoReady = true;
