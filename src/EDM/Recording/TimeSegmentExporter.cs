@@ -60,7 +60,7 @@ namespace EDM.Recording
         /// Gives the union range over all candidates and averages of start, step, end and frame
         /// geometry; the averages presume the signals share roughly the same layout.
         /// </summary>
-        private void CalculteTimeRange(out double start, out double stop,
+        private void CalculateTimeRange(out double start, out double stop,
             out double startAvg, out double stepAvg, out double stopAvg,
             out double frameSzAvg, out double frameCntAvg)
         {
@@ -243,7 +243,7 @@ namespace EDM.Recording
             double frameSzAvg = 0;
             double frameCntAvg = 0;
 
-            CalculteTimeRange(out start, out stop, 
+            CalculateTimeRange(out start, out stop, 
                 out startAvg, out stepAvg, out stopAvg, 
                 out frameSzAvg, out frameCntAvg);
 
