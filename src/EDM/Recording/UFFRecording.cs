@@ -90,7 +90,7 @@ namespace EDM.Recording
             if (!(reader.Read(recordingPath)))
                 return false;
 
-            InitilizePropertiesAfterRead();
+            InitializePropertiesAfterRead();
             return true;
         }
 
@@ -108,7 +108,7 @@ namespace EDM.Recording
             return false;
         }
 
-        private void InitilizePropertiesAfterRead()
+        private void InitializePropertiesAfterRead()
         {
             // Record 5 holds the user and record 4 the test note; CurrentHeader must already be
             // set by the reader.
