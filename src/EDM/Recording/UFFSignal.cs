@@ -65,7 +65,7 @@ namespace EDM.Recording
             
             // Runs after the header is set; it reads records 1, 3, 4, 6, 7, 8 and 9 of that
             // header.
-            InitilizePropertiesFromUFFHeader();
+            InitializePropertiesFromUFFHeader();
         }
 
         #endregion
@@ -473,7 +473,7 @@ namespace EDM.Recording
         /// <summary>
         /// Initilize the properties from the UFF header
         /// </summary>
-        private void InitilizePropertiesFromUFFHeader()
+        private void InitializePropertiesFromUFFHeader()
         {
             SignalType signalType = Type;
             Properties.signalType = signalType;
