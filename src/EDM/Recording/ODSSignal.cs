@@ -60,9 +60,9 @@ namespace EDM.Recording
                         foreach (ChannelSensitivity sens in rec.ChnSensitivities)
                         {
                             NVHTestEquipmentPart NVHEquipmentPart = sens.EquipmentPart;
-                            AoLocalColumn depencolumn = GetDependentLocalColumn();
+                            AoLocalColumn dependentColumn = GetDependentLocalColumn();
                             if (NVHEquipmentPart != null && NVHEquipmentPart.LabelTitle != null
-                                && depencolumn != null && depencolumn.MeasurementQuantity.Name.ToLower().Equals(NVHEquipmentPart.ToString().ToLower()))
+                                && dependentColumn != null && dependentColumn.MeasurementQuantity.Name.ToLower().Equals(NVHEquipmentPart.ToString().ToLower()))
                             {
                                 chnSensitivity = sens;
                                 break;
@@ -75,9 +75,9 @@ namespace EDM.Recording
                             foreach (ChannelSensitivity sens in rec.ChnSensitivities)
                             {
                                 NVHTestEquipmentPart NVHEquipmentPart = sens.EquipmentPart;
-                                AoLocalColumn depencolumn = GetDependentLocalColumn();
-                                if (NVHEquipmentPart != null && ((NVHEquipmentPart.LabelTitle != null && depencolumn != null && depencolumn.MeasurementQuantity.Name.ToLower().Equals(NVHEquipmentPart.ToString().ToLower())) ||
-                                    (NVHEquipmentPart.Name != null && depencolumn != null && depencolumn.MeasurementQuantity.Name.ToLower().Equals(NVHEquipmentPart.ToString().ToLower()))))
+                                AoLocalColumn dependentColumn = GetDependentLocalColumn();
+                                if (NVHEquipmentPart != null && ((NVHEquipmentPart.LabelTitle != null && dependentColumn != null && dependentColumn.MeasurementQuantity.Name.ToLower().Equals(NVHEquipmentPart.ToString().ToLower())) ||
+                                    (NVHEquipmentPart.Name != null && dependentColumn != null && dependentColumn.MeasurementQuantity.Name.ToLower().Equals(NVHEquipmentPart.ToString().ToLower()))))
                                 {
                                     chnSensitivity = sens;
                                     break;
