@@ -379,20 +379,20 @@ namespace EDM.Recording
         /// Copies from the second argument into the first. Replacing a null first argument only
         /// changes the local, so the caller's reference stays null and the values are lost.
         /// </summary>
-        private void CopyAoUnit(AoUnit sour, AoUnit desc)
+        private void CopyAoUnit(AoUnit target, AoUnit source)
         {
-            if (sour == null)
-                sour = new AoUnit();
-            sour.Name = desc.Name;
-            sour.Factor = desc.Factor;
-            sour.Offset = desc.Offset;
+            if (target == null)
+                target = new AoUnit();
+            target.Name = source.Name;
+            target.Factor = source.Factor;
+            target.Offset = source.Offset;
         }
 
-        private void CopyAoUnit(AoUnit sour, string name, double factor, double offset)
+        private void CopyAoUnit(AoUnit target, string name, double factor, double offset)
         {
-            sour.Name = name;
-            sour.Factor = factor;
-            sour.Offset = offset;
+            target.Name = name;
+            target.Factor = factor;
+            target.Offset = offset;
         }
 
         public override string GetUnit(int dimension)
