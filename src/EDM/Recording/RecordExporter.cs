@@ -1152,8 +1152,7 @@ namespace EDM.Recording {
                 if (nasFileStream.Read(headerInfoBuffer, 0, headerInfoBuffer.Length) == headerInfoBuffer.Length) {
                     EDMWrap.ODSWrap tmpOdsWrap = new EDMWrap.ODSWrap();
                     tmpOdsWrap.SetODSBuffer(headerInfoBuffer, headerInfoBuffer.Length);
-                    var rst = tmpOdsWrap.ReadInfoHeader(ref odsHeader) && tmpOdsWrap.ReadInfoChannelTableHeader(ref chnHeader);
-                    return rst;
+                    return tmpOdsWrap.ReadInfoHeader(ref odsHeader) && tmpOdsWrap.ReadInfoChannelTableHeader(ref chnHeader);
                 }
                 return false;
             }
