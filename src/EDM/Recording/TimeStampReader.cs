@@ -25,8 +25,7 @@ namespace EDM.Recording
         {
             get
             {
-                List<SystemTime> t = new List<SystemTime>(time_ab);
-                return t;
+                return new List<SystemTime>(time_ab);
             }
         }
         private List<double> time_theo = new List<double>();
