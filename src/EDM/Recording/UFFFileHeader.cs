@@ -804,7 +804,7 @@ namespace EDM.Recording
                     // stops on a 58 line that follows an opening "-1".
                     bool isHit = true;                       //从第二个-1开始查找
 
-                    while (fs.Position < fs.Length && !(id == 58 && isHit))
+                    while (fs.Position < fs.Length && !(id == CommonConstant.uff58 && isHit))
                     {
                         if (isHit && int.TryParse(firstLine, NumberStyles.Number, NumberFormatInfo.InvariantInfo, out iValue) && -1 == iValue)
                         {
@@ -822,7 +822,7 @@ namespace EDM.Recording
                     }
                 }
 
-                if (id != 58)
+                if (id != CommonConstant.uff58)
                 {
                     startPos = 0;
                     return false;
@@ -1053,7 +1053,7 @@ namespace EDM.Recording
                 {
                     bool isHit = true;                       //从第二个-1开始查找
 
-                    while (fs.Position < fs.Length && !(id == 58 && isHit))
+                    while (fs.Position < fs.Length && !(id == CommonConstant.uff58 && isHit))
                     {
                         if (isHit && int.TryParse(firstLine, NumberStyles.Number, NumberFormatInfo.InvariantInfo, out iValue) && -1 == iValue)
                         {
@@ -1077,7 +1077,7 @@ namespace EDM.Recording
                 }
                 // int.Parse is used here instead of TryParse, so a non-numeric id throws and goes
                 // through the catch path, which closes fs.
-                if (58 != int.Parse(firstLine.Substring(0, 6).Trim(), NumberStyles.Number, NumberFormatInfo.InvariantInfo))
+                if (CommonConstant.uff58 != int.Parse(firstLine.Substring(0, 6).Trim(), NumberStyles.Number, NumberFormatInfo.InvariantInfo))
                 {
                     startPos = 0;
                     return false;
