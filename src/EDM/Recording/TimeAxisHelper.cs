@@ -258,7 +258,7 @@ namespace EDM.Recording
 
             if (dT < 61)
             {
-                return String.Format("{0:f0}", dTmpVal * 1000);
+                return String.Format("{0:f0}", dTmpVal * MillisecondsPerSecond);
             }
             else if (dT < 1000)
             {
