@@ -5,9 +5,8 @@ namespace Common
     /// <summary>
     /// NVH type of a signal. The names come from several sources (the DSP records, ASAM ODS NVH,
     /// UFF, ATFX files of other tools and the host programs), so this is their union. 0 to 22 are
-    /// the types of DRDConverter.NVHType with its numbers (NVHSignal tests shock response spectra
-    /// as (_NVHType)14); those without a name here have one only in ConstantEnumList.nvhName. The
-    /// other names follow from 23 on in name order. Names of one meaning (no type, and spellings
+    /// the types of DRDConverter.NVHType with its numbers; those without a name here have one only
+    /// in ConstantEnumList.nvhName. The other names follow from 23 on in name order. Names of one meaning (no type, and spellings
     /// that differ only in case) share a value; nvhName gives the first declared one.
     /// </summary>
     public enum _NVHType
