@@ -294,6 +294,7 @@ namespace Common
         public const string FilterType = "FilterType";
         public const string FilterLength = "FilterLength";
         public const string DecimFilterLength = "DecimFilterLength";
+        public const string FlagIntDiff = "FlagIntDiff";
         public const string TotalDecimStages = "TotalDecimStages";
         public const string DecimStageInUse = "DecimStageInUse";
         public const string AllControlChannelsCRC = "AllControlChannelsCRC";

@@ -108,6 +108,7 @@ namespace Recording.Tests
         {
             string dir = TestFiles.NewFolder();
             string path = TwoTimeSignals(dir);
+            TestFiles.AtfxSet(path, "NVHTestEquipment", "rig", "FlagIntDiff", "2");
             string first = Path.Combine(dir, "first.atfx");
             string second = Path.Combine(dir, "second.atfx");
 
@@ -123,6 +124,7 @@ namespace Recording.Tests
             Assert.Equal(new[] { "accel", "volt" }, again.Signals.Select(s => s.Name).ToArray());
             Assert.Equal("V", again.Signals[1].GetUnit(1));
             Assert.Equal("hand", again.RecordingProperty.User);
+            Assert.Equal(2UL, ((ASAM.ODS.NVH.NVHMeasurement)((ODSNVHATFXMLRecording)again).Measurement).Device.FlagIntDiff);
             double[][] frame = again.Signals[1].GetFrame<double>(0);
             TestFiles.Near(new double[] { 0.5, 0.75, 1, 1.25 }, frame[0]);
             TestFiles.Near(new double[] { -1.5, -2.5, 3.5, 4.5 }, frame[1]);

@@ -193,6 +193,7 @@ namespace ASAM.ODS.NVH
             testEquipment.AddAttribute(new ApplicationAttribute(CommonConstant.FilterType, _DataType.DT_LONG, true));
             testEquipment.AddAttribute(new ApplicationAttribute(CommonConstant.FilterLength, _DataType.DT_LONG, true));
             testEquipment.AddAttribute(new ApplicationAttribute(CommonConstant.DecimFilterLength, _DataType.DT_LONG, true));
+            testEquipment.AddAttribute(new ApplicationAttribute(CommonConstant.FlagIntDiff, _DataType.DT_LONG, true));
             testEquipment.AddAttribute(new ApplicationAttribute(CommonConstant.TotalDecimStages, _DataType.DT_LONG, true));
             testEquipment.AddAttribute(new ApplicationAttribute(CommonConstant.DecimStageInUse, _DataType.DT_LONG, true));
             testEquipment.AddAttribute(new ApplicationAttribute(CommonConstant.AllControlChannelsCRC, _DataType.DT_LONG, true));

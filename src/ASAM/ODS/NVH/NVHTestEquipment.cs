@@ -212,6 +212,7 @@ namespace ASAM.ODS.NVH
             Utils.ReadChild<ulong>(node, CommonConstant.FilterType, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref filterType);
             Utils.ReadChild<ulong>(node, CommonConstant.FilterLength, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref filterLength);
             Utils.ReadChild<ulong>(node, CommonConstant.DecimFilterLength, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref decimFilterLength);
+            Utils.ReadChild<ulong>(node, CommonConstant.FlagIntDiff, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref flagIntDiff);
             Utils.ReadChild<ulong>(node, CommonConstant.TotalDecimStages, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref totalDecimStages);
             Utils.ReadChild<ulong>(node, CommonConstant.DecimStageInUse, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref decimStageInUse);
             Utils.ReadChild<ulong>(node, CommonConstant.AllControlChannelsCRC, AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref allControlChannelsCRC);
@@ -232,6 +233,7 @@ namespace ASAM.ODS.NVH
             Utils.AddChild(node, CommonConstant.FilterType, FilterType);
             Utils.AddChild(node, CommonConstant.FilterLength, FilterLength);
             Utils.AddChild(node, CommonConstant.DecimFilterLength, DecimFilterLength);
+            Utils.AddChild(node, CommonConstant.FlagIntDiff, FlagIntDiff);
             Utils.AddChild(node, CommonConstant.TotalDecimStages, TotalDecimStages);
             Utils.AddChild(node, CommonConstant.DecimStageInUse, DecimStageInUse);
             Utils.AddChild(node, CommonConstant.AllControlChannelsCRC, AllControlChannelsCRC);
