@@ -305,6 +305,7 @@ namespace Recording.Tests
 
             rec.Signals[1].FirePropertyChangedEvent(SignalPropertyMembers.SignalName, "f2", "renamed");
             uff.SetUFFField(uff.Headers[0], 6, 4, "NODE7", 0, 10);
+            uff.ReaderSetUFFField(uff.Headers[1], 8, 4, "Freq", 0, 20); // a field before the line's last
             Assert.True(RecordingManager.Manager.CloseRecording(path));
 
             Assert.True(RecordingManager.Manager.OpenRecording(path, out IRecording back));
@@ -312,6 +313,7 @@ namespace Recording.Tests
             AssertSignals(sets, back, 1e-12);
             Assert.Equal("NODE7", back.Signals[0].Properties.maResponseEntity);
             Assert.Equal("NONE", back.Signals[1].Properties.maResponseEntity);
+            Assert.Equal("Freq", back.Signals[1].Properties.xName);
             Assert.True(RecordingManager.Manager.CloseRecording(path));
         }
 

@@ -1233,9 +1233,8 @@ namespace EDM.Recording
                 fileStream.ReadByte();
             }
 
+            // Only the field's bytes are written; the line's own CR LF stays where it is.
             var sw = new StreamWriter(fileStream);
-            // The line break written after the field replaces the line's own CR LF.
-            sw.NewLine = "\r\n";
             // Padding or truncating to the given width keeps the field's length, so the following
             // columns stay in place. The digit width is applied first and the text width after it.
             if (padLeft2Digit > 0)
@@ -1253,7 +1252,7 @@ namespace EDM.Recording
                     newStr = newStr.Substring(0, newStr.Length - 1);
                 newStr += new string(' ', padRight2Text - sw.Encoding.GetByteCount(newStr));
             }
-            sw.WriteLine(newStr);
+            sw.Write(newStr);
             // Closing the writer also closes fileStream, so the next ASCII read reopens it.
             sw.Close();
         }
