@@ -103,6 +103,15 @@ namespace Recording.Tests
             AssertSignals(sets, rec, 1e-12);
             Assert.True(RecordingManager.Manager.CloseRecording(path));
             Assert.Equal(crlf, File.ReadAllText(path));
+
+            // a binary-block file ending in a bare LF keeps its bytes
+            byte[] bin = TestFiles.Uff58File(true, sets);
+            bin = bin.Take(bin.Length - 2).Append((byte)'\n').ToArray();
+            string binPath = TestFiles.WriteBytes(TestFiles.NewFolder(), "lf.buff", bin);
+            Assert.True(RecordingManager.Manager.OpenRecording(binPath, out IRecording binRec));
+            AssertSignals(sets, binRec, 1e-12);
+            Assert.True(RecordingManager.Manager.CloseRecording(binPath));
+            Assert.Equal(bin, File.ReadAllBytes(binPath));
         }
 
         // The signals of a UFF recording, time and frequency, written over an existing file of each

@@ -35,7 +35,7 @@ namespace EDM.Recording
         }
 
         /// <summary>
-        /// Makes sure the file ends in a CR LF pair by rewriting every line when the ending is a
+        /// Makes sure a text file ends in a CR LF pair by rewriting every line when the ending is a
         /// lone CR or a bare LF. This is best effort: any exception is swallowed and the file is
         /// left as it was.
         /// </summary>
@@ -76,7 +76,9 @@ namespace EDM.Recording
                     }
                 }
 
-                if (needReplacing)
+                // A binary-block file ("    58b") is left as it is: its packed values are not text
+                // lines and would be corrupted by the rewrite.
+                if (needReplacing && !File.ReadLines(recordingPath).Any(line => line.StartsWith("    58b")))
                 {
                     // The rewrite goes to a "__"-prefixed copy under the roaming application-data
                     // folder, which then replaces the original.
