@@ -126,6 +126,9 @@ namespace Recording.Tests
             string src = TestFiles.WriteBytes(dir, "src.uff", TestFiles.Uff58File(false, sets));
             string dest = TestFiles.WriteBytes(dir, "dest." + ext, TestFiles.Uff58File(false, sets));
             Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
+            // a header built from a signal: record 7 holds type, point count and x start/step
+            UFFRecordLine rec7 = new UFFFileHeader((UFFSignal)rec.Signals[1], ext == "buff")[7];
+            Assert.Equal(new object[] { 4L, 1, 2.5f }, new object[] { rec7[1].GetValue<long>(), rec7[2].GetValue<int>(), rec7[4].GetValue<float>() });
 
             Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
             RecordingManager.Manager.CloseRecording(src);

@@ -390,6 +390,10 @@ namespace EDM.Recording
             recordLines.Add(rec1);
 
             rec1 = new UFFRecordLineSub07();
+            values = new object[] { Signal.IsComplexData ? R7F1_OrdinateDataType.ComplexSingle : R7F1_OrdinateDataType.RealSingle,
+                                    dataLength, 1, // evenly spaced: start and step
+                                    ((float)Signal.Properties.xStart).ToString(CultureInfo.InvariantCulture),
+                                    ((float)Signal.Properties.xStep).ToString(CultureInfo.InvariantCulture), 0f };
             rec1.SetFieldValue(values);
             recordLines.Add(rec1);
 
