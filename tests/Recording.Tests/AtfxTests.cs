@@ -79,6 +79,23 @@ namespace Recording.Tests
             TestFiles.Near(new double[] { 10, 12.5, 15, 17.5, 20 }, frame[0]);
             TestFiles.Near(new double[] { 0.5, 1, 2, 4, 8 }, frame[1]);
             Assert.True(Manager.CloseRecording(path));
+
+            // an order spectrum through the plain ATFX reader comes back scaled
+            path = TestFiles.Atfx(TestFiles.NewFolder(), "order", 0, 1, "Hz", false, new[]
+            {
+                new TestFiles.AtfxSignal { Name = "order", Quantity = "Voltage", Unit = "V", UnitExponents = new[] { 2, 1, -3 }, Values = new float[] { 0.5f, 1, 2, 4, 8 }, NvhType = "ORDER_RPM_SPECTRUM" },
+            });
+            TestFiles.AtfxToCoCo80OrderSpectrum(path, 5);
+            var plain = new ODSATFXMLRecording(path);
+            Assert.True(plain.Read(path));
+            // this reader keeps the data file path made from the file URI, which is relative off Windows
+            plain.ExternalFiles.FileComponents[0].FileName = Path.ChangeExtension(path, ".bin");
+            ISignal order = Assert.Single(plain.Signals);
+            order.Properties.scaleFactor = 2;
+            frame = order.GetFrame<double>(0);
+            TestFiles.Near(new double[] { 1, 2, 4, 8, 16 }, frame[0]);
+            TestFiles.Near(new double[] { 1, 2, 4, 8, 16, 7, 8 }, frame[1]);
+            Assert.True(plain.Close());
         }
 
         [Fact]

@@ -120,6 +120,24 @@ namespace Recording.Tests
             return path;
         }
 
+        /// <summary>
+        /// Rewrites an Atfx file of one frequency signal into the CoCo80 form that a plain
+        /// ODSATFXMLRecording reads, typed as an order spectrum: a third column (id 150) holds the
+        /// order axis (factor 2, start 1, all rows valid) and the value column gets generation
+        /// parameters 6 and 7 (7 and 8).
+        /// </summary>
+        public static void AtfxToCoCo80OrderSpectrum(string path, int rows)
+        {
+            File.WriteAllText(path, File.ReadAllText(path).Replace("NVHParameterSet", "CoCo80ParameterSet").Replace("NVHParameter>", "CoCo80Parameter>")
+                .Replace("NVHLocalColumn", "CoCo80LocalColumn").Replace("<Name>nvh_type</Name>", "<Name>NVHType</Name>")
+                .Replace("<LocalColumns>11 101</LocalColumns>", "<LocalColumns>11 101 150</LocalColumns>")
+                .Replace("explicit</SequenceRepresentation>", "explicit</SequenceRepresentation>" + El("GenerationParameters", "0 0 0 0 0 0 7 8"))
+                .Replace("<MeaQuantity>15</MeaQuantity>\n</CoCo80ParameterSet>", "<MeaQuantity>15</MeaQuantity>\n<Parameters>17</Parameters></CoCo80ParameterSet>"
+                    + El("CoCo80Parameter", El("Id", "17") + El("Name", "NVHType") + El("DataType", "DT_STRING") + El("Value", "ORDER_RPM_SPECTRUM") + El("ParameterSet", "16")))
+                .Replace("</instance_data>", El("CoCo80LocalColumn", El("Id", "150") + El("Name", "orders") + El("Independent", "0") + El("SequenceRepresentation", "implicit_linear")
+                    + El("GenerationParameters", "0 2 1 " + rows) + El("MeaQuantity", "105") + El("Submatrix", "10")) + "</instance_data>"));
+        }
+
         private static string Quantity(string id, string name, string meaq)
         {
             return El("NVHQuantity", El("Id", id) + El("Name", name) + El("MeaQuantities", meaq) + El("QuantityGroups", "5"));

@@ -254,15 +254,13 @@ namespace EDM.Recording
                                     oneDimensionFrameData = external.ReadDatasEx(odsExternal.GetDataOffset(frameIndex), odsExternal.ValuePerBlock,
                                         odsExternal.ValueType);
                                 }
+                                if (index == 1)
+                                {
+                                    CommonRecordingReader.ScaleFrameData(oneDimensionFrameData, signal.Properties.scaleFactor, 0, false);
+                                }
                                 // Values start at the padding offset so each one lines up with its
                                 // order on the x axis.
                                 Array.Copy(oneDimensionFrameData, 0, destResult[index], paddingOrderLen, oneDimensionFrameData.Length);
-                                if (index == 1)
-                                {
-                                    // Scaling runs after the copy, so the values already copied
-                                    // into the result are unscaled.
-                                    CommonRecordingReader.ScaleFrameData(oneDimensionFrameData, signal.Properties.scaleFactor, 0, false);
-                                }
                                 // copy data from order spectrum
                                 destResult[index][orderSpectrumCountFrameLen] = dependentColumn.GenerationParameters[6];
                                 destResult[index][orderSpectrumCountFrameLen + 1] =
