@@ -168,6 +168,7 @@ namespace ASAM.ODS.CoCo80Model
             equipmentElement.AddAttribute(new ApplicationAttribute(CommonConstant.FilterType, _DataType.DT_LONG, true));
             equipmentElement.AddAttribute(new ApplicationAttribute(CommonConstant.FilterLength, _DataType.DT_LONG, true));
             equipmentElement.AddAttribute(new ApplicationAttribute(CommonConstant.DecimFilterLength, _DataType.DT_LONG, true));
+            equipmentElement.AddAttribute(new ApplicationAttribute(CommonConstant.FlagIntDiff, _DataType.DT_LONG, true));
             equipmentElement.AddAttribute(new ApplicationAttribute(CommonConstant.TotalDecimStages, _DataType.DT_LONG, true));
             equipmentElement.AddAttribute(new ApplicationAttribute(CommonConstant.DecimStageInUse, _DataType.DT_LONG, true));
 

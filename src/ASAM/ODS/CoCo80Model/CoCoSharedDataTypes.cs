@@ -635,6 +635,8 @@ namespace ASAM.ODS.CoCo80Model
                 AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.filterLength);
             Utils.ReadChild<UInt64>(node, CommonConstant.DecimFilterLength,
                 AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.decimFilterLength);
+            Utils.ReadChild<UInt64>(node, CommonConstant.FlagIntDiff,
+                AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.flagIntDiff);
             Utils.ReadChild<UInt64>(node, CommonConstant.TotalDecimStages,
                 AsamBaseEntity.NamespacePrefix, AsamBaseEntity.NsMgr, ref this.totalDecimStages);
             Utils.ReadChild<UInt64>(node, CommonConstant.DecimStageInUse,
@@ -651,6 +653,7 @@ namespace ASAM.ODS.CoCo80Model
             Utils.AddChild(node, CommonConstant.FilterType, this.FilterType, false);
             Utils.AddChild(node, CommonConstant.FilterLength, this.FilterLength, false);
             Utils.AddChild(node, CommonConstant.DecimFilterLength, this.DecimFilterLength, false);
+            Utils.AddChild(node, CommonConstant.FlagIntDiff, this.FlagIntDiff, false);
             Utils.AddChild(node, CommonConstant.TotalDecimStages, this.TotalDecimStages, false);
             Utils.AddChild(node, CommonConstant.DecimStageInUse, this.DecimStageInUse, false);
         }
