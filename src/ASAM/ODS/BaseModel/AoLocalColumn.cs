@@ -327,9 +327,9 @@ namespace ASAM.ODS.BaseModel
                                     values = Common.Utils.ParseDataString<Int32>(valueTypeNode.InnerText);
                                 break;
                             case Common._DataType.A_INT64:
-                                valueTypeNode = valueNode.SelectSingleNode(NamespacePrefix + CommonConstant.A_FLOAT64, NsMgr);
+                                valueTypeNode = valueNode.SelectSingleNode(NamespacePrefix + CommonConstant.A_INT64, NsMgr);
                                 if (valueTypeNode != null)
-                                    values = Common.Utils.ParseDataString<double>(valueTypeNode.InnerText);
+                                    values = Common.Utils.ParseDataString<Int64>(valueTypeNode.InnerText);
                                 break;
                             case Common._DataType.A_INT8:
                                 valueTypeNode = valueNode.SelectSingleNode(NamespacePrefix + CommonConstant.A_INT64, NsMgr);
