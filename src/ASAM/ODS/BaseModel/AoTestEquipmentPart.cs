@@ -8,7 +8,7 @@ namespace ASAM.ODS.BaseModel
     /// </summary>
     public class AoTestEquipmentPart : AoTestEquipmentAbstract
     {
-        new public const long BID = 25;
+        new public const long BID = 24;
 
         protected AoTestEquipment parentEquipment = null;
         protected AoTestEquipmentPart parentEquipmentPart = null;

@@ -3,7 +3,7 @@ using System;
 namespace ASAM.ODS.BaseModel
 {
     /// <summary>
-    /// A top-level sequence. BID is 25, the same as the equipment part and the sequence part.
+    /// A top-level sequence. BID is 25, the same as the sequence part.
     /// </summary>
     public class AoTestSequence : AoTestSequenceAbstract
     {
