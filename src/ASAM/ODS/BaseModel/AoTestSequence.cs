@@ -3,7 +3,7 @@ using System;
 namespace ASAM.ODS.BaseModel
 {
     /// <summary>
-    /// A top-level sequence. BID is 25, the same as the sequence part.
+    /// A top-level sequence. BID is 25.
     /// </summary>
     public class AoTestSequence : AoTestSequenceAbstract
     {

@@ -5,7 +5,7 @@ namespace ASAM.ODS.BaseModel
     /// </summary>
     public class AoTestSequencePart : AoTestSequenceAbstract
     {
-        new public const long BID = 25;
+        new public const long BID = 26;
 
         protected AoTestSequence parentTestSequence = null;
         protected AoTestSequencePart parentTestSequencePart = null;
