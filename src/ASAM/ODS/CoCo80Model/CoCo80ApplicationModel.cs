@@ -145,6 +145,8 @@ namespace ASAM.ODS.CoCo80Model
                     typeof(CoCo80PhysDimension).Name, CommonConstant.phys_dimension, CommonConstant.Units));
             unitElement.AddRelation(new ApplicationRelationAttribute(CommonConstant.MeaQuantities, typeof(MeaQuantity).Name,
                     CommonConstant.measurement_quantities, CommonConstant.Unit));
+            unitElement.AddRelation(new ApplicationRelationAttribute(CommonConstant.Parameters, typeof(CoCo80Parameter).Name,
+                    string.Empty, CommonConstant.Unit));
 
             //quantity
             ApplicationElement quantityElement = CreateElement(typeof(CoCo80Quantity).Name, typeof(AoQuantity).Name);
