@@ -193,8 +193,10 @@ namespace ASAM.ODS.ApplicationModel.NVH
         }
         /// <summary>
         /// Rebuilds the measurement parameters from a processor structure and replaces any existing
-        /// set. Only the fields present on the structure are copied. Entry names and tags match
-        /// those used by InitializeNVHParameterSet, so exports can parse them the same way.
+        /// set. Only the fields present on the structure are copied; the six filter edge and
+        /// roll-off entries it lacks get their defaults, so the set has all PARAM_COUNT entries.
+        /// Entry names and tags match those used by InitializeNVHParameterSet, so exports can parse
+        /// them the same way.
         /// </summary>
         protected override void ReadParameterSet(Common.AoParamSetDSP paramSetDsp)
         {
@@ -252,6 +254,11 @@ namespace ASAM.ODS.ApplicationModel.NVH
             newParameter = new AoParameter("filterType", Common._DataType.DT_ENUM, paramSetDsp.filterType.ToString());
             newParameter.Tag = typeof(Common._FilterType);
             m_measurementParameters.AddParameter(newParameter);
+            //Filter: not on the structure, so these keep the defaults of InitializeNVHParameterSet
+            foreach (string filterName in new string[] { "fFilterEdgeFrequency", "fFilterLowerEdgeFrequency", "fFilterUpperEdgeFrequency", "fFilterRollOff", "fFilterLowerRollOff", "fFilterUpperRollOff" })
+            {
+                m_measurementParameters.AddParameter(new AoParameter(filterName, Common._DataType.DT_FLOAT, 1.0f.ToString()));
+            }
         }
         /// <summary>
         /// Copies parameters back into the processor structure by matching entry names in the
