@@ -487,7 +487,7 @@ namespace EDM.Recording
                                 double origVal = cSig.ChnSensitivity.GetStandardOrigValue();
                                 if (validVal != 0 && origVal != 0 && Math.Abs(validVal - origVal) > 1e-6)       // 有sensitivity信息，不是0，且validVal和OrigVal不一样时做转化
                                 {
-                                    coef = validVal / validVal;
+                                    coef = validVal / origVal;
                                 }
                             }
                         }
