@@ -1179,9 +1179,8 @@ namespace EDM.Recording
                             double valOri = cmSignal.ChnSensitivity.GetStandardOrigValue();
                             if (valUser != 0 && valOri!=0 && Math.Abs(valUser - valOri) > 1e-6)
                             {
-                                // This divides valUser by itself, so ratio is always 1 and no
-                                // rescaling happens.
-                                ratio = valUser/ valUser ;
+                                // Takes the values back to the original sensitivity.
+                                ratio = valUser/ valOri ;
                             }
                         }
                     }
