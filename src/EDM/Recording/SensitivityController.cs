@@ -575,8 +575,8 @@ namespace EDM.Recording
 
             curUnit = new ASAM.ODS.NVH.NVHUnit();
             curUnit.Name = "Rad/s";
-            // The factor equals 2π.
-            curUnit.Factor = 6.283185307179586;
+            // One radian per second is 1/(2π) Hz.
+            curUnit.Factor = 0.15915494309189535;
             curUnit.Offset = 0f;
             lstUnits.Add(curUnit);
 
