@@ -254,6 +254,7 @@ namespace Recording.Tests
             Assert.Equal(("Acceleration^2", 9.80665, 2, -4), (quantity, factor, dim.LengthExp, dim.TimeExp));
             Assert.Equal(5.0 / 9, SensitivityController.GetUnitFactor("Temperature", "°F"), 12);
             Assert.Equal(1 / (2 * Math.PI), SensitivityController.GetUnitFactor("Frequency", "Rad/s"), 12);
+            Assert.Equal("(ref 1E-12)", SensitivityController.GetFormateddBRefString("Sound Intensity"));
             Assert.Equal("Acceleration", SensitivityController.GetQuantityNameByUnit("mm/s²"));
 
             // An unknown unit parses to nothing and is no unit of its quantity.

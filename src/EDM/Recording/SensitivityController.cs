@@ -906,7 +906,7 @@ namespace EDM.Recording
             curUnit.Offset = 0f;
             // This is the intensity dB reference, stored in the unit so the selected-reference
             // lookup finds it.
-            curUnit.dBReferenceFactor = 1e-10f;
+            curUnit.dBReferenceFactor = 1e-12f;
 
             lstUnits.Add(curUnit);
             dicUnitOfQuantity.Add(CommonConstant.WellKnownSoundIntensity, lstUnits);
