@@ -380,6 +380,16 @@ namespace Recording.Tests
             Assert.Contains("Signal Name:,accel", lines);
             Assert.Contains("Signal Name:,volt", lines);
             TestFiles.Near(new double[] { 1, 2, 3, 4, -1.5, -2.5, 3.5, 4.5 }, DataRows(lines, ',').Select(r => r[1]).ToArray(), 1e-6);
+
+            // the recording side by side, frame after frame: a user abort after the first frame
+            // answers false
+            path = TwoTimeSignals(TestFiles.NewFolder(), 2);
+            Assert.True(Manager.OpenRecording(path, out rec));
+            var aborted = new ASCIIRecording(Path.Combine(dir, "e.csv"), true) { exportStatus = new ExportStatus { Save2OneTxtFileType = 1 }, delExportStatus = s => rec.EnableExportation = false };
+            Assert.False(aborted.Write(rec));
+            aborted.Close();
+            rec.EnableExportation = true;
+            Assert.True(Manager.CloseRecording(path));
         }
 
         [Fact]

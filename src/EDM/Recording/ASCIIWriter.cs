@@ -1952,6 +1952,9 @@ namespace EDM.Recording
                     catch (Exception e1)
                     {
                         System.Diagnostics.Trace.WriteLine(e1.Message);
+                        streamWriter.Close();
+                        Close();
+                        return false;
                     }
                     finally
                     {
