@@ -389,6 +389,12 @@ namespace Recording.Tests
             Assert.False(aborted.Write(rec));
             aborted.Close();
             rec.EnableExportation = true;
+            // both type flags set keep both types
+            var both = new ASCIIRecording(Path.Combine(dir, "d.csv"), true) { exportStatus = new ExportStatus { Save2OneTxtFileType = 1, IsExportTimeSingal = true, IsExportFrequencySingal = true }, delExportStatus = s => { } };
+            Assert.True(both.Write(rec));
+            both.Close();
+            Func<string, int> rowCount = f => File.ReadAllLines(Path.Combine(dir, f)).SkipWhile(l => !l.StartsWith("X(")).Skip(1).Count(l => l.Length > 0);
+            Assert.Equal(4, rowCount("d.csv"));
             Assert.True(Manager.CloseRecording(path));
         }
 

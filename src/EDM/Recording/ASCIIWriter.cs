@@ -1991,7 +1991,8 @@ namespace EDM.Recording
 
         /// <summary>
         /// Groups signals that can share rows: same NVH type, x step, frame size and frame count,
-        /// concatenated into a string key. The filter flags exclude signal types when they are set.
+        /// concatenated into a string key. A single set filter flag keeps only its signal type;
+        /// with both flags set, or neither, no signal is filtered out.
         /// </summary>
         private Dictionary<string, List<ISignal>> GetExportSignalsGroup(IRecording srcRec)
         {
@@ -1999,8 +2000,8 @@ namespace EDM.Recording
             Dictionary<string, List<ISignal>> tempDict = new Dictionary<string, List<ISignal>>();
             foreach (ISignal sig in srcRec.Signals)
             {
-                if (ExportStatus.IsExportFrequencySingal && sig.Type!=SignalType.Frequency) continue;
-                if (ExportStatus.IsExportTimeSingal && sig.Type != SignalType.Time) continue;
+                if (ExportStatus.IsExportFrequencySingal && !ExportStatus.IsExportTimeSingal && sig.Type!=SignalType.Frequency) continue;
+                if (ExportStatus.IsExportTimeSingal && !ExportStatus.IsExportFrequencySingal && sig.Type != SignalType.Time) continue;
                 // The parts are joined with no separator, so different values can build the same
                 // key, for example "1"+"23" and "12"+"3".
                 string tempKEY = sig.Properties.nvhType.ToString() + sig.Properties.xStep.ToString() + sig.FrameSize.ToString()+sig.FrameCount.ToString();
