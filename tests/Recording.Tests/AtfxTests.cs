@@ -396,6 +396,16 @@ namespace Recording.Tests
             Func<string, int> rowCount = f => File.ReadAllLines(Path.Combine(dir, f)).SkipWhile(l => !l.StartsWith("X(")).Skip(1).Count(l => l.Length > 0);
             Assert.Equal(4, rowCount("d.csv"));
             Assert.True(Manager.CloseRecording(path));
+
+            // a sound level meter frame of 26 values writes its 19 labeled rows
+            string slm = TestFiles.Atfx(dir, "slm", 0, 1, "s", true, new[] { new TestFiles.AtfxSignal { Name = "slm", Quantity = "Voltage", Unit = "V", UnitExponents = new[] { 2, 1, -3 }, Values = Enumerable.Range(0, 26).Select(i => (float)i).ToArray() } });
+            Assert.True(Manager.OpenRecording(slm, out rec));
+            rec.Signals[0].Properties.isSLMSignal = true;
+            var slmCsv = new ASCIIRecording(Path.Combine(dir, "slm.csv"), true) { exportStatus = new ExportStatus { Save2OneTxtFileType = 1 }, delExportStatus = s => { } };
+            Assert.True(slmCsv.Write(rec));
+            slmCsv.Close();
+            Assert.Equal(19, rowCount("slm.csv"));
+            Assert.True(Manager.CloseRecording(slm));
         }
 
         [Fact]

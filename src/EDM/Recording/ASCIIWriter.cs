@@ -1648,13 +1648,14 @@ namespace EDM.Recording
                     append = null;
                     string[] slmLabels = null;
                     int ExportCount = data[0].Length;
-                    // The SLM label array is computed for every row. ExportCount is not used to
-                    // limit the loop.
+                    // The SLM label array is computed for every row. An SLM frame writes only its
+                    // 19 labeled rows, so the loop stops at ExportCount.
                     if (m_asciiSigProps != null && m_asciiSigProps.isSLMSignal)
                     {
                         ExportCount = 19;
                         slmLabels = GetSLMLabels(data[1][9], data[1][10]);
                     }
+                    if (index >= ExportCount) break;
                     int[] sortOrder = SensitivityController.SLMOrder;
                     if (!tempTemplate.isOnlyYAxisData)
                     {
