@@ -154,6 +154,9 @@ namespace Recording.Tests
             Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
 
             Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), Path.Combine(dir, "out." + ext)));
+            // a live time signal that is no file signal starts its x axis at zero
+            Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal> { new LiveSignal(rec.Signals[0]) }, Path.Combine(dir, "sig1." + ext)));
+            Assert.Contains("X Axis Start Value:" + sep + "0.00000000E+000", File.ReadAllLines(Path.Combine(dir, "sig1." + ext)));
             RecordingManager.Manager.CloseRecording(src);
 
             foreach (TestFiles.Uff58Set s in sets)
@@ -327,6 +330,19 @@ namespace Recording.Tests
             Assert.Equal("NONE", back.Signals[1].Properties.maResponseEntity);
             Assert.Equal("Freq", back.Signals[1].Properties.xName);
             Assert.True(RecordingManager.Manager.CloseRecording(path));
+        }
+
+        private sealed class LiveSignal : UFFSignal, ILiveSignal
+        {
+            public LiveSignal(ISignal signal) : base(signal, false) { }
+            public double[][] GetLastDisplayFrameData(bool isOriginalData) { return GetFrame(0); }
+            public bool IsRequiredForDisplay { get; set; }
+            public bool IsRefreshing { get { return false; } }
+            public int AvailableFrameCount { get { return (int)FrameCount; } }
+            public double DataLength { get { return FrameSize; } }
+            public bool IsDataConditioningSignal { get { return false; } }
+            public bool IsTachoRPMTrace { get { return false; } }
+            public bool IsOctaveTimeTrace { get { return false; } }
         }
 
         private static TestFiles.Uff58Set[] TwoSets(int ordinate)

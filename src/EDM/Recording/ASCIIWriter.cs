@@ -524,7 +524,7 @@ namespace EDM.Recording
                                     // exported sample. Example: duration 10 s, start index 256,
                                     // frame size 1024 gives 2.5 s, which becomes 2500 in a
                                     // millisecond unit.
-                                    if ((sigForUnit as ODSSignal).PortionExportStartXIndex == 0 || !(sigForUnit as ODSSignal).IsPortionExport) start = 0;
+                                    if (!(sigForUnit is ODSSignal) || (sigForUnit as ODSSignal).PortionExportStartXIndex == 0 || !(sigForUnit as ODSSignal).IsPortionExport) start = 0;
                                     else
                                     {
                                         start = sigForUnit.Properties.duration * (sigForUnit as ODSSignal).PortionExportStartXIndex / sigForUnit.FrameSize;
