@@ -1056,7 +1056,6 @@ namespace EDM.Recording
                 case RecordingType.UFF_BINARAY:
                 case RecordingType.ASCII:
                 case RecordingType.CSV:
-                case RecordingType.MATLAB:
                     return true;
                 default:
                     return false;
@@ -1064,7 +1063,7 @@ namespace EDM.Recording
         }
 
         /// <summary>
-        /// Only UFF, in both encodings, and CSV are routed to a writer here. Every other type
+        /// Only UFF, in both encodings, ASCII and CSV are routed to a writer here. Every other type
         /// returns false without writing anything.
         /// </summary>
         public override bool Export(RecordingType type, String savePath, Action<ExportStatus> delStatus, ExportStatus status)
@@ -1079,6 +1078,8 @@ namespace EDM.Recording
                     return TSDAT2UFF(savePath, delStatus, status);
                 case RecordingType.CSV:
                     return TSDAT2CSV(savePath, delStatus, status);
+                case RecordingType.ASCII:
+                    return TSDAT2CSV(savePath, delStatus, status, false);
                 default:
                     {
                         break;
@@ -1088,14 +1089,14 @@ namespace EDM.Recording
             return false;
         }
 
-        protected bool TSDAT2CSV(String savePath, Action<ExportStatus> delStatus, ExportStatus status)
+        protected bool TSDAT2CSV(String savePath, Action<ExportStatus> delStatus, ExportStatus status, bool isCsv = true)
         {
             ASCIIRecording csv = null;
             try
             {
                 String realSavePath = savePath;
 
-                csv = new ASCIIRecording(realSavePath, true);
+                csv = new ASCIIRecording(realSavePath, isCsv);
                 csv.delExportStatus = delStatus;
                 csv.exportStatus = status;
 
