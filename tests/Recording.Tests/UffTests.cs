@@ -127,8 +127,11 @@ namespace Recording.Tests
             string dest = TestFiles.WriteBytes(dir, "dest." + ext, TestFiles.Uff58File(false, sets));
             Assert.True(RecordingManager.Manager.OpenRecording(src, out IRecording rec));
             // a header built from a signal: record 7 holds type, point count and x start/step
-            UFFRecordLine rec7 = new UFFFileHeader((UFFSignal)rec.Signals[1], ext == "buff")[7];
+            UFFFileHeader built = new UFFFileHeader((UFFSignal)rec.Signals[1], ext == "buff");
+            UFFRecordLine rec7 = built[7];
             Assert.Equal(new object[] { 4L, 1, 2.5f }, new object[] { rec7[1].GetValue<long>(), rec7[2].GetValue<int>(), rec7[4].GetValue<float>() });
+            // a binary line 0 gives the data's byte count: 4 real points of 4 bytes
+            if (ext == "buff") Assert.Equal(new[] { 16L, 16L }, new[] { built.B_ByteCount, built[0][5].GetValue<long>() });
 
             Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
             RecordingManager.Manager.CloseRecording(src);

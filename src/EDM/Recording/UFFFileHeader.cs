@@ -307,7 +307,6 @@ namespace EDM.Recording
             if (IsBinary)
             {
                 int numberOfValuesPerRow = 1;
-                int linesPerAsciiRow = 0;
 
                 if (Signal.IsComplexData)
                 {
@@ -321,7 +320,7 @@ namespace EDM.Recording
                     b_BytesPerPoint = (numberOfValuesPerRow == 1 ? 4 : 8);
                 }
 
-                b_ByteCount = linesPerAsciiRow * (long)dataLength;
+                b_ByteCount = b_BytesPerPoint * (long)dataLength;
                 b_ByteOrder = Binary_ByteOrder.Unknown;
                 b_FloatFormat = Binary_FloatPointFormat.Unknown;
             }
@@ -335,7 +334,7 @@ namespace EDM.Recording
                           1, //每个数对应的点数
                           2, //采用二进制浮点数(IntelX86)
                           b_NumberOfAsciiLines, //后续ASCII记录行数
-                          2048,
+                          b_ByteCount, //数据的字节数
                           0,0, //无附加数据
                           0,0 
                     };
