@@ -132,6 +132,19 @@ namespace Recording.Tests
             Assert.Equal(new object[] { 4L, 1, 2.5f }, new object[] { rec7[1].GetValue<long>(), rec7[2].GetValue<int>(), rec7[4].GetValue<float>() });
             // a binary line 0 gives the data's byte count: 4 real points of 4 bytes
             if (ext == "buff") Assert.Equal(new[] { 16L, 16L }, new[] { built.B_ByteCount, built[0][5].GetValue<long>() });
+            // numbers set on a line are written with a point and a plain minus in a comma culture
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("sv-SE");
+            try
+            {
+                rec7.SetFieldValue(R7F1_OrdinateDataType.RealSingle, 4L, 1, 0.5f, 2.5f, 0f);
+                built[6].SetFieldValue(Common.FunctionType.General, 0, 0, 0, "a", 1, (Common.ResponseReferenceDirection)3, "b", 1, Common.ResponseReferenceDirection.NoType);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(new[] { "0.5", "2.5", "-3" }, new[] { rec7[3].DataString, rec7[4].DataString, built[6][6].DataString });
 
             Assert.Equal(ExportSignalResult.Successfully, RecordingManager.Manager.ExportSignals(new List<ISignal>(rec.Signals), dest));
             RecordingManager.Manager.CloseRecording(src);

@@ -118,7 +118,7 @@ namespace EDM.Recording
                         // Direction codes are stored shifted down by 6. For example, an enum value
                         // of 7 is written as "1" and a value of 6 as "0".
                         int Temp_ResponseDirection = 6;
-                        field.DataString = ((int)values[i] - Temp_ResponseDirection).ToString();
+                        field.DataString = ((int)values[i] - Temp_ResponseDirection).ToString(CultureInfo.InvariantCulture);
                     }
                     continue;
                 }
@@ -135,9 +135,9 @@ namespace EDM.Recording
                     continue;
                 }
                 
-                // All other types use their default ToString, so numbers follow the current
-                // culture.
-                field.DataString = values[i].ToString();
+                // All other types are written in the invariant culture, so numbers keep a
+                // decimal point whatever the current culture.
+                field.DataString = Convert.ToString(values[i], CultureInfo.InvariantCulture);
             }
 
             return true;
