@@ -73,6 +73,12 @@ namespace Recording.Tests
             Assert.True(RecordingManager.Manager.CloseRecording(path));
 
             Assert.False(TestFiles.IsOpen(path));
+
+            // an auto correlation (function type 7) on a time abscissa
+            string corr = TestFiles.Write(TestFiles.NewFolder(), "corr.uff", Encoding.ASCII.GetString(TestFiles.Uff58File(false, new TestFiles.Uff58Set())).Replace("    1         0    0", "    7         0    0"));
+            Assert.True(RecordingManager.Manager.OpenRecording(corr, out IRecording corrRec));
+            Assert.Equal(Common._NVHType.AutoCorrelation, corrRec.Signals[0].Properties.nvhType);
+            Assert.True(RecordingManager.Manager.CloseRecording(corr));
         }
 
         [Theory]

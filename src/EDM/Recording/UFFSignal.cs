@@ -349,7 +349,7 @@ namespace EDM.Recording
         /// <summary>
         /// Inverse of DecideOnFunctionType for a read file: sets NVH type and spectrum format from
         /// the function type. Spectrum cases cast to frequency-domain properties, so they need a
-        /// frequency signal.
+        /// frequency signal; correlations, often on a time abscissa, set the format only there.
         /// </summary>
         private void ParseFunctionType()
         {
@@ -384,11 +384,11 @@ namespace EDM.Recording
 
                 case FunctionType.AutoCorrelation:
                     Properties.nvhType = _NVHType.AutoCorrelation;
-                    (Properties as FrequencyDomainSignalProperties).spectrumFormat = _SpectrumFormat.RealUnit;
+                    (Properties as FrequencyDomainSignalProperties)?.spectrumFormat = _SpectrumFormat.RealUnit;
                     break;
                 case FunctionType.CrossCorrelation:
                     Properties.nvhType = _NVHType.CrossCorrelation;
-                    (Properties as FrequencyDomainSignalProperties).spectrumFormat = _SpectrumFormat.RealUnit;
+                    (Properties as FrequencyDomainSignalProperties)?.spectrumFormat = _SpectrumFormat.RealUnit;
                     break;
                 case FunctionType.PowerSpectralDensity:
                     Properties.nvhType = _NVHType.Autospectrum;
