@@ -142,6 +142,12 @@ namespace Recording.Tests
             Assert.True(new RecordExporter(Path.Combine(dir, "loop.atfx")).ExportNASRecord(TestFiles.CircularNasRecording(dir, "loop", 5, cursor: 2)));
 
             CheckAtfx(Path.Combine(dir, "loop.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 5, 5 });
+
+            // an info block ending 24 bytes before the first 4 MiB read ends, so that the circular
+            // parameter block comes in the next read
+            dir = TestFiles.NewFolder();
+            Assert.True(new RecordExporter(Path.Combine(dir, "loop.atfx")).ExportNASRecord(TestFiles.CircularNasRecording(dir, "loop", 5, cursor: 2, extraDimensions: 14, extraChannels: 8448)));
+            CheckAtfx(Path.Combine(dir, "loop.atfx"), TestFiles.DeviceNames, new[] { 0, 1 }, new[] { 0, 0 }, new[] { 5, 5 });
         }
 
         /// <summary>

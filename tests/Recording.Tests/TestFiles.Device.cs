@@ -35,9 +35,11 @@ namespace Recording.Tests
         /// The ODS info block: header, channel table, physical dimensions (time, acceleration,
         /// voltage), units s/g/V, quantities, measurement quantities Front, Rear, Time, the two
         /// submatrices of frames frames and their independent time columns. Its size is
-        /// 336 + 32 + 2 * 496 + 3 * 32 + 3 * 152 + 3 * 136 + 3 * 256 + 2 * (164 + 104).
+        /// 336 + 32 + 2 * 496 + 3 * 32 + 3 * 152 + 3 * 136 + 3 * 256 + 2 * (164 + 104), and 496 more
+        /// for each of extraChannels zero-filled channels after the two and 32 for each of
+        /// extraDimensions zero-filled physical dimensions after the three.
         /// </summary>
-        public static byte[] OdsInfo(int version, Guid guid, int frames, int firstLabel = 1)
+        public static byte[] OdsInfo(int version, Guid guid, int frames, int firstLabel = 1, int extraDimensions = 0, int extraChannels = 0)
         {
             var ms = new MemoryStream();
             var w = new BinaryWriter(ms);
@@ -45,11 +47,11 @@ namespace Recording.Tests
             w.Write(version); w.Write(0); w.Write(0); w.Write(7);
             Chars(w, "device test", 128); Chars(w, "tester", 128);
             Time(w);
-            w.Write(3); w.Write(3); w.Write(3); w.Write(3); w.Write(2);
+            w.Write(3 + extraDimensions); w.Write(3); w.Write(3); w.Write(3); w.Write(2);
             w.Write(guid.ToByteArray());
             w.Write(0); w.Write(0); w.Write(0);
             // CHANNELTABLEHEADER
-            w.Write(2); w.Write(1024); w.Write(DeviceFrameSize); w.Write(12); w.Write(512); w.Write(0); w.Write(1); w.Write(0);
+            w.Write(2 + extraChannels); w.Write(1024); w.Write(DeviceFrameSize); w.Write(12); w.Write(512); w.Write(0); w.Write(1); w.Write(0);
             // CHANNELTABLEELEMSPIDER: 496 bytes (version 10 on)
             for (int ch = 0; ch < 2; ch++)
             {
@@ -61,9 +63,11 @@ namespace Recording.Tests
                 w.Write(1); w.Write(0f); w.Write(0f); w.Write(0);
                 Chars(w, "Device" + (firstLabel + ch), 128);
             }
+            w.Write(new byte[496 * extraChannels]);
             Dimension(w, new float[] { 0, 0, 1, 0 });
             Dimension(w, new float[] { 1, 0, -2, 0 });
             Dimension(w, new float[] { 2, 1, -3, -1 });
+            w.Write(new byte[32 * extraDimensions]);
             Unit(w, "s", 0); Unit(w, "g", 1); Unit(w, "V", 2);
             Quantity(w, "Time"); Quantity(w, "Acceleration"); Quantity(w, "Voltage");
             // AoMesurementQuantity: Front (unit g), Rear (unit V), Time (unit s)
@@ -126,21 +130,23 @@ namespace Recording.Tests
         /// <summary>
         /// A wrapped circular NAS recording (version 300) in dir: name.ods holds the info block
         /// only; name.dat holds the info block, the 40-byte circular parameter block
-        /// (CircularFileParamHeader: sectors of 512 bytes, data from sector 8, total size, write
-        /// cursor, write loop 1, 2 channels, DeviceFrameSize values) and, from byte 4096, frames
+        /// (CircularFileParamHeader: sectors of 512 bytes, data from the first sector after them
+        /// (8 for the plain info block), total size, write cursor, write loop 1, 2 channels,
+        /// DeviceFrameSize values) and, from that sector, frames
         /// of both channels' values without headers. The oldest frame 0 lies at the cursor slot,
         /// the frames before it wrapped round to slot 0. Returns the path of the .ods.
         /// </summary>
-        public static string CircularNasRecording(string dir, string name, int frames, int cursor)
+        public static string CircularNasRecording(string dir, string name, int frames, int cursor, int extraDimensions = 0, int extraChannels = 0)
         {
-            byte[] info = OdsInfo(300, Guid.NewGuid(), frames);
+            byte[] info = OdsInfo(300, Guid.NewGuid(), frames, extraDimensions: extraDimensions, extraChannels: extraChannels);
             int frameBytes = 2 * DeviceFrameSize * 4;
+            int dataStart = (info.Length + 40 + 511) / 512 * 512;
             var ms = new MemoryStream();
             var w = new BinaryWriter(ms);
             w.Write(info);
-            w.Write(512u); w.Write(8u); w.Write((ulong)(frames * frameBytes)); w.Write((ulong)(4096 + cursor * frameBytes));
+            w.Write(512u); w.Write((uint)(dataStart / 512)); w.Write((ulong)(frames * frameBytes)); w.Write((ulong)(dataStart + cursor * frameBytes));
             w.Write(1u); w.Write(2u); w.Write((uint)DeviceFrameSize); w.Write(0);
-            w.Write(new byte[4096 - ms.Length]);
+            w.Write(new byte[dataStart - ms.Length]);
             for (int slot = 0; slot < frames; slot++)
             {
                 int f = (slot - cursor + frames) % frames;

@@ -1300,7 +1300,9 @@ namespace EDM.Recording {
                         odsInfoSize = odsWrap.CalcODSInfoSize(ref odsHeader, ref chnHeader);
                     }
 
-                    if (!isInfoReady && odsInfoSize > 0 && cbConvertBuffer.Size >= odsInfoSize) {
+                    // A circular record also waits for its parameter block, which follows the info
+                    // block and is read in the same pass.
+                    if (!isInfoReady && odsInfoSize > 0 && cbConvertBuffer.Size >= odsInfoSize + (isCircularRecord ? CircularParamSize : 0)) {
                         byte[] infoBuffer = new byte[odsInfoSize];
                         cbConvertBuffer.CopyTo(0, infoBuffer, 0, infoBuffer.Length);
                         odsWrap.SetODSBuffer(infoBuffer, infoBuffer.Length);
@@ -1340,9 +1342,8 @@ namespace EDM.Recording {
                                 odsWrap.StartConvert();
                             }
                         } else {
-                            // The circular parameter block must be fully buffered. If it has not
-                            // arrived, the check runs again on the next Write, because isInfoReady
-                            // is already true only after this branch finishes.
+                            // The circular parameter block is fully buffered here, because this
+                            // branch waits for it together with the info block.
                             if (!isCircularParamReady && cbConvertBuffer.Size >= CircularParamSize) {
                                 byte[] param = new byte[CircularParamSize];
                                 cbConvertBuffer.Get(param, 0, param.Length);
@@ -1399,7 +1400,7 @@ namespace EDM.Recording {
                 // Skips the circular bytes between the parameter block and the data area, which
                 // may take several Write calls; data conversion waits until exactly
                 // circularDataOffset bytes have been dropped.
-                if (isCircularRecord && !circularDataBegin) {
+                if (isCircularRecord && isCircularParamReady && !circularDataBegin) {
                     if (abortOffset < circularDataOffset) {
                         if ((ulong)cbConvertBuffer.Size > circularDataOffset - abortOffset) {
                             var skipsize = (int)(circularDataOffset - abortOffset);
