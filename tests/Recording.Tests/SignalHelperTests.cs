@@ -256,6 +256,13 @@ namespace Recording.Tests
             Assert.Equal(1 / (2 * Math.PI), SensitivityController.GetUnitFactor("Frequency", "Rad/s"), 12);
             Assert.Equal("(ref 1E-12)", SensitivityController.GetFormateddBRefString("Sound Intensity"));
             Assert.Equal("Acceleration", SensitivityController.GetQuantityNameByUnit("mm/s²"));
+            // A compound label not listed as a whole gets the combined factor of its parts.
+            label = "mV/g"; quantity = "";
+            Assert.True(SensitivityController.ParseUnitEx(ref label, ref quantity, out dim, out factor, out offset));
+            Assert.Equal(0.001 / 9.80665, factor, 12);
+            label = "mV/g";
+            Assert.True(SensitivityController.ParseUnit(ref label, out quantity, out dim, out factor, out offset));
+            Assert.Equal(0.001 / 9.80665, factor, 12);
 
             // An unknown unit parses to nothing and is no unit of its quantity.
             label = "furlong";

@@ -2472,6 +2472,7 @@ namespace EDM.Recording
                                         newBaseJ = dimen.LuminousIntensityExp;
                                         newBaseA = dimen.AngleExp;
 
+                                        newBaseF = realFactor;
                                         isFirst = false;
                                     }
 
@@ -2493,6 +2494,7 @@ namespace EDM.Recording
                             // If no part could be parsed, phyDim stays null and ret stays false.
                             if (!isFirst)
                             {
+                                factor = newBaseF;
                                 phyDim = new NVHPhysicalDimension();
                                 phyDim.LengthExp = newBaseL;
                                 phyDim.MassExp = newBaseM;
@@ -2718,6 +2720,7 @@ namespace EDM.Recording
                                             newBaseJ = dimen.LuminousIntensityExp;
                                             newBaseA = dimen.AngleExp;
 
+                                            newBaseF = realFactor;
                                             isFirst = false;
                                         }
 
@@ -2739,6 +2742,7 @@ namespace EDM.Recording
 
                             if (!isFirst)
                             {
+                                factor = newBaseF;
                                 phyDim = new NVHPhysicalDimension();
                                 phyDim.LengthExp = newBaseL;
                                 phyDim.MassExp = newBaseM;
