@@ -1146,10 +1146,11 @@ namespace EDM.Recording
 
                 if (CalculateTheoreticalTimestamp(time, gpsTimeCount))
                 {
-                    // Real rate equals total count span times 32 over elapsed time. Example:
-                    // counts 0 → 8000 over 10 s gives 8000 * 32 / 10 = 25600. time[0] is 0 by
-                    // construction, so the last entry is the elapsed span.
-                    samplingrates_real = (gpsTimeCount[gpsTimeCount.Count - 1] - gpsTimeCount[0]) * GPSPerTimeCountSize / time[time.Count - 1];
+                    // Real rate equals total count span times GPSPerTimeCountLen (32, or 1 for 1588
+                    // stamps) over elapsed time. Example: counts 0 → 8000 over 10 s gives
+                    // 8000 * 32 / 10 = 25600. time[0] is 0 by construction, so the last entry is
+                    // the elapsed span.
+                    samplingrates_real = (gpsTimeCount[gpsTimeCount.Count - 1] - gpsTimeCount[0]) * GPSPerTimeCountLen / time[time.Count - 1];
                     framedata[0] = time_theo.ToArray();
                     framedata[1] = time.ToArray();
                     CalcCorrectionFrameData();
