@@ -1548,7 +1548,7 @@ namespace EDM.Recording
         private void RemoveWildpoints()
         {
             int num = 0;
-            for (int i = 0; i <= time.Count - 2; ++i)
+            for (int i = 0; i <= time.Count - 1 && time.Count > 1; ++i)
             {
                 if (i == 0)
                 {
