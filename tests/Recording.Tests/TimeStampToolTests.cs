@@ -64,6 +64,32 @@ namespace Recording.Tests
             DateTimeNano startUtc = new DateTimeNano(TestFiles.StampedStart.ToUniversalTime(), 0);
             Assert.Equal(ExpectedNs(94, 98).Select(ns => startUtc.AddNanoSeconds((long)ns)), utc);
             CloseAll(tsdat, uff, ts);
+
+            // A recording of July 2010 in Moscow (+4 h then, +3 h today) takes the UTC offset of its own date.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            try
+            {
+                SetZone("Europe/Moscow");
+                uff = TestFiles.WriteBytes(TestFiles.NewFolder(), "summer.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Dx = 1.0 / 32, Date = "05-Jul-10 13:07:09" }));
+                Assert.True(RecordingManager.Manager.OpenRecording(uff, out rec));
+                rec.RecordingProperty.FileGUID = "0f8fad5b-d9cb-469f-a165-70867728950e";
+                Utility.GenerateTSDATFile(rec);
+                tsdat = Path.ChangeExtension(uff, "tsdat");
+                Assert.True(RecordingManager.Manager.OpenRecording(tsdat, out trec));
+                Assert.Equal(new DateTimeNano(new DateTime(2010, 7, 5, 13, 7, 9), 0), trec.Signals[0].Properties.GeneratedTime);
+                CloseAll(tsdat, uff);
+            }
+            finally
+            {
+                SetZone(zone);
+            }
+        }
+
+        private static void SetZone(string tz)
+        {
+            Environment.SetEnvironmentVariable("TZ", tz);
+            TimeZoneInfo.ClearCachedData();
+            System.Globalization.CultureInfo.CurrentCulture.ClearCachedData();
         }
 
         [Fact]

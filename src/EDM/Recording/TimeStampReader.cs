@@ -1313,7 +1313,7 @@ namespace EDM.Recording
                 {
                     // GetUtcOffset gives ticks of 100 ns, so ticks * 100 is nanoseconds.
                     // Subtracting them turns the local start time into UTC.
-                    starttime = starttime.AddNanoSeconds(-TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Ticks * 100);
+                    starttime = starttime.AddNanoSeconds(-TimeZone.CurrentTimeZone.GetUtcOffset(starttime._DateTime).Ticks * 100);
                 }
                 StreamWriter sw = null;
                 string tspath = string.Empty;
@@ -1730,7 +1730,7 @@ namespace EDM.Recording
             ///作为TsDatReader头
             short index = 0;
             byte[] guid = (new Guid(rec.RecordingProperty.FileGUID)).ToByteArray();
-            TimeSpan time = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+            TimeSpan time = TimeZone.CurrentTimeZone.GetUtcOffset(rec.Signals[0].Properties.GeneratedTime._DateTime);
             DateTimeNano systime = rec.Signals[0].Properties.GeneratedTime.AddNanoSeconds(-time.Ticks * 100);
             bw.Write(index);
             bw.Write(guid);
