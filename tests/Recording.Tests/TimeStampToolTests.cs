@@ -78,6 +78,10 @@ namespace Recording.Tests
                 Assert.True(RecordingManager.Manager.OpenRecording(tsdat, out trec));
                 Assert.Equal(new DateTimeNano(new DateTime(2010, 7, 5, 13, 7, 9), 0), trec.Signals[0].Properties.GeneratedTime);
                 CloseAll(tsdat, uff);
+                tsdat = TestFiles.Tsdat(TestFiles.NewFolder(), Guid.NewGuid(), 1, new DateTime(2010, 7, 5, 9, 7, 9), 0, 32, 1, 1, 5);
+                Assert.True(RecordingManager.Manager.OpenRecording(tsdat, out trec));
+                Assert.Equal(new DateTimeNano(new DateTime(2010, 7, 5, 9, 7, 9), 5), Utility.ReadTimeStampDataUTCFormat(out points, trec, 0, 0)[0]);
+                CloseAll(tsdat);
             }
             finally
             {

@@ -1882,10 +1882,10 @@ namespace EDM.Utils
             if (!(signal is TimeStampDataSignal)) return null;
             var strs = new List<DateTimeNano>();
             var datetime = signal.Properties.GeneratedTime;
-            // GeneratedTime is shifted back by the local UTC offset, using today's offset for
-            // every record. Ticks * 100 converts 100 ns ticks to nanoseconds, so an offset of +8 h
-            // becomes -28,800,000,000,000 ns.
-            datetime = datetime.AddNanoSeconds(-(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Ticks * 100));
+            // GeneratedTime is shifted back by the local UTC offset in force at that time. Ticks *
+            // 100 converts 100 ns ticks to nanoseconds, so an offset of +8 h becomes
+            // -28,800,000,000,000 ns.
+            datetime = datetime.AddNanoSeconds(-(TimeZone.CurrentTimeZone.GetUtcOffset(datetime._DateTime).Ticks * 100));
             UInt64[][] values;
             if (endIndex != -1)
             {
@@ -2027,7 +2027,7 @@ namespace EDM.Utils
             var signal = rec.Signals[0];
             var strs = new List<DateTimeNano>();
             var datetime = signal.Properties.GeneratedTime;
-            datetime = datetime.AddNanoSeconds(-(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Ticks * 100));
+            datetime = datetime.AddNanoSeconds(-(TimeZone.CurrentTimeZone.GetUtcOffset(datetime._DateTime).Ticks * 100));
             for (var i = 0; i < values[1].Length; i++)
             {
                 var datetimeItem = datetime.AddNanoSeconds((Int64)values[1][i]);
