@@ -73,6 +73,9 @@ namespace Recording.Tests
             var sig = (CommonSignal)Open(path).Signals[0];
             AssertEnvelope(y, 0.001, sig.GlobalDataExtractor.GetExtractResult(512));
             Assert.True(File.Exists(cache));
+            // A range ending inside the frame's first bucket, more buckets following in the frame.
+            double[][] part = new MinMaxExtractor(sig, 512, 4096, false).Get3DBlockSignaExtractResult(0, 1);
+            Assert.Contains((double)y.Take(1001).Max(), part[1]);
             Assert.Null(sig.GlobalDataExtractor.GetExtractResult(16));
 
             // Closing saves the annotation into the .atfx; the cache file follows its new length.

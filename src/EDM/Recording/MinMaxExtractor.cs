@@ -2072,12 +2072,14 @@ namespace EDM.Recording
 						var startValue = segData[0][0];
 						var endValue = segData[0][segData[0].Length - 1];
 
+						// The cut goes to its own array, so segData keeps its size for the next copy.
+						var rangeData = segData;
 						if (startValue < startx || endValue > endx)
 						{
-							segData = CutDataWithRange(segData, startx, endx);
+							rangeData = CutDataWithRange(segData, startx, endx);
 						}
 
-						var segRet = GetMinMaxPointPair(segData);
+						var segRet = GetMinMaxPointPair(rangeData);
 						if (segRet != null)
 						{
 							actCount += 2;
