@@ -75,7 +75,7 @@ namespace Recording.Tests
             Assert.True(File.Exists(cache));
             // A range ending inside the frame's first bucket, more buckets following in the frame.
             double[][] part = new MinMaxExtractor(sig, 512, 4096, false).Get3DBlockSignaExtractResult(0, 1);
-            Assert.Contains((double)y.Take(1001).Max(), part[1]);
+            Assert.Equal(new double[] { y.Take(1001).Min(), y.Take(1001).Max() }, part[1].OrderBy(v => v));
             Assert.Null(sig.GlobalDataExtractor.GetExtractResult(16));
 
             // Closing saves the annotation into the .atfx; the cache file follows its new length.

@@ -2072,6 +2072,16 @@ namespace EDM.Recording
 						var startValue = segData[0][0];
 						var endValue = segData[0][segData[0].Length - 1];
 
+						// Segments outside the range are skipped as whole frames are above.
+						if (endValue < startx)
+						{
+							continue;
+						}
+						else if (startValue > endx)
+						{
+							break;
+						}
+
 						// The cut goes to its own array, so segData keeps its size for the next copy.
 						var rangeData = segData;
 						if (startValue < startx || endValue > endx)
