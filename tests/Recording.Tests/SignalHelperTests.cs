@@ -146,6 +146,7 @@ namespace Recording.Tests
             // Opening finds the levels in the data file and extracts nothing itself.
             var sig = (CommonSignal)Open(path).Signals[0];
             AssertEnvelope(y, 0.001, sig.GlobalDataExtractor.GetExtractResult(512));
+            Assert.Null(sig.GlobalDataExtractor.GetExtractResult(16));
             Assert.False(File.Exists(Path.Combine(Utility.AppDataPath, "MinMaxDatas", name + ".atfx" + new FileInfo(path).Length + "__0.dat")));
             Assert.Equal(y.Take(6).Select(v => (double)v), sig.GetFrame(0)[1].Take(6));
             RecordingManager.Manager.CloseRecording(path);

@@ -402,10 +402,9 @@ namespace EDM.Recording
 				   RecordingType.ODS_ATF_XML)
 				{
 
-					// A key with a null value, as registered by LoadMinMaxDatas, leaves minMaxData
-					// unchanged and falls through to reading from disk.
-					if (this.ExtractingResult.ContainsKey(reduceFactorCount))
-						minMaxData = this.ExtractingResult[reduceFactorCount];
+					// A missing key, or a key with a null value as registered by LoadMinMaxDatas,
+					// leaves minMaxData null and falls through to reading from disk.
+					this.ExtractingResult.TryGetValue(reduceFactorCount, out minMaxData);
 					if (minMaxData != null)
 					{
 						return GetMinMaxDataCopy();
