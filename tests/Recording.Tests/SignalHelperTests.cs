@@ -150,6 +150,13 @@ namespace Recording.Tests
             Assert.False(File.Exists(Path.Combine(Utility.AppDataPath, "MinMaxDatas", name + ".atfx" + new FileInfo(path).Length + "__0.dat")));
             Assert.Equal(y.Take(6).Select(v => (double)v), sig.GetFrame(0)[1].Take(6));
             RecordingManager.Manager.CloseRecording(path);
+
+            // A merged block of two levels registers both keys and nothing else.
+            string path2 = TestFiles.Atfx(dir, name + "2", 0, 0.001, "s", true, new[] { Signal("acc", "Acceleration", "g", new float[] { 1, 2, 3 }) });
+            MinMaxExtractor.SaveExtractResult(new Dictionary<int, double[][]> { [512] = new[] { new double[] { 0, 1 }, new double[] { 1, 3 } }, [262144] = new[] { new double[] { 0 }, new double[] { 3 } } }, guid, 0);
+            MinMaxExtractor.MergeMinMaxDataFiles(guid, Path.Combine(dir, name + "2.bin"));
+            Assert.Equal(new[] { 512, 262144 }, ((CommonSignal)Open(path2).Signals[0]).GlobalDataExtractor.ExtractingResult.Keys.OrderBy(k => k));
+            RecordingManager.Manager.CloseRecording(path2);
         }
 
         [Fact]

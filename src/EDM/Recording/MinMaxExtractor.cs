@@ -920,13 +920,16 @@ namespace EDM.Recording
 									break;
 								if (signalIndex == this.ExtractingSource.Properties.MinMaxIndex)
 								{
-									// Only the level keys are read. Each key is stored with a null
-									// value so the data is loaded lazily by GetExtractResult.
+									// Only the level keys are read; each level's point count and
+									// data are skipped. Each key is stored with a null value so the
+									// data is loaded lazily by GetExtractResult.
 									int extCount = ReadBoundedCount(reader, 4);
 									for (int i = 0; i < extCount; i++)
 									{
 										int t = reader.ReadInt32();
 										this.ExtractingResult[t] = null;
+										int minMaxCount = ReadBoundedCount(reader, 8);
+										fileStream.Seek(minMaxCount * (int) (this.ExtractingSource.Dimension) * 8, SeekOrigin.Current);
 									}
 									found = true;
 									break;
@@ -952,6 +955,8 @@ namespace EDM.Recording
 								{
 									int t = reader.ReadInt32();
 									this.ExtractingResult[t] = null;
+									int minMaxCount = ReadBoundedCount(reader, 8);
+									fileStream.Seek(minMaxCount * (int) (this.ExtractingSource.Dimension) * 8, SeekOrigin.Current);
 								}
 							}
 
