@@ -177,6 +177,9 @@ namespace Recording.Tests
                 Assert.Equal(new[] { bucket.Min(), bucket.Max() }, level[1].Skip(1 + 2 * b).Take(2).OrderBy(v => v));
             }
             RecordingManager.Manager.CloseRecording(path);
+            // Reopened, the cache file gives both levels' keys and nothing else.
+            Assert.Equal(new[] { 2, 4 }, ((CommonSignal)Open(path).Signals[0]).GlobalDataExtractor.ExtractingResult.Keys.OrderBy(k => k));
+            RecordingManager.Manager.CloseRecording(path);
             File.Delete(cache);
         }
 

@@ -1040,12 +1040,15 @@ namespace EDM.Recording
 				BinaryReader reader = new BinaryReader(fileStream);
 				try
 				{
-					// Each key occupies at least 4 bytes, which bounds the count.
+					// Each key occupies at least 4 bytes, which bounds the count. The point count
+					// and data after each key are skipped.
 					var reduceCount = ReadBoundedCount(reader, 4);
 					for (int i = 0; i < reduceCount; i++)
 					{
 						var tKey = reader.ReadInt32();
 						this.ExtractingResult[tKey] = null;
+						int minMaxCount = ReadBoundedCount(reader, 8);
+						reader.BaseStream.Seek(minMaxCount * (int) (this.ExtractingSource.Dimension) * 8, SeekOrigin.Current);
 					}
 					return true;
 				}
