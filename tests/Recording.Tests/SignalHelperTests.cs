@@ -76,6 +76,9 @@ namespace Recording.Tests
             // A range ending inside the frame's first bucket, more buckets following in the frame.
             double[][] part = new MinMaxExtractor(sig, 512, 4096, false).Get3DBlockSignaExtractResult(0, 1);
             Assert.Equal(new double[] { y.Take(1001).Min(), y.Take(1001).Max() }, part[1].OrderBy(v => v));
+            // Resampled in groups of four values, each group keeps the first and last of its minimum and maximum.
+            double[][] groups = new MinMaxExtractor().InternalExtractEx(new[] { new double[] { 0, 1, 2, 3, 4, 5, 6, 7 }, new double[] { 0, 1, 5, 2, 3, 4, 2, 1 } }, 2);
+            Assert.Equal(new double[] { 0, 0, 5, 5, 4, 4, 1, 1 }, groups[1]);
             Assert.Null(sig.GlobalDataExtractor.GetExtractResult(16));
 
             // Closing saves the annotation into the .atfx; the cache file follows its new length.

@@ -1263,7 +1263,8 @@ namespace EDM.Recording
 
 				var retByte = new double[2][];                
 
-				int tempCount = (count * 2) / size;
+				// Each group gives four points: the first and last of its minimum and maximum.
+				int tempCount = (count * 4) / size;
 				retByte[0] = new double[tempCount];
 				retByte[1] = new double[tempCount];
 
@@ -1279,9 +1280,9 @@ namespace EDM.Recording
 					System.Array.Copy(retValues[1], i, tempRetByte[1], 0, size);
 					double[][] minMaxResultData = GetFirstAndLastMinMaxPointPair(tempRetByte);
 
-					System.Array.Copy(minMaxResultData[0], 0, retByte[0], cacheSize, 2);
-					System.Array.Copy(minMaxResultData[1], 0, retByte[1], cacheSize, 2);
-					cacheSize += 2;
+					System.Array.Copy(minMaxResultData[0], 0, retByte[0], cacheSize, 4);
+					System.Array.Copy(minMaxResultData[1], 0, retByte[1], cacheSize, 4);
+					cacheSize += 4;
 				}
 
 				var byte1 = new double[2][];
