@@ -226,7 +226,16 @@ namespace Recording.Tests
             Assert.Equal(new[] { "0.00000\t0.000000000000E+000\t0.00000\t1.000000000000E+002\t",
                 "0.50000\t1.000000000000E+000\t0.50000\t1.010000000000E+002\t",
                 "1.00000\t2.000000000000E+000\t1.00000\t1.020000000000E+002\t" }, lines.Skip(15));
-            CloseAll(uff);
+
+            // The second signal runs 0.25 s later: a sample out of the range leaves its cells empty.
+            string late = TestFiles.WriteBytes(dir, "late.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Name = "s1", Y = y1 }, new TestFiles.Uff58Set { Name = "s2", XMin = 0.25, Y = y2 }));
+            Assert.True(RecordingManager.Manager.OpenRecording(late, out IRecording lateRec));
+            exporter = new TimeSegmentExporter(lateRec.Signals[0]);
+            Assert.True(exporter.AddExportCandidate(lateRec.Signals[1]));
+            Assert.True(exporter.ExportSegments(several, 1.1, 2.1));
+            Assert.Equal(new[] { "\t\t1.25000\t1.020000000000E+002\t", "1.50000\t3.000000000000E+000\t1.75000\t1.030000000000E+002\t",
+                "2.00000\t4.000000000000E+000\t\t\t" }, File.ReadAllLines(several).Skip(15));
+            CloseAll(uff, late);
         }
 
         [Fact]

@@ -346,19 +346,17 @@ namespace EDM.Recording
                     txtLine = null;
                     for (var ln = 0; ln < data.Length; ++ln )
                     {
-                        // Each row holds one sample per signal; signals outside the range are
-                        // skipped and later ones on the row are dropped.
-                        if (data[ln][0][0] * scaleTime < startTime) continue;
-
-                        if (data[ln][0][0] * scaleTime > stopTime) break;
-
-                        if (bOnlyY)
+                        // Each row holds one sample per signal; a signal outside the range
+                        // leaves its cells empty, so the later ones stay in their columns.
+                        if (data[ln][0][0] * scaleTime < startTime || data[ln][0][0] * scaleTime > stopTime)
+                            txtLine += bOnlyY ? "\t" : "\t\t";
+                        else if (bOnlyY)
                             txtLine += string.Format("{1:E12}\t", data[ln][0][0], data[ln][1][0]);
                         else
                             txtLine += string.Format("{0:F5}\t{1:E12}\t", data[ln][0][0], data[ln][1][0]);
                     }
                     // Rows with every sample out of range produce no line.
-                    if (!string.IsNullOrEmpty(txtLine))
+                    if (!string.IsNullOrWhiteSpace(txtLine))
                         sw.WriteLine(txtLine);
                     ++lnIdx;
                 }
@@ -375,16 +373,14 @@ namespace EDM.Recording
                     txtLine = null;
                     for (var ln = 0; ln < data.Length; ++ln)
                     {
-                        if (data[ln][0][0] * scaleTime < startTime) continue;
-
-                        if (data[ln][0][0] * scaleTime > stopTime) break;
-
-                        if (bOnlyY)
+                        if (data[ln][0][0] * scaleTime < startTime || data[ln][0][0] * scaleTime > stopTime)
+                            txtLine += bOnlyY ? "\t" : "\t\t";
+                        else if (bOnlyY)
                             txtLine += string.Format("{1:E12}\t", data[ln][0][0], data[ln][1][0]);
                         else
                             txtLine += string.Format("{0:F5}\t{1:E12}\t", data[ln][0][0], data[ln][1][0]);
                     }
-                    if(!string.IsNullOrEmpty(txtLine))
+                    if(!string.IsNullOrWhiteSpace(txtLine))
                         sw.WriteLine(txtLine);
                     ++lnIdx;
                 }
@@ -401,16 +397,14 @@ namespace EDM.Recording
                     txtLine = null;
                     for (var ln = 0; ln < data.Length; ++ln)
                     {
-                        if (data[ln][0][0] * scaleTime < startTime) continue;
-
-                        if (data[ln][0][0] * scaleTime > stopTime) break;
-
-                        if (bOnlyY)
+                        if (data[ln][0][0] * scaleTime < startTime || data[ln][0][0] * scaleTime > stopTime)
+                            txtLine += bOnlyY ? "\t" : "\t\t";
+                        else if (bOnlyY)
                             txtLine += string.Format("{1:E12}\t", data[ln][0][0], data[ln][1][0]);
                         else
                             txtLine += string.Format("{0:F5}\t{1:E12}\t", data[ln][0][0], data[ln][1][0]);
                     }
-                    if (!string.IsNullOrEmpty(txtLine))
+                    if (!string.IsNullOrWhiteSpace(txtLine))
                         sw.WriteLine(txtLine);
                     ++lnIdx;
                 }
