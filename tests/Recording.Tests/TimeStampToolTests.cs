@@ -226,6 +226,11 @@ namespace Recording.Tests
             Assert.Equal(new[] { "0.00000\t0.000000000000E+000\t0.00000\t1.000000000000E+002\t",
                 "0.50000\t1.000000000000E+000\t0.50000\t1.010000000000E+002\t",
                 "1.00000\t2.000000000000E+000\t1.00000\t1.020000000000E+002\t" }, lines.Skip(15));
+            // The range is given in the signals' x units whatever time unit is selected.
+            SensitivityController.SetSelectedEU("Time", "ms");
+            try { Assert.True(exporter.ExportSegments(several, 0, 1.0)); }
+            finally { SensitivityController.SetSelectedEU("Time", "Seconds"); }
+            Assert.Equal(lines.Skip(15), File.ReadAllLines(several).Skip(15));
 
             // The second signal runs 0.25 s later: a sample out of the range leaves its cells empty.
             string late = TestFiles.WriteBytes(dir, "late.uff", TestFiles.Uff58File(false, new TestFiles.Uff58Set { Name = "s1", Y = y1 }, new TestFiles.Uff58Set { Name = "s2", XMin = 0.25, Y = y2 }));

@@ -336,9 +336,8 @@ namespace EDM.Recording
                 }
                 int lnIdx = 0;
                 double[][][] data = null;
-                // Raw X values are scaled by the selected time unit factor before comparing them
-                // to the requested range.
-                double scaleTime = SensitivityController.GetSelectedEU(CommonConstant.WellKnownTime).Factor;
+                // X values are compared with the requested range as they are, in the signals' x
+                // units like the start, step and frame bounds above.
                 // A row is written only while every signal still has a sample at this index, so
                 // the output stops at the shortest signal.
                 while (GetLine(frame, lnIdx, out data))
@@ -348,7 +347,7 @@ namespace EDM.Recording
                     {
                         // Each row holds one sample per signal; a signal outside the range
                         // leaves its cells empty, so the later ones stay in their columns.
-                        if (data[ln][0][0] * scaleTime < startTime || data[ln][0][0] * scaleTime > stopTime)
+                        if (data[ln][0][0] < startTime || data[ln][0][0] > stopTime)
                             txtLine += bOnlyY ? "\t" : "\t\t";
                         else if (bOnlyY)
                             txtLine += string.Format("{1:E12}\t", data[ln][0][0], data[ln][1][0]);
@@ -373,7 +372,7 @@ namespace EDM.Recording
                     txtLine = null;
                     for (var ln = 0; ln < data.Length; ++ln)
                     {
-                        if (data[ln][0][0] * scaleTime < startTime || data[ln][0][0] * scaleTime > stopTime)
+                        if (data[ln][0][0] < startTime || data[ln][0][0] > stopTime)
                             txtLine += bOnlyY ? "\t" : "\t\t";
                         else if (bOnlyY)
                             txtLine += string.Format("{1:E12}\t", data[ln][0][0], data[ln][1][0]);
@@ -397,7 +396,7 @@ namespace EDM.Recording
                     txtLine = null;
                     for (var ln = 0; ln < data.Length; ++ln)
                     {
-                        if (data[ln][0][0] * scaleTime < startTime || data[ln][0][0] * scaleTime > stopTime)
+                        if (data[ln][0][0] < startTime || data[ln][0][0] > stopTime)
                             txtLine += bOnlyY ? "\t" : "\t\t";
                         else if (bOnlyY)
                             txtLine += string.Format("{1:E12}\t", data[ln][0][0], data[ln][1][0]);
