@@ -1056,6 +1056,7 @@ namespace EDM.Recording
                 case RecordingType.UFF_BINARAY:
                 case RecordingType.ASCII:
                 case RecordingType.CSV:
+                case RecordingType.MATLAB:
                     return true;
                 default:
                     return false;
