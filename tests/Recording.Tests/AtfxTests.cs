@@ -369,6 +369,9 @@ namespace Recording.Tests
             CommonRecording.ExportRecording(path, Path.Combine(dir, "b.csv"), s => { }, status);
             Assert.True(status.IsExportSuccessed, status.ExportInformation);
             AssertTextExport(Path.Combine(dir, "b_volt.csv"), ".csv", "V", x, new double[] { -1.5, -2.5, 3.5, 4.5 });
+            // both type flags set export both types
+            CommonRecording.ExportRecording(path, Path.Combine(dir, "f.csv"), s => { }, new ExportStatus { IsExportTimeSingal = true, IsExportFrequencySingal = true });
+            AssertTextExport(Path.Combine(dir, "f_volt.csv"), ".csv", "V", x, new double[] { -1.5, -2.5, 3.5, 4.5 });
 
             // all signals into one file
             Assert.True(Manager.OpenRecording(path, out IRecording rec));

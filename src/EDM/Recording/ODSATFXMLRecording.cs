@@ -520,10 +520,10 @@ namespace EDM.Recording
             {
                 foreach (var signal in this.Signals)
                 {
-                    // The frequency-only filter takes priority over the time-only filter. A signal
-                    // that is filtered out still moves the progress forward, so the percentage
-                    // reaches 100 at the end of the signal list.
-                    if (exportStatus != null && exportStatus.IsExportFrequencySingal && signal.Type != SignalType.Frequency)
+                    // A single set type flag keeps only its type; with both set, or neither, every
+                    // signal is exported. A signal that is filtered out still moves the progress
+                    // forward, so the percentage reaches 100 at the end of the signal list.
+                    if (exportStatus != null && exportStatus.IsExportFrequencySingal && !exportStatus.IsExportTimeSingal && signal.Type != SignalType.Frequency)
                     {
                         exportFilePaths[ix] = "";
                         ix++;
@@ -541,7 +541,7 @@ namespace EDM.Recording
                             delExportStatus(exportStatus);
                         }
                     }
-                    else if (exportStatus != null && exportStatus.IsExportTimeSingal && signal.Type != SignalType.Time)
+                    else if (exportStatus != null && exportStatus.IsExportTimeSingal && !exportStatus.IsExportFrequencySingal && signal.Type != SignalType.Time)
                     {
                         exportFilePaths[ix] = "";
                         ix++;
