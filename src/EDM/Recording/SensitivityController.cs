@@ -1588,8 +1588,8 @@ namespace EDM.Recording
         public static void SetSelectedEU(string quantityName, string unitName)
         {
             NVHUnit unit = GetUnit(quantityName, unitName);
-            // An unknown unit name leaves the current selection unchanged, because GetUnit never
-            // returns null.
+            // GetUnit never returns null: an unknown unit name selects its empty unit, which
+            // ApplyEUSetting reads as the signal's default unit.
             if (unit != null)
             {
                 dicSelectedEU[quantityName] = unit;
